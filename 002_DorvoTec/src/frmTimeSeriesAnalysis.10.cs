@@ -1,0 +1,1204 @@
+namespace DorvoTec
+{
+    using DataAccess;
+    using System;
+    using System.Collections.Generic;
+    using System.Drawing;
+    using System.Windows.Forms;
+    using TradingRelated;
+    using ZedGraph;
+
+    public partial class frmTimeSeriesAnalysis : Form
+    {
+        /// <summary>
+        /// Builds all per-instrument and per-time-frame state for the live plots, creates the chart
+        /// windows and opens the market depth window. It returns false only when a subscribed root
+        /// has no settings row, and then no windows are built. Any exception reaching the outer
+        /// handler is written to iqFeedErrorMessages, and the method still returns true.
+        /// </summary>
+        private bool HFFInitializeIQFeedLivePlot()
+        {
+            bool flag = false;
+            try
+            {
+                try
+                {
+                    // Invoke throws if the form's handle is not yet created. Logging failures are
+                    // ignored so setup continues.
+                    this.Invoke(new UpdateListBoxLogsHandler(this.UpdateListBoxLogs), new object[] { "Initializing Live Plot..." });
+                }
+                catch
+                {
+                }
+                iqFeedLevel1PlotBytesRead = new List<byte>();
+                iqFeedLevel1PlotTimesRead = new List<DateTime>();
+                iqFeedLevel1PlotBytesReadCounts = new List<int>();
+                iqFeedLevel1PlotLockObject = new object();
+                iqFeedLevel2PlotBytesRead = new List<byte>();
+                iqFeedLevel2PlotTimesRead = new List<DateTime>();
+                iqFeedLevel2PlotBytesReadCounts = new List<int>();
+                iqFeedLevel2PlotLockObject = new object();
+                iqFeedLevel2Updates = new List<List<csLevel2Update>>();
+                iqFeedLastCushionDepthForSweeping = new List<csMarketDepth>();
+                iqFeedLastCushionDepthLastIndexForSweeping = new List<int>();
+                iqFeedCurrentDepth = new List<csMarketDepth>();
+                // The same now is used as the first delta divergence and volume-at-price check
+                // time for every instrument.
+                DateTime now = System.DateTime.Now;
+                // This is the current time truncated to the minute. Every frame-end search starts
+                // from here.
+                DateTime maximumPlotTime = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0);
+                // This is the current time truncated to the second, and it is the bound the
+                // frame-end search must not pass.
+                DateTime time3 = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second);
+                iqFeedTimeFramesInSeconds = new List<double>();
+                iqFeedShowNTimeFramePoints = new List<int>();
+                iqFeedShowNTimeFrameMins = new List<int>();
+                iqFeedStoreNTimeFrameHoursOfDataPoints = new List<int>();
+                iqFeedStoreNHoursOfFootprintsHFF = new List<int>();
+                iqFeedShowNMinutesFootprintHFF = new List<int>();
+                iqFeedShowMaxFootprintTicksHFF = new List<double>();
+                iqFeedDisplayPriceDecimalsToRound = new List<int>();
+                iqFeedDisplayPriceFormat = new List<string>();
+                iqFeedDeltaDivergenceContractThreshold = new List<double>();
+                iqFeedDeltaDivergenceTickCushion = new List<double>();
+                iqFeedDeltaDivergenceNextCheck = new List<DateTime>();
+                iqFeedDeltaDivergenceSoundAlertOn = new List<bool>();
+                iqFeedOnDeltaDivergenceMakeFormVisible = new List<bool>();
+                // This is replaced with 2 once the time frames are read.
+                iqFeedDeltaDivergenceMinutesToAddToNextCheck = 1;
+                iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlotFormIndex = 0;
+                iqFeedOrderFlowPressurePlotTimeFrameIndex = 0;
+                iqFeedOrderFlowPressurePlotTimeFrameFormIndex = 0;
+                iqFeedVolumeAtPriceContractThreshold = new List<double>();
+                iqFeedVolumeAtPriceNextCheck = new List<DateTime>();
+                iqFeedVolumeAtPriceSoundAlertOn = new List<bool>();
+                iqFeedReplenishedVolumeAtPriceContractThreshold = new List<double>();
+                iqFeedReplenishedVolumeAtPriceSoundAlertOn = new List<bool>();
+                iqFeedSweptVolumeAtPriceContractThreshold = new List<double>();
+                iqFeedSweptVolumeAtPriceSoundAlertOn = new List<bool>();
+                iqFeedSweptReplenishedVolumeAtPriceContractThreshold = new List<double>();
+                iqFeedSweptReplenishedVolumeAtPriceSoundAlertOn = new List<bool>();
+                iqFeedOrderFlowPressureAtPriceContractThreshold = new List<double>();
+                iqFeedOrderFlowPressureSoundAlertOn = new List<bool>();
+                iqFeedVolumeAtPriceFootprintColorChangeContractThreshold = new List<double>();
+                iqFeedSweptReplenishedVolumeAtPriceFootprintColorChangeContractThreshold = new List<double>();
+                iqFeedReplenishedVolumeAtPriceFootprintColorChangeContractThreshold = new List<double>();
+                iqFeedSweptVolumeAtPriceFootprintColorChangeContractThreshold = new List<double>();
+                Dictionary<string, bool[]> dictionary = new Dictionary<string, bool[]>();
+                iqFeedInstrumentsSubscribed = new List<string>();
+                iqFeedInstrumentsSubscribedExchangeTicker = new List<string>();
+                iqFeedInstrumentsSubscribedExchangeTickerRoot = new List<string>();
+                iqFeedInstrumentsTickSize = new List<double>();
+                iqFeedInstrumentToIndex = new Dictionary<string, int>();
+                List<string> iqFeedInstrumentsSubscribedExchangeTickerOld = new List<string>();
+                char[] separator = new char[] { ',' };
+                // Tick sizes, decimals and roots must line up index-for-index with the expirations
+                // and platform roots used in the loop below.
+                iqFeedInstrumentsTickSize.AddRange(hffFrmInstruments.InstrumentsToSubscribeTickSizes.ToArray());
+                iqFeedDisplayPriceDecimalsToRound.AddRange(hffFrmInstruments.InstrumentsDecimalsToRoundAndDisplay);
+                iqFeedInstrumentsSubscribedExchangeTickerRoot.AddRange(hffFrmInstruments.InstrumentsToSubscribeExchangeTickerRoots.ToArray());
+                for (int i = 0; i < iqFeedInstrumentsSubscribedExchangeTickerRoot.Count; i++)
+                {
+                    // The decimal count becomes a .NET numeric format, so 2 decimals gives "N2".
+                    iqFeedDisplayPriceFormat.Add("N" + iqFeedDisplayPriceDecimalsToRound[i].ToString());
+                    string item = string.Empty;
+                    DateTime todayDateForFutureContractExpiryCode = hffFrmInstruments.InstrumentsToSubscribeExpirations[i];
+                    string str3 = csExchangeRules.MonthToMonthCode(todayDateForFutureContractExpiryCode.Month);
+                    // Only the last digit of the year is used. For example, 2025 gives "5", so the
+                    // exchange ticker is root, month code, "5".
+                    string str4 = todayDateForFutureContractExpiryCode.Year.ToString().Substring(3, 1);
+                    string str5 = iqFeedInstrumentsSubscribedExchangeTickerRoot[i];
+                    // The old and current exchange ticker lists are kept index-for-index with the
+                    // roots and tick sizes.
+                    iqFeedInstrumentsSubscribedExchangeTickerOld.Add(str5 + str3 + str4);
+                    iqFeedInstrumentsSubscribedExchangeTicker.Add(str5 + str3 + str4);
+                    // For NinjaTrader, the platform ticker is derived from the exchange ticker and
+                    // its expiry.
+                    if (hffPlatformToConnectTo == HFFPlatformToConnectTo.NinjaTrader)
+                    {
+                        item = csExchangeRules.GetNinjaTraderTickerFromExchangeTicker(iqFeedInstrumentsSubscribedExchangeTickerOld[i], hffFrmInstruments.InstrumentsToSubscribeExpirations[i]);
+                    }
+                    else if (hffPlatformToConnectTo == HFFPlatformToConnectTo.DTC)
+                    {
+                        item = hffFrmInstruments.InstrumentsToSubscribePlatformTickerRoots[i];
+                        // An expiry on or before 1/1/1900 means no dated contract. The platform
+                        // ticker stays as the bare root, and the exchange ticker becomes the root
+                        // followed by "#".
+                        if (todayDateForFutureContractExpiryCode > DateTime.Parse("1/1/1900"))
+                        {
+                            // These platforms use a two-digit year, so 2025 gives "25".
+                            string str6 = todayDateForFutureContractExpiryCode.Year.ToString().Substring(2, 2);
+                            item = item + str3 + str6;
+                        }
+                        else
+                        {
+                            iqFeedInstrumentsSubscribedExchangeTickerOld[i] = str5 + "#";
+                            iqFeedInstrumentsSubscribedExchangeTicker[i] = str5 + "#";
+                        }
+                    }
+                    else if (hffPlatformToConnectTo == HFFPlatformToConnectTo.SierraChart)
+                    {
+                        item = hffFrmInstruments.InstrumentsToSubscribePlatformTickerRoots[i];
+                        // Sierra Chart uses the platform root unchanged as the platform ticker and
+                        // as both exchange tickers.
+                        iqFeedInstrumentsSubscribedExchangeTickerOld[i] = item;
+                        iqFeedInstrumentsSubscribedExchangeTicker[i] = item;
+                    }
+                    else if (hffPlatformToConnectTo == HFFPlatformToConnectTo.QUAREVIA)
+                    {
+                        item = hffFrmInstruments.InstrumentsToSubscribePlatformTickerRoots[i];
+                        if (todayDateForFutureContractExpiryCode > DateTime.Parse("1/1/1900"))
+                        {
+                            string str7 = todayDateForFutureContractExpiryCode.Year.ToString().Substring(2, 2);
+                            item = item + str3 + str7;
+                        }
+                        else
+                        {
+                            // For QUAREVIA, an undated contract gets the root followed by "?0" as its
+                            // exchange ticker.
+                            iqFeedInstrumentsSubscribedExchangeTickerOld[i] = str5 + "?0";
+                            iqFeedInstrumentsSubscribedExchangeTicker[i] = str5 + "?0";
+                        }
+                    }
+                    iqFeedInstrumentsSubscribed.Add(item);
+                    // Dictionary.Add throws on a duplicate platform ticker, and the outer handler
+                    // then ends the whole setup. Under SierraChart, item is empty for any platform
+                    // not listed, so two such instruments would collide.
+                    iqFeedInstrumentToIndex.Add(iqFeedInstrumentsSubscribed[iqFeedInstrumentsSubscribed.Count - 1], i);
+                }
+                List<string> settingsFromSettingsDataGrid = hffFrmInstruments.GetSettingsFromSettingsDataGrid();
+                for (int j = 0; j < iqFeedInstrumentsSubscribedExchangeTicker.Count; j++)
+                {
+                    string str8 = string.Empty;
+                    for (int k = 0; k < settingsFromSettingsDataGrid.Count; k++)
+                    {
+                        // The first settings row that starts with the root text wins. A row for a
+                        // longer root that begins with this root's text and comes earlier will
+                        // therefore match instead.
+                        if (settingsFromSettingsDataGrid[k].StartsWith(iqFeedInstrumentsSubscribedExchangeTickerRoot[j]))
+                        {
+                            str8 = settingsFromSettingsDataGrid[k];
+                            break;
+                        }
+                    }
+                    if (str8.Length == 0)
+                    {
+                        MessageBox.Show("Instrument " + iqFeedInstrumentsSubscribedExchangeTickerRoot[j] + " is missing its settings-please add them in the settings table and try to connect again.");
+                        flag = true;
+                        break;
+                    }
+                    try
+                    {
+                        string[] strArray2 = str8.Split(separator);
+                        // A row needs at least 31 comma-separated fields (indices 0 to 30). A
+                        // shorter row adds nothing for this instrument, so every list filled below
+                        // gets no entry for it.
+                        if (strArray2.Length >= 31)
+                        {
+                            // Time frames are read only from the first instrument that has a valid
+                            // row (fields 1, 4 and 7). Every instrument then shares these three
+                            // frames, and the same values are ignored in later rows.
+                            if (iqFeedTimeFramesInSeconds.Count == 0)
+                            {
+                                iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(strArray2[1].Trim()));
+                                iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(strArray2[4].Trim()));
+                                iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(strArray2[7].Trim()));
+                                int num3 = 0x7d0;
+                                // The redraw count is 2000 ms divided by the download timer
+                                // interval, floored and never below 1. For example, a 250 ms
+                                // interval gives 8 ticks, and a 3000 ms interval gives 1.
+                                obfxLivePlotTimerTicksToRedraw = (int)Math.Max(1.0, Math.Floor((double)(((double)num3) / ((double)m_download_frequency_Timer.Interval))));
+                                iqFeedShowNMinutesFootprint = 10;
+                                // These footprint defaults are constants. The per-instrument
+                                // values from the settings are stored separately below.
+                                iqFeedStoreNHoursOfFootprints = 12;
+                                iqFeedDeltaDivergenceMinutesToAddToNextCheck = 2;
+                            }
+                            // Hours of data to store are rounded and never fall below 2 (fields 2,
+                            // 5 and 8).
+                            iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[2].Trim()), 0))));
+                            iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[5].Trim()), 0))));
+                            iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[8].Trim()), 0))));
+                            // The number of points shown is minutes to show times 60, divided by
+                            // the time-frame seconds, with a floor of 2. For example, 30 minutes
+                            // on a 15 s frame gives 120 points. The minutes come from this
+                            // instrument's row, but the time frames are the shared ones taken from
+                            // the first row.
+                            iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(strArray2[3].Trim()), 0))) / iqFeedTimeFramesInSeconds[0])), 0.0))));
+                            iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(strArray2[6].Trim()), 0))) / iqFeedTimeFramesInSeconds[1])), 0.0))));
+                            iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(strArray2[9].Trim()), 0))) / iqFeedTimeFramesInSeconds[2])), 0.0))));
+                            // Minutes to show are kept as rounded values with a floor of 2. This
+                            // is separate from the point counts above, which round the minutes
+                            // before dividing.
+                            iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[3].Trim()), 0))));
+                            iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[6].Trim()), 0))));
+                            iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[9].Trim()), 0))));
+                            iqFeedStoreNHoursOfFootprintsHFF.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[10].Trim()), 0))));
+                            iqFeedShowNMinutesFootprintHFF.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[11].Trim()), 0))));
+                            // The footprint tick limit is rounded, with a floor of 5.
+                            iqFeedShowMaxFootprintTicksHFF.Add(Math.Max(5.0, Math.Round(Convert.ToDouble(strArray2[12].Trim()), 0)));
+                            iqFeedDeltaDivergenceNextCheck.Add(now);
+                            iqFeedVolumeAtPriceNextCheck.Add(now);
+                            // By default, only the first and last time frames get visible windows.
+                            // With three frames, the middle one starts hidden.
+                            dictionary.Add(iqFeedInstrumentsSubscribed[j], new bool[iqFeedTimeFramesInSeconds.Count]);
+                            dictionary[iqFeedInstrumentsSubscribed[j]][0] = true;
+                            dictionary[iqFeedInstrumentsSubscribed[j]][iqFeedTimeFramesInSeconds.Count - 1] = true;
+                            iqFeedDeltaDivergenceTickCushion.Add(Convert.ToDouble(strArray2[13].Trim()));
+                            iqFeedDeltaDivergenceContractThreshold.Add(Convert.ToDouble(strArray2[14].Trim()));
+                            // Convert.ToBoolean accepts only "True" or "False", in any case. Any
+                            // other text throws, the message box shows, and the lists stay filled
+                            // only up to the failing field for this instrument.
+                            if (Convert.ToBoolean(strArray2[15].Trim()))
+                            {
+                                iqFeedDeltaDivergenceSoundAlertOn.Add(true);
+                            }
+                            else
+                            {
+                                iqFeedDeltaDivergenceSoundAlertOn.Add(false);
+                            }
+                            // Field 16 is not read. The make-visible flag always starts false.
+                            iqFeedOnDeltaDivergenceMakeFormVisible.Add(false);
+                            iqFeedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray2[17].Trim()));
+                            if (Convert.ToBoolean(strArray2[18].Trim()))
+                            {
+                                iqFeedVolumeAtPriceSoundAlertOn.Add(true);
+                            }
+                            else
+                            {
+                                iqFeedVolumeAtPriceSoundAlertOn.Add(false);
+                            }
+                            iqFeedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray2[19].Trim()));
+                            iqFeedSweptReplenishedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray2[20].Trim()));
+                            if (Convert.ToBoolean(strArray2[21].Trim()))
+                            {
+                                iqFeedSweptReplenishedVolumeAtPriceSoundAlertOn.Add(true);
+                            }
+                            else
+                            {
+                                iqFeedSweptReplenishedVolumeAtPriceSoundAlertOn.Add(false);
+                            }
+                            iqFeedSweptReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray2[22].Trim()));
+                            iqFeedReplenishedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray2[23].Trim()));
+                            if (Convert.ToBoolean(strArray2[24].Trim()))
+                            {
+                                iqFeedReplenishedVolumeAtPriceSoundAlertOn.Add(true);
+                            }
+                            else
+                            {
+                                iqFeedReplenishedVolumeAtPriceSoundAlertOn.Add(false);
+                            }
+                            iqFeedReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray2[25].Trim()));
+                            iqFeedSweptVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray2[26].Trim()));
+                            if (Convert.ToBoolean(strArray2[27].Trim()))
+                            {
+                                iqFeedSweptVolumeAtPriceSoundAlertOn.Add(true);
+                            }
+                            else
+                            {
+                                iqFeedSweptVolumeAtPriceSoundAlertOn.Add(false);
+                            }
+                            iqFeedSweptVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray2[28].Trim()));
+                            iqFeedOrderFlowPressureAtPriceContractThreshold.Add(Convert.ToDouble(strArray2[29].Trim()));
+                            if (Convert.ToBoolean(strArray2[30].Trim()))
+                            {
+                                iqFeedOrderFlowPressureSoundAlertOn.Add(true);
+                            }
+                            else
+                            {
+                                iqFeedOrderFlowPressureSoundAlertOn.Add(false);
+                            }
+                        }
+                    }
+                    catch (Exception exception)
+                    {
+                        MessageBox.Show(exception.Message, "ERROR!");
+                    }
+                }
+                // The visibility matrix is indexed [time frame][instrument]. Every subscribed
+                // ticker must have a dictionary entry here, or the lookup throws.
+                iqFeedCurrentTimeFrameFormVisible = new List<List<bool>>();
+                for (int m = 0; m < iqFeedTimeFramesInSeconds.Count; m++)
+                {
+                    iqFeedCurrentTimeFrameFormVisible.Add(new List<bool>());
+                    for (int n = 0; n < iqFeedInstrumentsSubscribed.Count; n++)
+                    {
+                        iqFeedCurrentTimeFrameFormVisible[m].Add(dictionary[iqFeedInstrumentsSubscribed[n]][m]);
+                    }
+                }
+                // In record mode with QUAREVIA, the instrument list is rebuilt from the two fixed files
+                // and replaces the one built from the data grid. The threshold, alert and
+                // store/show lists filled in the first pass are not reset here, so this pass
+                // appends after them. The visibility dictionary also keeps its first-pass entries,
+                // so a platform ticker that appears in both passes makes dictionary.Add throw.
+                if (iqFeedRecordData && (hffPlatformToConnectTo == HFFPlatformToConnectTo.QUAREVIA))
+                {
+                    string path = @"C:\ApplicationSettingsIniFiles\ElectronicTrading\QUAREVIA\Subscriptions.txt";
+                    string str10 = @"C:\ApplicationSettingsIniFiles\ElectronicTrading\QUAREVIA\Settings.txt";
+                    iqFeedInstrumentsTickSize = new List<double>();
+                    iqFeedDisplayPriceDecimalsToRound = new List<int>();
+                    iqFeedInstrumentsSubscribedExchangeTickerRoot = new List<string>();
+                    iqFeedDisplayPriceFormat = new List<string>();
+                    iqFeedInstrumentsSubscribedExchangeTickerOld = new List<string>();
+                    iqFeedInstrumentsSubscribedExchangeTicker = new List<string>();
+                    iqFeedInstrumentsSubscribed = new List<string>();
+                    iqFeedInstrumentToIndex = new Dictionary<string, int>();
+                    List<string> list5 = csIO.ReadFile(path);
+                    List<string> list6 = new List<string>();
+                    for (int num6 = 0; num6 < list5.Count; num6++)
+                    {
+                        // Only non-empty lines that contain a comma are treated as subscription
+                        // rows.
+                        if ((list5[num6] != null) && ((list5[num6].Length > 0) && list5[num6].Contains(",")))
+                        {
+                            list6.Add(list5[num6]);
+                        }
+                    }
+                    for (int num7 = 0; num7 < list6.Count; num7++)
+                    {
+                        try
+                        {
+                            string[] strArray3 = list6[num7].Split(separator);
+                            // The fields used are: 0 exchange root, 1 platform root, 2 tick size
+                            // text, 3 enabled flag. At least 6 fields are required.
+                            if (strArray3.Length >= 6)
+                            {
+                                // The enabled flag is compared case-insensitively with "TRUE", so
+                                // any other text skips the row.
+                                if ((strArray3[3].Trim().ToUpper() == true.ToString().ToUpper()))
+                                {
+                                    string str11 = strArray3[0].Trim();
+                                    string str12 = strArray3[1].Trim();
+                                    double num8 = Convert.ToDouble(strArray3[2].Trim());
+                                    // The display decimals come from the tick size text as written
+                                    // in the file, not from the parsed number.
+                                    int decimalLength = csStatisticsMath.GetDecimalLength(strArray3[2].Trim());
+                                    // The contract month is the most liquid expiry as of today.
+                                    DateTime minValue = csExchangeRules.MostLiquidExpiryMonth(str11, DateTime.Today);
+                                    string str13 = csExchangeRules.MonthToMonthCode(minValue.Month);
+                                    string str14 = minValue.Year.ToString().Substring(3, 1);
+                                    iqFeedInstrumentsSubscribedExchangeTickerOld.Add(str11 + str13 + str14);
+                                    iqFeedInstrumentsSubscribedExchangeTickerRoot.Add(str11);
+                                    iqFeedInstrumentsSubscribedExchangeTicker.Add(str11 + str13 + str14);
+                                    string item = str12 + str13 + str14;
+                                    iqFeedInstrumentsTickSize.Add(num8);
+                                    iqFeedDisplayPriceDecimalsToRound.Add(decimalLength);
+                                    iqFeedDisplayPriceFormat.Add("N" + decimalLength.ToString());
+                                    iqFeedInstrumentsSubscribed.Add(item);
+                                    // The index is the list position, not the loop counter,
+                                    // because one file row can add two contracts.
+                                    iqFeedInstrumentToIndex.Add(iqFeedInstrumentsSubscribed[iqFeedInstrumentsSubscribed.Count - 1], iqFeedInstrumentsSubscribed.Count - 1);
+                                    DateTime today = DateTime.Today;
+                                    // A second, later contract is subscribed when the most liquid
+                                    // expiry two weeks from today is after a point five days
+                                    // before one month past the current most liquid expiry. This
+                                    // also subscribes the next contract during the roll period.
+                                    DateTime time4 = csExchangeRules.MostLiquidExpiryMonth(str11, today.AddDays(14.0));
+                                    today = minValue.AddMonths(1);
+                                    if (time4 > today.AddDays(-5.0))
+                                    {
+                                        str13 = csExchangeRules.MonthToMonthCode(time4.Month);
+                                        str14 = time4.Year.ToString().Substring(3, 1);
+                                        iqFeedInstrumentsSubscribedExchangeTickerOld.Add(str11 + str13 + str14);
+                                        iqFeedInstrumentsSubscribedExchangeTickerRoot.Add(str11);
+                                        iqFeedInstrumentsSubscribedExchangeTicker.Add(str11 + str13 + str14);
+                                        item = str12 + str13 + str14;
+                                        iqFeedInstrumentsTickSize.Add(num8);
+                                        iqFeedDisplayPriceDecimalsToRound.Add(decimalLength);
+                                        iqFeedDisplayPriceFormat.Add("N" + decimalLength.ToString());
+                                        iqFeedInstrumentsSubscribed.Add(item);
+                                        iqFeedInstrumentToIndex.Add(iqFeedInstrumentsSubscribed[iqFeedInstrumentsSubscribed.Count - 1], iqFeedInstrumentsSubscribed.Count - 1);
+                                    }
+                                }
+                            }
+                        }
+                        catch (Exception exception3)
+                        {
+                            MessageBox.Show(exception3.Message, "ERROR!");
+                        }
+                    }
+                    list5 = csIO.ReadFile(str10);
+                    // From here on, settings come only from the file, and the data grid rows are
+                    // dropped.
+                    settingsFromSettingsDataGrid.Clear();
+                    for (int num9 = 0; num9 < list5.Count; num9++)
+                    {
+                        if ((list5[num9] != null) && ((list5[num9].Length > 0) && list5[num9].Contains(",")))
+                        {
+                            settingsFromSettingsDataGrid.Add(list5[num9]);
+                        }
+                    }
+                    for (int i = 0; i < iqFeedInstrumentsSubscribedExchangeTicker.Count; i++)
+                    {
+                        string str8 = string.Empty;
+                        for (int j = 0; j < settingsFromSettingsDataGrid.Count; j++)
+                        {
+                            if (settingsFromSettingsDataGrid[j].StartsWith(iqFeedInstrumentsSubscribedExchangeTickerRoot[i]))
+                            {
+                                str8 = settingsFromSettingsDataGrid[j];
+                                break;
+                            }
+                        }
+                        if (str8.Length == 0)
+                        {
+                            MessageBox.Show("Instrument " + iqFeedInstrumentsSubscribedExchangeTickerRoot[i] + " is missing its settings-please add them in the settings table and try to connect again.");
+                            flag = true;
+                            break;
+                        }
+                        try
+                        {
+                            string[] strArray4 = str8.Split(separator);
+                            // This file format carries 32 fields. Field 31 set to "0" hides every
+                            // time-frame window for the instrument.
+                            if (strArray4.Length >= 0x20)
+                            {
+                                if (iqFeedTimeFramesInSeconds.Count == 0)
+                                {
+                                    iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(strArray4[1].Trim()));
+                                    iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(strArray4[4].Trim()));
+                                    iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(strArray4[7].Trim()));
+                                    int num13 = 0x7d0;
+                                    obfxLivePlotTimerTicksToRedraw = (int)Math.Max(1.0, Math.Floor((double)(((double)num13) / ((double)m_download_frequency_Timer.Interval))));
+                                    iqFeedShowNMinutesFootprint = 10;
+                                    iqFeedStoreNHoursOfFootprints = 12;
+                                    iqFeedDeltaDivergenceMinutesToAddToNextCheck = 2;
+                                }
+                                iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[2].Trim()), 0))));
+                                iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[5].Trim()), 0))));
+                                iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[8].Trim()), 0))));
+                                iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(strArray4[3].Trim()), 0))) / iqFeedTimeFramesInSeconds[0])), 0.0))));
+                                iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(strArray4[6].Trim()), 0))) / iqFeedTimeFramesInSeconds[1])), 0.0))));
+                                iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(strArray4[9].Trim()), 0))) / iqFeedTimeFramesInSeconds[2])), 0.0))));
+                                iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[3].Trim()), 0))));
+                                iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[6].Trim()), 0))));
+                                iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[9].Trim()), 0))));
+                                iqFeedStoreNHoursOfFootprintsHFF.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[10].Trim()), 0))));
+                                iqFeedShowNMinutesFootprintHFF.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[11].Trim()), 0))));
+                                iqFeedShowMaxFootprintTicksHFF.Add(Math.Max(5.0, Math.Round(Convert.ToDouble(strArray4[12].Trim()), 0)));
+                                iqFeedDeltaDivergenceNextCheck.Add(now);
+                                iqFeedVolumeAtPriceNextCheck.Add(now);
+                                dictionary.Add(iqFeedInstrumentsSubscribed[i], new bool[iqFeedTimeFramesInSeconds.Count]);
+                                dictionary[iqFeedInstrumentsSubscribed[i]][0] = true;
+                                dictionary[iqFeedInstrumentsSubscribed[i]][iqFeedTimeFramesInSeconds.Count - 1] = true;
+                                iqFeedDeltaDivergenceTickCushion.Add(Convert.ToDouble(strArray4[13].Trim()));
+                                iqFeedDeltaDivergenceContractThreshold.Add(Convert.ToDouble(strArray4[14].Trim()));
+                                if (Convert.ToBoolean(strArray4[15].Trim()))
+                                {
+                                    iqFeedDeltaDivergenceSoundAlertOn.Add(true);
+                                }
+                                else
+                                {
+                                    iqFeedDeltaDivergenceSoundAlertOn.Add(false);
+                                }
+                                iqFeedOnDeltaDivergenceMakeFormVisible.Add(false);
+                                iqFeedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray4[17].Trim()));
+                                if (Convert.ToBoolean(strArray4[18].Trim()))
+                                {
+                                    iqFeedVolumeAtPriceSoundAlertOn.Add(true);
+                                }
+                                else
+                                {
+                                    iqFeedVolumeAtPriceSoundAlertOn.Add(false);
+                                }
+                                iqFeedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray4[19].Trim()));
+                                iqFeedSweptReplenishedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray4[20].Trim()));
+                                if (Convert.ToBoolean(strArray4[21].Trim()))
+                                {
+                                    iqFeedSweptReplenishedVolumeAtPriceSoundAlertOn.Add(true);
+                                }
+                                else
+                                {
+                                    iqFeedSweptReplenishedVolumeAtPriceSoundAlertOn.Add(false);
+                                }
+                                iqFeedSweptReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray4[22].Trim()));
+                                iqFeedReplenishedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray4[23].Trim()));
+                                if (Convert.ToBoolean(strArray4[24].Trim()))
+                                {
+                                    iqFeedReplenishedVolumeAtPriceSoundAlertOn.Add(true);
+                                }
+                                else
+                                {
+                                    iqFeedReplenishedVolumeAtPriceSoundAlertOn.Add(false);
+                                }
+                                iqFeedReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray4[25].Trim()));
+                                iqFeedSweptVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray4[26].Trim()));
+                                if (Convert.ToBoolean(strArray4[27].Trim()))
+                                {
+                                    iqFeedSweptVolumeAtPriceSoundAlertOn.Add(true);
+                                }
+                                else
+                                {
+                                    iqFeedSweptVolumeAtPriceSoundAlertOn.Add(false);
+                                }
+                                iqFeedSweptVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray4[28].Trim()));
+                                iqFeedOrderFlowPressureAtPriceContractThreshold.Add(Convert.ToDouble(strArray4[29].Trim()));
+                                if (Convert.ToBoolean(strArray4[30].Trim()))
+                                {
+                                    iqFeedOrderFlowPressureSoundAlertOn.Add(true);
+                                }
+                                else
+                                {
+                                    iqFeedOrderFlowPressureSoundAlertOn.Add(false);
+                                }
+                                if (strArray4[0x1f].Trim() == "0")
+                                {
+                                    for (int k = 0; k < iqFeedTimeFramesInSeconds.Count; k++)
+                                    {
+                                        dictionary[iqFeedInstrumentsSubscribed[i]][k] = false;
+                                    }
+                                }
+                            }
+                        }
+                        catch (Exception exception4)
+                        {
+                            MessageBox.Show(exception4.Message, "ERROR!");
+                        }
+                    }
+                    iqFeedCurrentTimeFrameFormVisible = new List<List<bool>>();
+                    for (int num14 = 0; num14 < iqFeedTimeFramesInSeconds.Count; num14++)
+                    {
+                        iqFeedCurrentTimeFrameFormVisible.Add(new List<bool>());
+                        for (int num15 = 0; num15 < iqFeedInstrumentsSubscribed.Count; num15++)
+                        {
+                            iqFeedCurrentTimeFrameFormVisible[num14].Add(dictionary[iqFeedInstrumentsSubscribed[num15]][num14]);
+                        }
+                    }
+                }
+                // This is checked only after both passes, so a missing settings row stops the
+                // setup before any window is created.
+                if (flag)
+                {
+                    return false;
+                }
+                iqFeedTimeFrameEnd = new List<DateTime>();
+                iqFeedCurrentTimeFrameForm = new List<List<Form[]>>();
+                iqFeedCurrentTimeFrameZedGraphControl = new List<List<ZedGraphControl[]>>();
+                iqFeedCurrentTimeFramePlotTimeAndPriceRange = new List<List<List<double[]>>>();
+                iqFeedCurrentTimeFramePlotRectangleToUpdate = new List<List<List<Rectangle>>>();
+                iqFeedCurrentTimeFrameBestBid = new List<List<double>>();
+                iqFeedCurrentTimeFrameBestAsk = new List<List<double>>();
+                iqFeedCurrentTimeFrameBidDelta = new List<List<double>>();
+                iqFeedCurrentTimeFrameAskDelta = new List<List<double>>();
+                iqFeedCurrentTimeFrameCumulativeBidAskDelta = new List<List<double>>();
+                iqFeedCurrentTimeFrameVolume = new List<List<double>>();
+                iqFeedCurrentTimeFrameBidVolume = new List<List<double>>();
+                iqFeedSmallestTimeFrameBidSize = new List<double>();
+                iqFeedSmallestTimeFrameAskSize = new List<double>();
+                iqFeedBestBid = new List<double>();
+                iqFeedBestAsk = new List<double>();
+                iqFeedDisplayedBidPriceTextObject = new List<List<TextObj>>();
+                iqFeedDisplayedAskPriceTextObject = new List<List<TextObj>>();
+                iqFeedPriceToBidVolumeFootprintTextObject = new List<Dictionary<double, TextObj[]>>();
+                iqFeedPriceToAskVolumeFootprintTextObject = new List<Dictionary<double, TextObj[]>>();
+                iqFeedPriceToBidAskVolume = new List<Dictionary<double, double[]>>();
+                iqFeedPriceToBidAskVolumeFootprintBoxObject = new List<Dictionary<double, HiLowBarItem>>();
+                iqFeedPriceToReplenishedBidAskVolume = new List<Dictionary<double, double[]>>();
+                iqFeedPriceToSweptBidAskVolume = new List<Dictionary<double, double[]>>();
+                iqFeedPriceToSweptReplenishedBidAskVolume = new List<Dictionary<double, double[]>>();
+                iqFeedPriceToBidSizeAtSweptLevel = new List<Dictionary<double, double>>();
+                iqFeedPriceToAskSizeAtSweptLevel = new List<Dictionary<double, double>>();
+                iqFeedReplenishedBidActive = new List<bool>();
+                iqFeedReplenishedAskActive = new List<bool>();
+                iqFeedReplenishedBidData = new List<csYieldData>();
+                iqFeedReplenishedAskData = new List<csYieldData>();
+                iqFeedBidSweeping = new List<bool>();
+                iqFeedAskSweeping = new List<bool>();
+                iqFeedBidSweptData = new List<csYieldData>();
+                iqFeedAskSweptData = new List<csYieldData>();
+                iqFeedCancelledBidActive = new List<bool>();
+                iqFeedCancelledAskActive = new List<bool>();
+                iqFeedCancelledBidData = new List<csYieldData>();
+                iqFeedCancelledAskData = new List<csYieldData>();
+                iqFeedLastHitTake = new List<csYieldData.HitTake>();
+                iqFeedBidPricesToUpdateFootprintString = new List<Dictionary<double, double>>();
+                iqFeedAskPricesToUpdateFootprintString = new List<Dictionary<double, double>>();
+                iqFeedInstrumentIndexToUpdateFootprintString = new Dictionary<int, int>();
+                iqFeedPriceToBidAskVolumeList = new List<List<Dictionary<double, double[]>>>();
+                iqFeedOneMinuteOHLCData = new List<List<csOHLCData>>();
+                iqFeedCurrentTimeFrameBestBidPlot = new List<List<CurveItem>>();
+                iqFeedCurrentTimeFrameBidDeltaPlot = new List<List<CurveItem>>();
+                iqFeedCurrentTimeFrameAskDeltaPlot = new List<List<CurveItem>>();
+                iqFeedCurrentTimeFrameBidAskDeltaPlot = new List<List<CurveItem[]>>();
+                iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot = new List<List<CurveItem>>();
+                iqFeedCurrentTimeFrameVolumePlot = new List<List<CurveItem>>();
+                iqFeedCurrentTimeFrameBidVolumePlot = new List<List<CurveItem>>();
+                iqFeedSmallestTimeFrameBidSizePlot = new List<CurveItem>();
+                iqFeedSmallestTimeFrameAskSizePlot = new List<CurveItem>();
+                iqFeedSmallestTimeFrameTradeOccurred = new List<bool>();
+                iqFeedBidAskVolumeFootprintPlot = new List<List<CurveItem>>();
+                iqFeedOrderFlowPressurePlot = new List<List<CurveItem>>();
+                for (int i1 = 0; i1 < iqFeedTimeFramesInSeconds.Count; i1++)
+                {
+                    iqFeedTimeFrameEnd.Add(maximumPlotTime);
+                    DateTime time5 = maximumPlotTime;
+                    // This walks forward from the start of the current minute in whole time-frame
+                    // steps, so the frame end falls on the first boundary after now. For example,
+                    // at 10:15:37 with a 15 s frame the loop stops at 10:15:30, and the end is
+                    // 10:15:45. Time frames must be positive for this loop to move forward.
+                    while (time5.AddSeconds(iqFeedTimeFramesInSeconds[i1]) <= time3)
+                    {
+                        time5 = time5.AddSeconds(iqFeedTimeFramesInSeconds[i1]);
+                    }
+                    iqFeedTimeFrameEnd[i1] = time5.AddSeconds(iqFeedTimeFramesInSeconds[i1]);
+                    iqFeedCurrentTimeFrameForm.Add(new List<Form[]>());
+                    iqFeedCurrentTimeFrameZedGraphControl.Add(new List<ZedGraphControl[]>());
+                    iqFeedCurrentTimeFramePlotTimeAndPriceRange.Add(new List<List<double[]>>());
+                    iqFeedCurrentTimeFramePlotRectangleToUpdate.Add(new List<List<Rectangle>>());
+                    iqFeedCurrentTimeFrameBestBid.Add(new List<double>());
+                    iqFeedCurrentTimeFrameBestAsk.Add(new List<double>());
+                    iqFeedCurrentTimeFrameBidDelta.Add(new List<double>());
+                    iqFeedCurrentTimeFrameAskDelta.Add(new List<double>());
+                    iqFeedCurrentTimeFrameCumulativeBidAskDelta.Add(new List<double>());
+                    iqFeedCurrentTimeFrameVolume.Add(new List<double>());
+                    iqFeedCurrentTimeFrameBidVolume.Add(new List<double>());
+                    iqFeedDisplayedBidPriceTextObject.Add(new List<TextObj>());
+                    iqFeedDisplayedAskPriceTextObject.Add(new List<TextObj>());
+                    iqFeedCurrentTimeFrameBestBidPlot.Add(new List<CurveItem>());
+                    iqFeedCurrentTimeFrameBidDeltaPlot.Add(new List<CurveItem>());
+                    iqFeedCurrentTimeFrameAskDeltaPlot.Add(new List<CurveItem>());
+                    iqFeedCurrentTimeFrameBidAskDeltaPlot.Add(new List<CurveItem[]>());
+                    iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot.Add(new List<CurveItem>());
+                    iqFeedCurrentTimeFrameVolumePlot.Add(new List<CurveItem>());
+                    iqFeedCurrentTimeFrameBidVolumePlot.Add(new List<CurveItem>());
+                    for (int i2 = 0; i2 < iqFeedInstrumentsSubscribed.Count; i2++)
+                    {
+                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i1].Add(new List<double[]>());
+                        iqFeedCurrentTimeFramePlotRectangleToUpdate[i1].Add(new List<Rectangle>());
+                        iqFeedCurrentTimeFrameBestBid[i1].Add(0.0);
+                        iqFeedCurrentTimeFrameBestAsk[i1].Add(0.0);
+                        iqFeedCurrentTimeFrameBidDelta[i1].Add(0.0);
+                        iqFeedCurrentTimeFrameAskDelta[i1].Add(0.0);
+                        iqFeedCurrentTimeFrameCumulativeBidAskDelta[i1].Add(0.0);
+                        iqFeedCurrentTimeFrameVolume[i1].Add(0.0);
+                        iqFeedCurrentTimeFrameBidVolume[i1].Add(0.0);
+                        // State that does not depend on the time frame is created once per
+                        // instrument, during the first time frame's pass.
+                        if (i1 == 0)
+                        {
+                            iqFeedLevel2Updates.Add(new List<csLevel2Update>());
+                            iqFeedLastCushionDepthForSweeping.Add(new csMarketDepth());
+                            iqFeedLastCushionDepthLastIndexForSweeping.Add(0);
+                            iqFeedCurrentDepth.Add(new csMarketDepth());
+                            iqFeedSmallestTimeFrameBidSize.Add(0.0);
+                            iqFeedSmallestTimeFrameAskSize.Add(0.0);
+                            iqFeedBestBid.Add(0.0);
+                            iqFeedBestAsk.Add(0.0);
+                            iqFeedPriceToBidVolumeFootprintTextObject.Add(new Dictionary<double, TextObj[]>());
+                            iqFeedPriceToAskVolumeFootprintTextObject.Add(new Dictionary<double, TextObj[]>());
+                            iqFeedPriceToBidAskVolume.Add(new Dictionary<double, double[]>());
+                            iqFeedPriceToBidAskVolumeFootprintBoxObject.Add(new Dictionary<double, HiLowBarItem>());
+                            iqFeedPriceToReplenishedBidAskVolume.Add(new Dictionary<double, double[]>());
+                            iqFeedPriceToSweptBidAskVolume.Add(new Dictionary<double, double[]>());
+                            iqFeedPriceToSweptReplenishedBidAskVolume.Add(new Dictionary<double, double[]>());
+                            iqFeedPriceToBidSizeAtSweptLevel.Add(new Dictionary<double, double>());
+                            iqFeedPriceToAskSizeAtSweptLevel.Add(new Dictionary<double, double>());
+                            iqFeedReplenishedBidActive.Add(false);
+                            iqFeedReplenishedAskActive.Add(false);
+                            iqFeedReplenishedBidData.Add(new csYieldData());
+                            iqFeedReplenishedAskData.Add(new csYieldData());
+                            iqFeedBidSweeping.Add(false);
+                            iqFeedAskSweeping.Add(false);
+                            iqFeedBidSweptData.Add(new csYieldData());
+                            iqFeedAskSweptData.Add(new csYieldData());
+                            iqFeedCancelledBidActive.Add(false);
+                            iqFeedCancelledAskActive.Add(false);
+                            iqFeedCancelledBidData.Add(new csYieldData());
+                            iqFeedCancelledAskData.Add(new csYieldData());
+                            iqFeedLastHitTake.Add(default(csYieldData.HitTake));
+                            iqFeedBidPricesToUpdateFootprintString.Add(new Dictionary<double, double>());
+                            iqFeedAskPricesToUpdateFootprintString.Add(new Dictionary<double, double>());
+                            iqFeedOrderFlowPressurePlot.Add(new List<CurveItem>());
+                            iqFeedPriceToBidAskVolumeList.Add(new List<Dictionary<double, double[]>>());
+                            iqFeedOneMinuteOHLCData.Add(new List<csOHLCData>());
+                            iqFeedSmallestTimeFrameTradeOccurred.Add(false);
+                        }
+                        // These are placeholder bid and ask labels at the origin. The same pair is
+                        // added to every window of this time frame and instrument.
+                        TextObj item = new TextObj("DummyBid", 0.0, 0.0, CoordType.AxisXYScale, AlignH.Left, AlignV.Bottom);
+
+                        item.FontSpec.Border.IsVisible = false;
+                        item.FontSpec.FontColor = this.hffChartBidQuoteColorUser;
+                        item.FontSpec.Fill.IsVisible = false;
+                        item.FontSpec.Size = TextObj.Default.FontSize * 1.0f;
+                        TextObj item3 = new TextObj("DummyAsk", 0.0, 0.0, CoordType.AxisXYScale, AlignH.Left, AlignV.Bottom);
+
+                        item3.FontSpec.Border.IsVisible = false;
+                        item3.FontSpec.FontColor = this.hffChartAskQuoteColorUser;
+                        item3.FontSpec.Fill.IsVisible = false;
+                        item3.FontSpec.Size = TextObj.Default.FontSize * 1.0f;
+
+                        iqFeedDisplayedBidPriceTextObject[i1].Add(item);
+                        iqFeedDisplayedAskPriceTextObject[i1].Add(item3);
+
+                        // Each series is seeded with one point at the frame end with value 0. Its
+                        // x values are flagged increasing.
+                        iqFeedCurrentTimeFrameBestBidPlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " BestBid", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0}, this.hffChartPriceGraphColorUser, SymbolType.None));
+                        iqFeedCurrentTimeFrameBestBidPlot[i1][iqFeedCurrentTimeFrameBestBidPlot[i1].Count - 1].Label.IsVisible = false;
+                        iqFeedCurrentTimeFrameBestBidPlot[i1][iqFeedCurrentTimeFrameBestBidPlot[i1].Count - 1].IsXCoordinateIncreasing = true;
+                        iqFeedCurrentTimeFrameBidDeltaPlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " BidDelta", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, Color.Green, SymbolType.None));
+                        iqFeedCurrentTimeFrameAskDeltaPlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " AskDelta", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, Color.Red, SymbolType.None));
+                        iqFeedCurrentTimeFrameBidDeltaPlot[i1][iqFeedCurrentTimeFrameBidDeltaPlot[i1].Count - 1].IsY2Axis = true;
+                        iqFeedCurrentTimeFrameBidDeltaPlot[i1][iqFeedCurrentTimeFrameBidDeltaPlot[i1].Count - 1].IsXCoordinateIncreasing = true;
+                        iqFeedCurrentTimeFrameAskDeltaPlot[i1][iqFeedCurrentTimeFrameAskDeltaPlot[i1].Count - 1].IsY2Axis = true;
+                        iqFeedCurrentTimeFrameAskDeltaPlot[i1][iqFeedCurrentTimeFrameAskDeltaPlot[i1].Count - 1].IsXCoordinateIncreasing = true;
+                        // This is a green and red bar pair for bid/ask delta on the Y2 axis, drawn
+                        // stacked by the pane's bar setting.
+                        HiLowBarItem[] itemArray = new HiLowBarItem[2];
+                        itemArray[0] = new HiLowBarItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " BidAskDelta", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new[] { 0.0 }, new[] { 0.0 }, Color.Green);
+                        itemArray[0].Label.IsVisible = true;
+                        itemArray[0].IsY2Axis = true;
+                        itemArray[0].Bar.Fill = new Fill(Color.Green);
+                        itemArray[0].IsXCoordinateIncreasing = true;
+                        itemArray[1] = new HiLowBarItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " BidAskDelta", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new[] { 0.0 }, new[] { 0.0 }, Color.Red);
+                        itemArray[1].Label.IsVisible = true;
+                        itemArray[1].IsY2Axis = true;
+                        itemArray[1].Bar.Fill = new Fill(Color.Red);
+                        itemArray[1].IsXCoordinateIncreasing = true;
+                        iqFeedCurrentTimeFrameBidAskDeltaPlot[i1].Add(itemArray);
+                        iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " CumulativeBidAskDelta", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, this.hffChartDeltaGraphColorUser, SymbolType.None));
+                        iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i1][iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i1].Count - 1].IsY2Axis = true;
+                        iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i1][iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i1].Count - 1].IsXCoordinateIncreasing = true;
+                        iqFeedCurrentTimeFrameVolumePlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " Volume", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, this.hffChartVolumeGraphColorUser, SymbolType.None));
+                        iqFeedCurrentTimeFrameBidVolumePlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " Bid Volume", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, this.hffChartBidVolumeGraphColorUser, SymbolType.None));
+                        iqFeedCurrentTimeFrameVolumePlot[i1][iqFeedCurrentTimeFrameVolumePlot[i1].Count - 1].IsY2Axis = true;
+                        iqFeedCurrentTimeFrameVolumePlot[i1][iqFeedCurrentTimeFrameVolumePlot[i1].Count - 1].IsXCoordinateIncreasing = true;
+                        iqFeedCurrentTimeFrameBidVolumePlot[i1][iqFeedCurrentTimeFrameBidVolumePlot[i1].Count - 1].IsY2Axis = true;
+                        iqFeedCurrentTimeFrameBidVolumePlot[i1][iqFeedCurrentTimeFrameBidVolumePlot[i1].Count - 1].IsXCoordinateIncreasing = true;
+                        if (i1 == 0)
+                        {
+                            iqFeedSmallestTimeFrameBidSizePlot.Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " BidSize", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, Color.Green, SymbolType.None));
+                            iqFeedSmallestTimeFrameAskSizePlot.Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " AskSize", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, Color.Red, SymbolType.None));
+                            iqFeedSmallestTimeFrameBidSizePlot[iqFeedSmallestTimeFrameBidSizePlot.Count - 1].IsY2Axis = true;
+                            iqFeedSmallestTimeFrameBidSizePlot[iqFeedSmallestTimeFrameBidSizePlot.Count - 1].IsXCoordinateIncreasing = true;
+                            iqFeedSmallestTimeFrameAskSizePlot[iqFeedSmallestTimeFrameAskSizePlot.Count - 1].IsY2Axis = true;
+                            iqFeedSmallestTimeFrameAskSizePlot[iqFeedSmallestTimeFrameAskSizePlot.Count - 1].IsXCoordinateIncreasing = true;
+                        }
+                        // The smallest time frame gets four windows (delta, volume, bid/ask size,
+                        // footprint). Every other frame gets two. Later arrays are indexed by this
+                        // count.
+                        int num18 = 2;
+                        if (i1 == 0)
+                        {
+                            num18 = 4;
+                        }
+                        Form[] formArray = new Form[num18];
+                        ZedGraphControl[] zedGraphControlArray = new ZedGraphControl[num18];
+                        string text = iqFeedInstrumentsSubscribedExchangeTicker[i2] + " " + iqFeedTimeFramesInSeconds[i1].ToString() + "sec";
+                        // Window 0 is cumulative delta with best bid. Its starting visibility
+                        // comes from the matrix.
+                        Form form = formArray[0] = new Form();
+                        ZedGraphControl control = zedGraphControlArray[0] = new ZedGraphControl();
+                        form.Visible = iqFeedCurrentTimeFrameFormVisible[i1][i2];
+                        control.IsShowPointValues = true;
+                        control.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top | AnchorStyles.Bottom;
+                        control.Location = new System.Drawing.Point(4, 4);
+                        control.Margin = new Padding(4);
+                        control.Name = "cumulative delta";
+                        control.ScrollGrace = 0.0;
+                        control.ScrollMaxX = 0.0;
+                        control.ScrollMaxY = 0.0;
+                        control.ScrollMaxY2 = 0.0;
+                        control.ScrollMinX = 0.0;
+                        control.ScrollMinY = 0.0;
+                        control.ScrollMinY2 = 0.0;
+                        control.Size = new System.Drawing.Size(0x4b2, 756);
+                        control.TabIndex = 0;
+                        
+                        form.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
+                        form.ClientSize = new System.Drawing.Size(0x4ba, 0x2fc);
+                        form.Controls.Add(control);
+                        form.Icon = base.Icon;
+                        form.Name = "frmAttempt1";
+                        form.Text = text + ": Cumulative Delta";
+                        control.ResumeLayout(false);
+                        control.PerformLayout();
+                        form.ResumeLayout(false);
+
+                        MasterPane masterPane = control.MasterPane;
+                        masterPane.Title.IsVisible = true;
+                        masterPane.Fill = new Fill(Color.White, Color.Peru, 45f);
+                        masterPane.Legend.IsVisible = false;
+                        GraphPane pane = control.MasterPane.PaneList[0];
+                        pane.CurveList.Clear();
+                        pane.XAxis.Type = AxisType.Date;
+                        pane.XAxis.Title.IsVisible = false;
+                        pane.YAxis.Title.IsVisible = false;
+                        pane.Y2Axis.IsVisible = true;
+                        pane.Y2Axis.Title.IsVisible = false;
+                        pane.Title.Text = "";
+                        pane.Title.IsVisible = false;
+                        pane.Legend.IsVisible = true;
+                        pane.BarSettings.MinBarGap = 0.0f;
+                        pane.BarSettings.MinClusterGap = 0.0f;
+                        pane.BarSettings.Type = BarType.Stack;
+                        pane.YAxis.MajorGrid.IsVisible = false;
+                        pane.XAxis.Color = this.hffChartAxisGridColorUser;
+                        pane.YAxis.Color = this.hffChartAxisGridColorUser;
+                        pane.Y2Axis.Color = this.hffChartAxisGridColorUser;
+                        pane.XAxis.MajorTic.Color = this.hffChartAxisGridColorUser;
+                        pane.XAxis.MinorTic.Color = this.hffChartAxisGridColorUser;
+                        pane.YAxis.MajorTic.Color = this.hffChartAxisGridColorUser;
+                        pane.YAxis.MinorTic.Color = this.hffChartAxisGridColorUser;
+                        pane.Y2Axis.MajorTic.Color = this.hffChartAxisGridColorUser;
+                        pane.Y2Axis.MinorTic.Color = this.hffChartAxisGridColorUser;
+                        pane.Chart.Border.Color = this.hffChartAxisGridColorUser;
+                        pane.XAxis.Scale.FontSpec.FontColor = this.hffChartAxisLabelsColorUser;
+                        pane.YAxis.Scale.FontSpec.FontColor = this.hffChartAxisLabelsColorUser;
+                        pane.Y2Axis.Scale.FontSpec.FontColor = this.hffChartAxisLabelsColorUser;
+                        pane.Fill = new Fill(this.hffChartBorderColorUser);
+                        pane.Chart.Fill = new Fill(this.hffChartFillColorUser);
+                        pane.Legend.Fill = new Fill(this.hffChartLegendFillColorUser);
+                        pane.Legend.Border.Color = this.hffChartAxisLabelsColorUser;
+                        pane.Legend.FontSpec.FontColor = this.hffChartLegendFontColorUser;
+                        pane.CurveList.Add(iqFeedCurrentTimeFrameBestBidPlot[i1][i2]);
+                        pane.CurveList.Add(iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i1][i2]);
+                        pane.GraphObjList.Add(iqFeedDisplayedBidPriceTextObject[i1][i2]);
+                        pane.GraphObjList.Add(iqFeedDisplayedAskPriceTextObject[i1][i2]);
+                        control.MasterPane.AxisChange();
+                        // A graphics context is needed for SetLayout and is disposed right after.
+                        Graphics graphics = this.CreateGraphics();
+                        try
+                        {
+                            masterPane.SetLayout(graphics, PaneLayout.SquareRowPreferred);
+                            control.AxisChange();
+                        }
+                        finally
+                        {
+                            if (graphics != null)
+                            {
+                                ((IDisposable)graphics).Dispose();
+                            }
+                        }
+                        control.Refresh();
+                        // Window 1 is volume and bid volume with best bid, and it shares the same
+                        // best bid curve object.
+                        form = formArray[1] = new Form();
+                        control = zedGraphControlArray[1] = new ZedGraphControl();
+                        form.Visible = iqFeedCurrentTimeFrameFormVisible[i1][i2];
+                        control.IsShowPointValues = true;
+                        control.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top | AnchorStyles.Bottom;
+                        control.Location = new System.Drawing.Point(4, 4);
+                        control.Margin = new Padding(4);
+                        control.Name = " volume";
+                        control.ScrollGrace = 0.0;
+                        control.ScrollMaxX = 0.0;
+                        control.ScrollMaxY = 0.0;
+                        control.ScrollMaxY2 = 0.0;
+                        control.ScrollMinX = 0.0;
+                        control.ScrollMinY = 0.0;
+                        control.ScrollMinY2 = 0.0;
+                        control.Size = new System.Drawing.Size(0x4b2, 756);
+                        control.TabIndex = 0;
+                        form.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
+                        form.ClientSize = new System.Drawing.Size(0x4ba, 0x2fc);
+                        form.Controls.Add(control);
+                        form.Icon = base.Icon;
+                        form.Name = "frmAttempt1";
+                        form.Text = text + ": Volume Traded";
+                        control.ResumeLayout(false);
+                        control.PerformLayout();
+                        form.ResumeLayout(false);
+
+                        masterPane = control.MasterPane;
+                        masterPane.Title.IsVisible = true;
+                        masterPane.Fill = new Fill(Color.White, Color.Peru, 45f);
+                        masterPane.Legend.IsVisible = false;
+                        pane = control.MasterPane.PaneList[0];
+                        pane.CurveList.Clear();
+                        pane.XAxis.Type = AxisType.Date;
+                        pane.XAxis.Title.IsVisible = false;
+                        pane.YAxis.Title.IsVisible = false;
+                        pane.Y2Axis.IsVisible = true;
+                        pane.Y2Axis.Title.IsVisible = false;
+                        pane.Title.Text = "";
+                        pane.Title.IsVisible = false;
+                        pane.Legend.IsVisible = true;
+                        pane.BarSettings.MinBarGap = 0.0f;
+                        pane.BarSettings.MinClusterGap = 0.0f;
+                        pane.BarSettings.Type = BarType.Stack;
+                        pane.YAxis.MajorGrid.IsVisible = false;
+                        pane.XAxis.Color = this.hffChartAxisGridColorUser;
+                        pane.YAxis.Color = this.hffChartAxisGridColorUser;
+                        pane.Y2Axis.Color = this.hffChartAxisGridColorUser;
+                        pane.XAxis.MajorTic.Color = this.hffChartAxisGridColorUser;
+                        pane.XAxis.MinorTic.Color = this.hffChartAxisGridColorUser;
+                        pane.YAxis.MajorTic.Color = this.hffChartAxisGridColorUser;
+                        pane.YAxis.MinorTic.Color = this.hffChartAxisGridColorUser;
+                        pane.Y2Axis.MajorTic.Color = this.hffChartAxisGridColorUser;
+                        pane.Y2Axis.MinorTic.Color = this.hffChartAxisGridColorUser;
+                        pane.Chart.Border.Color = this.hffChartAxisGridColorUser;
+                        pane.XAxis.Scale.FontSpec.FontColor = this.hffChartAxisLabelsColorUser;
+                        pane.YAxis.Scale.FontSpec.FontColor = this.hffChartAxisLabelsColorUser;
+                        pane.Y2Axis.Scale.FontSpec.FontColor = this.hffChartAxisLabelsColorUser;
+                        pane.Fill = new Fill(this.hffChartBorderColorUser);
+                        pane.Chart.Fill = new Fill(this.hffChartFillColorUser);
+                        pane.Legend.Fill = new Fill(this.hffChartLegendFillColorUser);
+                        pane.Legend.Border.Color = this.hffChartAxisLabelsColorUser;
+                        pane.Legend.FontSpec.FontColor = this.hffChartLegendFontColorUser;
+                        pane.CurveList.Add(iqFeedCurrentTimeFrameBestBidPlot[i1][i2]);
+                        pane.CurveList.Add(iqFeedCurrentTimeFrameVolumePlot[i1][i2]);
+                        pane.CurveList.Add(iqFeedCurrentTimeFrameBidVolumePlot[i1][i2]);
+                        pane.GraphObjList.Add(iqFeedDisplayedBidPriceTextObject[i1][i2]);
+                        pane.GraphObjList.Add(iqFeedDisplayedAskPriceTextObject[i1][i2]);
+                        control.MasterPane.AxisChange();
+                        graphics = this.CreateGraphics();
+                        try
+                        {
+                            masterPane.SetLayout(graphics, PaneLayout.SquareRowPreferred);
+                            control.AxisChange();
+                        }
+                        finally
+                        {
+                            if (graphics != null)
+                            {
+                                ((IDisposable)graphics).Dispose();
+                            }
+                        }
+                        control.Refresh();
+                        if (i1 == 0)
+                        {
+                            form = formArray[2] = new Form();
+                            control = zedGraphControlArray[2] = new ZedGraphControl();
+                            // The bid/ask size window always starts hidden, whatever the
+                            // visibility matrix says.
+                            form.Visible = false;
+                            control.IsShowPointValues = true;
+                            control.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top | AnchorStyles.Bottom;
+                            control.Location = new System.Drawing.Point(4, 4);
+                            control.Margin = new Padding(4);
+                            control.Name = " bid/ask size";
+                            control.ScrollGrace = 0.0;
+                            control.ScrollMaxX = 0.0;
+                            control.ScrollMaxY = 0.0;
+                            control.ScrollMaxY2 = 0.0;
+                            control.ScrollMinX = 0.0;
+                            control.ScrollMinY = 0.0;
+                            control.ScrollMinY2 = 0.0;
+                            control.Size = new System.Drawing.Size(0x4b2, 756);
+                            control.TabIndex = 0;
+                            form.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
+                            form.ClientSize = new System.Drawing.Size(0x4ba, 0x2fc);
+                            form.Controls.Add(control);
+                            form.Icon = base.Icon;
+                            form.Name = "frmAttempt1";
+                            form.Text = text + ": Bid/Ask Sizes";
+                            control.ResumeLayout(false);
+                            control.PerformLayout();
+                            form.ResumeLayout(false);
+
+                            masterPane = control.MasterPane;
+                            masterPane.Title.IsVisible = true;
+                            masterPane.Fill = new Fill(Color.White, Color.Peru, 45f);
+                            masterPane.Legend.IsVisible = false;
+                            pane = control.MasterPane.PaneList[0];
+                            pane.CurveList.Clear();
+                            pane.XAxis.Type = AxisType.Date;
+                            pane.XAxis.Title.IsVisible = false;
+                            pane.YAxis.Title.IsVisible = false;
+                            pane.Y2Axis.IsVisible = true;
+                            pane.Y2Axis.Title.IsVisible = false;
+                            pane.Title.Text = "";
+                            pane.Title.IsVisible = false;
+                            pane.Legend.IsVisible = true;
+                            pane.BarSettings.MinBarGap = 0.0f;
+                            pane.BarSettings.MinClusterGap = 0.0f;
+                            pane.BarSettings.Type = BarType.Stack;
+                            pane.YAxis.MajorGrid.IsVisible = false;
+                            pane.XAxis.Color = this.hffChartAxisGridColorUser;
+                            pane.YAxis.Color = this.hffChartAxisGridColorUser;
+                            pane.Y2Axis.Color = this.hffChartAxisGridColorUser;
+                            pane.XAxis.MajorTic.Color = this.hffChartAxisGridColorUser;
+                            pane.XAxis.MinorTic.Color = this.hffChartAxisGridColorUser;
+                            pane.YAxis.MajorTic.Color = this.hffChartAxisGridColorUser;
+                            pane.YAxis.MinorTic.Color = this.hffChartAxisGridColorUser;
+                            pane.Y2Axis.MajorTic.Color = this.hffChartAxisGridColorUser;
+                            pane.Y2Axis.MinorTic.Color = this.hffChartAxisGridColorUser;
+                            pane.Chart.Border.Color = this.hffChartAxisGridColorUser;
+                            pane.XAxis.Scale.FontSpec.FontColor = this.hffChartAxisLabelsColorUser;
+                            pane.YAxis.Scale.FontSpec.FontColor = this.hffChartAxisLabelsColorUser;
+                            pane.Y2Axis.Scale.FontSpec.FontColor = this.hffChartAxisLabelsColorUser;
+                            pane.Fill = new Fill(this.hffChartBorderColorUser);
+                            pane.Chart.Fill = new Fill(this.hffChartFillColorUser);
+                            pane.Legend.Fill = new Fill(this.hffChartLegendFillColorUser);
+                            pane.Legend.Border.Color = this.hffChartAxisLabelsColorUser;
+                            pane.Legend.FontSpec.FontColor = this.hffChartLegendFontColorUser;
+                            pane.CurveList.Add(iqFeedCurrentTimeFrameBestBidPlot[i1][i2]);
+                            pane.CurveList.Add(iqFeedSmallestTimeFrameBidSizePlot[i2]);
+                            pane.CurveList.Add(iqFeedSmallestTimeFrameAskSizePlot[i2]);
+                            pane.GraphObjList.Add(iqFeedDisplayedBidPriceTextObject[i1][i2]);
+                            pane.GraphObjList.Add(iqFeedDisplayedAskPriceTextObject[i1][i2]);
+                            control.MasterPane.AxisChange();
+                            graphics = this.CreateGraphics();
+                            try
+                            {
+                                masterPane.SetLayout(graphics, PaneLayout.SquareRowPreferred);
+                                control.AxisChange();
+                            }
+                            finally
+                            {
+                                if (graphics != null)
+                                {
+                                    ((IDisposable)graphics).Dispose();
+                                }
+                            }
+                            control.Refresh();
+                            // Window 3 is the footprint. It gets no curves here, and its Y2 axis
+                            // is hidden.
+                            form = formArray[3] = new Form();
+                            control = zedGraphControlArray[3] = new ZedGraphControl();
+                            form.Visible = iqFeedCurrentTimeFrameFormVisible[i1][i2];
+                            control.IsShowPointValues = true;
+                            control.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top | AnchorStyles.Bottom;
+                            control.Location = new System.Drawing.Point(4, 4);
+                            control.Margin = new Padding(4);
+                            control.Name = " bid/ask footprint";
+                            control.ScrollGrace = 0.0;
+                            control.ScrollMaxX = 0.0;
+                            control.ScrollMaxY = 0.0;
+                            control.ScrollMaxY2 = 0.0;
+                            control.ScrollMinX = 0.0;
+                            control.ScrollMinY = 0.0;
+                            control.ScrollMinY2 = 0.0;
+                            control.Size = new System.Drawing.Size(0x4b2, 756);
+                            control.TabIndex = 0;
+                            form.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
+                            form.ClientSize = new System.Drawing.Size(0x4ba, 0x2fc);
+                            form.Controls.Add(control);
+                            form.Icon = base.Icon;
+                            form.Name = "frmAttempt1";
+                            // The title always says 1min, whatever the time-frame seconds are.
+                            form.Text = iqFeedInstrumentsSubscribedExchangeTicker[i2] + " 1min: Bid/Ask Volume At Price";
+                            control.ResumeLayout(false);
+                            control.PerformLayout();
+                            form.ResumeLayout(false);
+
+                            masterPane = control.MasterPane;
+                            masterPane.Title.IsVisible = true;
+                            masterPane.Fill = new Fill(Color.White, Color.Peru, 45f);
+                            masterPane.Legend.IsVisible = false;
+                            pane = control.MasterPane.PaneList[0];
+                            pane.CurveList.Clear();
+                            pane.XAxis.Type = AxisType.Date;
+                            pane.XAxis.Title.IsVisible = false;
+                            pane.YAxis.Title.IsVisible = false;
+                            pane.Y2Axis.IsVisible = false;
+                            pane.Y2Axis.Title.IsVisible = false;
+                            pane.Title.Text = "";
+                            pane.Title.IsVisible = false;
+                            pane.Legend.IsVisible = true;
+                            pane.BarSettings.MinBarGap = 0.0f;
+                            pane.BarSettings.MinClusterGap = 0.0f;
+                            pane.BarSettings.Type = BarType.Stack;
+                            pane.YAxis.MajorGrid.IsVisible = false;
+                            pane.XAxis.Color = this.hffChartAxisGridColorUser;
+                            pane.YAxis.Color = this.hffChartAxisGridColorUser;
+                            pane.Y2Axis.Color = this.hffChartAxisGridColorUser;
+                            pane.XAxis.MajorTic.Color = this.hffChartAxisGridColorUser;
+                            pane.XAxis.MinorTic.Color = this.hffChartAxisGridColorUser;
+                            pane.YAxis.MajorTic.Color = this.hffChartAxisGridColorUser;
+                            pane.YAxis.MinorTic.Color = this.hffChartAxisGridColorUser;
+                            pane.Y2Axis.MajorTic.Color = this.hffChartAxisGridColorUser;
+                            pane.Y2Axis.MinorTic.Color = this.hffChartAxisGridColorUser;
+                            pane.Chart.Border.Color = this.hffChartAxisGridColorUser;
+                            pane.XAxis.Scale.FontSpec.FontColor = this.hffChartAxisLabelsColorUser;
+                            pane.YAxis.Scale.FontSpec.FontColor = this.hffChartAxisLabelsColorUser;
+                            pane.Y2Axis.Scale.FontSpec.FontColor = this.hffChartAxisLabelsColorUser;
+                            pane.Fill = new Fill(this.hffChartBorderColorUser);
+                            pane.Chart.Fill = new Fill(this.hffChartFillColorUser);
+                            pane.Legend.Fill = new Fill(this.hffChartLegendFillColorUser);
+                            pane.Legend.Border.Color = this.hffChartAxisLabelsColorUser;
+                            pane.Legend.FontSpec.FontColor = this.hffChartLegendFontColorUser;
+                            pane.GraphObjList.IsXCoordinateIncreasing = true;
+                            pane.GraphObjList.IsSingleZOrder = true;
+
+                            control.MasterPane.AxisChange();
+                            graphics = this.CreateGraphics();
+                            try
+                            {
+                                masterPane.SetLayout(graphics, PaneLayout.SquareRowPreferred);
+                                control.AxisChange();
+                            }
+                            finally
+                            {
+                                if (graphics != null)
+                                {
+                                    ((IDisposable)graphics).Dispose();
+                                }
+                            }
+                            control.Refresh();
+                        }
+                        iqFeedCurrentTimeFrameForm[i1].Add(formArray);
+                        iqFeedCurrentTimeFrameZedGraphControl[i1].Add(zedGraphControlArray);
+                        // Every window starts minimized, and closing goes through
+                        // OnUserFormClosingHideOnly.
+                        for (int i3 = 0; i3 < formArray.Length; i3++)
+                        {
+                            formArray[i3].FormClosing += new FormClosingEventHandler(this.OnUserFormClosingHideOnly);
+                            formArray[i3].WindowState = FormWindowState.Minimized;
+                        }
+                        for (int i4 = 0; i4 < zedGraphControlArray.Length; i4++)
+                        {
+                            zedGraphControlArray[i4].ContextMenuBuilder += new ZedGraphControl.ContextMenuBuilderEventHandler(this.zedGraphControl_HFF_ContextMenuBuilder);
+                        }
+                        // Each window gets one range entry and one rectangle at the same index as
+                        // in formArray. The range starts with both times at the frame end and the
+                        // other four values at 0.
+                        for (int i5 = 0; i5 < num18; i5++)
+                        {
+                            double[] numArray2 = new double[6];
+                            numArray2[0] = iqFeedTimeFrameEnd[i1].ToOADate();
+                            numArray2[1] = iqFeedTimeFrameEnd[i1].ToOADate();
+                            numArray2[2] = 0.0;
+                            numArray2[3] = 0.0;
+                            numArray2[4] = 0.0;
+                            numArray2[5] = 0.0;
+                            iqFeedCurrentTimeFramePlotTimeAndPriceRange[i1][iqFeedCurrentTimeFramePlotTimeAndPriceRange[i1].Count - 1].Add(numArray2);
+                            Rectangle rectangle = new Rectangle(0, 0, 0, 0);
+                            iqFeedCurrentTimeFramePlotRectangleToUpdate[i1][iqFeedCurrentTimeFramePlotRectangleToUpdate[i1].Count - 1].Add(rectangle);
+                        }
+                    }
+                }
+                try
+                {
+                    // The depth window opens on the first instrument. Any failure here is
+                    // swallowed, and setup still reports success.
+                    iqFeedFormMarketDepth = new frmMarketDepth();
+                    iqFeedFormMarketDepth.SetInstruments(iqFeedInstrumentsSubscribedExchangeTicker);
+                    iqFeedFormMarketDepth.Initialize(iqFeedInstrumentsTickSize[0], 0.0, iqFeedCurrentDepth[0]);
+                    iqFeedFormMarketDepth.InstrumentChanged += new EventHandler(this.iqFeedFormMarketDepth_InstrumentChanged);
+                    iqFeedFormMarketDepth.Icon = base.Icon;
+                    iqFeedFormMarketDepth.Text = iqFeedInstrumentsSubscribedExchangeTicker[0] + " Depth";
+                    iqFeedFormMarketDepth.Show();
+                }
+                catch
+                {
+                }
+                try
+                {
+                    this.Invoke(new UpdateListBoxLogsHandler(this.UpdateListBoxLogs), new object[] { "Done Initializing Live Plot..." });
+                }
+                catch
+                {
+                }
+            }
+            catch (Exception exception)
+            {
+                // The write lock guards iqFeedErrorMessages. Source, stack trace and message are
+                // added in that order.
+                lockOnLists.EnterWriteLock();
+                try
+                {
+                    iqFeedErrorMessages.Add(exception.Source);
+                    iqFeedErrorMessages.Add(exception.StackTrace);
+                    iqFeedErrorMessages.Add(exception.Message);
+                }
+                finally
+                {
+                    lockOnLists.ExitWriteLock();
+                }
+            }
+            return true;
+        }
+    }
+}

@@ -1,0 +1,677 @@
+using System;
+using System.Drawing;
+using System.Diagnostics;
+using System.Windows.Forms;
+using System.IO;
+using Microsoft.Win32;
+using TradingRelated;
+using TradingBrokerProtocols;
+using System.Drawing.Printing;
+using ColorConverter;
+using ZedGraph;
+using System.IO.Pipes;
+
+namespace DorvoTec
+{
+    public partial class frmTimeSeriesAnalysis : Form
+    {
+
+        #region "TabPage8-Plots stream from external forms (e.g. IQFeedLevelIIFootPrint)"
+
+        void HFFPlotIQFeedLiveMultipleGraphs(bool rescalePane)
+        {
+            try
+            {
+                if (rescalePane)
+                {
+                    for (int i = 0; i < iqFeedCurrentTimeFrameForm.Count; i++)
+                    {
+                        for (int j = 0; j < iqFeedCurrentTimeFrameForm[i].Count; j++)
+                        {
+                            bool ok = false;
+                            CurveItem curveItem = iqFeedCurrentTimeFrameZedGraphControl[i][j][0].GraphPane.CurveList[0];
+                            double verifiedMinX = curveItem.Points[0].X;
+                            // The flat per-chart settings arrays use the index 3 * j + i, so each
+                            // instrument j owns three consecutive slots, one per time frame i.
+                            // This is only valid while there are at most three time frames.
+                            if (curveItem.NPts > iqFeedShowNTimeFramePoints[3 * j + i])
+                            {
+                                // When the curve has more points than the configured count, the
+                                // left edge is the point that many positions back from the end.
+                                // Otherwise the first point is used.
+                                verifiedMinX = curveItem.Points[curveItem.NPts - iqFeedShowNTimeFramePoints[3 * j + i]].X;
+                            }
+                            DateTime minDateTime = DateTime.FromOADate(verifiedMinX);
+                            minDateTime = new DateTime(minDateTime.Year, minDateTime.Month, minDateTime.Day, minDateTime.Hour, minDateTime.Minute, 0);
+                            // Truncate to the whole minute, then step back to an even minute, so
+                            // the left edge lands on even minutes. For example 10:37:45 becomes
+                            // 10:37:00, then 10:36:00.
+                            while ((minDateTime.Minute % 2) != 0)
+                            {
+                                minDateTime = minDateTime.AddMinutes(-1);
+                            }
+                            verifiedMinX = minDateTime.ToOADate();
+                            DateTime timeRef = new DateTime(iqFeedTimeFrameEnd[i].Year, iqFeedTimeFrameEnd[i].Month, iqFeedTimeFrameEnd[i].Day, iqFeedTimeFrameEnd[i].Hour, iqFeedTimeFrameEnd[i].Minute, 0);
+                            // The right edge is two minutes past the minute in which the current
+                            // time frame ends.
+                            double verifiedMaxX = timeRef.AddMinutes(2).ToOADate();
+                            // This is the default start of the partial redraw: half a minute
+                            // before the two-minute window that precedes the current minute.
+                            double minimumXToUpdate = timeRef.AddMinutes(-2.5).ToOADate();
+                            double maximumXToUpdate = curveItem.Points[curveItem.NPts - 1].X;
+                            // Minutes are converted to OLE Automation days. For example 60 minutes
+                            // gives 60 / 1440 = 0.041667.
+                            double newXRange = iqFeedShowNTimeFrameMins[3 * j + i] / (24d * 60d);
+                            // Never show more than the configured number of minutes, even if the
+                            // point-count edge is further left.
+                            verifiedMinX = Math.Max(verifiedMinX, verifiedMaxX - newXRange);
+                            // Pad 5% of the span on the left and 10% on the right, which leaves
+                            // room for the bid and ask labels.
+                            double verifiedMin = verifiedMinX - 0.05 * (verifiedMaxX - verifiedMinX);
+                            double verifiedMax = verifiedMaxX + 0.1 * (verifiedMaxX - verifiedMinX);
+                            // Bid and ask both start from the last price, so the default band is
+                            // centred on the last trade.
+                            double p1BestBid = curveItem.Points[curveItem.NPts - 1].Y;
+                            double p1BestAsk = curveItem.Points[curveItem.NPts - 1].Y;
+                            double newBestBid = p1BestBid + 5d * iqFeedInstrumentsTickSize[j];
+                            double newBestAsk = p1BestAsk - 5d * iqFeedInstrumentsTickSize[j];
+                            // This band runs from 10 ticks below to 6 ticks above the last price.
+                            // For example, with tick 0.25 and last price 100: bid 101.25, ask
+                            // 98.75, so min is 97.5 and max is 101.5.
+                            double minPrice = newBestBid - 1.5 * (newBestBid - newBestAsk);
+                            double maxPrice = newBestBid + 0.1 * (newBestBid - newBestAsk);
+                            for (int k = 0; k < iqFeedCurrentTimeFrameForm[i][j].Length; k++)
+                            {
+                                if ((iqFeedCurrentTimeFrameForm[i][j][k].IsDisposed == false) && iqFeedCurrentTimeFrameForm[i][j][k].Visible && (iqFeedCurrentTimeFrameForm[i][j][k].WindowState != FormWindowState.Minimized))
+                                {
+                                    GraphPane graphPane = iqFeedCurrentTimeFrameZedGraphControl[i][j][k].GraphPane;
+                                    bool rescaleAxesKO = false;
+                                    bool updateRectKO = false;
+                                    double verifiedMinY2 = -1d;
+                                    double verifiedMaxY2Shift = 4d;
+                                    // Pane 3 of time frame 0 is the footprint chart. It is scaled
+                                    // by its own minute and tick limits. The values it narrows
+                                    // below stay in these shared variables for any later pane k of
+                                    // the same instrument.
+                                    if ((i == 0) && (k == 3))
+                                    {
+                                        //Update footPrint in most recent minutes
+                                        minimumXToUpdate = timeRef.AddMinutes(-2.5).ToOADate();
+                                        newXRange = (iqFeedShowNMinutesFootprintHFF[j]) / (24d * 60d);
+                                        verifiedMinX = Math.Max(verifiedMinX, verifiedMaxX - newXRange);
+                                        verifiedMin = verifiedMinX - 0.05 * (verifiedMaxX - verifiedMinX);
+                                        verifiedMax = verifiedMaxX + 0.1 * (verifiedMaxX - verifiedMinX);
+                                        p1BestBid = curveItem.Points[curveItem.NPts - 1].Y;
+                                        p1BestAsk = curveItem.Points[curveItem.NPts - 1].Y;
+                                        // This is the allowed footprint height. For example, 10
+                                        // ticks at 0.25 gives 10.5 * 0.25 = 2.625, and the refit
+                                        // limit adds three ticks, giving 3.375.
+                                        double priceRange = (0.5 + iqFeedShowMaxFootprintTicksHFF[j]) * iqFeedInstrumentsTickSize[j];
+                                        double priceRangeMax = priceRange + 3d * iqFeedInstrumentsTickSize[j];
+                                        // The cache per pane holds: [0] the left X last shown, [1]
+                                        // the last X already scanned, [2] and [3] the low and high
+                                        // of the price band, and [4] and [5] the low and high of
+                                        // the volume band.
+                                        double p1MinimumXToUpdate = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][0];
+                                        double p2MinimumXToUpdate = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][1];
+                                        double p2MinimumPriceToUpdate = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][2];
+                                        double p2MaximumPriceToUpdate = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][3];
+                                        // The cached band is reused only if the last price is
+                                        // still inside it, the left edge has not moved, and the
+                                        // band is not taller than the refit limit. Otherwise a
+                                        // full refit is forced.
+                                        if ((p1BestAsk > p2MaximumPriceToUpdate) || (p1BestBid < p2MinimumPriceToUpdate) || (verifiedMinX != p1MinimumXToUpdate) || ((p2MaximumPriceToUpdate - p2MinimumPriceToUpdate) > priceRangeMax))
+                                        {
+                                            rescaleAxesKO = true;
+                                        }
+                                        else
+                                        {
+                                            // Scan backwards only over points newer than the
+                                            // previous scan. Stop early once the band already
+                                            // exceeds the footprint height.
+                                            for (int m = curveItem.NPts - 2; m >= 0; m--)
+                                            {
+                                                if (curveItem.Points[m].X < p2MinimumXToUpdate)
+                                                {
+                                                    break;
+                                                }
+                                                else
+                                                {
+                                                    if (curveItem.Points[m].Y > p1BestBid)
+                                                    {
+                                                        p1BestBid = curveItem.Points[m].Y;
+                                                    }
+                                                    else if (curveItem.Points[m].Y < p1BestAsk)
+                                                    {
+                                                        p1BestAsk = curveItem.Points[m].Y;
+                                                    }
+                                                    if ((p1BestBid - p1BestAsk) > priceRange)
+                                                    {
+                                                        break;
+                                                    }
+                                                }
+                                            }
+                                            // If the new points pushed past the cached band,
+                                            // refit. Otherwise keep the cached band exactly, so
+                                            // the axis values stay equal and only a partial redraw
+                                            // happens.
+                                            if ((p1BestBid > p2MaximumPriceToUpdate) || (p1BestAsk < p2MinimumPriceToUpdate))
+                                            {
+                                                rescaleAxesKO = true;
+                                            }
+                                            else
+                                            {
+                                                p1BestBid = p2MaximumPriceToUpdate;
+                                                p1BestAsk = p2MinimumPriceToUpdate;
+                                            }
+                                        }
+                                        if (rescaleAxesKO == true)
+                                        {
+                                            // On a full refit, rebuild the band from every point
+                                            // right of the left edge, still capped at the
+                                            // footprint height.
+                                            p1BestBid = curveItem.Points[curveItem.NPts - 1].Y;
+                                            p1BestAsk = curveItem.Points[curveItem.NPts - 1].Y;
+                                            for (int m = curveItem.NPts - 2; m >= 0; m--)
+                                            {
+                                                if (curveItem.Points[m].X <= verifiedMinX)
+                                                {
+                                                    break;
+                                                }
+                                                else
+                                                {
+                                                    if (curveItem.Points[m].Y > p1BestBid)
+                                                    {
+                                                        p1BestBid = curveItem.Points[m].Y;
+                                                    }
+                                                    else if (curveItem.Points[m].Y < p1BestAsk)
+                                                    {
+                                                        p1BestAsk = curveItem.Points[m].Y;
+                                                    }
+                                                    if ((p1BestBid - p1BestAsk) > priceRange)
+                                                    {
+                                                        break;
+                                                    }
+                                                }
+                                            }
+                                        }
+                                        // The cached band is stored before padding, so the next
+                                        // call compares against raw prices.
+                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][0] = verifiedMinX;
+                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][1] = maximumXToUpdate;
+                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][2] = p1BestAsk;
+                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][3] = p1BestBid;
+                                        // The footprint uses a symmetric 2-tick margin instead of
+                                        // the 5-tick, 1.5x/0.1x layout used by the other panes.
+                                        newBestBid = p1BestBid + 2d * iqFeedInstrumentsTickSize[j];
+                                        newBestAsk = p1BestAsk - 2d * iqFeedInstrumentsTickSize[j];
+                                        minPrice = newBestAsk;
+                                        maxPrice = newBestBid;
+                                    }
+                                    else
+                                    {
+                                        // For the other panes, the partial redraw starts at the
+                                        // last X scanned on the previous call.
+                                        minimumXToUpdate = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][1];
+                                        p1BestBid = curveItem.Points[curveItem.NPts - 1].Y;
+                                        p1BestAsk = curveItem.Points[curveItem.NPts - 1].Y;
+                                        double p1MinimumXToUpdate = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][0];
+                                        double p2MaximumXToUpdate = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][1];
+                                        double p2MinimumPriceToUpdate = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][2];
+                                        double p2MaximumPriceToUpdate = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][3];
+                                        if ((p1BestBid > p2MaximumPriceToUpdate) || (p1BestAsk < p2MinimumPriceToUpdate) || (verifiedMinX != p1MinimumXToUpdate))
+                                        {
+                                            rescaleAxesKO = true;
+                                        }
+                                        else
+                                        {
+                                            // The new points are not capped by height here, so the
+                                            // band can grow without limit until the next refit.
+                                            for (int m = curveItem.NPts - 2; m >= 0; m--)
+                                            {
+                                                if (curveItem.Points[m].X < p2MaximumXToUpdate)
+                                                {
+                                                    break;
+                                                }
+                                                else
+                                                {
+                                                    if (curveItem.Points[m].Y > p1BestBid)
+                                                    {
+                                                        p1BestBid = curveItem.Points[m].Y;
+                                                    }
+                                                    else if (curveItem.Points[m].Y < p1BestAsk)
+                                                    {
+                                                        p1BestAsk = curveItem.Points[m].Y;
+                                                    }
+                                                }
+                                            }
+                                            if ((p1BestBid > p2MaximumPriceToUpdate) || (p1BestAsk < p2MinimumPriceToUpdate))
+                                            {
+                                                rescaleAxesKO = true;
+                                            }
+                                            else
+                                            {
+                                                p1BestBid = p2MaximumPriceToUpdate;
+                                                p1BestAsk = p2MinimumPriceToUpdate;
+                                            }
+                                        }
+                                        if (rescaleAxesKO == true)
+                                        {
+                                            p1BestBid = curveItem.Points[curveItem.NPts - 1].Y;
+                                            p1BestAsk = curveItem.Points[curveItem.NPts - 1].Y;
+                                            // On a full refit, rebuild the band from every point
+                                            // right of the left edge.
+                                            for (int m = curveItem.NPts - 2; m >= 0; m--)
+                                            {
+                                                if (curveItem.Points[m].X <= verifiedMinX)
+                                                {
+                                                    break;
+                                                }
+                                                else
+                                                {
+                                                    if (curveItem.Points[m].Y > p1BestBid)
+                                                    {
+                                                        p1BestBid = curveItem.Points[m].Y;
+                                                    }
+                                                    else if (curveItem.Points[m].Y < p1BestAsk)
+                                                    {
+                                                        p1BestAsk = curveItem.Points[m].Y;
+                                                    }
+                                                }
+                                            }
+                                        }
+                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][0] = verifiedMinX;
+                                        // Store the X of the point before the last, so the next
+                                        // call rescans the current last point again. With a single
+                                        // point, fall back to the last X.
+                                        if (curveItem.NPts > 1)
+                                        {
+                                            iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][1] = curveItem.Points[curveItem.NPts - 2].X;
+                                        }
+                                        else
+                                        {
+                                            iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][1] = maximumXToUpdate;
+                                        }
+                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][2] = p1BestAsk;
+                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][3] = p1BestBid;
+                                        newBestBid = p1BestBid + 5d * iqFeedInstrumentsTickSize[j];
+                                        newBestAsk = p1BestAsk - 5d * iqFeedInstrumentsTickSize[j];
+                                        // This is the same layout as the default band, now built
+                                        // from the scanned low and high.
+                                        minPrice = newBestBid - 1.5 * (newBestBid - newBestAsk);
+                                        maxPrice = newBestBid + 0.1 * (newBestBid - newBestAsk);
+                                        double volMinDisplay = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][4];
+                                        double volMaxDisplay = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][5];
+                                        // These sentinels mark that no volume point has been seen
+                                        // yet. The check further down relies on them.
+                                        double foundVolMax = double.NegativeInfinity;
+                                        double foundVolMin = double.PositiveInfinity;
+                                        // Volume curves are every curve after index 0. Curve 0 is
+                                        // the price curve used for scaling.
+                                        if (rescaleAxesKO == false)
+                                        {
+                                            for (int l = 1; l < iqFeedCurrentTimeFrameZedGraphControl[i][j][k].GraphPane.CurveList.Count; l++)
+                                            {
+                                                CurveItem curveItemAux = iqFeedCurrentTimeFrameZedGraphControl[i][j][k].GraphPane.CurveList[l];
+                                                // Curves with three or fewer points are left out of
+                                                // the volume range.
+                                                if (curveItemAux.NPts > 3)
+                                                {
+                                                    for (int m = curveItemAux.NPts - 1; m >= 0; m--)
+                                                    {
+                                                        if (curveItemAux.Points[m].X < p2MaximumXToUpdate)
+                                                        {
+                                                            break;
+                                                        }
+                                                        else
+                                                        {
+                                                            if (curveItemAux.Points[m].Y > foundVolMax)
+                                                            {
+                                                                foundVolMax = curveItemAux.Points[m].Y;
+                                                            }
+                                                            if (curveItemAux.Points[m].Y < foundVolMin)
+                                                            {
+                                                                foundVolMin = curveItemAux.Points[m].Y;
+                                                            }
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                            // As with prices, new volumes outside the cached band
+                                            // force a full volume refit. Otherwise the cached band
+                                            // is kept unchanged.
+                                            if ((foundVolMax > volMaxDisplay) || (foundVolMin < volMinDisplay))
+                                            {
+                                                rescaleAxesKO = true;
+                                            }
+                                            else
+                                            {
+                                                foundVolMax = volMaxDisplay;
+                                                foundVolMin = volMinDisplay;
+                                            }
+                                        }
+                                        if (rescaleAxesKO == true)
+                                        {
+                                            foundVolMax = double.NegativeInfinity;
+                                            foundVolMin = double.PositiveInfinity;
+                                            for (int l = 1; l < iqFeedCurrentTimeFrameZedGraphControl[i][j][k].GraphPane.CurveList.Count; l++)
+                                            {
+                                                CurveItem curveItemAux = iqFeedCurrentTimeFrameZedGraphControl[i][j][k].GraphPane.CurveList[l];
+                                                if (curveItemAux.NPts > 3)
+                                                {
+                                                    for (int m = curveItemAux.NPts - 1; m >= 0; m--)
+                                                    {
+                                                        if (curveItemAux.Points[m].X <= verifiedMinX)
+                                                        {
+                                                            break;
+                                                        }
+                                                        else
+                                                        {
+                                                            if (curveItemAux.Points[m].Y > foundVolMax)
+                                                            {
+                                                                foundVolMax = curveItemAux.Points[m].Y;
+                                                            }
+                                                            if (curveItemAux.Points[m].Y < foundVolMin)
+                                                            {
+                                                                foundVolMin = curveItemAux.Points[m].Y;
+                                                            }
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                        }
+                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][4] = foundVolMin;
+                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][5] = foundVolMax;
+                                        // With no volume points, or all volumes equal, keep the
+                                        // default secondary axis of -1 to 4, which avoids a
+                                        // zero-height scale.
+                                        if ((foundVolMax != double.NegativeInfinity) && (foundVolMin != double.PositiveInfinity) && (foundVolMax != foundVolMin))
+                                        {
+                                            verifiedMinY2 = foundVolMin - 0.2 * (foundVolMax - foundVolMin);
+                                            // The volume axis spans three times the data range,
+                                            // which keeps bars in the lower part of the pane. For
+                                            // example, volumes 100 to 400 give a minimum of 40 and
+                                            // a maximum of 940.
+                                            verifiedMaxY2Shift = verifiedMinY2 + 3d * (foundVolMax - foundVolMin);
+                                        }
+                                    }
+                                    // Axes are touched only when a value differs. An unchanged
+                                    // scale keeps updateRectKO false and allows the cheaper
+                                    // partial repaint.
+                                    if ((verifiedMin != graphPane.XAxis.Scale.Min) || (verifiedMax != graphPane.XAxis.Scale.Max) || (minPrice != graphPane.YAxis.Scale.Min) || (maxPrice != graphPane.YAxis.Scale.Max) || (verifiedMinY2 != graphPane.Y2Axis.Scale.Min) || (verifiedMaxY2Shift != graphPane.Y2Axis.Scale.Max))
+                                    {
+                                        graphPane.XAxis.Scale.Min = verifiedMin;
+                                        graphPane.XAxis.Scale.Max = verifiedMax;
+                                        graphPane.YAxis.Scale.Min = minPrice;
+                                        graphPane.YAxis.Scale.Max = maxPrice;
+                                        graphPane.Y2Axis.Scale.Min = verifiedMinY2;
+                                        graphPane.Y2Axis.Scale.Max = verifiedMaxY2Shift;
+                                        updateRectKO = true;
+                                    }
+                                    if (ok == false)
+                                    {
+                                        // Labels are placed once per time frame and instrument, on
+                                        // the first visible pane that is not the footprint. The
+                                        // flag is reset for each instrument.
+                                        if ((i != 0) || (k != 3))
+                                        {
+                                            ok = true;
+                                            //Display text objects for prices
+                                            iqFeedDisplayedBidPriceTextObject[i][j].Location.X = maximumXToUpdate + 0.1 * (graphPane.XAxis.Scale.Max - maximumXToUpdate);
+                                            iqFeedDisplayedAskPriceTextObject[i][j].Location.X = iqFeedDisplayedBidPriceTextObject[i][j].Location.X;
+                                            // The bid and ask always come from time frame 0,
+                                            // whatever i is. The ask label is placed 5% of the
+                                            // price axis above the bid label.
+                                            iqFeedDisplayedBidPriceTextObject[i][j].Location.Y = iqFeedCurrentTimeFrameBestBid[0][j] - 0.025 * (graphPane.YAxis.Scale.Max - graphPane.YAxis.Scale.Min);
+                                            iqFeedDisplayedBidPriceTextObject[i][j].Text = Math.Round(iqFeedCurrentTimeFrameBestBid[0][j], iqFeedDisplayPriceDecimalsToRound[j]).ToString(iqFeedDisplayPriceFormat[j]);
+                                            iqFeedDisplayedAskPriceTextObject[i][j].Location.Y = iqFeedDisplayedBidPriceTextObject[i][j].Location.Y + (0.05) * (graphPane.YAxis.Scale.Max - graphPane.YAxis.Scale.Min);
+                                            iqFeedDisplayedAskPriceTextObject[i][j].Text = Math.Round(iqFeedCurrentTimeFrameBestAsk[0][j], iqFeedDisplayPriceDecimalsToRound[j]).ToString(iqFeedDisplayPriceFormat[j]);
+                                        }
+                                    }
+                                    // Changed scales need AxisChange and a full repaint. Otherwise
+                                    // only the area right of minimumXToUpdate is repainted.
+                                    if (updateRectKO == true)
+                                    {
+                                        iqFeedCurrentTimeFrameZedGraphControl[i][j][k].AxisChange();
+                                        iqFeedCurrentTimeFrameZedGraphControl[i][j][k].Refresh();
+                                    }
+                                    else
+                                    {
+                                        // Rectangle is a struct, so this is a copy. Edits here do
+                                        // not change the stored array entry.
+                                        Rectangle updateRect = iqFeedCurrentTimeFramePlotRectangleToUpdate[i][j][k];
+                                        try
+                                        {
+                                            updateRect.X = (int)graphPane.Rect.X;
+                                            updateRect.Y = (int)graphPane.Rect.Y;
+                                            updateRect.Width = (int)graphPane.Rect.Width;
+                                            updateRect.Height = (int)graphPane.Rect.Height;
+
+                                            if (minimumXToUpdate > graphPane.XAxis.Scale.Min)
+                                            {
+                                                float pixPosOld = graphPane.XAxis.Scale.Transform(minimumXToUpdate);
+                                                // The repaint starts at the old edge's pixel
+                                                // position, clamped so it never goes left of the
+                                                // pane.
+                                                updateRect.X = (int)Math.Max(pixPosOld, (int)(graphPane.Rect.X));
+                                            }
+                                        }
+                                        catch (Exception ex)
+                                        {
+                                            // Errors are queued under the write lock. The repaint
+                                            // still runs with whatever rectangle was built.
+                                            lockOnLists.EnterWriteLock();
+                                            try
+                                            {
+                                                iqFeedErrorMessages.Add(ex.Source);
+                                                iqFeedErrorMessages.Add(ex.StackTrace);
+                                                iqFeedErrorMessages.Add(ex.Message);
+                                            }
+                                            finally
+                                            {
+                                                lockOnLists.ExitWriteLock();
+                                            }
+                                        }
+                                        iqFeedCurrentTimeFrameZedGraphControl[i][j][k].Invalidate(updateRect);
+                                        iqFeedCurrentTimeFrameZedGraphControl[i][j][k].Update();
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                // Any error aborts the whole pass, so the remaining panes are left unscaled until
+                // the next call.
+                lockOnLists.EnterWriteLock();
+                try
+                {
+                    iqFeedErrorMessages.Add(ex.Source);
+                    iqFeedErrorMessages.Add(ex.StackTrace);
+                    iqFeedErrorMessages.Add(ex.Message);
+                }
+                finally
+                {
+                    lockOnLists.ExitWriteLock();
+                }
+            }
+        }
+
+        #region "NamedPipeClient"
+
+        /// <summary>
+        /// This restarts waiting for a client. Any previous server instance is disposed first, then
+        /// a new asynchronous wait begins. UI updates go through Invoke, and failures while logging
+        /// are ignored.
+        /// </summary>
+        void HFFListenToPipeConnection()
+        {
+            try
+            {
+                this.Invoke(new UpdateListBoxLogsHandler(UpdateListBoxLogs), new object[] { "new connection atttempt..." });
+            }
+            catch { }
+
+            if (hffPipeServerInstance != null)
+            {
+                try
+                {
+                    try
+                    {
+                        this.Invoke(new UpdateListBoxLogsHandler(UpdateListBoxLogs), new object[] { "disposing of an already used (and likely disconnected) pipe server instance..." });
+                    }
+                    catch { }
+                    // The old instance has to be disposed before a new one is created with the
+                    // same pipe name. A failed dispose is logged and the method goes on.
+                    hffPipeServerInstance.Dispose();
+                }
+                catch (Exception e)
+                {
+                    string errorMsg = (e as Exception).Message;
+                    try
+                    {
+                        this.Invoke(new UpdateListBoxLogsHandler(UpdateListBoxLogs), new object[] { errorMsg });
+                    }
+                    catch { }
+                }
+            }
+
+            try
+            {
+                try
+                {
+                    this.Invoke(new UpdateListBoxLogsHandler(UpdateListBoxLogs), new object[] { "creating new pipe server instance and waiting for connection..." });
+                }
+                catch { }
+
+                try
+                {
+                    // This allows at most two server instances on this name.
+                    // PipeOptions.Asynchronous is required for BeginWaitForConnection and
+                    // BeginRead to run without blocking a thread.
+                    hffPipeServerInstance = new NamedPipeServerStream(hffPipeName, PipeDirection.InOut, 2, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+                    int asyncState = 0;
+                    object objAux = (object)asyncState;
+                    // The method returns immediately. HFFOnPipeClientConnection runs later on a
+                    // thread-pool thread when a client connects.
+                    hffPipeServerInstance.BeginWaitForConnection(new AsyncCallback(HFFOnPipeClientConnection), objAux);
+                    // This flag is set only when the wait started without throwing.
+                    hffConnectionToPlatformDataAttempted = true;
+                    this.Invoke(new UpdateTextBoxHandler(UpdateTextBox), new object[] { textBoxHFFConnectionStatus, "Attempting connection..." });
+                }
+                catch (IOException e)
+                {
+                    string errorMsg = (e as IOException).Message;
+                    try
+                    {
+                        this.Invoke(new UpdateListBoxLogsHandler(UpdateListBoxLogs), new object[] { "hffPipeServerInstance-input output exception: " + errorMsg });
+                    }
+                    catch { }
+                }
+                catch (PlatformNotSupportedException e)
+                {
+                    string errorMsg = (e as PlatformNotSupportedException).Message;
+                    try
+                    {
+                        this.Invoke(new UpdateListBoxLogsHandler(UpdateListBoxLogs), new object[] { "hffPipeServerInstance-platform not supported exception: " + errorMsg });
+                    }
+                    catch { }
+                }
+                catch (Exception e)
+                {
+                    string errorMsg = (e as Exception).Message;
+                    try
+                    {
+                        this.Invoke(new UpdateListBoxLogsHandler(UpdateListBoxLogs), new object[] { "hffPipeServerInstance-exception: " + errorMsg });
+                    }
+                    catch { }
+                }
+            }
+            catch (Exception e)
+            {
+                string errorMsg = (e as Exception).Message;
+                try
+                {
+                    this.Invoke(new UpdateListBoxLogsHandler(UpdateListBoxLogs), new object[] { errorMsg });
+                }
+                catch { }
+            }
+        }
+
+        /// <summary>
+        /// This is the callback for BeginWaitForConnection. It runs off the UI thread. It ends the
+        /// wait and, once connected, starts the first asynchronous read into the shared buffer.
+        /// </summary>
+        void HFFOnPipeClientConnection(IAsyncResult ar)
+        {
+            try
+            {
+                int state = (int)ar.AsyncState;
+                ++state;
+                try
+                {
+                    this.Invoke(new UpdateListBoxLogsHandler(UpdateListBoxLogs), new object[] { "OnPipeClientConnection..." });
+                }
+                catch { }
+
+                if (ar.IsCompleted == true)
+                {
+                    // EndWaitForConnection throws if the instance was disposed or replaced
+                    // meanwhile. The outer catch logs that case.
+                    hffPipeServerInstance.EndWaitForConnection(ar);
+                    if (hffPipeServerInstance.IsConnected == true)
+                    {
+                        int asyncState = 0;
+                        object objAux = (object)asyncState;
+                        // Reading starts before the UI is updated, so incoming data is not delayed
+                        // by the Invoke calls below.
+                        hffPipeServerInstance.BeginRead(hffPipeServerInstanceBuffer, 0, hffPipeServerInstanceBuffer.Length, new System.AsyncCallback(HFFPipeDataArrival), objAux);
+                        // Connecting resumes live plotting and keeps the context menu item in step
+                        // with the checkbox.
+                        checkBoxPauseLivePlot.Checked = false;
+                        ((ToolStripMenuItem)tabPage8.ContextMenuStrip.Items[0]).Checked = checkBoxPauseLivePlot.Checked;
+                        this.Invoke(new UpdateTextBoxHandler(UpdateTextBox), new object[] { textBoxHFFConnectionStatus, "Connected" });
+                        try
+                        {
+                            this.Invoke(new UpdateListBoxLogsHandler(UpdateListBoxLogs), new object[] { "Connected..." });
+                        }
+                        catch { }
+                    }
+                    else
+                    {
+                        try
+                        {
+                            this.Invoke(new UpdateListBoxLogsHandler(UpdateListBoxLogs), new object[] { "OnPipeClientConnection-not connected" });
+                        }
+                        catch { }
+                        this.Invoke(new UpdateTextBoxHandler(UpdateTextBox), new object[] { textBoxHFFConnectionStatus, "Disconnected-waiting for automatic reconnection." });
+                    }
+                }
+                else
+                {
+                    try
+                    {
+                        this.Invoke(new UpdateListBoxLogsHandler(UpdateListBoxLogs), new object[] { "OnPipeClientConnection-async op not complete" });
+                    }
+                    catch { }
+                }
+            }
+            catch (Exception e)
+            {
+                string errorMsg = (e as Exception).Message;
+                try
+                {
+                    this.Invoke(new UpdateListBoxLogsHandler(UpdateListBoxLogs), new object[] { "failed-OnPipeClientConnection-" + errorMsg });
+                }
+                catch { }
+            }
+        }
+
+        #endregion
+
+        #endregion
+
+    }
+}
