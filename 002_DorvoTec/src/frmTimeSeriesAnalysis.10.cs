@@ -735,13 +735,10 @@ namespace DorvoTec
                         // x values are flagged increasing.
                         iqFeedCurrentTimeFrameBestBidPlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " BestBid", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0}, this.hffChartPriceGraphColorUser, SymbolType.None));
                         iqFeedCurrentTimeFrameBestBidPlot[i1][iqFeedCurrentTimeFrameBestBidPlot[i1].Count - 1].Label.IsVisible = false;
-                        iqFeedCurrentTimeFrameBestBidPlot[i1][iqFeedCurrentTimeFrameBestBidPlot[i1].Count - 1].IsXCoordinateIncreasing = true;
                         iqFeedCurrentTimeFrameBidDeltaPlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " BidDelta", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, Color.Green, SymbolType.None));
                         iqFeedCurrentTimeFrameAskDeltaPlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " AskDelta", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, Color.Red, SymbolType.None));
                         iqFeedCurrentTimeFrameBidDeltaPlot[i1][iqFeedCurrentTimeFrameBidDeltaPlot[i1].Count - 1].IsY2Axis = true;
-                        iqFeedCurrentTimeFrameBidDeltaPlot[i1][iqFeedCurrentTimeFrameBidDeltaPlot[i1].Count - 1].IsXCoordinateIncreasing = true;
                         iqFeedCurrentTimeFrameAskDeltaPlot[i1][iqFeedCurrentTimeFrameAskDeltaPlot[i1].Count - 1].IsY2Axis = true;
-                        iqFeedCurrentTimeFrameAskDeltaPlot[i1][iqFeedCurrentTimeFrameAskDeltaPlot[i1].Count - 1].IsXCoordinateIncreasing = true;
                         // This is a green and red bar pair for bid/ask delta on the Y2 axis, drawn
                         // stacked by the pane's bar setting.
                         HiLowBarItem[] itemArray = new HiLowBarItem[2];
@@ -749,30 +746,23 @@ namespace DorvoTec
                         itemArray[0].Label.IsVisible = true;
                         itemArray[0].IsY2Axis = true;
                         itemArray[0].Bar.Fill = new Fill(Color.Green);
-                        itemArray[0].IsXCoordinateIncreasing = true;
                         itemArray[1] = new HiLowBarItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " BidAskDelta", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new[] { 0.0 }, new[] { 0.0 }, Color.Red);
                         itemArray[1].Label.IsVisible = true;
                         itemArray[1].IsY2Axis = true;
                         itemArray[1].Bar.Fill = new Fill(Color.Red);
-                        itemArray[1].IsXCoordinateIncreasing = true;
                         iqFeedCurrentTimeFrameBidAskDeltaPlot[i1].Add(itemArray);
                         iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " CumulativeBidAskDelta", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, this.hffChartDeltaGraphColorUser, SymbolType.None));
                         iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i1][iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i1].Count - 1].IsY2Axis = true;
-                        iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i1][iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i1].Count - 1].IsXCoordinateIncreasing = true;
                         iqFeedCurrentTimeFrameVolumePlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " Volume", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, this.hffChartVolumeGraphColorUser, SymbolType.None));
                         iqFeedCurrentTimeFrameBidVolumePlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " Bid Volume", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, this.hffChartBidVolumeGraphColorUser, SymbolType.None));
                         iqFeedCurrentTimeFrameVolumePlot[i1][iqFeedCurrentTimeFrameVolumePlot[i1].Count - 1].IsY2Axis = true;
-                        iqFeedCurrentTimeFrameVolumePlot[i1][iqFeedCurrentTimeFrameVolumePlot[i1].Count - 1].IsXCoordinateIncreasing = true;
                         iqFeedCurrentTimeFrameBidVolumePlot[i1][iqFeedCurrentTimeFrameBidVolumePlot[i1].Count - 1].IsY2Axis = true;
-                        iqFeedCurrentTimeFrameBidVolumePlot[i1][iqFeedCurrentTimeFrameBidVolumePlot[i1].Count - 1].IsXCoordinateIncreasing = true;
                         if (i1 == 0)
                         {
                             iqFeedSmallestTimeFrameBidSizePlot.Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " BidSize", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, Color.Green, SymbolType.None));
                             iqFeedSmallestTimeFrameAskSizePlot.Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " AskSize", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, Color.Red, SymbolType.None));
                             iqFeedSmallestTimeFrameBidSizePlot[iqFeedSmallestTimeFrameBidSizePlot.Count - 1].IsY2Axis = true;
-                            iqFeedSmallestTimeFrameBidSizePlot[iqFeedSmallestTimeFrameBidSizePlot.Count - 1].IsXCoordinateIncreasing = true;
                             iqFeedSmallestTimeFrameAskSizePlot[iqFeedSmallestTimeFrameAskSizePlot.Count - 1].IsY2Axis = true;
-                            iqFeedSmallestTimeFrameAskSizePlot[iqFeedSmallestTimeFrameAskSizePlot.Count - 1].IsXCoordinateIncreasing = true;
                         }
                         // The smallest time frame gets four windows (delta, volume, bid/ask size,
                         // footprint). Every other frame gets two. Later arrays are indexed by this
@@ -1109,8 +1099,6 @@ namespace DorvoTec
                             pane.Legend.Fill = new Fill(this.hffChartLegendFillColorUser);
                             pane.Legend.Border.Color = this.hffChartAxisLabelsColorUser;
                             pane.Legend.FontSpec.FontColor = this.hffChartLegendFontColorUser;
-                            pane.GraphObjList.IsXCoordinateIncreasing = true;
-                            pane.GraphObjList.IsSingleZOrder = true;
 
                             control.MasterPane.AxisChange();
                             graphics = this.CreateGraphics();

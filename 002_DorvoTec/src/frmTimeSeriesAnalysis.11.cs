@@ -5,9 +5,7 @@ using System.Windows.Forms;
 using System.IO;
 using Microsoft.Win32;
 using TradingRelated;
-using TradingBrokerProtocols;
 using System.Drawing.Printing;
-using ColorConverter;
 using ZedGraph;
 using System.IO.Pipes;
 

@@ -444,7 +444,7 @@ namespace DorvoTec
         {
             try
             {
-                if (mathLibraryType == HFFMathLibraryType.Standard)
+                if (mathLibraryType == MathLibraryType.HFF)
                 {
                     if (hffFrmInstruments != null)
                     {

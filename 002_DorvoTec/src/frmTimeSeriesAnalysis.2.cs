@@ -1,11 +1,9 @@
 using System;
 
 using System.Windows.Forms;
-using MultipleTimeFramesManagement;
 
 
 using ZedGraph;
-using RestApi;
 
 
 using TradingRelated;

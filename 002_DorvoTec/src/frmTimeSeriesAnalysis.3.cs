@@ -521,7 +521,7 @@ namespace DorvoTec
                         pane.BarSettings.MinClusterGap = 0F;
                         // Hi-low bars are drawn between their two values, with no gap between bars
                         // or clusters.
-                        pane.BarSettings.Type = BarType.ClusterHiLow;
+                        pane.BarSettings.Type = BarType.Cluster;
                         pane.YAxis.MajorGrid.IsVisible = true;
                         pane.YAxis.MajorGrid.Color = Color.DarkGray;
                         pane.Fill = new Fill(Color.LightGray);
@@ -592,7 +592,7 @@ namespace DorvoTec
                         pane.Legend.IsVisible = true;
                         pane.BarSettings.MinBarGap = 0F;
                         pane.BarSettings.MinClusterGap = 0F;
-                        pane.BarSettings.Type = BarType.ClusterHiLow;
+                        pane.BarSettings.Type = BarType.Cluster;
                         pane.YAxis.MajorGrid.IsVisible = true;
                         pane.YAxis.MajorGrid.Color = Color.DarkGray;
                         pane.Fill = new Fill(Color.LightGray);
@@ -657,7 +657,7 @@ namespace DorvoTec
                         pane.Legend.IsVisible = true;
                         pane.BarSettings.MinBarGap = 0F;
                         pane.BarSettings.MinClusterGap = 0F;
-                        pane.BarSettings.Type = BarType.ClusterHiLow;
+                        pane.BarSettings.Type = BarType.Cluster;
                         pane.YAxis.MajorGrid.IsVisible = true;
                         pane.YAxis.MajorGrid.Color = Color.DarkGray;
                         pane.Fill = new Fill(Color.LightGray);
@@ -722,7 +722,7 @@ namespace DorvoTec
                         pane.Legend.IsVisible = true;
                         pane.BarSettings.MinBarGap = 0F;
                         pane.BarSettings.MinClusterGap = 0F;
-                        pane.BarSettings.Type = BarType.ClusterHiLow;
+                        pane.BarSettings.Type = BarType.Cluster;
                         pane.YAxis.MajorGrid.IsVisible = true;
                         pane.YAxis.MajorGrid.Color = Color.DarkGray;
                         pane.Fill = new Fill(Color.LightGray);
@@ -790,7 +790,7 @@ namespace DorvoTec
                         pane.Legend.IsVisible = true;
                         pane.BarSettings.MinBarGap = 0F;
                         pane.BarSettings.MinClusterGap = 0F;
-                        pane.BarSettings.Type = BarType.ClusterHiLow;
+                        pane.BarSettings.Type = BarType.Cluster;
                         pane.YAxis.MajorGrid.IsVisible = true;
                         pane.YAxis.MajorGrid.Color = Color.DarkGray;
                         pane.Fill = new Fill(Color.LightGray);

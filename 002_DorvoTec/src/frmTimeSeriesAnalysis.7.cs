@@ -7,7 +7,6 @@ using System.Management;
 using ZedGraph;
 using DataAccess;
 using TradingRelated;
-using DTCProtocol;
 
 namespace DorvoTec
 {

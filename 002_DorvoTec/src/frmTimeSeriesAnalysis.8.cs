@@ -296,15 +296,12 @@ namespace DorvoTec
                         // The same best-bid curve object is added to several panes in this time
                         // frame, so changes to it show on each of them.
                         iqFeedCurrentTimeFrameBestBidPlot[i][iqFeedCurrentTimeFrameBestBidPlot[i].Count - 1].Label.IsVisible = false;
-                        iqFeedCurrentTimeFrameBestBidPlot[i][iqFeedCurrentTimeFrameBestBidPlot[i].Count - 1].IsXCoordinateIncreasing = true;
 
                         iqFeedCurrentTimeFrameBidDeltaPlot[i].Add(new LineItem(symbolsForExchangeTickers[j] + " BidDelta", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Green, SymbolType.None));
 
                         iqFeedCurrentTimeFrameAskDeltaPlot[i].Add(new LineItem(symbolsForExchangeTickers[j] + " AskDelta", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Red, SymbolType.None));
                         iqFeedCurrentTimeFrameBidDeltaPlot[i][iqFeedCurrentTimeFrameBidDeltaPlot[i].Count - 1].IsY2Axis = true;
-                        iqFeedCurrentTimeFrameBidDeltaPlot[i][iqFeedCurrentTimeFrameBidDeltaPlot[i].Count - 1].IsXCoordinateIncreasing = true;
                         iqFeedCurrentTimeFrameAskDeltaPlot[i][iqFeedCurrentTimeFrameAskDeltaPlot[i].Count - 1].IsY2Axis = true;
-                        iqFeedCurrentTimeFrameAskDeltaPlot[i][iqFeedCurrentTimeFrameAskDeltaPlot[i].Count - 1].IsXCoordinateIncreasing = true;
 
                         HiLowBarItem[] BidAskDeltaSeries = new HiLowBarItem[2];
                         // Two bar series share one label, one green and one red. They are stored
@@ -313,24 +310,19 @@ namespace DorvoTec
                         BidAskDeltaSeries[0].Label.IsVisible = true;
                         BidAskDeltaSeries[0].IsY2Axis = true;
                         BidAskDeltaSeries[0].Bar.Fill = new Fill(Color.Green);
-                        BidAskDeltaSeries[0].IsXCoordinateIncreasing = true;
                         BidAskDeltaSeries[1] = new HiLowBarItem(symbolsForExchangeTickers[j] + " BidAskDelta", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, new double[] { 0 }, Color.Red);
                         BidAskDeltaSeries[1].Label.IsVisible = true;
                         BidAskDeltaSeries[1].IsY2Axis = true;
                         BidAskDeltaSeries[1].Bar.Fill = new Fill(Color.Red);
-                        BidAskDeltaSeries[1].IsXCoordinateIncreasing = true;
                         iqFeedCurrentTimeFrameBidAskDeltaPlot[i].Add(BidAskDeltaSeries);
 
                         iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i].Add(new LineItem(symbolsForExchangeTickers[j] + " CumulativeBidAskDelta", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Black, SymbolType.None));
                         iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i][iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i].Count - 1].IsY2Axis = true;
-                        iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i][iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i].Count - 1].IsXCoordinateIncreasing = true;
 
                         iqFeedCurrentTimeFrameVolumePlot[i].Add(new LineItem(symbolsForExchangeTickers[j] + " Volume", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Black, SymbolType.None));
                         iqFeedCurrentTimeFrameBidVolumePlot[i].Add(new LineItem(symbolsForExchangeTickers[j] + " Bid Volume", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Red, SymbolType.None));
                         iqFeedCurrentTimeFrameVolumePlot[i][iqFeedCurrentTimeFrameVolumePlot[i].Count - 1].IsY2Axis = true;
-                        iqFeedCurrentTimeFrameVolumePlot[i][iqFeedCurrentTimeFrameVolumePlot[i].Count - 1].IsXCoordinateIncreasing = true;
                         iqFeedCurrentTimeFrameBidVolumePlot[i][iqFeedCurrentTimeFrameBidVolumePlot[i].Count - 1].IsY2Axis = true;
-                        iqFeedCurrentTimeFrameBidVolumePlot[i][iqFeedCurrentTimeFrameBidVolumePlot[i].Count - 1].IsXCoordinateIncreasing = true;
 
                         // Bid and ask size curves exist only for the first time frame, in line
                         // with the per-instrument state above.
@@ -339,9 +331,7 @@ namespace DorvoTec
                             iqFeedSmallestTimeFrameBidSizePlot.Add(new LineItem(symbolsForExchangeTickers[j] + " BidSize", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Green, SymbolType.None));
                             iqFeedSmallestTimeFrameAskSizePlot.Add(new LineItem(symbolsForExchangeTickers[j] + " AskSize", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Red, SymbolType.None));
                             iqFeedSmallestTimeFrameBidSizePlot[iqFeedSmallestTimeFrameBidSizePlot.Count - 1].IsY2Axis = true;
-                            iqFeedSmallestTimeFrameBidSizePlot[iqFeedSmallestTimeFrameBidSizePlot.Count - 1].IsXCoordinateIncreasing = true;
                             iqFeedSmallestTimeFrameAskSizePlot[iqFeedSmallestTimeFrameAskSizePlot.Count - 1].IsY2Axis = true;
-                            iqFeedSmallestTimeFrameAskSizePlot[iqFeedSmallestTimeFrameAskSizePlot.Count - 1].IsXCoordinateIncreasing = true;
                         }
 
                         // Every time frame gets two forms, cumulative delta and volume. The first
@@ -419,7 +409,7 @@ namespace DorvoTec
                         // without spacing.
                         myPane.BarSettings.MinBarGap = 0;
                         myPane.BarSettings.MinClusterGap = 0;
-                        myPane.BarSettings.Type = BarType.ClusterHiLow;
+                        myPane.BarSettings.Type = BarType.Cluster;
                         myPane.YAxis.MajorGrid.IsVisible = true;
                         myPane.YAxis.MajorGrid.Color = Color.DarkGray;
                         myPane.Fill = new Fill(Color.LightGray);
@@ -498,7 +488,7 @@ namespace DorvoTec
                         myPane.Legend.IsVisible = true;
                         myPane.BarSettings.MinBarGap = 0;
                         myPane.BarSettings.MinClusterGap = 0;
-                        myPane.BarSettings.Type = BarType.ClusterHiLow;
+                        myPane.BarSettings.Type = BarType.Cluster;
                         myPane.YAxis.MajorGrid.IsVisible = true;
                         myPane.YAxis.MajorGrid.Color = Color.DarkGray;
                         myPane.Fill = new Fill(Color.LightGray);
@@ -577,7 +567,7 @@ namespace DorvoTec
                             myPane.Legend.IsVisible = true;
                             myPane.BarSettings.MinBarGap = 0;
                             myPane.BarSettings.MinClusterGap = 0;
-                            myPane.BarSettings.Type = BarType.ClusterHiLow;
+                            myPane.BarSettings.Type = BarType.Cluster;
                             myPane.YAxis.MajorGrid.IsVisible = true;
                             myPane.YAxis.MajorGrid.Color = Color.DarkGray;
                             myPane.Fill = new Fill(Color.LightGray);
@@ -656,7 +646,7 @@ namespace DorvoTec
                             myPane.Legend.IsVisible = true;
                             myPane.BarSettings.MinBarGap = 0;
                             myPane.BarSettings.MinClusterGap = 0;
-                            myPane.BarSettings.Type = BarType.ClusterHiLow;
+                            myPane.BarSettings.Type = BarType.Cluster;
                             myPane.YAxis.MajorGrid.IsVisible = true;
                             myPane.YAxis.MajorGrid.Color = Color.DarkGray;
                             myPane.Fill = new Fill(Color.LightGray);
@@ -664,8 +654,6 @@ namespace DorvoTec
                             myPane.Legend.Fill = new Fill(Color.LightGray);
                             // These settings apply to the graph objects that are added to this
                             // pane later.
-                            myPane.GraphObjList.IsXCoordinateIncreasing = true;
-                            myPane.GraphObjList.IsSingleZOrder = true;
                             addformZedGraphControl[3].MasterPane.AxisChange();
 
                             // Tell ZedGraph to calculate the axis ranges

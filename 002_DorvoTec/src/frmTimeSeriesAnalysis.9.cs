@@ -14,7 +14,6 @@ using System.Security.Principal;
 using System.Threading;
 using System.Windows.Forms;
 using DataAccess;
-using DisjointIntervalTree;
 using ZedGraph;
 
 namespace DorvoTec
@@ -450,9 +449,9 @@ namespace DorvoTec
 
 				if (!initializeIQFeedResult)
 				{
-					UpdateTextBoxHandler stat = new UpdateTextBoxHandler(UpdateTextBox);
+					UpdateTextBoxHandler stat2 = new UpdateTextBoxHandler(UpdateTextBox);
 	
-					this.Invoke(stat, new object[] {textBoxHFFConnectionStatus, "Not Launched"});
+					this.Invoke(stat2, new object[] {textBoxHFFConnectionStatus, "Not Launched"});
 
 					return false;
 				}
@@ -509,9 +508,9 @@ namespace DorvoTec
 								iqFeedFormMarketDepth.Visible = false;
 							}
 							
-							UpdateTextBoxHandler stat = new UpdateTextBoxHandler(UpdateTextBox);
+							UpdateTextBoxHandler stat2 = new UpdateTextBoxHandler(UpdateTextBox);
 	
-							this.Invoke(stat, new object[] {textBoxHFFConnectionStatus, "Initilization failed"});
+							this.Invoke(stat2, new object[] {textBoxHFFConnectionStatus, "Initilization failed"});
 							
 							buttonHFFConnectToPlatformData.BackColor = Color.Red;
 							

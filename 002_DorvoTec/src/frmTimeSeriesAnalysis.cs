@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using System.Threading;
-using BinaryAnalysis;
 using ZedGraph;
 using DataAccess;
 using TradingRelated;
@@ -29,12 +28,6 @@ namespace DorvoTec
         /// </summary>
         public static double DataFrequencyInSeconds { get { return m_tick_frequency_selected; } set { m_tick_frequency_selected = value; } }
 
-        /// <summary>
-        /// Enum.Parse reads these exact member names from the first line of
-        /// PlatformToConnectTo.txt, so renaming a member makes existing settings files fail to
-        /// parse and fall back to IQFeed.
-        /// </summary>
-        public enum HFFPlatformToConnectTo { QUAREVIA, IQFeed, NinjaTrader };
         HFFPlatformToConnectTo hffPlatformToConnectTo;
         public HFFPlatformToConnectTo MyHFFPlatformToConnectTo { get { return hffPlatformToConnectTo; } }
 

@@ -29,37 +29,17 @@ namespace DorvoTec
             IQFeed,
             NinjaTrader,
             SierraChart,
-            QUAREVIA
+            QUAREVIA,
+            DTC
         } 
-
-        private enum IQFeedSocketName
-        {
-            Level1,
-            Level2,
-            Lookup,
-            Admin
-        }
-
-        public enum MathLibraryType
-        {
-            HFF,
-            NonHFF
-        }
-
-        private enum MathLibraryVersion
-        {
-            MathLibrary,
-            MathLibraryForIQFeed,
-            MathLibraryForOrderBookFX,
-            MathLibraryForHFFNinjaTrader
-        }
 
         private enum ReplayPeriodType
         {
             TimeInSeconds,
             Volume,
             Level1Quote,
-            Level2Quote
+            Level2Quote,
+            PERIOD_INTRADAY
         }
 
         private class csComboItem_String

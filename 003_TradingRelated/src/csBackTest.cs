@@ -4,17 +4,13 @@ using System.Linq;
 using System.Text;
 using System.Data;
 using System.Data.OleDb;
-using Excel = Microsoft.Office.Interop.Excel;
 using DataAccess;
 using System.Data.Common;
-using GraphicalUserInterface;
-using StatisticsMath;
-using FinanceRelated;
 
 
 namespace TradingRelated
 {
-    public class csBackTest : csStatisticsMath
+    public partial class csBackTest : csStatisticsMath
     {
         int tradeIdForTest;
         int orderIdForTest;

@@ -100,8 +100,8 @@ namespace TradingRelated
                         timeSeries.LoadedUsingTickFiles = true;
                         // The series is cut to the session window before the tick size is
                         // measured, so the tick size reflects only that window.
-                        timeSeries = timeSeries.SelectRangeSeries(firstTownDate, lastTownDate);
-                        double tickSize = GetTickSize(timeSeries.GetYieldDataColumn("lastYield"));
+                        timeSeries = timeSeries.SelectRangeSeries(firstTownDate, lastTownDate, false);
+                        double tickSize = GetTickSize(timeSeries.GetYieldDataColumn("lastYield", false));
                         timeSeries = timeSeries.FillInTheoreticalOneTickSpreadBidAskQuotes(tickSize);
                         // The switch to cumulative volume must come after the range cut and the
                         // quote fill, because the move statistics subtract cumulative values
@@ -126,13 +126,13 @@ namespace TradingRelated
                     csTimeSeries timeSeries = tempTimeSeries[date];
                     List<double[]> data = new List<double[]>();
                     //GetData
-                    double[] dates = timeSeries.GetDateColumnAsDoubles();
-                    double[] bidYield = timeSeries.GetYieldDataColumn("BIDYIELD");
-                    double[] askYield = timeSeries.GetYieldDataColumn("ASKYIELD");
-                    double[] lastYield = timeSeries.GetYieldDataColumn("LASTYIELD");
-                    double[] volume = timeSeries.GetYieldDataColumn("VOLUME");
-                    double[] bidVolume = timeSeries.GetYieldDataColumn("BIDVOLUME");
-                    double[] offerVolume = timeSeries.GetYieldDataColumn("ASKVOLUME");
+                    double[] dates = timeSeries.GetDateColumnAsDoubles(false);
+                    double[] bidYield = timeSeries.GetYieldDataColumn("BIDYIELD", false);
+                    double[] askYield = timeSeries.GetYieldDataColumn("ASKYIELD", false);
+                    double[] lastYield = timeSeries.GetYieldDataColumn("LASTYIELD", false);
+                    double[] volume = timeSeries.GetYieldDataColumn("VOLUME", false);
+                    double[] bidVolume = timeSeries.GetYieldDataColumn("BIDVOLUME", false);
+                    double[] offerVolume = timeSeries.GetYieldDataColumn("ASKVOLUME", false);
                     // Net volume is ask volume minus bid volume.
                     double[] netVolume = AddArrays(offerVolume, MultiplyArray(bidVolume, -1));
                     //GetData

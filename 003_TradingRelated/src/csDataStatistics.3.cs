@@ -10,7 +10,7 @@ namespace TradingRelated {
     /// Statistics on moves in intraday tick data. For each requested move size, the methods find
     /// reversals in the ask series and summarise the volume traded and the time taken.
     /// </summary>
-    public class csDataStatistics : csStatisticsMath {
+    public partial class csDataStatistics : csStatisticsMath {
         #region 2014 - Statistics relating tick data
 
         // Use TickDataStatistics instead

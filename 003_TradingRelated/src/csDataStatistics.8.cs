@@ -7,7 +7,7 @@ using DataAccess;
 
 namespace TradingRelated
 {
-    public class csDataStatistics : csStatisticsMath
+    public partial class csDataStatistics : csStatisticsMath
     {
         public void BidAskZeroStatistics(DateTime startDate, DateTime endDate, string initialTicker, string sourceDataInitialFilePath)
         {

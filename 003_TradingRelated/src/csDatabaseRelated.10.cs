@@ -11,7 +11,7 @@ using QLNet;
 
 namespace TradingRelated
 {
-    public class csDatabaseRelated : csStatisticsMath
+    public partial class csDatabaseRelated : csStatisticsMath
     {
         /// <summary>
         /// Reads the day's raw Level 1 capture in batches and, for each watched or newly seen

@@ -11,7 +11,7 @@ namespace TradingRelated
     /// side files. Each method reads from a dated folder under a csUtilities root and does nothing
     /// if that folder is absent.
     /// </summary>
-    public class csDatabaseRelated:csStatisticsMath
+    public partial class csDatabaseRelated:csStatisticsMath
     {
         /// <summary>
         /// Splits the IQFeed level 2 capture for one day into per-instrument quote records and

@@ -203,7 +203,7 @@ namespace TradingRelated
 
         public void VariousFileManipulations()
         {
-            string basePath = OHLCFilePaths("");
+            List<string> basePath = OHLCFilePaths("");
             string tickDataPath = csUtilities.splicedTickDataFolderPath;
             string dataPath = csUtilities.splicedBinaryTickDataFolderPath;
         }

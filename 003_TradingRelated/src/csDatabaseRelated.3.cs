@@ -8,7 +8,7 @@ using DataAccess;
 using QLNet;
 namespace TradingRelated
 {
-    public class csDatabaseRelated : csStatisticsMath
+    public partial class csDatabaseRelated : csStatisticsMath
     {
         //this function populates tblHourlyData with hourly data for a particular date
         public void PopulateTblHourlyData2(DateTime rateDate)
@@ -109,7 +109,7 @@ namespace TradingRelated
                         }
                         volume += ytmData[i].prop_last_quantity;
 
-                        if (ytmData[i].prop_hit_take == csIQFeed.TickType.Hit)
+                        if (ytmData[i].prop_hit_take == csYieldData.HitTake.Hit)
                         {
                             volume2 += ytmData[i].prop_last_quantity;
                             lowValue2 -= ytmData[i].prop_last_quantity;

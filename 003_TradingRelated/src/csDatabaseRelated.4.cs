@@ -12,7 +12,7 @@ using DataAccess;
 
 namespace TradingRelated
 {
-    public class csDatabaseRelated : csStatisticsMath
+    public partial class csDatabaseRelated : csStatisticsMath
     {
         /// <summary>
         /// This merges trades in each raw tick file that share local time, side and total-volume

@@ -12,7 +12,7 @@ namespace TradingRelated
     /// splitting futures tick and currency one-minute bar files into per-day files, copying and
     /// trimming archived day folders, and logging prices outside fixed ranges.
     /// </summary>
-    public class csDatabaseRelated:csStatisticsMath
+    public partial class csDatabaseRelated:csStatisticsMath
     {
 
         /// <summary>

@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using System.Data.Common;
 using System.IO;
 using DataAccess;
-using QuantLibRelated;
 namespace TradingRelated
 {
     public partial class csDatabaseRelated : csStatisticsMath

@@ -328,7 +328,7 @@ namespace TradingRelated
             // it to 0. A new best on one side that crosses the other side zeroes the other side.
             for (int i = 0; i < 1000; i++)
             {
-                if (mihmDataFromTickFilesBinaryData[i].prop_hit_take == csEnums.hitTake.HIT)
+                if (mihmDataFromTickFilesBinaryData[i].prop_hit_take == csYieldData.HitTake.Hit)
                 {
                     if (mihmDataFromTickFilesBinaryData[i].prop_bid_quantity > 0)
                     {

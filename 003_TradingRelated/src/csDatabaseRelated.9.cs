@@ -13,7 +13,7 @@ namespace TradingRelated
     /// Splits one day's raw captures into per-instrument files, one for level-one records and one
     /// for time-and-sales records. This variant reads the side from field 10 of each line.
     /// </summary>
-    public class csDatabaseRelated : csStatisticsMath
+    public partial class csDatabaseRelated : csStatisticsMath
     {
         public void CreateLevel1SingleInstrumentFilesFromIQFeedRawData(DateTime date)
         {

@@ -12,7 +12,7 @@ using QLNet;
 
 namespace TradingRelated
 {
-    public class csStatisticsMath
+    public partial class csStatisticsMath
     {
         /// <summary>
         /// Parses one day's text file of trade and quote lines and writes them to toFilePath as

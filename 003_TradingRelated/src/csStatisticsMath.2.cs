@@ -32,7 +32,7 @@ namespace TradingRelated
             double previousPrice2 = 0.0;
             switch (indicatorType)
             {
-                case csUtilities.IndicatorType.PriceSeriesEqualsInput:
+                case csUtilities.IndicatorType.OriginalSeries:
 
                     previousPrice1 = data[0];
                     previousPrice2 = data[0];

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Runtime.Serialization.Formatters.Binary;
 using TradingRelated;
-using TradingRelated.Properties;
 using DataAccess;
 using System.Data;
 using QLNet;

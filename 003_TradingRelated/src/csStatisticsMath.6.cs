@@ -9,7 +9,7 @@ using QLNet;
 
 namespace TradingRelated
 {
-    public class csStatisticsMath
+    public partial class csStatisticsMath
     {
 
         /// <summary>

@@ -1135,12 +1135,12 @@ namespace TradingRelated
 						}
 						// Bid/ask yields and quantities are zero. The traded quantity fills both
 						// quantity slots and the hit or take slot, and the other slot stays 0.
-						csYieldData csYieldData = new csYieldData(	
+						csYieldData yieldDataRow = new csYieldData(	
 							runCode, tempDate,
 							0.0, 0.0, 0.0, 0.0,
 							price, quantity, quantity,
 							hitPrice, takePrice, hitTake);
-						dataReturnList.Add(csYieldData);
+						dataReturnList.Add(yieldDataRow);
 					}
 				}
 				catch 

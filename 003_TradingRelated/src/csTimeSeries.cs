@@ -1563,7 +1563,7 @@ namespace TradingRelated
         csYieldData clonedYieldData = dataRow.CloneThis();
 
         //trarde pulled the hitting the bid, bid is higher
-        if (clonedYieldData.prop_hit_take == csYieldData.TradeDirection.HIT)
+        if (clonedYieldData.prop_hit_take == csYieldData.HitTake.Hit)
         {
           clonedYieldData.prop_bid_yld = clonedYieldData.prop_last_yield;
           clonedYieldData.prop_ask_yield = clonedYieldData.prop_bid_yld + tickSize;
