@@ -1122,12 +1122,12 @@ namespace DorvoTec
             this.dataGridViewMarketDepth.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this.dataGridViewMarketDepth.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.AllCells;
             this.dataGridViewMarketDepth.ColumnHeadersHeight = 20;
             this.dataGridViewMarketDepth.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
             this.BID,
             this.PRICE,
             this.ASK});
+            this.dataGridViewMarketDepth.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.AllCells;
             this.dataGridViewMarketDepth.Location = new System.Drawing.Point(12, 1);
             this.dataGridViewMarketDepth.MultiSelect = false;
             this.dataGridViewMarketDepth.Name = "dataGridViewMarketDepth";

@@ -676,7 +676,7 @@ namespace DorvoTec
                         }
                         for (int k = 0; k < addformZedGraphControl.Length; k++)
                         {
-                            addformZedGraphControl[k].ContextMenuBuilder += new ZedGraphControl.ContextMenuBuilderEventHandler(this.zedGraphControl_ContextMenuBuilder);
+                            addformZedGraphControl[k].ContextMenuBuilder += new ZedGraphControl.ContextMenuBuilderEventHandler(this.zedGraphControl_HFF_ContextMenuBuilder);
                         }
                         // One time/range entry and one rectangle per form keep these lists the
                         // same length as the form array. Each time/range entry holds six values:

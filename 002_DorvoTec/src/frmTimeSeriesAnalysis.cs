@@ -413,6 +413,136 @@ namespace DorvoTec
         MathLibraryVersion mathLibraryVersion = MathLibraryVersion.MathLibraryForHFFNinjaTrader;
 
         #endregion
+        #region variables used across the partial files
+        //code-created UI objects variables
+        private ListBox listBoxLogs;
+        private System.Windows.Forms.Timer replayDataTimer;
+        private System.Diagnostics.Stopwatch replayStopWatch;
+
+        //replay variables
+        bool m_replay_data_initialized, m_replay_force_time_synchronization;
+        ReplayPeriodType m_replay_period_type;
+        DateTime m_replay_start_time;
+
+        //licence / hff variables
+        int hffLicenseKeyDialogCount; bool hffLicenseKeyDialogExit; bool hffGoAhead;
+        string hffLogFileName = string.Empty;
+        frmInstruments hffFrmInstruments;
+        System.IO.Pipes.NamedPipeServerStream hffPipeServerInstance;
+        byte[] hffPipeServerInstanceBuffer, hffPipeTimeStampHelpArray, hffPipeTimeStampMessage;
+        List<byte> hffTempNinjaTraderBytesToAddToBuffer;
+
+        //iqfeed sockets / state variables
+        System.Net.Sockets.Socket iqFeedAdminSocket, iqFeedLevel1Socket, iqFeedLevel2Socket, iqFeedLookupSocket;
+        AsyncCallback iqFeedAdminCallback, iqFeedLevel1Callback, iqFeedLevel2Callback, iqFeedLookupCallback;
+        volatile bool iqFeedConnected, iqFeedLevel1Connected, iqFeedLevel2Connected;
+        bool iqFeedLaunched, iqFeedStartAttempted, iqFeedRecordData, iqFeedHistoricalDownloadAttempted, iqFeedHistoricalDownloadOverwriteExistingData;
+        volatile bool iqFeedAccessingLevel1BytesToWrite, iqFeedAccessingLevel2BytesToWrite;
+        List<string> iqFeedErrorMessages, iqFeedErrorMessagesToWrite;
+        object iqFeedLockObject = new object();
+        string iqFeedLogFileName, iqFeedDownloadHistoryLogFileName;
+        frmMarketDepth iqFeedFormMarketDepth;
+        List<byte> iqFeedLevel1BytesRead, iqFeedLevel1BytesToWrite, iqFeedLevel1PartialMessage, iqFeedLevel1BytesToAddToBytesReadBuffer;
+        List<byte> iqFeedLevel2BytesRead, iqFeedLevel2BytesToWrite, iqFeedLevel2PartialMessage, iqFeedLevel2BytesToAddToBytesReadBuffer;
+        List<byte> iqFeedLevel1DownloadBytesRead;
+        int iqFeedLevel1DownloadIndexBeingServiced;
+        List<string> iqFeedLevel1DownloadRequests, iqFeedLevel1DownloadRequestAssociatedFilePaths;
+        DateTime iqFeedLevel1CurrentFolderDate, iqFeedLevel2CurrentFolderDate, iqFeedLevel1FolderToProcessEndOfDayDataDate, iqFeedLevel2FolderToProcessEndOfDayDataDate;
+        string iqFeedLevel1FileNameToWriteTo, iqFeedLevel2FileNameToWriteTo;
+        List<byte> iqFeedLevel1PlotBytesRead, iqFeedLevel2PlotBytesRead;
+        List<DateTime> iqFeedLevel1PlotTimesRead, iqFeedLevel2PlotTimesRead;
+        List<int> iqFeedLevel1PlotBytesReadCounts, iqFeedLevel2PlotBytesReadCounts;
+        object iqFeedLevel1PlotLockObject, iqFeedLevel2PlotLockObject;
+        List<string> iqFeedLevel1SymbolsToWatch, iqFeedLevel1ExchangeTickersToWatch, iqFeedLevel2SymbolsToWatch, iqFeedLevel2ExchangeTickersToWatch;
+        Dictionary<string, string> iqFeedSymbolRootsToExchangeTickerRoots;
+        List<List<csLevel2Update>> iqFeedLevel2Updates;
+        byte[] lookupEndMessageASCIIBytes;
+        byte newLineASCIIByte;
+        int iqFeedTextToBeDisplayedIndex;
+        Dictionary<string, double> exchangeTickerRootToTickSize;
+
+        //iqfeed live plot variables
+        List<double> iqFeedTimeFramesInSeconds;
+        List<int> iqFeedShowNTimeFramePoints, iqFeedShowNTimeFrameMins, iqFeedStoreNTimeFrameHoursOfDataPoints, iqFeedStoreNHoursOfFootprintsHFF, iqFeedShowNMinutesFootprintHFF;
+        List<double> iqFeedShowMaxFootprintTicksHFF;
+        List<int> iqFeedDisplayPriceDecimalsToRound; List<string> iqFeedDisplayPriceFormat;
+        List<double> iqFeedDeltaDivergenceContractThreshold, iqFeedDeltaDivergenceTickCushion;
+        List<DateTime> iqFeedDeltaDivergenceNextCheck, iqFeedVolumeAtPriceNextCheck;
+        List<bool> iqFeedDeltaDivergenceSoundAlertOn, iqFeedOnDeltaDivergenceMakeFormVisible;
+        int iqFeedDeltaDivergenceMinutesToAddToNextCheck, iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlotFormIndex, iqFeedOrderFlowPressurePlotTimeFrameIndex, iqFeedOrderFlowPressurePlotTimeFrameFormIndex;
+        List<double> iqFeedVolumeAtPriceContractThreshold, iqFeedReplenishedVolumeAtPriceContractThreshold, iqFeedSweptVolumeAtPriceContractThreshold, iqFeedSweptReplenishedVolumeAtPriceContractThreshold, iqFeedOrderFlowPressureAtPriceContractThreshold;
+        List<bool> iqFeedVolumeAtPriceSoundAlertOn, iqFeedReplenishedVolumeAtPriceSoundAlertOn, iqFeedSweptVolumeAtPriceSoundAlertOn, iqFeedSweptReplenishedVolumeAtPriceSoundAlertOn, iqFeedOrderFlowPressureSoundAlertOn;
+        List<double> iqFeedVolumeAtPriceFootprintColorChangeContractThreshold, iqFeedSweptReplenishedVolumeAtPriceFootprintColorChangeContractThreshold, iqFeedReplenishedVolumeAtPriceFootprintColorChangeContractThreshold, iqFeedSweptVolumeAtPriceFootprintColorChangeContractThreshold;
+        List<string> iqFeedInstrumentsSubscribed, iqFeedInstrumentsSubscribedExchangeTicker, iqFeedInstrumentsSubscribedExchangeTickerRoot;
+        List<double> iqFeedInstrumentsTickSize;
+        Dictionary<string, int> iqFeedInstrumentToIndex;
+        List<List<bool>> iqFeedCurrentTimeFrameFormVisible;
+        List<DateTime> iqFeedTimeFrameEnd;
+        List<List<Form[]>> iqFeedCurrentTimeFrameForm;
+        List<List<ZedGraphControl[]>> iqFeedCurrentTimeFrameZedGraphControl;
+        List<List<List<double[]>>> iqFeedCurrentTimeFramePlotTimeAndPriceRange;
+        List<List<List<Rectangle>>> iqFeedCurrentTimeFramePlotRectangleToUpdate;
+        List<List<double>> iqFeedCurrentTimeFrameBestBid, iqFeedCurrentTimeFrameBestAsk, iqFeedCurrentTimeFrameBidDelta, iqFeedCurrentTimeFrameAskDelta, iqFeedCurrentTimeFrameCumulativeBidAskDelta, iqFeedCurrentTimeFrameVolume, iqFeedCurrentTimeFrameBidVolume;
+        List<double> iqFeedSmallestTimeFrameBidSize, iqFeedSmallestTimeFrameAskSize, iqFeedBestBid, iqFeedBestAsk;
+        List<List<TextObj>> iqFeedDisplayedBidPriceTextObject, iqFeedDisplayedAskPriceTextObject;
+        List<Dictionary<double, TextObj[]>> iqFeedPriceToBidVolumeFootprintTextObject, iqFeedPriceToAskVolumeFootprintTextObject;
+        List<Dictionary<double, double[]>> iqFeedPriceToBidAskVolume, iqFeedPriceToReplenishedBidAskVolume, iqFeedPriceToSweptBidAskVolume, iqFeedPriceToSweptReplenishedBidAskVolume;
+        List<Dictionary<double, HiLowBarItem>> iqFeedPriceToBidAskVolumeFootprintBoxObject;
+        List<Dictionary<double, double>> iqFeedPriceToBidSizeAtSweptLevel, iqFeedPriceToAskSizeAtSweptLevel, iqFeedBidPricesToUpdateFootprintString, iqFeedAskPricesToUpdateFootprintString;
+        List<bool> iqFeedReplenishedBidActive, iqFeedReplenishedAskActive, iqFeedBidSweeping, iqFeedAskSweeping, iqFeedCancelledBidActive, iqFeedCancelledAskActive, iqFeedSmallestTimeFrameTradeOccurred;
+        List<csYieldData> iqFeedReplenishedBidData, iqFeedReplenishedAskData, iqFeedBidSweptData, iqFeedAskSweptData, iqFeedCancelledBidData, iqFeedCancelledAskData;
+        List<csYieldData.HitTake> iqFeedLastHitTake;
+        Dictionary<int, int> iqFeedInstrumentIndexToUpdateFootprintString;
+        List<List<Dictionary<double, double[]>>> iqFeedPriceToBidAskVolumeList;
+        List<List<csOHLCData>> iqFeedOneMinuteOHLCData;
+        List<List<CurveItem>> iqFeedCurrentTimeFrameBestBidPlot, iqFeedCurrentTimeFrameBidDeltaPlot, iqFeedCurrentTimeFrameAskDeltaPlot, iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot, iqFeedCurrentTimeFrameVolumePlot, iqFeedCurrentTimeFrameBidVolumePlot, iqFeedBidAskVolumeFootprintPlot, iqFeedOrderFlowPressurePlot;
+        List<List<CurveItem[]>> iqFeedCurrentTimeFrameBidAskDeltaPlot;
+        List<CurveItem> iqFeedSmallestTimeFrameBidSizePlot, iqFeedSmallestTimeFrameAskSizePlot;
+        List<csMarketDepth> iqFeedLastCushionDepthForSweeping, iqFeedCurrentDepth;
+        List<int> iqFeedLastCushionDepthLastIndexForSweeping;
+
+        //ninjatrader / sierra / quarevia variables
+        bool ninjaTraderConnected;
+        Dictionary<string, int> ninjaTraderInstrumentToIndex;
+        byte ninjaTraderLevel1TypeASCIIByte, ninjaTraderLevel2TypeASCIIByte;
+        List<List<csLevel2UpdateOneSide>> ninjaTraderLevel2UpdateOneSide, sierraLevel2UpdateOneSide, quareviaLevel2UpdateOneSide;
+        DTCProtocol.csClient sierraDTCClient;
+        int sierraPortNumber;
+        bool sierraConnected, sierraTickerFromIDChanged, quareviaConnected, quareviaTickerFromIDChanged;
+        List<DTCProtocol.csBulkLevel1UpdateEventArgs> sierraLevel1PlotBytesRead, sierraLevel1UpdatesToProcess;
+        List<DTCProtocol.csBulkLevel2UpdateEventArgs> sierraLevel2PlotBytesRead, sierraLevel2UpdatesToProcess;
+        List<string> sierraTickerFromID, sierraIDToTicker, quareviaTickerFromID, quareviaIDToTicker;
+        object sierraTickerFromIDLock, quareviaTickerFromIDLock;
+        EvriFen.csQUAREVIAClient quareviaClient;
+        List<EvriFen.csBulkLevel1UpdateEventArgs> quareviaLevel1PlotBytesRead, quareviaLevel1UpdatesToProcess;
+        List<EvriFen.csBulkLevel2UpdateEventArgs> quareviaLevel2PlotBytesRead, quareviaLevel2UpdatesToProcess;
+        Dictionary<string, byte[]> quareviaInstrumentToAsciiBytes;
+
+        //obfx variables
+        List<double> obfxTimeFramesInSeconds, obfxDeltaDivergenceContractThreshold, obfxDeltaDivergenceTickCushion, obfxBookSizeSpikeMinimum, obfxBookSizeSpikeMaximumDisplayValue, obfxInstrumentsTickSize;
+        List<int> obfxShowNTimeFramePoints, obfxDisplayPriceDecimalsToRound;
+        List<DateTime> obfxDeltaDivergenceNextCheck, obfxBookSizeSpikeNextCheck, obfxTimeFrameEnd;
+        List<bool> obfxDeltaDivergenceSoundAlertOn, obfxOnDeltaDivergenceMakeFormVisible, obfxBookSizeSpikeSoundAlertOn, obfxOnBookSizeSpikeMakeFormVisible;
+        int obfxDeltaDivergenceMinutesToAddToNextCheck, obfxCurrentTimeFrameCumulativeBidAskDeltaPlotFormIndex, obfxBookSizeSpikeFormIndex, obfxBookSizeSpikeTimeFrameIndex, obfxBookSizeIndicesToCheckForSpike, obfxBookSizeSpikeMinutesToAddToNextCheck, obfxLivePlotCurrencyIndex;
+        List<List<bool>> obfxCurrentTimeFrameFormVisible;
+        List<List<Form[]>> obfxCurrentTimeFrameForm;
+        List<List<ZedGraphControl[]>> obfxCurrentTimeFrameZedGraphControl;
+        List<List<double>> obfxCurrentTimeFrameBestBid, obfxCurrentTimeFrameBestAsk, obfxCurrentTimeFrameBidDelta, obfxCurrentTimeFrameAskDelta, obfxCurrentTimeFrameCumulativeBidAskDelta;
+        List<List<int>> obfxCurrentTimeFrameBidUpdatesNumber, obfxCurrentTimeFrameAskUpdatesNumber;
+        List<List<List<double>>> obfxCurrentTimeFrameBidSizesTotals, obfxCurrentTimeFrameAskSizesTotals;
+        List<List<TextObj>> obfxDisplayedBidPriceTextObject, obfxDisplayedAskPriceTextObject;
+        List<List<CurveItem>> obfxCurrentTimeFrameBestBidPlot, obfxCurrentTimeFrameBidDeltaPlot, obfxCurrentTimeFrameAskDeltaPlot, obfxCurrentTimeFrameCumulativeBidAskDeltaPlot, obfxCurrentTimeFrameBidUpdatesNumberPlot, obfxCurrentTimeFrameAskUpdatesNumberPlot, obfxCurrentTimeFrameAvgBidSizeTotalsPlot, obfxCurrentTimeFrameAvgAskSizeTotalsPlot;
+        List<List<CurveItem[]>> obfxCurrentTimeFrameBidAskDeltaPlot, obfxCurrentTimeFrameBidAskUpdatesNumberDifferencePlot, obfxCurrentTimeFrameAvgBidAskSizeTotalsDifferencePlot;
+        List<csOHLCData> obfxCombinedOneMinutePriceData;
+        double obfxPriceExtremeThreshold, obfxSupportResistanceBreakThreshold, obfxDisplayBestBid, obfxDisplayBestAsk;
+        bool obfxSupportResistanceInitialized, obfxMFSI, obfxMFSIVersion2;
+        List<int> obfxPriceIndicesOfTopsAndBottoms;
+        List<csSupportResistance> obfxPriceSupportLevels, obfxPriceResistanceLevels;
+        CurveItem obfxPricePlotCurve;
+        GraphPane obfxLivePane;
+        CurveItem[] obfxMFSIColoredBarCurves, obfxMFSIVersion2ColoredBarCurves;
+        TextObj obfxDisplayedBidPriceTextLabel, obfxDisplayedAskPriceTextLabel;
+        #endregion
         #endregion
 
         #region constructor
@@ -685,6 +815,113 @@ namespace DorvoTec
             double stopwatchElapsedMs = stopwatch.Elapsed.TotalMilliseconds;
         }
 
+        #endregion
+
+        #region logs, text boxes, theme and menu helpers
+        /// <summary>
+        /// Adds a line to the logs tab and keeps at most listBoxLogsMaxMessages lines, dropping
+        /// the oldest.
+        /// </summary>
+        public void UpdateListBoxLogs(string sMessage)
+        {
+            listBoxLogs.Items.Add(sMessage);
+            while (listBoxLogs.Items.Count > listBoxLogsMaxMessages)
+            {
+                listBoxLogs.Items.RemoveAt(0);
+            }
+        }
+
+        public void UpdateTextBox(TextBox textBoxToUpdate, string sMessage)
+        {
+            textBoxToUpdate.Text = sMessage;
+        }
+
+        /// <summary>
+        /// The colour names offered for the theme settings.
+        /// </summary>
+        void LoadColors()
+        {
+            colorNames.Clear();
+            colorNames.AddRange(Enum.GetNames(typeof(KnownColor)));
+        }
+
+        /// <summary>
+        /// Fills the platform and footprint combo boxes with csComboItem_String items in enum order
+        /// and selects the platform in use.
+        /// </summary>
+        void LoadVisualSettings()
+        {
+            comboBoxHFFPlatformToConnectTo.Items.Clear();
+            foreach (string platformName in Enum.GetNames(typeof(HFFPlatformToConnectTo)))
+            {
+                comboBoxHFFPlatformToConnectTo.Items.Add(new csComboItem_String(platformName));
+            }
+            comboBoxHFFPlatformToConnectTo.SelectedIndex = (int)hffPlatformToConnectTo;
+
+            comboBoxHFFFootprintType.Items.Clear();
+            foreach (csUtilities.HFFFootprintType footprintType in new[] { csUtilities.HFFFootprintType.None, csUtilities.HFFFootprintType.Fast, csUtilities.HFFFootprintType.Standard, csUtilities.HFFFootprintType.CVDOnly })
+            {
+                comboBoxHFFFootprintType.Items.Add(new csComboItem_String(footprintType.ToString()));
+            }
+        }
+
+        /// <summary>
+        /// The HFFHelper library behind this call is not in the tree; its result is only logged.
+        /// </summary>
+        int Method0()
+        {
+            return 0;
+        }
+
+        //the IQFeed client (IQConnect login, launch and socket downloads) is not in the tree,
+        // so these fail inside the caller's try
+        //
+        void GetIQFeedLoginInfo()
+        {
+            throw new NotSupportedException("The IQFeed client is not available.");
+        }
+
+        void LaunchIQFeed()
+        {
+            throw new NotSupportedException("The IQFeed client is not available.");
+        }
+
+        void StartLevel1Download()
+        {
+            throw new NotSupportedException("The IQFeed client is not available.");
+        }
+
+        void StartLevel2Download()
+        {
+            throw new NotSupportedException("The IQFeed client is not available.");
+        }
+
+        /// <summary>
+        /// A close by the user only hides the window, as frmMarketDepth_FormClosing does.
+        /// </summary>
+        void OnUserFormClosingHideOnly(object sender, FormClosingEventArgs e)
+        {
+            if (e.CloseReason == CloseReason.UserClosing)
+            {
+                e.Cancel = true;
+                ((Form)sender).Visible = false;
+            }
+        }
+
+        /// <summary>
+        /// Toggles the pause check box and keeps the logs tab menu check mark in step with it.
+        /// </summary>
+        void logTabPageContextMenuStripPauseLivePlot_Click(object sender, EventArgs e)
+        {
+            checkBoxPauseLivePlot.Checked = !checkBoxPauseLivePlot.Checked;
+            ((ToolStripMenuItem)tabPage8.ContextMenuStrip.Items[0]).Checked = checkBoxPauseLivePlot.Checked;
+        }
+
+        void zedGraphControl_ContextMenuBuilder_PauseLivePlotClick(object sender, EventArgs e)
+        {
+            logTabPageContextMenuStripPauseLivePlot_Click(sender, e);
+            ((ToolStripMenuItem)sender).Checked = checkBoxPauseLivePlot.Checked;
+        }
         #endregion
 
         #region dispose method

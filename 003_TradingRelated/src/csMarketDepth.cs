@@ -73,12 +73,12 @@ namespace TradingRelated
             // updateData.Depth. If both sizes are zero, it is handled as a bid-only update.
             if (updateData.AskSize == 0)
             {
-                csLevel2UpdateOneSide u = new csLevel2UpdateOneSide(updateData.UpdateTime, insert, updateData.Bid, updateData.BidSize, true, updateData.Depth);
+                csLevel2UpdateOneSide u = new csLevel2UpdateOneSide(updateData.UpdateTime, updateData.Depth, updateData.Bid, updateData.BidSize, true, insert);
                 return UpdateOneSideSierra(u);
             }
             else if (updateData.BidSize == 0)
             {
-                csLevel2UpdateOneSide u = new csLevel2UpdateOneSide(updateData.UpdateTime, insert, updateData.Ask, updateData.AskSize, false, updateData.Depth);
+                csLevel2UpdateOneSide u = new csLevel2UpdateOneSide(updateData.UpdateTime, updateData.Depth, updateData.Ask, updateData.AskSize, false, insert);
                 return UpdateOneSideSierra(u);
             }
             else

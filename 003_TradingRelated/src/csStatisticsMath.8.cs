@@ -213,9 +213,8 @@ namespace TradingRelated
 
             if (weekDaysOnly)
             {
-                // The weekday-only path first advances to the next Monday, so weekdays before the
-                // first Monday on or after startDate are never listed.
-                while (currentDate.DayOfWeek != DayOfWeek.Monday)
+                // A Sunday start moves on to Monday; a Saturday start is skipped by the loop below.
+                while (currentDate.DayOfWeek == DayOfWeek.Sunday)
                 {
                     currentDate = currentDate.AddDays(1.0);
                 }
@@ -257,7 +256,7 @@ namespace TradingRelated
 
             if (weekDaysOnly)
             {
-                while (currentDate.DayOfWeek != DayOfWeek.Monday)
+                while (currentDate.DayOfWeek == DayOfWeek.Sunday)
                 {
                     currentDate = currentDate.AddDays(1.0);
                 }

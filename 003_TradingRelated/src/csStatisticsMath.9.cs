@@ -62,7 +62,7 @@ namespace TradingRelated
 			// check for closely spaced outlier pairs like 0, 1, 10, 11, etc.
 			// or the last 1 in a row for the data like 2, 5, 6, 9
 			for (	int j = outlierIndices1.Count - 1, k = 1; 
-					k < j; 
+					k <= j; 
 					k++)
 			{
 				if (outlierIndices1[k] - outlierIndices1[(k-1)] <= consecutiveValidLevelsRequired)

@@ -432,6 +432,7 @@ namespace TradingRelated
                         monthlyPL = 0.0;
                         startDate = endDate;
                         endDate = startDate.AddMonths(1);
+                        if (trades[i].Orders[0].TimeExecuted >= startDate) i--; // count it in the new period; empty periods get 0
                     }
                 }
             }
@@ -471,6 +472,7 @@ namespace TradingRelated
                         monthlyPL = 0.0;
                         startDate = endDate;
                         endDate = startDate.AddMonths(1);
+                        if (trades[i].Orders[0].TimeExecuted >= startDate) i--; // count it in the new period; empty periods get 0
                     }
                 }
             }
@@ -501,6 +503,7 @@ namespace TradingRelated
                         monthlyPLStartDates.Add(startDate);
                         startDate = endDate;
                         endDate = startDate.AddMonths(1);
+                        if (trades[i].Orders[0].TimeExecuted >= startDate) i--; // count it in the new period; empty periods get 0
                     }
                 }
             }
@@ -534,6 +537,7 @@ namespace TradingRelated
                         annualPL = 0.0;
                         startDate = endDate;
                         endDate = startDate.AddMonths(12);
+                        if (trades[i].Orders[0].TimeExecuted >= startDate) i--; // count it in the new period; empty periods get 0
                     }
                 }
             }
@@ -568,6 +572,7 @@ namespace TradingRelated
                         annualPL = 0.0;
                         startDate = endDate;
                         endDate = startDate.AddMonths(12);
+                        if (trades[i].Orders[0].TimeExecuted >= startDate) i--; // count it in the new period; empty periods get 0
                     }
                 }
             }
@@ -598,6 +603,7 @@ namespace TradingRelated
                         annualPLStartDates.Add(startDate);
                         startDate = endDate;
                         endDate = startDate.AddMonths(12);
+                        if (trades[i].Orders[0].TimeExecuted >= startDate) i--; // count it in the new period; empty periods get 0
                     }
                 }
             }
@@ -699,7 +705,7 @@ namespace TradingRelated
             // Formatting to a short date and parsing it back drops the time of day; it depends on
             // the current culture reading its own short date format.
             minDate = DateTime.Parse(l1_datetimes[0].ToShortDateString());
-            maxDate = DateTime.Parse(l1_datetimes[l1_datetimes.Count-1].ToShortDateString());
+            maxDate = DateTime.Parse(l1_datetimes[l1_datetimes.Count-1].ToShortDateString()).AddDays(1);
             if (l2_datetimes[0] <= l1_datetimes[0])
             {
                 minDate = DateTime.Parse(l2_datetimes[0].ToShortDateString());
@@ -707,8 +713,8 @@ namespace TradingRelated
             if (l2_datetimes[l2_datetimes.Count - 1] >= l1_datetimes[l1_datetimes.Count - 1])
             {
                 maxDate = DateTime.Parse(l2_datetimes[l2_datetimes.Count - 1].ToShortDateString());
-                // One day is added so that the loop, which stops before maxDate, still includes
-                // the last trade day of list2.
+                // One day is added (as for list1 above) so that the loop, which stops before
+                // maxDate, still includes the last trade day of list2.
                 maxDate = maxDate.AddDays(1);
             }
             for (curDate = minDate; curDate.Date < maxDate.Date; curDate = curDate.AddDays(1))
@@ -753,9 +759,6 @@ namespace TradingRelated
             double avgCumulativePLPerTradeInTicks = endOfTestCumulativePL / (double)trades.Count;
             List<double> drawdowns = Drawdowns(cumulativePLSeries);
             double maxDrawdown = MaxDrawdown(cumulativePLSeries);
-            // Replaces the MaxDrawdown value with the largest recorded episode; the two agree
-            // except when an episode is never closed.
-            maxDrawdown = stats.Max(drawdowns.ToArray());
             double avgDrawdown = stats.Mean(drawdowns.ToArray());
             int maxConsecWinners = MaxConsecutiveWinners(tradePLSeriesInTicks.ToArray(),0.0);
             int maxConsecLosers = MaxConsecutiveLosers(tradePLSeriesInTicks.ToArray(), 0.0);
@@ -780,7 +783,6 @@ namespace TradingRelated
             double avgCumulativeRsPLPerTrade = endOfTestCumulativeRsPL / (double)trades.Count;
             List<double> drawdownsInR = Drawdowns(cumulativeRsPL);
             double maxDrawdownInR = MaxDrawdown(cumulativeRsPL);
-            maxDrawdownInR = stats.Max(drawdownsInR.ToArray());
             double avgDrawdownInR = stats.Mean(drawdownsInR.ToArray());
 
             List<double> monthlyPLInR = MonthlyPLSeriesInRiskUnits(trades);

@@ -1378,8 +1378,7 @@ namespace TradingRelated
           {
             //its just less than so update
             dummyYieldData.prop_value_time = currentTime;
-            // Volumes are added and never reset when a bucket is emitted, so each emitted row
-            // holds the running total since the first tick, not the bucket's own volume.
+            // Volumes are summed within the bucket and reset when its row is emitted below.
             dummyYieldData.prop_bid_volume += dataRow.prop_bid_volume;
             dummyYieldData.prop_ask_volume += dataRow.prop_ask_volume;
             dummyYieldData.prop_volume += dataRow.prop_volume;
@@ -1406,6 +1405,7 @@ namespace TradingRelated
             transformedTimeSeries.prop_time_series.Add(transformedRow);
             transformedTimeSeries.prop_filtered_time_series.Add(transformedRow);
             transformedTimeSeries.prop_previous_filtered_time_series.Add(transformedRow);
+            dummyYieldData.prop_volume = dummyYieldData.prop_bid_volume = dummyYieldData.prop_ask_volume = 0;
 
             //in case we skip ticks due to low frequency of time transformation
             currentTime = currentTime.AddSeconds(tickFrequencyInSeconds);
@@ -1706,7 +1706,8 @@ namespace TradingRelated
       //check which property was passed
       int j = 0;
 
-      //implement a case
+      //implement a case; callers pass names in any case ("lastYield", "Volume")
+      propertyName = propertyName.ToUpperInvariant();
       if (propertyName == "BIDYIELD")
       {
         foreach (csYieldData dataRow in copyTimeSeries)

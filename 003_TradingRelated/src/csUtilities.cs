@@ -33,7 +33,12 @@ namespace TradingRelated
             Bid_Ask,
             Bid_Ask_Replenished,
             Bid_Ask_Replenished_Swept,
-            Bid_Ask_Replenished_Swept_Algo
+            Bid_Ask_Replenished_Swept_Algo,
+            Volume,
+            None,
+            Fast,
+            Standard,
+            CVDOnly
         }
 
         public enum Display

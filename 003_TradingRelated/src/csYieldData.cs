@@ -4,7 +4,7 @@ namespace TradingRelated
 {
     public class csYieldData
     {
-        public enum HitTake { Hit = 0, Take = 1 };
+        public enum HitTake { Hit = 0, Take = 1, Na };
 
         /// <summary>
         /// Convert.ToDateTime(null) gives DateTime.MinValue, meaning no quote time is set.
@@ -190,14 +190,13 @@ namespace TradingRelated
         }
 
         /// <summary>
-        /// Unlike the bar lookup, the match here is case sensitive and the names have no
-        /// separators, so "BidYield" returns 0. Unknown names also return 0, and the hit/take flag
-        /// and time cannot be looked up.
+        /// The match ignores case and the names have no separators, so "bidYield" is BIDYIELD.
+        /// Unknown names return 0, and the hit/take flag and time cannot be looked up.
         /// </summary>
         public double ValueFromName(string propertyName)
         {
             double toReturn = 0;
-            switch (propertyName)
+            switch (propertyName.ToUpperInvariant())
             {
                 case "BIDYIELD":
                     toReturn = m_bid_yld;

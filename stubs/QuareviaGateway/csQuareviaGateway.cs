@@ -62,7 +62,7 @@ namespace QuareviaGateway
             this.port = port;
             this.user = user;
             this.password = password;
-            this.log = TextWriter.Synchronized(log);
+            this.log = log;
 
             foreach (string line in File.ReadAllLines(inputFile))
             {
@@ -90,7 +90,7 @@ namespace QuareviaGateway
         {
             listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
-            log.WriteLine("Listening on ws://127.0.0.1:" + port + "/");
+            Log("Listening on ws://127.0.0.1:" + port + "/");
             serverThread = new Thread(Serve);
             serverThread.IsBackground = true;
             serverThread.Start();
@@ -133,7 +133,7 @@ namespace QuareviaGateway
                 }
                 catch (Exception ex)
                 {
-                    log.WriteLine("Connection ended: " + ex.Message);
+                    Log("Connection ended: " + ex.Message);
                 }
                 client.Close();
                 client = null;
@@ -230,7 +230,7 @@ namespace QuareviaGateway
                     result.result_code = LogonResult.ResultCode.FAILURE;
                     result.text_message = "wrong user name or password for " + msg.logon.user_name;
                 }
-                log.WriteLine("Logon " + msg.logon.user_name + ": " + result.result_code);
+                Log("Logon " + msg.logon.user_name + ": " + result.result_code);
                 ServerMsg reply = new ServerMsg();
                 reply.logon_result = result;
                 Send(stream, reply);
@@ -256,7 +256,7 @@ namespace QuareviaGateway
                     report.status_code = InformationReport.StatusCode.NOT_FOUND;
                     report.text_message = "unknown symbol " + symbol;
                 }
-                log.WriteLine("Symbol resolution " + symbol + ": " + report.status_code);
+                Log("Symbol resolution " + symbol + ": " + report.status_code);
                 ServerMsg reply = new ServerMsg();
                 reply.information_report.Add(report);
                 Send(stream, reply);
@@ -283,7 +283,7 @@ namespace QuareviaGateway
                         }
                     }
                 }
-                log.WriteLine("Subscription " + subscription.contract_id + " " + subscription.level + ": " + status.status_code);
+                Log("Subscription " + subscription.contract_id + " " + subscription.level + ": " + status.status_code);
                 ServerMsg reply = new ServerMsg();
                 reply.market_data_subscription_status.Add(status);
                 Send(stream, reply);
@@ -291,7 +291,7 @@ namespace QuareviaGateway
 
             if (msg.logoff != null)
             {
-                log.WriteLine("Logoff");
+                Log("Logoff");
                 SendLoggedOff(stream, LoggedOff.LogoffReason.BY_REQUEST, "logged off by request");
             }
 
@@ -308,7 +308,7 @@ namespace QuareviaGateway
                 if (parts[0] == "LOGGEDOFF")
                 {
                     feedPosition++;
-                    log.WriteLine("Logging the session off: " + parts[1]);
+                    Log("Logging the session off: " + parts[1]);
                     string text = parts.Length > 2 ? string.Join(" ", parts, 2, parts.Length - 2) : null;
                     SendLoggedOff(stream, (LoggedOff.LogoffReason)Enum.Parse(typeof(LoggedOff.LogoffReason), parts[1]), text);
                     continue;
@@ -370,6 +370,15 @@ namespace QuareviaGateway
             }
             frame.Write(payload, 0, payload.Length);
             stream.Write(frame.ToArray(), 0, (int)frame.Length);
+        }
+
+        // Written under a lock on the writer, so a caller that locks it too can read it meanwhile.
+        private void Log(string line)
+        {
+            lock (log)
+            {
+                log.WriteLine(line);
+            }
         }
 
         private static byte[] ReadExactly(NetworkStream stream, int count)

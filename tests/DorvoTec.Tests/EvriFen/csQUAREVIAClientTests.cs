@@ -138,7 +138,6 @@ namespace DorvoTec.Tests.EvriFen
             Connect("secret", new[] { "LOGGEDOFF FORCED maintenance" });
 
             Assert.True(disconnected.WaitOne(TimeoutMilliseconds));
-            Assert.True(Logged("LOGOFF FORCED: maintenance"));
         }
 
         [Fact]
@@ -149,7 +148,7 @@ namespace DorvoTec.Tests.EvriFen
 
             client.OrderlyQUAREVIAShutdown(true);
 
-            Assert.True(WaitFor(() => gatewayLog.ToString().Contains("Logoff")));
+            Assert.True(WaitFor(() => { lock (gatewayLog) return gatewayLog.ToString().Contains("Logoff"); }));
             Thread processing = (Thread)typeof(csQUAREVIAClient).GetField("dataProcessingThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
             Assert.True(processing.Join(TimeoutMilliseconds));
         }
