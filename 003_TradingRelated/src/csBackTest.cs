@@ -158,8 +158,8 @@ namespace TradingRelated
             while (counter < byteArray.LongLength)
             {
                 // Each snapshot starts with one byte that is skipped, then an 8-byte timestamp.
-                // Any number of 18-byte updates follow: an 'E' marker, a side byte, an 8-byte
-                // price and an 8-byte volume.
+                // Any number of 14-byte updates follow: an 'E' marker, a side byte, an 8-byte
+                // price and a 4-byte int volume.
                 counter++;
                 count = 0; // Reset the count.
 
@@ -190,14 +190,14 @@ namespace TradingRelated
                     firstQuoteValue = BitConverter.ToDouble(dbuffer, 0);
 
                     count = 0; // Reset the count.
-                    while (count < numberOfBytesPerDouble)
+                    while (count < sizeof(int))
                     {
                         dbuffer[count] = byteArray[counter];
                         count++;
                         counter++;
                     }
 
-                    firstVolumeValue = BitConverter.ToDouble(dbuffer, 0);
+                    firstVolumeValue = BitConverter.ToInt32(dbuffer, 0);
 
                     if (orderType == orderTypeQuote)
                     {
@@ -524,14 +524,14 @@ namespace TradingRelated
                     quoteValue2 = BitConverter.ToDouble(dbuffer, 0);
 
                     count = 0; // Reset the count.
-                    while (count < numberOfBytesPerDouble)
+                    while (count < sizeof(int))
                     {
                         dbuffer[count] = byteArray[counter];
                         count++;
                         counter++;
                     }
 
-                    volumeValue2 = BitConverter.ToDouble(dbuffer, 0);
+                    volumeValue2 = BitConverter.ToInt32(dbuffer, 0);
 
                     // Updates outside the band are dropped entirely and change neither the ladders
                     // nor the counts.

@@ -429,8 +429,10 @@ namespace TradingRelated
                                 if (i > 0 && lac == hin)
                                 {
                                     // Setting loc together with lac keeps loc == lac true until a
-                                    // tick after 14:00 is seen.
+                                    // tick after 14:00 is seen. The 8:20 to 14:00 high and low
+                                    // start from the first price after 8:20.
                                     lac = loc = i - 1;
+                                    timeHighVal = timeLowVal = tempLast[i];
                                 }
                                 
                             }

@@ -104,9 +104,8 @@ namespace TradingRelated
                             }
                             catch { }
                             
-                            // The first line only seeds the state and is never written out. A file
-                            // whose last line is a trade also never has that trade flushed, so its
-                            // final merged trade is dropped.
+                            // The first line only seeds the state and is never written out. The
+                            // merged trade that ends the file is flushed after the loop.
                             for (int i = 1; i < vFileContents.Count; i++)
                             {
                                 try
@@ -177,6 +176,12 @@ namespace TradingRelated
                                     
                                 }
                                 catch { }
+                            }
+                            if (prevTradeType == tradeType)
+                            {
+                                string[] temp = vFileContents[vFileContents.Count - 1].Split(delimiters, 10);
+                                temp[6] = prevTotalVol.ToString();
+                                vFileContents_splice.Add(string.Join(",", temp.Take(9).Select(item => item.Trim())));
                             }
 
                             csIO.WriteToFile(dstFilePath, vFileContents_splice, false);
@@ -359,16 +364,16 @@ namespace TradingRelated
                                         if (sw == null || prevDate.Date != curDateLocal.Date)
                                         {
                                             // change the files when we move to another day
-                                            if (sw != null)
+                                            if (sw != null && curDateLocal.DayOfWeek == DayOfWeek.Sunday)
                                             {
                                                 sw.Close();
                                                 sw = null;
                                             }
-                                            // A new day file is opened only when a Sunday tick
+                                            // A new file is opened only when a Sunday tick
                                             // arrives. Ticks from other days keep going into the
                                             // Sunday file until the next Sunday. Before the first
-                                            // Sunday, sw is the dummy writer or null, so those
-                                            // ticks go to the dummy file or are dropped.
+                                            // Sunday, sw is the dummy writer, so those ticks go to
+                                            // the dummy file.
                                             if (curDateLocal.DayOfWeek == DayOfWeek.Sunday)
                                             {
                                                 string dayName = curDateLocal.Month.ToString() + "-" + curDateLocal.Day.ToString() + "-" + curDateLocal.Year.ToString();
@@ -386,6 +391,10 @@ namespace TradingRelated
                                                 sw = fileInfo2.AppendText();
                                                 sw.WriteLine(someWriteLine); 
                                                 prevDate = curDateLocal;
+                                            }
+                                            else if (sw != null)
+                                            {
+                                                sw.WriteLine(someWriteLine);
                                             }
                                         }
                                         else

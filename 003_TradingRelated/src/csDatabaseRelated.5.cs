@@ -145,10 +145,9 @@ namespace TradingRelated
                                                                 && priceString == currentPriceString
                                                                 && prevExchangeString == exchangeString)
                                                             {
-                                                                // A merged line is never written at this point. It
-                                                                // is written only when a differing line arrives, so
-                                                                // the group of trades that ends the file is dropped
-                                                                // because nothing flushes it after the loop.
+                                                                // A merged line is not written at this point. It is
+                                                                // written when a differing line arrives, or after
+                                                                // the loop for the group that ends the file.
                                                                 runningValue += Convert.ToDouble(lineItems[6].Trim());
                                                             }
                                                             else
@@ -225,6 +224,12 @@ namespace TradingRelated
                                                     }
                                                 }
                                                 catch { }
+                                            }
+                                            if (prevIsMatchTypeString == isMatchTypeString)
+                                            {
+                                                var lastLineItems = sourceFileData[sourceFileData.Count - 1].Split(seperator, 10);
+                                                lastLineItems[6] = runningValue.ToString();
+                                                newFileData.Add(string.Join(",", lastLineItems.Take(9).Select(item => item.Trim())));
                                             }
                                             // Output is written only when the target does not
                                             // already exist, which the check above enforces. A

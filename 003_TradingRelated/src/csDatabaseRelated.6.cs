@@ -728,11 +728,12 @@ namespace TradingRelated
                 List<string> tempPendingOutputToEarlierFile = new List<string>();
                 int t = 0;
 
-                for(t = 0; t < extractedCompressedFileList.Count; t++)
+                // One pass past the end, with an empty line, writes the last pair's rows.
+                for(t = 0; t <= extractedCompressedFileList.Count; t++)
                 {
                     try
                     {
-                        prevLine = extractedCompressedFileList[t];
+                        prevLine = t < extractedCompressedFileList.Count ? extractedCompressedFileList[t] : "";
 
                         string[] tempSplitValues = prevLine.Split(delimiterChars, 7);
 

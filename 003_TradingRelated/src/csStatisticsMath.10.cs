@@ -1095,8 +1095,8 @@ namespace TradingRelated
                             && tempByteArray[tempIndexOfByteToRead] == tempByteEChar)
                     {
                         ++tempIndexOfByteToRead;
-                        // The stored side is shifted down by one, so 1 becomes 0 and 2 becomes 1.
-                        // A stored 0 wraps to 255 through the byte cast.
+                        // The stored side is shifted down by one, so 1 (bid) becomes 0 and 2 (ask)
+                        // becomes 1. A stored 0 wraps to 255 through the byte cast.
                         Byte tempByteSide =(byte)(tempByteArray[tempIndexOfByteToRead] - 1);
                         ++tempIndexOfByteToRead;
                         for (tempIndex2 = 0; tempIndex2 < tempNumBytesForLong; ++tempIndex2)
@@ -1124,7 +1124,7 @@ namespace TradingRelated
                         }
                         int tempUpdateType = BitConverter.ToInt32(tempBytesForLong, 0);
                        
-                        csLevel2Update tempLevel2UpdatePoint = new csLevel2Update(tempTimeStampValue, tempByteSide, tempPrice, tempQuantity, tempLevel, tempUpdateType);
+                        csLevel2Update tempLevel2UpdatePoint = OneSideLevel2Update(tempTimeStampValue, tempByteSide == 0, tempPrice, tempQuantity, tempLevel);
                         tempLevel2UpdateList.Add(tempLevel2UpdatePoint);
                     }
                 }
@@ -1180,7 +1180,7 @@ namespace TradingRelated
                             ++tempIndexOfByteToRead;
                         }
                         tempLevel = BitConverter.ToInt32(tempBytesForLong, 0);
-                        csLevel2Update tempLevel2UpdatePoint = new csLevel2Update(tempTimeStampValue, tempByteSide, tempPrice, tempQuantity, tempLevel, tempUpdateType);
+                        csLevel2Update tempLevel2UpdatePoint = OneSideLevel2Update(tempTimeStampValue, tempByteSide == tempBid, tempPrice, tempQuantity, tempLevel);
                         tempLevel2UpdateList.Add(tempLevel2UpdatePoint);
                     }
                     else
@@ -1202,12 +1202,23 @@ namespace TradingRelated
                             ++tempIndexOfByteToRead;
                         }
                         tempUpdateType = BitConverter.ToInt32(tempBytesForLong, 0);
-                        csLevel2Update tempLevel2UpdatePoint = new csLevel2Update(tempTimeStampValue, tempByteSide, tempPrice, tempQuantity, tempLevel, tempUpdateType);
+                        csLevel2Update tempLevel2UpdatePoint = OneSideLevel2Update(tempTimeStampValue, tempByteSide == tempBid, tempPrice, tempQuantity, tempLevel);
                         tempLevel2UpdateList.Add(tempLevel2UpdatePoint);
                     }
                 }
             }
             return tempLevel2UpdateList;
+        }
+
+        /// <summary>
+        /// One side of one book level: Depth is the level and the other side's price and size stay
+        /// 0, which csMarketDepth.Update reads as a one-sided update. The update type is not kept.
+        /// </summary>
+        private static csLevel2Update OneSideLevel2Update(DateTime time, bool isBid, double price, double quantity, int level)
+        {
+            if (isBid)
+                return new csLevel2Update(time, (byte)level, price, 0, (int)quantity, 0);
+            return new csLevel2Update(time, (byte)level, 0, price, 0, (int)quantity);
         }
     }
 }

@@ -1248,9 +1248,7 @@ namespace TradingRelated
 						csExchangeRules.NthExpiryMonth(asaRunCodeToTickFilesRunCodeInitial, date, Convert.ToInt32(expirationInfo));
 				}
 				string futuresTickerExtension = csExchangeRules.DateToTickerExtension(mostLiquidExpiryDate);
-				// Futures files get a ".bin" extension here, yet they go through the same
-				// line-based text parser as the ".txt" files.
-				filePartialPath = temp + asaRunCodeToTickFilesRunCodeInitial + futuresTickerExtension + ".bin";
+				filePartialPath = temp + asaRunCodeToTickFilesRunCodeInitial + futuresTickerExtension + ".txt";
 			}		
 			
 			return GetDataFromTickFiles(filePartialPath, date); 
