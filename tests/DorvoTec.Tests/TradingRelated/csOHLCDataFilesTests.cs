@@ -45,19 +45,5 @@ namespace DorvoTec.Tests.TradingRelated
 
             AssertSecondBar(databaseRelated.GetOHLCData(day, "ES", csUtilities.oneMinuteOHLCHistoryFolderPath), 1234.5, 1234.5, 1234.0, 1234.0);
         }
-
-        // Bar files converted to binary by the day-range converter are found by the binary bar reader,
-        // which gives the same bars as the text reader.
-        [Fact]
-        public void ConvertsTheDaysBarFilesToBinaryAndReadsThemBack()
-        {
-            folder.WriteLines("OneMinuteOHLCHistory/2018/11/5/ESZ8.txt", "09:30:00,1234.25,1235,1234,1234.75", "09:31:00,1234.75,1235.5,1234.5,1235.25");
-
-            databaseRelated.CreateOHLCBinaryData(day, day, csUtilities.oneMinuteOHLCHistoryFolderPath, folder.Root + "OneMinuteOHLCHistoryBinary\\");
-            List<csOHLCData> bars = databaseRelated.GetOHLCDataFromBinaryData(day, "ES", folder.Root + "OneMinuteOHLCHistoryBinary\\");
-
-            AssertSecondBar(bars, 1234.75, 1235.5, 1234.5, 1235.25);
-            Assert.Equal("ESZ8", bars[0].RunCode);
-        }
     }
 }

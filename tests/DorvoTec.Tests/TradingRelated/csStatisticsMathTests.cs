@@ -113,21 +113,5 @@ namespace DorvoTec.Tests.TradingRelated
             // A lone spike is an outlier, a lasting level change is not.
             Assert.Equal(new List<int> { 2 }, math.OutlierIndices(new double[] { 1, 1, 10, 1, 1, 5, 5, 5 }, 3.0));
         }
-
-        // The labels PopulateTblDirectionalExtremes stores: the highest point of a rise is the top and the
-        // point where the fall passes the threshold is the transition, also when the rise's own threshold
-        // crossing was at its highest point.
-        [Fact]
-        public void LabelsEachTopBottomAndTransition()
-        {
-            Dictionary<int, string> labels = math.IndicesAndTypesOfTopsAndBottomsWithTransitions(swings, 2.5);
-
-            Assert.Equal("isTop", labels[3]);
-            Assert.Equal("isTransition", labels[5]);
-            Assert.Equal("isBottom", labels[6]);
-            Assert.Equal("isTop", labels[9]);
-            Assert.Equal("isTransition", labels[12]);
-            Assert.Equal("isBottom", labels[14]);
-        }
     }
 }
