@@ -281,24 +281,24 @@ namespace DorvoTec
             gridPrices = new List<double>(gridRowNumber);
             gridPricesToGridIndex = new Dictionary<double, int>(gridRowNumber);
 
-            double currentPrice = System.Math.Round(priceToCenter - centerAskIndex * tickSize, this.decimalsToRound);
+            double currentPrice = System.Math.Round(priceToCenter + centerAskIndex * tickSize, this.decimalsToRound);
 
             // The best ask replaces priceToCenter only when it exists, has a size above zero and
             // is valid.
             if (marketDepth.Asks.Count > 0 && marketDepth.AskSizes[0] > 0 && marketDepth.AskValid[0])
             {
-                currentPrice = System.Math.Round(marketDepth.Asks[0] - centerAskIndex * tickSize, this.decimalsToRound);
+                currentPrice = System.Math.Round(marketDepth.Asks[0] + centerAskIndex * tickSize, this.decimalsToRound);
             }
 
             for (int i = 0; i < gridRowNumber; ++i)
             {
                 gridPrices.Add(currentPrice);
                 gridPricesToGridIndex.Add(currentPrice, i);
+                dataGridViewMarketDepth[1, i].Value = currentPrice;
                 
                 // Rounding after every subtraction stops floating-point drift from building up
                 // across 30 steps.
                 currentPrice = System.Math.Round(currentPrice - tickSize, this.decimalsToRound);
-                dataGridViewMarketDepth[1, i].Value = currentPrice;
             }
             // This rewrites column 1 and the map whenever the best valid ask is off the grid or
             // inside a threshold band.
@@ -912,11 +912,11 @@ namespace DorvoTec
 
                                 int currentRowIndex = gridPricesToGridIndex[marketDepth.Asks[i]];
 
-                                if (currentRowIndex > previousRowIndex + 1)
+                                if (currentRowIndex < previousRowIndex - 1)
                                 {
-                                    for (int j = previousRowIndex + 1; j < currentRowIndex; ++j)
+                                    for (int j = previousRowIndex - 1; j > currentRowIndex; --j)
                                     {
-                                        dataGridViewMarketDepth[2, i].Value = null;
+                                        dataGridViewMarketDepth[2, j].Value = null;
                                     }
                                 }
 
@@ -954,11 +954,11 @@ namespace DorvoTec
 
                                             int currentRowIndex = gridPricesToGridIndex[marketDepth.Bids[j]];
 
-                                            if (currentRowIndex < previousRowIndex - 1)
+                                            if (currentRowIndex > previousRowIndex + 1)
                                             {
-                                                for (int k = previousRowIndex - 1; k > currentRowIndex; --k)
+                                                for (int k = previousRowIndex + 1; k < currentRowIndex; ++k)
                                                 {
-                                                    dataGridViewMarketDepth[0, j].Value = null;
+                                                    dataGridViewMarketDepth[0, k].Value = null;
                                                 }
                                             }
 

@@ -119,7 +119,7 @@ namespace DorvoTec
                     {
                         item = csExchangeRules.GetNinjaTraderTickerFromExchangeTicker(iqFeedInstrumentsSubscribedExchangeTickerOld[i], hffFrmInstruments.InstrumentsToSubscribeExpirations[i]);
                     }
-                    else if (hffPlatformToConnectTo == HFFPlatformToConnectTo.DTC)
+                    else if (hffPlatformToConnectTo == HFFPlatformToConnectTo.DTC || hffPlatformToConnectTo == HFFPlatformToConnectTo.IQFeed)
                     {
                         item = hffFrmInstruments.InstrumentsToSubscribePlatformTickerRoots[i];
                         // An expiry on or before 1/1/1900 means no dated contract. The platform

@@ -795,7 +795,7 @@ namespace DorvoTec
             }
         }
 
-        private void sierraDTCClient_SecurityDefinitionResponseEvent(object sender, csSecurityDefinitionResponseEventArgs e)
+        private void sierraDTCClient_SecurityDefinitionResponseEvent(object sender, DTCProtocol.csSecurityDefinitionResponseEventArgs e)
         {
             try
             {
@@ -813,7 +813,7 @@ namespace DorvoTec
             }
         }
 
-        private void sierraDTCClient_ConnectedEvent(object sender, csConnectedEventArgs e)
+        private void sierraDTCClient_ConnectedEvent(object sender, DTCProtocol.csConnectedEventArgs e)
         {
             sierraConnected = true;
 
@@ -829,7 +829,7 @@ namespace DorvoTec
             }
         }
 
-        private void sierraDTCClient_DisconnectedEvent(object sender, csDisconnectedEventArgs e)
+        private void sierraDTCClient_DisconnectedEvent(object sender, DTCProtocol.csDisconnectedEventArgs e)
         {
             try
             {
@@ -843,7 +843,7 @@ namespace DorvoTec
             }
         }
 
-        private void sierraDTCClient_BulkLevel1UpdateEvent(object sender, csBulkLevel1UpdateEventArgs e)
+        private void sierraDTCClient_BulkLevel1UpdateEvent(object sender, DTCProtocol.csBulkLevel1UpdateEventArgs e)
         {
             // don't call UpdatePlotDataWithTickData directly, just queue it for now!
             lock (iqFeedLevel1PlotLockObject)
@@ -852,7 +852,7 @@ namespace DorvoTec
             }
         }
 
-        private void sierraDTCClient_BulkLevel2UpdateEvent(object sender, csBulkLevel2UpdateEventArgs e)
+        private void sierraDTCClient_BulkLevel2UpdateEvent(object sender, DTCProtocol.csBulkLevel2UpdateEventArgs e)
         {
             // don't call UpdatePlotDataWithMarketDepthData directly, just queue it for now (it has to run on the main ui thread)
             lock (iqFeedLevel2PlotLockObject)

@@ -26,7 +26,7 @@ namespace DorvoTec
     public partial class frmTimeSeriesAnalysis : Form
     {
         #region QUAREVIA Connection Function
-        void quareviaClient_DisconnectedEvent(object sender, csDisconnectedEventArgs e)
+        void quareviaClient_DisconnectedEvent(object sender, EvriFen.csDisconnectedEventArgs e)
         {
             try
             {
@@ -60,7 +60,7 @@ namespace DorvoTec
             }
         }
 
-        void quareviaClient_SecurityDefinitionResponseEvent(object sender, csSecurityDefinitionResponseEventArgs e)
+        void quareviaClient_SecurityDefinitionResponseEvent(object sender, EvriFen.csSecurityDefinitionResponseEventArgs e)
         {
             //Obtain a list of the QUAREVIA Tickers from the QUAREVIA Contracts called for in the event
             //handler right here
@@ -79,7 +79,7 @@ namespace DorvoTec
         }
 
         //Level 1
-        void quareviaClient_BulkLevel1UpdateEvent(object sender, csBulkLevel1UpdateEventArgs e)
+        void quareviaClient_BulkLevel1UpdateEvent(object sender, EvriFen.csBulkLevel1UpdateEventArgs e)
         {
             lock (iqFeedLevel1PlotLockObject)
             {
@@ -87,7 +87,7 @@ namespace DorvoTec
             }
          }
         //Level 2
-        void quareviaClient_BulkLevel2UpdateEvent(object sender, csBulkLevel2UpdateEventArgs e)
+        void quareviaClient_BulkLevel2UpdateEvent(object sender, EvriFen.csBulkLevel2UpdateEventArgs e)
         {
             lock (iqFeedLevel2PlotLockObject)
             {

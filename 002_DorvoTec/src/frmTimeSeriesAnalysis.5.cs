@@ -39,7 +39,7 @@ namespace DorvoTec
             // goes into the recorded timestamp message and goes into the plot series, so all three
             // agree.
             DateTime bytesReceivedDateTime;
-            int bytesRead;
+            int bytesRead = 0;
             try
             {
                 // Only the enum values passed as state to BeginReceive reach this cast. Any other
@@ -245,7 +245,7 @@ namespace DorvoTec
                     }
                     // Re-arm outside the inner try, so that one bad chunk still leaves level 2
                     // receiving.
-                    iqFeedLevel2Socket.BeginReceive(iqFeedLevel2SocketBuffer, 0, iqFeedLevel2SocketBuffer.Length, SocketFlags.None, iqFeedLevel2Callback, IQFeedSocketName.Level2);
+                    if (bytesRead > 0) iqFeedLevel2Socket.BeginReceive(iqFeedLevel2SocketBuffer, 0, iqFeedLevel2SocketBuffer.Length, SocketFlags.None, iqFeedLevel2Callback, IQFeedSocketName.Level2);
                     #endregion
                 }
 
@@ -405,7 +405,7 @@ namespace DorvoTec
                         catch { }
                     }
                     // Re-arm level 1 receiving even if processing this chunk threw.
-                    iqFeedLevel1Socket.BeginReceive(iqFeedLevel1SocketBuffer, 0, iqFeedLevel1SocketBuffer.Length, SocketFlags.None, iqFeedLevel1Callback, IQFeedSocketName.Level1);
+                    if (bytesRead > 0) iqFeedLevel1Socket.BeginReceive(iqFeedLevel1SocketBuffer, 0, iqFeedLevel1SocketBuffer.Length, SocketFlags.None, iqFeedLevel1Callback, IQFeedSocketName.Level1);
                     #endregion
                 }
                 
@@ -556,7 +556,7 @@ namespace DorvoTec
                         catch { }
                     }
 
-                    iqFeedAdminSocket.BeginReceive(iqFeedAdminSocketBuffer, 0, iqFeedAdminSocketBuffer.Length, SocketFlags.None, iqFeedAdminCallback, IQFeedSocketName.Admin);
+                    if (bytesRead > 0) iqFeedAdminSocket.BeginReceive(iqFeedAdminSocketBuffer, 0, iqFeedAdminSocketBuffer.Length, SocketFlags.None, iqFeedAdminCallback, IQFeedSocketName.Admin);
                     #endregion
                 }
                 // Lookup answers historical requests one at a time. All bytes are collected until
@@ -705,22 +705,22 @@ namespace DorvoTec
             {
                 if (iqFeedLevel1Socket != null)
                 {
-                    iqFeedLevel1Socket.Shutdown(SocketShutdown.Both);
+                    if (iqFeedLevel1Socket.Connected) iqFeedLevel1Socket.Shutdown(SocketShutdown.Both);
                     iqFeedLevel1Socket.Close();
                 }
                 if (iqFeedLevel2Socket != null)
                 {
-                    iqFeedLevel2Socket.Shutdown(SocketShutdown.Both);
+                    if (iqFeedLevel2Socket.Connected) iqFeedLevel2Socket.Shutdown(SocketShutdown.Both);
                     iqFeedLevel2Socket.Close();
                 }
                 if (iqFeedAdminSocket != null)
                 {
-                    iqFeedAdminSocket.Shutdown(SocketShutdown.Both);
+                    if (iqFeedAdminSocket.Connected) iqFeedAdminSocket.Shutdown(SocketShutdown.Both);
                     iqFeedAdminSocket.Close();
                 }
                 if (iqFeedLookupSocket != null)
                 {
-                    iqFeedLookupSocket.Shutdown(SocketShutdown.Both);
+                    if (iqFeedLookupSocket.Connected) iqFeedLookupSocket.Shutdown(SocketShutdown.Both);
                     iqFeedLookupSocket.Close();
                 }
             }

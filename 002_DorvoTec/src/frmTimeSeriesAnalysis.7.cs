@@ -7,6 +7,7 @@ using System.Management;
 using ZedGraph;
 using DataAccess;
 using TradingRelated;
+using DTCProtocol;
 
 namespace DorvoTec
 {

@@ -422,15 +422,15 @@ namespace DorvoTec
 				// 1 price entry with the bid, ask or trade marker at index 14.
 				if (ninjaTraderVersion == ninjaTraderTestVersion)
 				{
-					TradingRelated.csUtilities.iqFeedRawBinaryLevel1FolderPath = @"C:\TickDataStorage\IQFeedData\RawBinary\Temp_5_0\Level1\";
+					TradingRelated.csUtilities.iqFeedRawBinaryLevel1FolderPath = TradingRelated.csUtilities.applicationSettingsIniFilesFolderPath + @"TickDataStorage\IQFeedData\RawBinary\Temp_5_0\Level1\";
 
-					TradingRelated.csUtilities.iqFeedRawBinaryLevel2FolderPath = @"C:\TickDataStorage\IQFeedData\RawBinary\Temp_5_0\Level2\";
+					TradingRelated.csUtilities.iqFeedRawBinaryLevel2FolderPath = TradingRelated.csUtilities.applicationSettingsIniFilesFolderPath + @"TickDataStorage\IQFeedData\RawBinary\Temp_5_0\Level2\";
 
-					TradingRelated.csUtilities.iqFeedLevel1BinaryFolderPath = @"C:\TickDataStorage\IQFeedData\Binary\Temp_5_0\Level1\";
+					TradingRelated.csUtilities.iqFeedLevel1BinaryFolderPath = TradingRelated.csUtilities.applicationSettingsIniFilesFolderPath + @"TickDataStorage\IQFeedData\Binary\Temp_5_0\Level1\";
 
-					TradingRelated.csUtilities.iqFeedLevel2BinaryFolderPath = @"C:\TickDataStorage\IQFeedData\Binary\Temp_5_0\Level2\";
+					TradingRelated.csUtilities.iqFeedLevel2BinaryFolderPath = TradingRelated.csUtilities.applicationSettingsIniFilesFolderPath + @"TickDataStorage\IQFeedData\Binary\Temp_5_0\Level2\";
 
-					TradingRelated.csUtilities.iqFeedTimeAndSalesBinaryFolderPath = @"C:\TickDataStorage\IQFeedData\Binary\Temp_5_0\TimeAndSales\";
+					TradingRelated.csUtilities.iqFeedTimeAndSalesBinaryFolderPath = TradingRelated.csUtilities.applicationSettingsIniFilesFolderPath + @"TickDataStorage\IQFeedData\Binary\Temp_5_0\TimeAndSales\";
 
 					iqFeedLevel1PriceEntryLength = 15;
 

@@ -873,29 +873,6 @@ namespace DorvoTec
             return 0;
         }
 
-        //the IQFeed client (IQConnect login, launch and socket downloads) is not in the tree,
-        // so these fail inside the caller's try
-        //
-        void GetIQFeedLoginInfo()
-        {
-            throw new NotSupportedException("The IQFeed client is not available.");
-        }
-
-        void LaunchIQFeed()
-        {
-            throw new NotSupportedException("The IQFeed client is not available.");
-        }
-
-        void StartLevel1Download()
-        {
-            throw new NotSupportedException("The IQFeed client is not available.");
-        }
-
-        void StartLevel2Download()
-        {
-            throw new NotSupportedException("The IQFeed client is not available.");
-        }
-
         /// <summary>
         /// A close by the user only hides the window, as frmMarketDepth_FormClosing does.
         /// </summary>

@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace DorvoTec.Tests.DorvoTec
+{
+    // Runs window code on an STA thread and closes the dialogs the code opens on its way.
+    public static class csWindowTestHelpers
+    {
+        public static readonly string ShippedSettingsFolder = Path.GetFullPath(Path.Combine(SourceFolder(), "..", "..", "..", "002_DorvoTec", "settings"));
+
+        private static string SourceFolder([CallerFilePath] string path = "")
+        {
+            return Path.GetDirectoryName(path);
+        }
+
+        // One STA thread runs all window code of the tests, one action at a time: Mono's WinForms
+        // and libgdiplus crash when windows are made on several threads at once.
+        private static readonly BlockingCollection<Action> windowWork = new BlockingCollection<Action>();
+
+        static csWindowTestHelpers()
+        {
+            Thread thread = new Thread(() =>
+            {
+                foreach (Action work in windowWork.GetConsumingEnumerable())
+                {
+                    work();
+                }
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+        }
+
+        public static void RunOnSta(Action action)
+        {
+            Exception failure = null;
+            using (ManualResetEvent done = new ManualResetEvent(false))
+            {
+                windowWork.Add(() =>
+                {
+                    try
+                    {
+                        action();
+                    }
+                    catch (Exception e)
+                    {
+                        failure = e;
+                    }
+                    finally
+                    {
+                        done.Set();
+                    }
+                });
+                done.WaitOne();
+            }
+            if (failure != null)
+            {
+                throw new Exception("On the STA thread: " + failure.Message, failure);
+            }
+        }
+
+        // Runs the action while a timer closes every other window that opens (message boxes and
+        // input boxes); returns the titles of the windows it closed.
+        public static List<string> CloseDialogsDuring(Form keep, Action action)
+        {
+            List<string> closedTitles = new List<string>();
+            System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer();
+            closer.Interval = 100;
+            closer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    if (form != keep && !(form is frmTimeSeriesAnalysis) && form.Visible)
+                    {
+                        closedTitles.Add(form.Text);
+                        form.Close();
+                    }
+                }
+            };
+            closer.Start();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                closer.Stop();
+                closer.Dispose();
+            }
+            return closedTitles;
+        }
+
+        public static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true).Single();
+        }
+
+        public static void CopyFolder(string from, string to)
+        {
+            foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(to, file.Substring(from.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target, true);
+            }
+        }
+    }
+}
