@@ -1079,8 +1079,10 @@ namespace TradingRelated
             if (filePath.Contains(csUtilities.iqFeedLevel2BinaryStoragePath.Substring(1)))
             {
                 // Blocks are framed like the Level-1 files: one skipped byte, 8-byte ticks, then
-                // 26-byte entries starting with 'E'. After 'E` come a side byte, an 8-byte price,
-                // an 8-byte quantity, a 4-byte level and a 4-byte update type.
+                // 26-byte entries starting with 'E'. After 'E' come the level byte, the 8-byte bid
+                // and ask and the 4-byte bid and ask sizes, as csDatabaseRelated.10.cs writes
+                // them; the side, price, quantity, level and update type names below stand for
+                // those five fields in that order.
                 while (tempIndexOfByteToRead < tempByteArray.LongLength)
                 {
                     ++tempIndexOfByteToRead;
@@ -1095,8 +1097,8 @@ namespace TradingRelated
                             && tempByteArray[tempIndexOfByteToRead] == tempByteEChar)
                     {
                         ++tempIndexOfByteToRead;
-                        // The stored side is shifted down by one, so 1 (bid) becomes 0 and 2 (ask)
-                        // becomes 1. A stored 0 wraps to 255 through the byte cast.
+                        // The stored level (MD01 is 1) is shifted down by one to the zero-based depth.
+                        // A stored 0 wraps to 255 through the byte cast.
                         Byte tempByteSide =(byte)(tempByteArray[tempIndexOfByteToRead] - 1);
                         ++tempIndexOfByteToRead;
                         for (tempIndex2 = 0; tempIndex2 < tempNumBytesForLong; ++tempIndex2)
@@ -1124,7 +1126,7 @@ namespace TradingRelated
                         }
                         int tempUpdateType = BitConverter.ToInt32(tempBytesForLong, 0);
                        
-                        csLevel2Update tempLevel2UpdatePoint = OneSideLevel2Update(tempTimeStampValue, tempByteSide == 0, tempPrice, tempQuantity, tempLevel);
+                        csLevel2Update tempLevel2UpdatePoint = new csLevel2Update(tempTimeStampValue, tempByteSide, tempPrice, tempQuantity, tempLevel, tempUpdateType);
                         tempLevel2UpdateList.Add(tempLevel2UpdatePoint);
                     }
                 }
@@ -1180,7 +1182,7 @@ namespace TradingRelated
                             ++tempIndexOfByteToRead;
                         }
                         tempLevel = BitConverter.ToInt32(tempBytesForLong, 0);
-                        csLevel2Update tempLevel2UpdatePoint = OneSideLevel2Update(tempTimeStampValue, tempByteSide == tempBid, tempPrice, tempQuantity, tempLevel);
+                        csLevel2Update tempLevel2UpdatePoint = new csLevel2Update(tempTimeStampValue, tempByteSide, tempPrice, tempQuantity, tempLevel, tempUpdateType);
                         tempLevel2UpdateList.Add(tempLevel2UpdatePoint);
                     }
                     else
@@ -1202,23 +1204,12 @@ namespace TradingRelated
                             ++tempIndexOfByteToRead;
                         }
                         tempUpdateType = BitConverter.ToInt32(tempBytesForLong, 0);
-                        csLevel2Update tempLevel2UpdatePoint = OneSideLevel2Update(tempTimeStampValue, tempByteSide == tempBid, tempPrice, tempQuantity, tempLevel);
+                        csLevel2Update tempLevel2UpdatePoint = new csLevel2Update(tempTimeStampValue, tempByteSide, tempPrice, tempQuantity, tempLevel, tempUpdateType);
                         tempLevel2UpdateList.Add(tempLevel2UpdatePoint);
                     }
                 }
             }
             return tempLevel2UpdateList;
-        }
-
-        /// <summary>
-        /// One side of one book level: Depth is the level and the other side's price and size stay
-        /// 0, which csMarketDepth.Update reads as a one-sided update. The update type is not kept.
-        /// </summary>
-        private static csLevel2Update OneSideLevel2Update(DateTime time, bool isBid, double price, double quantity, int level)
-        {
-            if (isBid)
-                return new csLevel2Update(time, (byte)level, price, 0, (int)quantity, 0);
-            return new csLevel2Update(time, (byte)level, 0, price, 0, (int)quantity);
         }
     }
 }
