@@ -802,9 +802,11 @@ namespace TradingRelated
 
                                     int newAskCount = newAskYields.Count;
                                     int removeIndex = 0;
+                                    // A crossing quote removes the crossed levels of the other side and the
+                                    // empty slots under them, so index 0 stays a live price.
                                     for (int k = 0; k < newAskCount; k++)
                                     {
-                                        if (!(newRate > newAskYields[k] - halfNumericTick))
+                                        if (!(newRate > newAskYields[k] - halfNumericTick) && newAskVolumes[k] > 0)
                                             break;
                                         removeIndex = k + 1;
                                     }
@@ -898,7 +900,7 @@ namespace TradingRelated
                                     int removeIndex = 0;
                                     for (int k = 0; k < newBidCount; k++)
                                     {
-                                        if (!(newRate < newBidYields[k] + halfNumericTick))
+                                        if (!(newRate < newBidYields[k] + halfNumericTick) && newBidVolumes[k] > 0)
                                             break;
                                         removeIndex = k + 1;
                                     }

@@ -1084,6 +1084,8 @@ namespace TradingRelated
                 // nominal interval end, not the time of the last record.
                 if (readerPosition == (int)orderBookDataInList.LongLength)
                 {
+                    if (bidVolumes2.Count > 0) bidVolumeInHalfSizeMove = bidVolumes2[bidVolumes2.Count - 1];
+                    if (askVolumes2.Count > 0) askVolumeInHalfSizeMove = askVolumes2[askVolumes2.Count - 1];
                     if (orderBookEntry && bidPrices.Count > 0)
                     {
                         priceAtIntervalBegin = bidPrices[0];

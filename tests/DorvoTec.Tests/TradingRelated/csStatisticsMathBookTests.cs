@@ -75,8 +75,8 @@ namespace DorvoTec.Tests.TradingRelated
         [Fact]
         public void LastIntervalReportsTheNearTopDepthAfterItsOwnMove()
         {
-            // Fault not in issue 11 (statisticsmath.md F.6, csStatisticsMath.5.cs:1086-1090): the
-            // final row repeats the ask depth of an earlier interval (400) instead of 200 + 10 + 200.
+            // The final row, like every interval close, reports the near-top ask depth after its own
+            // move (200 + 10 + 200), not the 400 of an earlier interval.
             double[] last = OrderBookFXIntervalRows()[2];
 
             Assert.Equal(410, last[7]);
