@@ -96,13 +96,16 @@ namespace DataAccess
     {
         private static Dictionary<Database, string> connectionStrings = new Dictionary<Database, string>();
 
-        public static string databaseSettingsFilePath = TradingRelated.csUtilities.applicationSettingsIniFilesFolderPath + "Database\\DatabaseSettings.txt";
+        // When not set, the file is looked up under the settings folder in force at load time.
+        public static string databaseSettingsFilePath = null;
 
         public static void LoadDatabaseSettings()
         {
             Dictionary<Database, string> settings = new Dictionary<Database, string>();
 
-            foreach(string line in csIO.ReadFile(databaseSettingsFilePath))
+            string settingsFilePath = databaseSettingsFilePath ?? TradingRelated.csUtilities.applicationSettingsIniFilesFolderPath + "Database\\DatabaseSettings.txt";
+
+            foreach(string line in csIO.ReadFile(settingsFilePath))
             {
                 int comma = line.IndexOf(',');
                 Database db;
