@@ -328,10 +328,10 @@ namespace DorvoTec
                     }
                 }
                 // In record mode with QUAREVIA, the instrument list is rebuilt from the two fixed files
-                // and replaces the one built from the data grid. The threshold, alert and
-                // store/show lists filled in the first pass are not reset here, so this pass
-                // appends after them. The visibility dictionary also keeps its first-pass entries,
-                // so a platform ticker that appears in both passes makes dictionary.Add throw.
+                // (under the settings folder) and replaces the one built from the data grid. The
+                // threshold, alert and store/show lists and the visibility dictionary filled in the
+                // first pass are reset with it, so each instrument reads its own settings and a
+                // platform ticker in both passes is added once.
                 if (iqFeedRecordData && (hffPlatformToConnectTo == HFFPlatformToConnectTo.QUAREVIA))
                 {
                     string path = @"C:\ApplicationSettingsIniFiles\ElectronicTrading\QUAREVIA\Subscriptions.txt";
@@ -344,6 +344,18 @@ namespace DorvoTec
                     iqFeedInstrumentsSubscribedExchangeTicker = new List<string>();
                     iqFeedInstrumentsSubscribed = new List<string>();
                     iqFeedInstrumentToIndex = new Dictionary<string, int>();
+                    path = path.Replace(@"C:\ApplicationSettingsIniFiles\", csUtilities.applicationSettingsIniFilesFolderPath);
+                    str10 = str10.Replace(@"C:\ApplicationSettingsIniFiles\", csUtilities.applicationSettingsIniFilesFolderPath);
+                    dictionary.Clear();
+                    iqFeedStoreNTimeFrameHoursOfDataPoints.Clear(); iqFeedShowNTimeFramePoints.Clear(); iqFeedShowNTimeFrameMins.Clear();
+                    iqFeedStoreNHoursOfFootprintsHFF.Clear(); iqFeedShowNMinutesFootprintHFF.Clear(); iqFeedShowMaxFootprintTicksHFF.Clear();
+                    iqFeedDeltaDivergenceNextCheck.Clear(); iqFeedVolumeAtPriceNextCheck.Clear(); iqFeedDeltaDivergenceTickCushion.Clear(); iqFeedDeltaDivergenceContractThreshold.Clear();
+                    iqFeedDeltaDivergenceSoundAlertOn.Clear(); iqFeedOnDeltaDivergenceMakeFormVisible.Clear();
+                    iqFeedVolumeAtPriceContractThreshold.Clear(); iqFeedVolumeAtPriceSoundAlertOn.Clear(); iqFeedVolumeAtPriceFootprintColorChangeContractThreshold.Clear();
+                    iqFeedSweptReplenishedVolumeAtPriceContractThreshold.Clear(); iqFeedSweptReplenishedVolumeAtPriceSoundAlertOn.Clear(); iqFeedSweptReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Clear();
+                    iqFeedReplenishedVolumeAtPriceContractThreshold.Clear(); iqFeedReplenishedVolumeAtPriceSoundAlertOn.Clear(); iqFeedReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Clear();
+                    iqFeedSweptVolumeAtPriceContractThreshold.Clear(); iqFeedSweptVolumeAtPriceSoundAlertOn.Clear(); iqFeedSweptVolumeAtPriceFootprintColorChangeContractThreshold.Clear();
+                    iqFeedOrderFlowPressureAtPriceContractThreshold.Clear(); iqFeedOrderFlowPressureSoundAlertOn.Clear();
                     List<string> list5 = csIO.ReadFile(path);
                     List<string> list6 = new List<string>();
                     for (int num6 = 0; num6 < list5.Count; num6++)

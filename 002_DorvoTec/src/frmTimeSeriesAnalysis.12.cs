@@ -302,8 +302,9 @@ namespace DorvoTec
                     }
                 }
 
-                // ok start listening to pipe for more bytes to arrive
-                if (hffPipeServerInstance.IsConnected)
+                // ok start listening to pipe for more bytes to arrive; a read of 0 bytes means the
+                // client has gone (Mono's pipes on Linux still report IsConnected then)
+                if (bytesRead > 0 && hffPipeServerInstance.IsConnected)
                 {
                     hffPipeServerInstance.BeginRead(hffPipeServerInstanceBuffer, 0, hffPipeServerInstanceBuffer.Length, new AsyncCallback(HFFPipeDataArrival), null);
                 }

@@ -85,6 +85,10 @@ namespace DorvoTec
             {
                 quareviaLevel1PlotBytesRead.Add(e);
             }
+            if (iqFeedRecordData)
+            {
+                RecordQUAREVIABatch(1, e.TimeStamp, e.Quotes);
+            }
          }
         //Level 2
         void quareviaClient_BulkLevel2UpdateEvent(object sender, EvriFen.csBulkLevel2UpdateEventArgs e)
@@ -92,6 +96,115 @@ namespace DorvoTec
             lock (iqFeedLevel2PlotLockObject)
             {
                 quareviaLevel2PlotBytesRead.Add(e);
+            }
+            if (iqFeedRecordData)
+            {
+                RecordQUAREVIABatch(2, e.TimeStamp, e.Quotes);
+            }
+        }
+
+        /// <summary>
+        /// Recording: adds a batch's quotes to level i's raw buffer as the records that
+        /// csDatabaseRelated.CreateLevel1/Level2SingleInstrumentFilesFromQUAREVIARawData split by
+        /// instrument: ticks, symbol length, symbol, an 8-byte value, a 4-byte value, then level 1
+        /// the kind (0 ask, 1 bid, 2 trade) with price and size; level 2 gives each quote a price
+        /// record (1, side, price, 0) and a size record (0, side, size, 0), side 1 bid and 0 ask,
+        /// the two kinds csStatisticsMath reads back. Prices are the gateway's integers. A buffer
+        /// over its limit, or of an earlier day, is written out first.
+        /// </summary>
+        private void RecordQUAREVIABatch(int i, DateTime time, List<EvriFen.csQuote> quotes)
+        {
+            try
+            {
+                List<byte> bytesRead = i == 1 ? iqFeedLevel1BytesRead : iqFeedLevel2BytesRead;
+                bool newDay = (i == 1 ? iqFeedLevel1CurrentFolderDate : iqFeedLevel2CurrentFolderDate).Date < time.Date;
+                if (newDay || bytesRead.Count > (i == 1 ? iqFeedLevel1BufferByteLimit : iqFeedLevel2BufferByteLimit))
+                {
+                    WriteQUAREVIALevelXBuffer(i, false);
+                }
+                if (newDay && i == 1)
+                {
+                    iqFeedLevel1FileSequence = -1;
+                    iqFeedLevel1CurrentFolderDate = time;
+                }
+                if (newDay && i == 2)
+                {
+                    iqFeedLevel2FileSequence = -1;
+                    iqFeedLevel2CurrentFolderDate = time;
+                }
+
+                byte[] ticks = BitConverter.GetBytes(time.Ticks);
+                foreach (EvriFen.csQuote quote in quotes)
+                {
+                    string symbol;
+                    lock (quareviaTickerFromIDLock)
+                    {
+                        symbol = quareviaTickerFromID[(int)quote.ContractId];
+                    }
+                    if (!quareviaInstrumentToAsciiBytes.ContainsKey(symbol))
+                    {
+                        quareviaInstrumentToAsciiBytes.Add(symbol, ascii.GetBytes(symbol));
+                    }
+                    byte[] symbolBytes = quareviaInstrumentToAsciiBytes[symbol];
+                    Action<double, int, byte[]> addRecord = (value, itemCode, last) =>
+                    {
+                        bytesRead.AddRange(ticks);
+                        bytesRead.Add((byte)symbolBytes.Length);
+                        bytesRead.AddRange(symbolBytes);
+                        bytesRead.AddRange(BitConverter.GetBytes(value));
+                        bytesRead.AddRange(BitConverter.GetBytes(itemCode));
+                        bytesRead.AddRange(last);
+                    };
+                    if (i == 1)
+                    {
+                        addRecord(quote.Price, (int)quote.Size, new byte[] { (byte)(quote.IsTrade ? 2 : quote.IsBidUpdate ? 1 : 0) });
+                    }
+                    else
+                    {
+                        addRecord(quote.Price, 0, new byte[] { 1, (byte)(quote.IsBidUpdate ? 1 : 0) });
+                        addRecord(quote.Size, 0, new byte[] { 0, (byte)(quote.IsBidUpdate ? 1 : 0) });
+                    }
+                }
+            }
+            catch (Exception exception)
+            {
+                lock (iqFeedLockObject)
+                {
+                    iqFeedErrorMessages.Add(exception.StackTrace);
+                    iqFeedErrorMessages.Add(exception.Message);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Recording: hands level i's raw buffer to its QUAREVIA writer under the next File<n>.bin
+        /// name, on a new thread while the feed runs, or on this thread (wait) at shutdown so
+        /// nothing is lost at exit. An empty buffer is left alone.
+        /// </summary>
+        private void WriteQUAREVIALevelXBuffer(int i, bool wait)
+        {
+            List<byte> bytesRead = i == 1 ? iqFeedLevel1BytesRead : iqFeedLevel2BytesRead;
+            if (!iqFeedRecordData || bytesRead == null || bytesRead.Count == 0)
+            {
+                return;
+            }
+            SetQUAREVIALevelXFilePaths(i);
+            while (i == 1 ? iqFeedAccessingLevel1BytesToWrite : iqFeedAccessingLevel2BytesToWrite)
+            {
+                Thread.Sleep(5);
+            }
+            List<byte> bytesToWrite = i == 1 ? iqFeedLevel1BytesToWrite : iqFeedLevel2BytesToWrite;
+            bytesToWrite.Clear();
+            bytesToWrite.AddRange(bytesRead);
+            bytesRead.Clear();
+            ThreadStart write = i == 1 ? new ThreadStart(WriteQUAREVIALevel1DataToFile) : new ThreadStart(WriteQUAREVIALevel2DataToFile);
+            if (wait)
+            {
+                write();
+            }
+            else
+            {
+                new Thread(write).Start();
             }
         }
 

@@ -330,6 +330,7 @@ namespace DorvoTec
             this.MainMenuStrip = this.menuStrip1;
             this.Name = "frmTimeSeriesAnalysis";
             this.Text = "DorvoTec";
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.frmTimeSeriesAnalysis_FormClosing);
             this.menuStrip1.ResumeLayout(false);
             this.menuStrip1.PerformLayout();
             this.tabControl1.ResumeLayout(false);

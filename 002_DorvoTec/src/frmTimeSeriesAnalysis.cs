@@ -436,7 +436,7 @@ namespace DorvoTec
         System.Net.Sockets.Socket iqFeedAdminSocket, iqFeedLevel1Socket, iqFeedLevel2Socket, iqFeedLookupSocket;
         AsyncCallback iqFeedAdminCallback, iqFeedLevel1Callback, iqFeedLevel2Callback, iqFeedLookupCallback;
         volatile bool iqFeedConnected, iqFeedLevel1Connected, iqFeedLevel2Connected;
-        bool iqFeedLaunched, iqFeedStartAttempted, iqFeedRecordData, iqFeedHistoricalDownloadAttempted, iqFeedHistoricalDownloadOverwriteExistingData;
+        bool iqFeedLaunched, iqFeedStartAttempted, iqFeedRecordData = false, iqFeedHistoricalDownloadAttempted, iqFeedHistoricalDownloadOverwriteExistingData;
         volatile bool iqFeedAccessingLevel1BytesToWrite, iqFeedAccessingLevel2BytesToWrite;
         List<string> iqFeedErrorMessages, iqFeedErrorMessagesToWrite;
         object iqFeedLockObject = new object();
@@ -681,6 +681,10 @@ namespace DorvoTec
                 // Items[0] is the "Pause Live Plot" item added on the line above.
                 logTabPageContextMenuStrip.Items[0].Click += logTabPageContextMenuStripPauseLivePlot_Click;
                 tabPage8.ContextMenuStrip = logTabPageContextMenuStrip;
+
+                // The replay timer carries the speed the replay slider sets; the replay engine
+                // that would handle its ticks is not in the tree.
+                replayDataTimer = new System.Windows.Forms.Timer();
                 
                 // The cells below index row 0 (ask) and row 1 (bid), so the grid must hold at
                 // least two rows once this Add has run.
@@ -778,6 +782,10 @@ namespace DorvoTec
                 #region theme & visual setttings initialization
                 LoadColors();
                 LoadVisualSettings();
+
+                // The instruments window is made hidden at start, so Connect reads the saved
+                // instruments and settings even when the window was never opened.
+                hffFrmInstruments = new frmInstruments(this);
                 #endregion
                 
                 #region get log in credentials for the given HFF scripts
@@ -883,6 +891,21 @@ namespace DorvoTec
                 e.Cancel = true;
                 ((Form)sender).Visible = false;
             }
+        }
+
+        /// <summary>
+        /// Closing the main window runs the orderly shutdown, which writes what was buffered. The
+        /// QUAREVIA client's thread and timer end first, then what it recorded is written.
+        /// </summary>
+        void frmTimeSeriesAnalysis_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            if (quareviaClient != null)
+            {
+                quareviaClient.OrderlyQUAREVIAShutdown(true);
+                WriteQUAREVIALevelXBuffer(1, true);
+                WriteQUAREVIALevelXBuffer(2, true);
+            }
+            OrderlyHFFPipeServerShutdown();
         }
 
         /// <summary>

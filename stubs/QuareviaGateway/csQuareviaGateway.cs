@@ -10,6 +10,9 @@
 //   QUOTE <symbol> <type> <price> <volume>        type TRADE, BESTBID, BESTASK, BID or ASK; raw
 //                                                 integer price; for BID/ASK volume 0 removes the level
 //   LOGGEDOFF <reason> <text>                     reason BY_REQUEST, REDIRECTED, FORCED or REASSIGNED
+//   ONETIMEPASSWORD <password>                    the one-time password a logon must carry: without
+//                                                 one the answer is NO_ONETIME_PASSWORD, with another
+//                                                 FAILURE
 // QUOTE and LOGGEDOFF lines are sent in file order once the client is logged on, each QUOTE line
 // when its contract has been subscribed.
 using System;
@@ -32,6 +35,7 @@ namespace QuareviaGateway
         private string user;
         private string password;
         private TextWriter log;
+        private string oneTimePassword;
 
         private Dictionary<string, ContractMetadata> contractFromSymbol = new Dictionary<string, ContractMetadata>();
         private List<string[]> feedLines = new List<string[]>();
@@ -42,6 +46,7 @@ namespace QuareviaGateway
 
         // State of the current session
         private bool loggedOn;
+        private bool logonRefused;
         private int feedPosition;
         private HashSet<uint> subscribedContracts = new HashSet<uint>();
 
@@ -78,6 +83,10 @@ namespace QuareviaGateway
                     metadata.contract_id = uint.Parse(parts[2]);
                     metadata.correct_price_scale = double.Parse(parts[3], CultureInfo.InvariantCulture);
                     contractFromSymbol[parts[1]] = metadata;
+                }
+                else if (parts[0] == "ONETIMEPASSWORD")
+                {
+                    oneTimePassword = parts[1];
                 }
                 else
                 {
@@ -123,6 +132,7 @@ namespace QuareviaGateway
                 try
                 {
                     loggedOn = false;
+                    logonRefused = false;
                     feedPosition = 0;
                     subscribedContracts.Clear();
                     NetworkStream stream = client.GetStream();
@@ -209,6 +219,11 @@ namespace QuareviaGateway
             else if (opcode == 2)
             {
                 Answer(stream, Serializer.Deserialize<ClientMsg>(new MemoryStream(payload)));
+                // A refused logon ends the connection, so the next one can be served.
+                if (logonRefused)
+                {
+                    return false;
+                }
             }
             return true;
         }
@@ -219,7 +234,12 @@ namespace QuareviaGateway
             if (msg.logon != null)
             {
                 LogonResult result = new LogonResult();
-                if (msg.logon.user_name == user && msg.logon.password == password)
+                if (msg.logon.user_name == user && msg.logon.password == password && oneTimePassword != null && string.IsNullOrEmpty(msg.logon.one_time_password))
+                {
+                    result.result_code = LogonResult.ResultCode.NO_ONETIME_PASSWORD;
+                    result.text_message = "one-time password required for " + msg.logon.user_name;
+                }
+                else if (msg.logon.user_name == user && msg.logon.password == password && (oneTimePassword == null || msg.logon.one_time_password == oneTimePassword))
                 {
                     result.result_code = LogonResult.ResultCode.SUCCESS;
                     result.session_token = Guid.NewGuid().ToString();
@@ -230,6 +250,7 @@ namespace QuareviaGateway
                     result.result_code = LogonResult.ResultCode.FAILURE;
                     result.text_message = "wrong user name or password for " + msg.logon.user_name;
                 }
+                logonRefused = result.result_code != LogonResult.ResultCode.SUCCESS;
                 Log("Logon " + msg.logon.user_name + ": " + result.result_code);
                 ServerMsg reply = new ServerMsg();
                 reply.logon_result = result;

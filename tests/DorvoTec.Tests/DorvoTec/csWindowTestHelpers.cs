@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -66,8 +67,9 @@ namespace DorvoTec.Tests.DorvoTec
         }
 
         // Runs the action while a timer closes every other window that opens (message boxes and
-        // input boxes); returns the titles of the windows it closed.
-        public static List<string> CloseDialogsDuring(Form keep, Action action)
+        // input boxes), or answers it with its button of the given text ("Yes", "OK"); returns the
+        // titles of the windows it closed.
+        public static List<string> CloseDialogsDuring(Form keep, Action action, string answer = null)
         {
             List<string> closedTitles = new List<string>();
             System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer();
@@ -79,7 +81,15 @@ namespace DorvoTec.Tests.DorvoTec
                     if (form != keep && !(form is frmTimeSeriesAnalysis) && form.Visible)
                     {
                         closedTitles.Add(form.Text);
-                        form.Close();
+                        Button button = form.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", string.Empty) == answer);
+                        if (button != null)
+                        {
+                            button.PerformClick();
+                        }
+                        else
+                        {
+                            form.Close();
+                        }
                     }
                 }
             };
@@ -96,6 +106,36 @@ namespace DorvoTec.Tests.DorvoTec
             return closedTitles;
         }
 
+        // Makes the main window from the settings in the home folder, closing the licence dialogs
+        // it opens, passes it to the check, then disposes every window that opened.
+        public static void WithMainWindow(Action<frmTimeSeriesAnalysis> check)
+        {
+            RunOnSta(() =>
+            {
+                frmTimeSeriesAnalysis window = null;
+                CloseDialogsDuring(null, () => window = new frmTimeSeriesAnalysis());
+                try
+                {
+                    check(window);
+                }
+                finally
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        form.Dispose();
+                    }
+                    window.Dispose();
+                }
+            });
+        }
+
+        // Calls a non-public method of the object: a step of Connect that needs no connection, or
+        // a control's On<Event> that raises the event the way a user action does.
+        public static object Call(object target, string method, params object[] arguments)
+        {
+            return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, arguments);
+        }
+
         public static T Find<T>(Control parent, string name) where T : Control
         {
             return (T)parent.Controls.Find(name, true).Single();
@@ -109,6 +149,23 @@ namespace DorvoTec.Tests.DorvoTec
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 File.Copy(file, target, true);
             }
+        }
+    }
+
+    // The shipped settings copied into the (scratch) home folder the way the README's start
+    // command lays them out, removed again after the test.
+    public class csShippedSettingsHome : IDisposable
+    {
+        protected string settingsFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "DorvoTec");
+
+        public csShippedSettingsHome()
+        {
+            csWindowTestHelpers.CopyFolder(csWindowTestHelpers.ShippedSettingsFolder, settingsFolder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(settingsFolder, true);
         }
     }
 }
