@@ -57,8 +57,8 @@ namespace DorvoTec
                         // Reset so a throw from EndReceive never leaves a stale count from an
                         // earlier call.
                         bytesRead = 0;
-                        // A result of zero bytes skips all processing below, but the socket is
-                        // still re-armed after the catch.
+                        // A result of zero bytes skips all processing below, and the socket is
+                        // not re-armed after the catch.
                         bytesRead = iqFeedLevel2Socket.EndReceive(asyn);
                         if (bytesRead > 0)
                         {

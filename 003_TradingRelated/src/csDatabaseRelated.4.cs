@@ -359,8 +359,8 @@ namespace TradingRelated
                                         someWriteLine = cTicks + "," + cTimeOfDay + "," + curTradeType + "," + curQuote + "," +
                                              curBidVol + "," + curSide + "," + curVol + "," + unknown1 + "," + unknown2;
 
-                                        // sw starts as the dummy writer, so the first tick of a
-                                        // new day closes it before the day folder is opened.
+                                        // sw starts as the dummy writer; only a Sunday tick
+                                        // closes it before the day folder is opened.
                                         if (sw == null || prevDate.Date != curDateLocal.Date)
                                         {
                                             // change the files when we move to another day
