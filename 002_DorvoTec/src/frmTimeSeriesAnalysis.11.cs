@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Diagnostics;
 using System.Windows.Forms;
@@ -495,6 +496,413 @@ namespace DorvoTec
                     lockOnLists.ExitWriteLock();
                 }
             }
+        }
+
+        /// <summary>
+        /// The live display's step, on the UI thread every m_download_frequency_Timer interval
+        /// once Connect has built the plots: the batches that the feed threads queued are taken
+        /// under their lock objects and the queues emptied, the level 2 batches go to the order
+        /// books and the level 1 batches to the live plots, and every
+        /// obfxLivePlotTimerTicksToRedraw ticks, unless Pause Live Plot is ticked, the charts
+        /// are redrawn.
+        /// </summary>
+        void m_download_frequency_Timer_Tick(object sender, EventArgs e)
+        {
+            try
+            {
+                List<byte> level1BytesRead = new List<byte>(), level2BytesRead = new List<byte>();
+                List<DateTime> level1TimesRead = new List<DateTime>(), level2TimesRead = new List<DateTime>();
+                List<int> level1BytesReadCounts = new List<int>(), level2BytesReadCounts = new List<int>();
+                lock (iqFeedLevel2PlotLockObject)
+                {
+                    level2BytesRead.AddRange(iqFeedLevel2PlotBytesRead); iqFeedLevel2PlotBytesRead.Clear();
+                    level2TimesRead.AddRange(iqFeedLevel2PlotTimesRead); iqFeedLevel2PlotTimesRead.Clear();
+                    level2BytesReadCounts.AddRange(iqFeedLevel2PlotBytesReadCounts); iqFeedLevel2PlotBytesReadCounts.Clear();
+                    if (hffPlatformToConnectTo == HFFPlatformToConnectTo.SierraChart)
+                    {
+                        sierraLevel2UpdatesToProcess.AddRange(sierraLevel2PlotBytesRead); sierraLevel2PlotBytesRead.Clear();
+                    }
+                    if (hffPlatformToConnectTo == HFFPlatformToConnectTo.QUAREVIA)
+                    {
+                        quareviaLevel2UpdatesToProcess.AddRange(quareviaLevel2PlotBytesRead); quareviaLevel2PlotBytesRead.Clear();
+                    }
+                }
+                lock (iqFeedLevel1PlotLockObject)
+                {
+                    level1BytesRead.AddRange(iqFeedLevel1PlotBytesRead); iqFeedLevel1PlotBytesRead.Clear();
+                    level1TimesRead.AddRange(iqFeedLevel1PlotTimesRead); iqFeedLevel1PlotTimesRead.Clear();
+                    level1BytesReadCounts.AddRange(iqFeedLevel1PlotBytesReadCounts); iqFeedLevel1PlotBytesReadCounts.Clear();
+                    if (hffPlatformToConnectTo == HFFPlatformToConnectTo.SierraChart)
+                    {
+                        sierraLevel1UpdatesToProcess.AddRange(sierraLevel1PlotBytesRead); sierraLevel1PlotBytesRead.Clear();
+                    }
+                    if (hffPlatformToConnectTo == HFFPlatformToConnectTo.QUAREVIA)
+                    {
+                        quareviaLevel1UpdatesToProcess.AddRange(quareviaLevel1PlotBytesRead); quareviaLevel1PlotBytesRead.Clear();
+                    }
+                }
+                // The ids of the quotes are looked up in this thread's copy of the ticker lists,
+                // which is renewed when a security definition has changed them.
+                if (hffPlatformToConnectTo == HFFPlatformToConnectTo.SierraChart)
+                {
+                    lock (sierraTickerFromIDLock)
+                    {
+                        if (sierraTickerFromIDChanged)
+                        {
+                            sierraIDToTicker = new List<string>(sierraTickerFromID);
+                            sierraTickerFromIDChanged = false;
+                        }
+                    }
+                }
+                if (hffPlatformToConnectTo == HFFPlatformToConnectTo.QUAREVIA)
+                {
+                    lock (quareviaTickerFromIDLock)
+                    {
+                        if (quareviaTickerFromIDChanged)
+                        {
+                            quareviaIDToTicker = new List<string>(quareviaTickerFromID);
+                            quareviaTickerFromIDChanged = false;
+                        }
+                    }
+                }
+
+                HFFForEachQueuedLine(level2BytesRead, level2TimesRead, level2BytesReadCounts, UpdatePlotDataWithMarketDepthData);
+                if (hffPlatformToConnectTo == HFFPlatformToConnectTo.SierraChart)
+                {
+                    sierraLevel2UpdatesToProcess.ForEach(UpdatePlotDataWithMarketDepthData);
+                    sierraLevel2UpdatesToProcess.Clear();
+                }
+                if (hffPlatformToConnectTo == HFFPlatformToConnectTo.QUAREVIA)
+                {
+                    quareviaLevel2UpdatesToProcess.ForEach(UpdatePlotDataWithMarketDepthData);
+                    quareviaLevel2UpdatesToProcess.Clear();
+                }
+                try
+                {
+                    iqFeedFormMarketDepth.UpdateDisplayedPrices();
+                }
+                catch
+                {
+                }
+
+                HFFForEachQueuedLine(level1BytesRead, level1TimesRead, level1BytesReadCounts, UpdatePlotDataWithTickData);
+                if (hffPlatformToConnectTo == HFFPlatformToConnectTo.SierraChart)
+                {
+                    sierraLevel1UpdatesToProcess.ForEach(UpdatePlotDataWithTickData);
+                    sierraLevel1UpdatesToProcess.Clear();
+                }
+                if (hffPlatformToConnectTo == HFFPlatformToConnectTo.QUAREVIA)
+                {
+                    quareviaLevel1UpdatesToProcess.ForEach(UpdatePlotDataWithTickData);
+                    quareviaLevel1UpdatesToProcess.Clear();
+                }
+
+                obfxLivePlotTimerTicksSinceRedraw++;
+                if (obfxLivePlotTimerTicksSinceRedraw >= obfxLivePlotTimerTicksToRedraw)
+                {
+                    obfxLivePlotTimerTicksSinceRedraw = 0;
+                    if (!checkBoxPauseLivePlot.Checked)
+                    {
+                        HFFPlotIQFeedLiveMultipleGraphs(true);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                lockOnLists.EnterWriteLock();
+                try
+                {
+                    iqFeedErrorMessages.Add(ex.Source);
+                    iqFeedErrorMessages.Add(ex.StackTrace);
+                    iqFeedErrorMessages.Add(ex.Message);
+                }
+                finally
+                {
+                    lockOnLists.ExitWriteLock();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Splits the queued IQFeed or NinjaTrader bytes back into the chunks they arrived in
+        /// (bytesReadCounts) and hands each line of a chunk, with the chunk's arrival time, to
+        /// update.
+        /// </summary>
+        void HFFForEachQueuedLine(List<byte> bytesRead, List<DateTime> timesRead, List<int> bytesReadCounts, Action<string, DateTime> update)
+        {
+            byte[] bytes = bytesRead.ToArray();
+            int offset = 0;
+            for (int i = 0; i < bytesReadCounts.Count; i++)
+            {
+                foreach (string line in ascii.GetString(bytes, offset, bytesReadCounts[i]).Split(endOfUpdateDelimiter, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    update(line, timesRead[i]);
+                }
+                offset += bytesReadCounts[i];
+            }
+        }
+
+        /// <summary>
+        /// Applies one level 2 line to its instrument's book iqFeedCurrentDepth. NinjaTrader sends
+        /// one side by depth: its ticker (two entries), B or A, the zero-based depth, price, size
+        /// and the operation (csMarketDepth's codes: 0 insert, 1 update, 2 remove), so it goes
+        /// through UpdateOneSide. IQFeed sends bid/ask rows by depth (symbol, MMID, where MD01 is
+        /// depth 0, bid, ask, bid size, ask size), which go through Update. Other lines are left
+        /// out.
+        /// </summary>
+        void UpdatePlotDataWithMarketDepthData(string line, DateTime time)
+        {
+            try
+            {
+                if (hffPlatformToConnectTo == HFFPlatformToConnectTo.NinjaTrader)
+                {
+                    string[] entries = line.Split(ninjaTraderEntriesDelimiter);
+                    csLevel2UpdateOneSide update = new csLevel2UpdateOneSide(time, Convert.ToByte(entries[3]), Convert.ToDouble(entries[4]), Convert.ToInt32(entries[5]), entries[2] == "B", Convert.ToByte(entries[6]));
+                    iqFeedCurrentDepth[ninjaTraderInstrumentToIndex[entries[0] + " " + entries[1]]].UpdateOneSide(update);
+                }
+                else if (line.StartsWith(iqFeedLevel2Entry_1) || line.StartsWith(iqFeedLevel2Entry_2))
+                {
+                    string[] entries = line.Split(commaDelimiter);
+                    if (entries.Length >= iqFeedLevel2PriceEntryLength)
+                    {
+                        csLevel2Update update = new csLevel2Update(time, (byte)(Convert.ToInt32(entries[2].Substring(2)) - 1), Convert.ToDouble(entries[3]), Convert.ToDouble(entries[4]), Convert.ToInt32(entries[5]), Convert.ToInt32(entries[6]));
+                        iqFeedCurrentDepth[iqFeedInstrumentToIndex[entries[1]]].Update(update);
+                    }
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// Applies a Sierra Chart batch of depth levels, found by price, through UpdateOneSideSierra;
+        /// a level of size 0 is removed.
+        /// </summary>
+        void UpdatePlotDataWithMarketDepthData(DTCProtocol.csBulkLevel2UpdateEventArgs e)
+        {
+            foreach (DTCProtocol.csQuote quote in e.Quotes)
+            {
+                try
+                {
+                    csLevel2UpdateOneSide update = new csLevel2UpdateOneSide(e.TimeStamp, 0, quote.Price, (int)quote.Size, quote.IsBidUpdate, (byte)(quote.Size == 0 ? 2 : 0));
+                    iqFeedCurrentDepth[iqFeedInstrumentToIndex[sierraIDToTicker[(int)quote.SymbolId]]].UpdateOneSideSierra(update);
+                }
+                catch
+                {
+                }
+            }
+        }
+
+        /// <summary>
+        /// Applies a QUAREVIA batch of depth levels the same way as Sierra Chart's, with the
+        /// gateway's integer prices turned into prices by the client.
+        /// </summary>
+        void UpdatePlotDataWithMarketDepthData(EvriFen.csBulkLevel2UpdateEventArgs e)
+        {
+            foreach (EvriFen.csQuote quote in e.Quotes)
+            {
+                try
+                {
+                    csLevel2UpdateOneSide update = new csLevel2UpdateOneSide(e.TimeStamp, 0, quareviaClient.getDoublePriceFromString(quote.ContractId, quote.Price.ToString()), (int)quote.Size, quote.IsBidUpdate, (byte)(quote.Size == 0 ? 2 : 0));
+                    iqFeedCurrentDepth[iqFeedInstrumentToIndex[quareviaIDToTicker[(int)quote.ContractId]]].UpdateOneSideSierra(update);
+                }
+                catch
+                {
+                }
+            }
+        }
+
+        /// <summary>
+        /// Applies one level 1 line. NinjaTrader sends its ticker (two entries), price, size and
+        /// the trade, bid or ask entry. IQFeed sends the fields of S,SELECT UPDATE FIELDS, whose
+        /// message contents (iqFeedLevel1BidAskTradeIndicatorIndex) tell a trade (most recent
+        /// trade and its size) and a new bid or ask (with its size). A trade at or below the best
+        /// bid before it was hit at the bid, any other lifted the ask.
+        /// </summary>
+        void UpdatePlotDataWithTickData(string line, DateTime time)
+        {
+            try
+            {
+                if (hffPlatformToConnectTo == HFFPlatformToConnectTo.NinjaTrader)
+                {
+                    string[] entries = line.Split(ninjaTraderEntriesDelimiter);
+                    int index = ninjaTraderInstrumentToIndex[entries[0] + " " + entries[1]];
+                    double price = Convert.ToDouble(entries[2]);
+                    if (entries[4] == iqFeedTradeEntry)
+                    {
+                        UpdatePlotDataWithTickData(index, time, true, price <= iqFeedBestBid[index], price, Convert.ToDouble(entries[3]));
+                    }
+                    else if (entries[4] == iqFeedBidEntry || entries[4] == iqFeedAskEntry)
+                    {
+                        UpdatePlotDataWithTickData(index, time, false, entries[4] == iqFeedBidEntry, price, Convert.ToDouble(entries[3]));
+                    }
+                }
+                else if (line.StartsWith(iqFeedPriceEntry + ","))
+                {
+                    string[] entries = line.Split(commaDelimiter);
+                    if (entries.Length >= iqFeedLevel1PriceEntryLength)
+                    {
+                        int index = iqFeedInstrumentToIndex[entries[1]];
+                        if (entries[iqFeedLevel1BidAskTradeIndicatorIndex].Contains(iqFeedTradeEntry))
+                        {
+                            double price = Convert.ToDouble(entries[2]);
+                            UpdatePlotDataWithTickData(index, time, true, price <= iqFeedBestBid[index], price, Convert.ToDouble(entries[4]));
+                        }
+                        if (entries[iqFeedLevel1BidAskTradeIndicatorIndex].Contains(iqFeedBidEntry))
+                        {
+                            UpdatePlotDataWithTickData(index, time, false, true, Convert.ToDouble(entries[5]), Convert.ToDouble(entries[7]));
+                        }
+                        if (entries[iqFeedLevel1BidAskTradeIndicatorIndex].Contains(iqFeedAskEntry))
+                        {
+                            UpdatePlotDataWithTickData(index, time, false, false, Convert.ToDouble(entries[6]), Convert.ToDouble(entries[8]));
+                        }
+                    }
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// Applies a Sierra Chart batch: trades with the side they were at, and best bids and asks.
+        /// </summary>
+        void UpdatePlotDataWithTickData(DTCProtocol.csBulkLevel1UpdateEventArgs e)
+        {
+            foreach (DTCProtocol.csQuote quote in e.Quotes)
+            {
+                try
+                {
+                    UpdatePlotDataWithTickData(iqFeedInstrumentToIndex[sierraIDToTicker[(int)quote.SymbolId]], e.TimeStamp, quote.IsTrade, quote.IsBidUpdate, quote.Price, quote.Size);
+                }
+                catch
+                {
+                }
+            }
+        }
+
+        /// <summary>
+        /// Applies a QUAREVIA batch, with the gateway's integer prices turned into prices by the
+        /// client. Its trades carry no side, so a trade at or below the best bid was at the bid.
+        /// </summary>
+        void UpdatePlotDataWithTickData(EvriFen.csBulkLevel1UpdateEventArgs e)
+        {
+            foreach (EvriFen.csQuote quote in e.Quotes)
+            {
+                try
+                {
+                    int index = iqFeedInstrumentToIndex[quareviaIDToTicker[(int)quote.ContractId]];
+                    double price = quareviaClient.getDoublePriceFromString(quote.ContractId, quote.Price.ToString());
+                    UpdatePlotDataWithTickData(index, e.TimeStamp, quote.IsTrade, quote.IsTrade ? price <= iqFeedBestBid[index] : quote.IsBidUpdate, price, quote.Size);
+                }
+                catch
+                {
+                }
+            }
+        }
+
+        /// <summary>
+        /// Applies one level 1 update of instrument j, in every time frame. A time past the frame
+        /// end closes the frame: the end moves on by the frame's seconds, every instrument's
+        /// curves of that frame get the open point of the new frame, and points older than the
+        /// instrument's hours to store are dropped. A trade adds its size to the frame's volume
+        /// and to the volume at the bid (isBid) or at the ask, and moves the cumulative
+        /// ask-minus-bid delta; a quote sets the best bid or ask and, for the bid/ask size window,
+        /// its size.
+        /// </summary>
+        void UpdatePlotDataWithTickData(int j, DateTime time, bool isTrade, bool isBid, double price, double size)
+        {
+            if (!isTrade && isBid)
+            {
+                iqFeedBestBid[j] = price;
+                iqFeedSmallestTimeFrameBidSize[j] = size;
+            }
+            else if (!isTrade)
+            {
+                iqFeedBestAsk[j] = price;
+                iqFeedSmallestTimeFrameAskSize[j] = size;
+            }
+            for (int i = 0; i < iqFeedTimeFramesInSeconds.Count; i++)
+            {
+                while (time > iqFeedTimeFrameEnd[i])
+                {
+                    iqFeedTimeFrameEnd[i] = iqFeedTimeFrameEnd[i].AddSeconds(iqFeedTimeFramesInSeconds[i]);
+                    for (int k = 0; k < iqFeedInstrumentsSubscribed.Count; k++)
+                    {
+                        iqFeedCurrentTimeFrameBidDelta[i][k] = 0.0;
+                        iqFeedCurrentTimeFrameAskDelta[i][k] = 0.0;
+                        iqFeedCurrentTimeFrameVolume[i][k] = 0.0;
+                        iqFeedCurrentTimeFrameBidVolume[i][k] = 0.0;
+                        double oldestX = iqFeedTimeFrameEnd[i].AddHours(-iqFeedStoreNTimeFrameHoursOfDataPoints[3 * k + i]).ToOADate();
+                        foreach (CurveItem curve in HFFLivePlotCurves(i, k))
+                        {
+                            IPointListEdit points = (IPointListEdit)curve.Points;
+                            points.Add(new PointPair(iqFeedTimeFrameEnd[i].ToOADate(), 0.0, 0.0));
+                            while (points[0].X < oldestX)
+                            {
+                                points.RemoveAt(0);
+                            }
+                        }
+                        HFFSetLivePlotOpenPoint(i, k);
+                    }
+                }
+                if (isTrade)
+                {
+                    iqFeedCurrentTimeFrameVolume[i][j] += size;
+                    if (isBid)
+                    {
+                        iqFeedCurrentTimeFrameBidDelta[i][j] += size;
+                        iqFeedCurrentTimeFrameBidVolume[i][j] += size;
+                        iqFeedCurrentTimeFrameCumulativeBidAskDelta[i][j] -= size;
+                    }
+                    else
+                    {
+                        iqFeedCurrentTimeFrameAskDelta[i][j] += size;
+                        iqFeedCurrentTimeFrameCumulativeBidAskDelta[i][j] += size;
+                    }
+                }
+                iqFeedCurrentTimeFrameBestBid[i][j] = iqFeedBestBid[j];
+                iqFeedCurrentTimeFrameBestAsk[i][j] = iqFeedBestAsk[j];
+                HFFSetLivePlotOpenPoint(i, j);
+            }
+        }
+
+        /// <summary>
+        /// The curves of instrument j in time frame i that get a point each frame: those made by
+        /// HFFInitializeIQFeedLivePlot, with the bid and ask sizes in the first frame.
+        /// </summary>
+        List<CurveItem> HFFLivePlotCurves(int i, int j)
+        {
+            List<CurveItem> curves = new List<CurveItem>() { iqFeedCurrentTimeFrameBestBidPlot[i][j], iqFeedCurrentTimeFrameBidDeltaPlot[i][j], iqFeedCurrentTimeFrameAskDeltaPlot[i][j],
+                iqFeedCurrentTimeFrameBidAskDeltaPlot[i][j][0], iqFeedCurrentTimeFrameBidAskDeltaPlot[i][j][1], iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i][j],
+                iqFeedCurrentTimeFrameVolumePlot[i][j], iqFeedCurrentTimeFrameBidVolumePlot[i][j] };
+            if (i == 0)
+            {
+                curves.Add(iqFeedSmallestTimeFrameBidSizePlot[j]);
+                curves.Add(iqFeedSmallestTimeFrameAskSizePlot[j]);
+            }
+            return curves;
+        }
+
+        /// <summary>
+        /// Writes the frame's values into the last (open) point of each curve of instrument j in
+        /// time frame i: the green BidAskDelta bar holds a positive ask-minus-bid volume, the red
+        /// one a negative one. The DummyBid and DummyAsk text objects show the current bid and ask.
+        /// </summary>
+        void HFFSetLivePlotOpenPoint(int i, int j)
+        {
+            double bidAskDelta = iqFeedCurrentTimeFrameAskDelta[i][j] - iqFeedCurrentTimeFrameBidDelta[i][j];
+            List<CurveItem> curves = HFFLivePlotCurves(i, j);
+            double[] values = { iqFeedCurrentTimeFrameBestBid[i][j], iqFeedCurrentTimeFrameBidDelta[i][j], iqFeedCurrentTimeFrameAskDelta[i][j],
+                Math.Max(0.0, bidAskDelta), Math.Min(0.0, bidAskDelta), iqFeedCurrentTimeFrameCumulativeBidAskDelta[i][j],
+                iqFeedCurrentTimeFrameVolume[i][j], iqFeedCurrentTimeFrameBidVolume[i][j], iqFeedSmallestTimeFrameBidSize[j], iqFeedSmallestTimeFrameAskSize[j] };
+            for (int k = 0; k < curves.Count; k++)
+            {
+                curves[k].Points[curves[k].NPts - 1].Y = values[k];
+            }
+            iqFeedDisplayedBidPriceTextObject[i][j].Text = Math.Round(iqFeedCurrentTimeFrameBestBid[i][j], iqFeedDisplayPriceDecimalsToRound[j]).ToString(iqFeedDisplayPriceFormat[j]);
+            iqFeedDisplayedAskPriceTextObject[i][j].Text = Math.Round(iqFeedCurrentTimeFrameBestAsk[i][j], iqFeedDisplayPriceDecimalsToRound[j]).ToString(iqFeedDisplayPriceFormat[j]);
         }
 
         #region "NamedPipeClient"

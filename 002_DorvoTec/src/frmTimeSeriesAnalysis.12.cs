@@ -355,6 +355,7 @@ namespace DorvoTec
         /// </summary>
         private void OrderlyHFFPipeServerShutdown()
         {
+            m_download_frequency_Timer.Stop();
             try
             {
                 // Disconnect and Dispose failures are ignored so the buffered data below still

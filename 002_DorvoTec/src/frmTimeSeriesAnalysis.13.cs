@@ -242,6 +242,7 @@ namespace DorvoTec
             try
             {
                 hffConnectionToPlatformDataAttempted = false;
+                m_download_frequency_Timer.Stop();
                 int i, j, k;
 
                 //We first close all the child data windows

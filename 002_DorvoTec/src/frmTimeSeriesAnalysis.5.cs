@@ -690,6 +690,7 @@ namespace DorvoTec
         /// </summary>
         private void OrderlyIQFeedShutdown()
         {
+            m_download_frequency_Timer.Stop();
             iqFeedConnected = false;
             iqFeedLevel1Connected = false;
             iqFeedLevel2Connected = false;

@@ -107,6 +107,9 @@ namespace DorvoTec
 				return;
 			}
 
+			// The plots are built: from here on the timer takes what each platform queues.
+			m_download_frequency_Timer.Start();
+
 			UpdateTextBoxHandler stat = new UpdateTextBoxHandler(UpdateTextBox);
 
 			this.Invoke(stat, new object[] {textBoxHFFConnectionStatus, "Connecting..."});

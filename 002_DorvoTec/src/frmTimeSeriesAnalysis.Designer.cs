@@ -307,6 +307,7 @@ namespace DorvoTec
             // m_download_frequency_Timer
             // 
             this.m_download_frequency_Timer.Interval = 100;
+            this.m_download_frequency_Timer.Tick += new System.EventHandler(this.m_download_frequency_Timer_Tick);
             // 
             // frmTimeSeriesAnalysis
             // 

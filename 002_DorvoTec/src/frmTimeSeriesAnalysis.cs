@@ -122,6 +122,7 @@ namespace DorvoTec
 
         // in seconds
         int obfxLivePlotTimerTicksToRedraw = 2;
+        int obfxLivePlotTimerTicksSinceRedraw = 0;
 
         //live plot price for how many minutes
         // 200 = about 3 and 1/3 hours

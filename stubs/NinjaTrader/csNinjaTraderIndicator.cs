@@ -9,8 +9,11 @@
 //
 // Input file, one message a line as the indicator sends it (blank lines and lines starting with #
 // are skipped): the NinjaTrader ticker (e.g. ES 03-27), the message's entries separated by
-// spaces, and last the message type, 1 for level 1 or 2 for level 2. A line whose ticker is not
-// in Instruments.txt is not sent, as the indicator sends only what it is subscribed to.
+// spaces, and last the message type, 1 for level 1 or 2 for level 2. Level 1 entries: price,
+// size and C (a trade), b (a new best bid) or a (a new best ask); level 2 entries: B or A (the
+// side), the zero-based depth, price, size and the operation (0 insert, 1 update, 2 remove). A
+// line whose ticker is not in Instruments.txt is not sent, as the indicator sends only what it is
+// subscribed to.
 using System;
 using System.Collections.Generic;
 using System.IO;

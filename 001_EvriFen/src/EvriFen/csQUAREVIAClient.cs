@@ -1262,7 +1262,7 @@ namespace EvriFen {
 	/// The reverse of the method above: multiplies by correct_price_scale. Example: "12345" with
 	/// scale 0.01 gives 123.45. An empty or null string returns 0.
 	/// </summary>
-	private double getDoublePriceFromString(uint contractId, string str) {
+	public double getDoublePriceFromString(uint contractId, string str) {
 		double price = 0;
 		
 		if (!String.IsNullOrEmpty(str)) {

@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
+using ZedGraph;
 
 namespace DorvoTec.Tests.DorvoTec
 {
@@ -139,6 +140,28 @@ namespace DorvoTec.Tests.DorvoTec
         public static T Find<T>(Control parent, string name) where T : Control
         {
             return (T)parent.Controls.Find(name, true).Single();
+        }
+
+        // The rows of the order-book window that show a size, from the top (highest price):
+        // "price bidSize/askSize".
+        public static List<string> DepthRows(frmMarketDepth depth)
+        {
+            DataGridView grid = (DataGridView)typeof(frmMarketDepth).GetField("dataGridViewMarketDepth", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(depth);
+            return grid.Rows.Cast<DataGridViewRow>().Where(row => row.Cells[0].Value != null || row.Cells[2].Value != null)
+                .Select(row => row.Cells[1].Value + " " + row.Cells[0].Value + "/" + row.Cells[2].Value).ToList();
+        }
+
+        // The volume that instrument j's Volume curve of the first time frame holds, over all its
+        // frames' points.
+        public static double FirstTimeFrameVolume(frmTimeSeriesAnalysis window, int j)
+        {
+            CurveItem volume = ((List<List<CurveItem>>)typeof(frmTimeSeriesAnalysis).GetField("iqFeedCurrentTimeFrameVolumePlot", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window))[0][j];
+            double sum = 0;
+            for (int i = 0; i < volume.NPts; i++)
+            {
+                sum += volume.Points[i].Y;
+            }
+            return sum;
         }
 
         public static void CopyFolder(string from, string to)

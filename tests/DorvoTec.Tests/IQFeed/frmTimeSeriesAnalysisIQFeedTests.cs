@@ -78,12 +78,10 @@ namespace DorvoTec.Tests.IQFeed
             return condition();
         }
 
-        private static string Queued(frmTimeSeriesAnalysis window, string bytesField, string lockField)
+        // The feed's text as recorded so far, arrival stamps included.
+        private static string Recorded(frmTimeSeriesAnalysis window, string bytesField)
         {
-            lock (Get(window, lockField))
-            {
-                return Encoding.ASCII.GetString(((List<byte>)Get(window, bytesField)).ToArray());
-            }
+            return Encoding.ASCII.GetString(((List<byte>)Get(window, bytesField)).ToArray());
         }
 
         private List<string> Level1Rows(string symbol)
@@ -140,20 +138,22 @@ namespace DorvoTec.Tests.IQFeed
         }
 
         [Fact]
-        public void ConnectsWithTwoInstrumentsAndQueuesTheirQuotes()
+        public void ConnectsWithTwoInstrumentsAndShowsTheirQuotes()
         {
             WithIQFeedConnected(window => { }, window =>
             {
                 // Handshake done (the status line says connected only after registering and
-                // connecting), and the quotes of both instruments queued as the feed sent them.
-                Func<string, string, IEnumerable<string>, bool> queued = (bytes, lockObject, rows) => rows.All(row => Queued(window, bytes, lockObject).Contains(row + "\r\n"));
+                // connecting), and the timer has handed the quotes on: the order-book window shows
+                // the first instrument's two depth rows, and its first time frame's Volume the
+                // sizes of its trades (message contents C).
+                frmMarketDepth depth = (frmMarketDepth)Get(window, "iqFeedFormMarketDepth");
                 Assert.True(PumpUntil(() => Find<TextBox>(window, "textBoxIQFeedStatus").Text == "Launched, Connected"
-                    && queued("iqFeedLevel1PlotBytesRead", "iqFeedLevel1PlotLockObject", Level1Rows("@ESH27").Concat(Level1Rows("@NQH27")))
-                    && queued("iqFeedLevel2PlotBytesRead", "iqFeedLevel2PlotLockObject", Level2Rows("@ESH27").Concat(Level2Rows("@NQH27")))));
+                    && DepthRows(depth).SequenceEqual(new[] { "6001.5 /60", "6001.25 /37", "6001 41/", "6000.75 55/" })
+                    && FirstTimeFrameVolume(window, 0) == Level1Rows("@ESH27").Select(l => l.Split(',')).Where(r => r[14].Contains("C")).Sum(r => int.Parse(r[4]))),
+                    string.Join(" | ", DepthRows(depth)) + " | " + FirstTimeFrameVolume(window, 0));
 
                 Assert.Equal("Connected", Find<TextBox>(window, "textBoxHFFConnectionStatus").Text);
                 Assert.True((bool)Get(window, "iqFeedLevel1Connected") && (bool)Get(window, "iqFeedLevel2Connected"));
-                frmMarketDepth depth = (frmMarketDepth)Get(window, "iqFeedFormMarketDepth");
                 Assert.True(depth.Visible);
                 Assert.Equal("ESH7 Depth", depth.Text);
             });
@@ -166,7 +166,7 @@ namespace DorvoTec.Tests.IQFeed
             WithIQFeedConnected(window => Set(window, "iqFeedRecordData", true), window =>
             {
                 string[] received = Level1Rows("@ESH27").Concat(Level1Rows("@NQH27")).Concat(Level2Rows("@ESH27")).Concat(Level2Rows("@NQH27")).ToArray();
-                Assert.True(PumpUntil(() => received.All(l => (Queued(window, "iqFeedLevel1PlotBytesRead", "iqFeedLevel1PlotLockObject") + Queued(window, "iqFeedLevel2PlotBytesRead", "iqFeedLevel2PlotLockObject")).Contains(l + "\r\n"))));
+                Assert.True(PumpUntil(() => received.All(l => (Recorded(window, "iqFeedLevel1BytesRead") + Recorded(window, "iqFeedLevel2BytesRead")).Contains(l + "\r\n"))));
 
                 // The buffered chunks are written at shutdown, each behind its 11-byte stamp: "2~",
                 // the ticks of its arrival, ";".
@@ -252,7 +252,7 @@ namespace DorvoTec.Tests.IQFeed
             {
                 List<string> errors = (List<string>)Get(window, "iqFeedErrorMessages");
                 Func<bool> resetLogged = () => { lock (Get(window, "iqFeedLockObject")) { return errors.Any(e => e != null && e.Contains("reset")); } };
-                Assert.True(PumpUntil(() => resetLogged() && Level1Rows("@NQH27").All(l => Queued(window, "iqFeedLevel1PlotBytesRead", "iqFeedLevel1PlotLockObject").Contains(l))));
+                Assert.True(PumpUntil(() => resetLogged() && Level1Rows("@NQH27").All(l => Recorded(window, "iqFeedLevel1BytesRead").Contains(l))));
 
                 Call(window, "OrderlyIQFeedShutdown");
 

@@ -131,18 +131,22 @@ namespace DorvoTec.Tests.NinjaTrader
         }
 
         [Fact]
-        public void ConnectRoutesLevel1AndLevel2LinesIntoTheirBuffers()
+        public void ConnectRoutesLevel1AndLevel2LinesIntoTheirBuffersAndShowsThem()
         {
             WithNinjaTraderWindow(true, window =>
             {
                 string ticker = StartPipe(window);
 
-                SendThroughIndicator(window, ticker + " 5000.25 12 a 1", ticker + " B 0 5000.00 35 2", ticker + " 5000.50 3 b 1");
+                SendThroughIndicator(window, ticker + " 5000.25 12 a 1", ticker + " B 0 5000.00 35 0 2", ticker + " 5000.00 30 b 1", ticker + " A 0 5000.25 12 0 2", ticker + " 5000.25 4 C 1");
 
-                string level1 = ticker + " 5000.25 12 a 1\n" + ticker + " 5000.50 3 b 1\n";
-                string level2 = ticker + " B 0 5000.00 35 2\n";
-                Assert.Equal(level1, Text(window, "iqFeedLevel1PlotBytesRead"));
-                Assert.Equal(level2, Text(window, "iqFeedLevel2PlotBytesRead"));
+                // The timer hands the lines on: the order-book window shows the inserted levels and
+                // the first time frame's Volume the trade (C, the trade entry).
+                frmMarketDepth depth = (frmMarketDepth)Field(window, "iqFeedFormMarketDepth");
+                Assert.True(PumpUntil(() => DepthRows(depth).SequenceEqual(new[] { "5000.25 /12", "5000 35/" }) && FirstTimeFrameVolume(window, 0) == 4),
+                            string.Join(" | ", DepthRows(depth)) + " | " + FirstTimeFrameVolume(window, 0));
+
+                string level1 = ticker + " 5000.25 12 a 1\n" + ticker + " 5000.00 30 b 1\n" + ticker + " 5000.25 4 C 1\n";
+                string level2 = ticker + " B 0 5000.00 35 0 2\n" + ticker + " A 0 5000.25 12 0 2\n";
                 Assert.Equal(level1, WithoutTimeStamps(Text(window, "iqFeedLevel1BytesRead")));
                 Assert.StartsWith("2~", Text(window, "iqFeedLevel2BytesRead"));
                 Assert.Equal(level2, WithoutTimeStamps(Text(window, "iqFeedLevel2BytesRead")));
@@ -156,11 +160,11 @@ namespace DorvoTec.Tests.NinjaTrader
             {
                 string ticker = StartPipe(window);
 
-                SendThroughIndicator(window, ticker + " 5000.25 12 a 1");
+                SendThroughIndicator(window, ticker + " 5000.25 12 C 1");
                 Assert.Equal(1, LogCount(window, item => item == "disposing of an already used (and likely disconnected) pipe server instance..."));
 
-                SendThroughIndicator(window, ticker + " 5000.50 3 b 1");
-                Assert.Equal(ticker + " 5000.25 12 a 1\n" + ticker + " 5000.50 3 b 1\n", Text(window, "iqFeedLevel1PlotBytesRead"));
+                SendThroughIndicator(window, ticker + " 5000.50 3 C 1");
+                Assert.True(PumpUntil(() => FirstTimeFrameVolume(window, 0) == 15));
             });
         }
 
@@ -174,13 +178,13 @@ namespace DorvoTec.Tests.NinjaTrader
                 csUtilities.iqFeedRawBinaryLevel1FolderPath = Path.Combine(rawFolder, "Level1") + "/";
                 csUtilities.iqFeedRawBinaryLevel2FolderPath = Path.Combine(rawFolder, "Level2") + "/";
 
-                SendThroughIndicator(window, ticker + " 5000.25 12 a 1", ticker + " B 0 5000.00 35 2");
+                SendThroughIndicator(window, ticker + " 5000.25 12 a 1", ticker + " B 0 5000.00 35 0 2");
 
                 window.Close();
 
                 string day = Path.Combine(DateTime.Now.Year.ToString(), DateTime.Now.Month.ToString(), DateTime.Now.Day.ToString());
                 Assert.Equal(ticker + " 5000.25 12 a 1\n", WithoutTimeStamps(File.ReadAllText(Path.Combine(rawFolder, "Level1", day, "File0.bin"), Encoding.ASCII)));
-                Assert.Equal(ticker + " B 0 5000.00 35 2\n", WithoutTimeStamps(File.ReadAllText(Path.Combine(rawFolder, "Level2", day, "File0.bin"), Encoding.ASCII)));
+                Assert.Equal(ticker + " B 0 5000.00 35 0 2\n", WithoutTimeStamps(File.ReadAllText(Path.Combine(rawFolder, "Level2", day, "File0.bin"), Encoding.ASCII)));
             });
         }
     }

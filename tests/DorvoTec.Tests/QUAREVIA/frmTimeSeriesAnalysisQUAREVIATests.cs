@@ -8,7 +8,6 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using EvriFen;
 using QuareviaGateway;
 using TradingRelated;
 using Xunit;
@@ -138,23 +137,14 @@ namespace DorvoTec.Tests.QUAREVIA
             return ((ListBox)Get(window, "listBoxLogs")).Items.Cast<string>().Contains(line);
         }
 
-        // The queued quotes of a level as "symbol type price size" lines, in arrival order.
-        private static List<string> Queued(frmTimeSeriesAnalysis window, int level)
+        // Recording keeps up with the feed: the raw buffers hold the records of every quote of the
+        // input, level 1 one record of 22 bytes and the symbol, level 2 two of 23 bytes and the
+        // symbol (see RecordQUAREVIABatch).
+        private static bool AllRecorded(frmTimeSeriesAnalysis window, string[] input)
         {
-            List<string> tickerFromID = (List<string>)Get(window, "quareviaTickerFromID");
-            lock (Get(window, "iqFeedLevel" + level + "PlotLockObject"))
-            {
-                IEnumerable<csQuote> quotes = level == 1
-                    ? ((List<csBulkLevel1UpdateEventArgs>)Get(window, "quareviaLevel1PlotBytesRead")).SelectMany(batch => batch.Quotes)
-                    : ((List<csBulkLevel2UpdateEventArgs>)Get(window, "quareviaLevel2PlotBytesRead")).SelectMany(batch => batch.Quotes);
-                return quotes.Select(q => "QUOTE " + tickerFromID[(int)q.ContractId] + " " + (q.IsTrade ? "TRADE" : (level == 1 ? "BEST" : "") + (q.IsBidUpdate ? "BID" : "ASK")) + " " + q.Price + " " + q.Size).ToList();
-            }
-        }
-
-        private static bool AllQueued(frmTimeSeriesAnalysis window, string[] input)
-        {
-            return Queued(window, 1).SequenceEqual(input.Where(l => l.Contains(" BEST") || l.Contains(" TRADE ")))
-                && Queued(window, 2).SequenceEqual(input.Where(l => l.Contains(" BID ") || l.Contains(" ASK ")));
+            Func<bool, int> size = level1 => input.Where(l => l.StartsWith("QUOTE ") && (l.Contains(" BEST") || l.Contains(" TRADE ")) == level1)
+                .Sum(l => (level1 ? 22 : 46) + (level1 ? 1 : 2) * l.Split(' ')[1].Length);
+            return ((List<byte>)Get(window, "iqFeedLevel1BytesRead")).Count == size(true) && ((List<byte>)Get(window, "iqFeedLevel2BytesRead")).Count == size(false);
         }
 
         // Creates the main window, opens the instruments window from its menu item, has the
@@ -188,13 +178,18 @@ namespace DorvoTec.Tests.QUAREVIA
         }
 
         [Fact]
-        public void ConnectsWithTwoInstrumentsBuildsTheWindowsAndQueuesTheQuotes()
+        public void ConnectsWithTwoInstrumentsBuildsTheWindowsAndShowsTheQuotes()
         {
             string[] input = Day("EPH27", "ENQH27");
             StartGateway(input);
             WithQUAREVIAConnected(window => { }, (window, dialogs) =>
             {
-                Assert.True(PumpUntil(() => Status(window).EndsWith(": Connected.") && AllQueued(window, input)));
+                // The timer hands the quotes on: the order-book window shows the first
+                // instrument's levels (the gateway's integer prices times the price scale 0.25,
+                // the removed level gone), and its first time frame's Volume the traded size.
+                frmMarketDepth depth = (frmMarketDepth)Get(window, "iqFeedFormMarketDepth");
+                Assert.True(PumpUntil(() => Status(window).EndsWith(": Connected.") && DepthRows(depth).SequenceEqual(new[] { "100 /6", "99.75 5/" }) && FirstTimeFrameVolume(window, 0) == 2),
+                            string.Join(" | ", DepthRows(depth)) + " | " + FirstTimeFrameVolume(window, 0));
                 Assert.Empty(dialogs);
                 Assert.True(Logged(window, "Connected to QUAREVIA..."));
                 Assert.Equal(new[] { "", "EPH27", "ENQH27" }, (List<string>)Get(window, "quareviaTickerFromID"));
@@ -203,7 +198,6 @@ namespace DorvoTec.Tests.QUAREVIA
                 // others; and the order-book window of the first instrument.
                 List<List<Form[]>> forms = (List<List<Form[]>>)Get(window, "iqFeedCurrentTimeFrameForm");
                 Assert.Equal(new[] { "4,4", "2,2", "2,2" }, forms.Select(timeFrame => string.Join(",", timeFrame.Select(set => set.Length))));
-                frmMarketDepth depth = (frmMarketDepth)Get(window, "iqFeedFormMarketDepth");
                 Assert.True(depth.Visible);
                 Assert.Equal("ESH7 Depth", depth.Text);
 
@@ -269,7 +263,7 @@ namespace DorvoTec.Tests.QUAREVIA
                     csUtilities.quareviaLevel1BinaryFolderPath = csUtilities.applicationSettingsIniFilesFolderPath + @"TickData\QUAREVIA\Level1\";
                     csUtilities.quareviaLevel2BinaryFolderPath = csUtilities.applicationSettingsIniFilesFolderPath + @"TickData\QUAREVIA\Level2\";
                     csUtilities.quareviaTimeAndSalesBinaryFolderPath = csUtilities.applicationSettingsIniFilesFolderPath + @"TickData\QUAREVIA\TimeAndSales\";
-                    Assert.True(PumpUntil(() => Status(window).EndsWith(": Connected.") && AllQueued(window, input)));
+                    Assert.True(PumpUntil(() => Status(window).EndsWith(": Connected.") && AllRecorded(window, input)));
 
                     // Each instrument has its own settings once: three time frames each.
                     Assert.Empty(dialogs);

@@ -9,6 +9,7 @@ using System.Threading;
 using System.Windows.Forms;
 using DTCProtocol;
 using SierraChartDTC;
+using ZedGraph;
 using Xunit;
 using static DorvoTec.Tests.DorvoTec.csWindowTestHelpers;
 
@@ -73,11 +74,6 @@ namespace DorvoTec.Tests.SierraChart
             return condition();
         }
 
-        private static string Show(IEnumerable<csQuote> quotes)
-        {
-            return string.Join(" ", quotes.Select(q => q.SymbolId + ":" + q.Price + "x" + q.Size + (q.IsBidUpdate ? "b" : "a") + (q.IsTrade ? "t" : "")));
-        }
-
         private static string Status(frmTimeSeriesAnalysis window)
         {
             return Find<TextBox>(window, "textBoxHFFConnectionStatus").Text;
@@ -110,16 +106,18 @@ namespace DorvoTec.Tests.SierraChart
         }
 
         [Fact]
-        public void ConnectsWithTwoInstrumentsAndQueuesTheirLevel1AndLevel2Batches()
+        public void ConnectsWithTwoInstrumentsAndShowsTheirLevel1AndLevel2Batches()
         {
             WithSierraChartStarted(new[] { "SYMBOL 1 ESH27 CME", "SYMBOL 2 NQH27 CME",
                                            "BIDASK 1 5000.25 10 5000.5 12", "TRADE 2 18000.75 3 ASK",
-                                           "DEPTH 1 BID 5000 30", "DEPTH 2 ASK 18001 4" }, window =>
+                                           "DEPTH 1 BID 5000 30", "DEPTH 1 ASK 5000.25 12", "DEPTH 1 BID 4999.75 7", "DEPTH 1 BID 4999.75 0", "DEPTH 2 ASK 18001 4" }, window =>
             {
-                Func<string> level1 = () => { lock (Get(window, "iqFeedLevel1PlotLockObject")) { return Show(((List<csBulkLevel1UpdateEventArgs>)Get(window, "sierraLevel1PlotBytesRead")).SelectMany(batch => batch.Quotes)); } };
-                Func<string> level2 = () => { lock (Get(window, "iqFeedLevel2PlotLockObject")) { return Show(((List<csBulkLevel2UpdateEventArgs>)Get(window, "sierraLevel2PlotBytesRead")).SelectMany(batch => batch.Quotes)); } };
-                Assert.True(PumpUntil(() => Status(window).EndsWith(": Connected.") && level1() == "1:5000.25x10b 1:5000.5x12a 2:18000.75x3at" && level2() == "1:5000x30b 2:18001x4a"),
-                            Status(window) + " | " + level1() + " | " + level2() + " | " + serverLog);
+                // The timer hands the batches on: the order-book window shows the first
+                // instrument's levels (the deleted one gone), and the second instrument's first
+                // time frame Volume its trade.
+                frmMarketDepth depth = (frmMarketDepth)Get(window, "iqFeedFormMarketDepth");
+                Assert.True(PumpUntil(() => Status(window).EndsWith(": Connected.") && DepthRows(depth).SequenceEqual(new[] { "5000.25 /12", "5000 30/" }) && FirstTimeFrameVolume(window, 1) == 3),
+                            Status(window) + " | " + string.Join(" | ", DepthRows(depth)) + " | " + FirstTimeFrameVolume(window, 1) + " | " + serverLog);
 
                 Assert.True((bool)Get(window, "sierraConnected"));
                 Assert.Contains("Connected to SierraChart...", Logs(window));
@@ -128,6 +126,38 @@ namespace DorvoTec.Tests.SierraChart
                     Assert.Equal(new[] { "", "ESH27", "NQH27" }, (List<string>)Get(window, "sierraTickerFromID"));
                 }
                 Assert.Equal(new[] { "ESH27", "NQH27" }, (List<string>)Get(window, "iqFeedInstrumentsSubscribed"));
+            });
+        }
+
+        // The Y values of the first instrument's curve of the first time frame.
+        private static string Points(frmTimeSeriesAnalysis window, string curves)
+        {
+            CurveItem curve = ((List<List<CurveItem>>)Get(window, curves))[0][0];
+            return string.Join(" ", Enumerable.Range(0, curve.NPts).Select(i => curve.Points[i].Y));
+        }
+
+        [Fact]
+        public void TradesPastTheFrameEndStartNewFramesAndPointsOlderThanTheHoursToStoreAreDropped()
+        {
+            WithSierraChartStarted(new[] { "SYMBOL 1 ESH27 CME", "SYMBOL 2 NQH27 CME", "TRADE 1 5000 2 ASK" }, window =>
+            {
+                Assert.True(PumpUntil(() => FirstTimeFrameVolume(window, 0) == 2));
+                string volume = Points(window, "iqFeedCurrentTimeFrameVolumePlot"), cumulative = Points(window, "iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot");
+                DateTime end = ((List<DateTime>)Get(window, "iqFeedTimeFrameEnd"))[0];
+                double seconds = ((List<double>)Get(window, "iqFeedTimeFramesInSeconds"))[0];
+
+                // A trade at the bid a frame and a half on: two new frames, each with its own
+                // volume, and the cumulative delta carried on and lowered by the trade.
+                Call(window, "sierraDTCClient_BulkLevel1UpdateEvent", null, new csBulkLevel1UpdateEventArgs(end.AddSeconds(1.5 * seconds), new List<csQuote>() { new csQuote(1, 4999.75, 3, true, true) }));
+                Assert.True(PumpUntil(() => Points(window, "iqFeedCurrentTimeFrameVolumePlot") == volume + " 0 3"), Points(window, "iqFeedCurrentTimeFrameVolumePlot"));
+                Assert.Equal(cumulative + " 2 -1", Points(window, "iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot"));
+                Assert.Equal(end.AddSeconds(2 * seconds), ((List<DateTime>)Get(window, "iqFeedTimeFrameEnd"))[0]);
+
+                // Thirteen hours on, the curve keeps the points of the last 12 hours (the ES
+                // setting for the first time frame), the frame end's own included.
+                Call(window, "sierraDTCClient_BulkLevel1UpdateEvent", null, new csBulkLevel1UpdateEventArgs(end.AddHours(13), new List<csQuote>() { new csQuote(1, 4999.75, 1, true, true) }));
+                Assert.True(PumpUntil(() => FirstTimeFrameVolume(window, 0) == 1));
+                Assert.Equal(12 * 3600 / seconds + 1, ((List<List<CurveItem>>)Get(window, "iqFeedCurrentTimeFrameVolumePlot"))[0][0].NPts);
             });
         }
 
