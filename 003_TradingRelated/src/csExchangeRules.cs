@@ -489,18 +489,20 @@ namespace TradingRelated
         }
 
         /// <summary>
-        /// Dated feed symbols end in month code plus two-digit year (@ESZ24); the exchange ticker
-        /// is the mapped root, the month code and the last year digit (ESZ4). An unmapped root is
-        /// kept; a symbol without that ending is returned unchanged.
+        /// Dated feed symbols end in month code plus two-digit year (@ESZ24) or, as QUAREVIA
+        /// records them, one-digit year (EPH7); the exchange ticker is the mapped root, the month
+        /// code and the last year digit (ESZ4, ESH7). An unmapped root is kept; a symbol without
+        /// that ending is returned unchanged.
         /// </summary>
         private static string FeedSymbolToExchangeTicker( string feedSymbol, Dictionary<string, string> feedRootsToExchangeRoots )
         {
             int length = feedSymbol.Length;
-            if ( length > 3 && monthCodes.IndexOf( feedSymbol[ length - 3 ] ) >= 0 && char.IsDigit( feedSymbol[ length - 2 ] ) && char.IsDigit( feedSymbol[ length - 1 ] ) )
+            int monthIndex = length > 2 && char.IsDigit( feedSymbol[ length - 2 ] ) ? length - 3 : length - 2;
+            if ( monthIndex > 0 && monthCodes.IndexOf( feedSymbol[ monthIndex ] ) >= 0 && char.IsDigit( feedSymbol[ length - 1 ] ) )
             {
-                string feedRoot = feedSymbol.Substring( 0, length - 3 );
+                string feedRoot = feedSymbol.Substring( 0, monthIndex );
                 string exchangeRoot = feedRootsToExchangeRoots.ContainsKey( feedRoot ) ? feedRootsToExchangeRoots[ feedRoot ] : feedRoot;
-                return exchangeRoot + feedSymbol[ length - 3 ] + feedSymbol[ length - 1 ];
+                return exchangeRoot + feedSymbol[ monthIndex ] + feedSymbol[ length - 1 ];
             }
             return feedSymbol;
         }
