@@ -259,58 +259,46 @@ namespace DorvoTec.Tests.QUAREVIA
             string es = contract("EP"), nq = contract("ENQ");
             string[] input = Day(es, nq);
             StartGateway(input);
-            string[] saved = { csUtilities.quareviaLevel1BinaryFolderPath, csUtilities.quareviaLevel2BinaryFolderPath, csUtilities.quareviaTimeAndSalesBinaryFolderPath };
             DateTime started = DateTime.Now;
-            try
+            WithQUAREVIAConnected(window => Set(window, "iqFeedRecordData", true), (window, dialogs) =>
             {
-                WithQUAREVIAConnected(window => Set(window, "iqFeedRecordData", true), (window, dialogs) =>
+                Assert.True(PumpUntil(() => Status(window).EndsWith(": Connected.") && AllQueued(window, input)));
+
+                // Each instrument has its own settings once: three time frames each.
+                Assert.Empty(dialogs);
+                int instruments = ((List<string>)Get(window, "iqFeedInstrumentsSubscribed")).Count;
+                Assert.Equal(3 * instruments, ((List<int>)Get(window, "iqFeedShowNTimeFramePoints")).Count);
+
+                // Closing the main window writes the raw buffers.
+                window.Close();
+                string day = csUtilities.GetDateDirectoryExtension(DateTime.Now);
+                Assert.True(File.Exists(csUtilities.quareviaRawBinaryLevel1FolderPath + day + "File0.bin"));
+                Assert.True(File.Exists(csUtilities.quareviaRawBinaryLevel2FolderPath + day + "File0.bin"));
+
+                Call(window, "EndOfDayProcessDownloadedQUAREVIALevel1Data");
+                Call(window, "EndOfDayProcessDownloadedQUAREVIALevel2Data");
+
+                // The instrument files go to the backup place. Level 1: 21-byte records of
+                // ticks, kind (0 ask, 1 bid, 2 trade), price and size. Level 2: per quote a
+                // 22-byte price record (1, side, price, 0) and a size record (0, side, size, 0).
+                Func<string, string> backup = folder => csUtilities.backupDriveLetter + (folder + day).Substring(1);
+                Assert.False(Directory.Exists(csUtilities.quareviaRawBinaryLevel1FolderPath + day));
+                // Files are named by exchange ticker: the shipped map turns QUAREVIA's EP into ES.
+                Assert.Equal("ES" + es.Substring(2), csExchangeRules.GetExchangeTickerFromQUAREVIASymbol(es));
+                foreach (string symbol in new[] { es, nq })
                 {
-                    // The shipped MathLibraryIni names no QUAREVIA instrument file folders.
-                    csUtilities.quareviaLevel1BinaryFolderPath = csUtilities.applicationSettingsIniFilesFolderPath + @"TickData\QUAREVIA\Level1\";
-                    csUtilities.quareviaLevel2BinaryFolderPath = csUtilities.applicationSettingsIniFilesFolderPath + @"TickData\QUAREVIA\Level2\";
-                    csUtilities.quareviaTimeAndSalesBinaryFolderPath = csUtilities.applicationSettingsIniFilesFolderPath + @"TickData\QUAREVIA\TimeAndSales\";
-                    Assert.True(PumpUntil(() => Status(window).EndsWith(": Connected.") && AllQueued(window, input)));
+                    string file = csExchangeRules.GetExchangeTickerFromQUAREVIASymbol(symbol) + ".bin";
+                    List<byte[]> level1 = Records(File.ReadAllBytes(backup(csUtilities.quareviaLevel1BinaryFolderPath) + file), 21);
+                    Assert.All(level1, r => Assert.InRange(new DateTime(BitConverter.ToInt64(r, 0)), started, DateTime.Now));
+                    Dictionary<string, int> kinds = new Dictionary<string, int>() { { "BESTASK", 0 }, { "BESTBID", 1 }, { "TRADE", 2 } };
+                    Assert.Equal(Quotes(input, symbol, "BESTBID", "BESTASK", "TRADE").Select(l => l.Split(' ')).Select(q => kinds[q[2]] + "/" + q[3] + "/" + q[4]),
+                                 level1.Select(r => r[8] + "/" + BitConverter.ToDouble(r, 9) + "/" + BitConverter.ToInt32(r, 17)));
 
-                    // Each instrument has its own settings once: three time frames each.
-                    Assert.Empty(dialogs);
-                    int instruments = ((List<string>)Get(window, "iqFeedInstrumentsSubscribed")).Count;
-                    Assert.Equal(3 * instruments, ((List<int>)Get(window, "iqFeedShowNTimeFramePoints")).Count);
-
-                    // Closing the main window writes the raw buffers.
-                    window.Close();
-                    string day = csUtilities.GetDateDirectoryExtension(DateTime.Now);
-                    Assert.True(File.Exists(csUtilities.quareviaRawBinaryLevel1FolderPath + day + "File0.bin"));
-                    Assert.True(File.Exists(csUtilities.quareviaRawBinaryLevel2FolderPath + day + "File0.bin"));
-
-                    Call(window, "EndOfDayProcessDownloadedQUAREVIALevel1Data");
-                    Call(window, "EndOfDayProcessDownloadedQUAREVIALevel2Data");
-
-                    // The instrument files go to the backup place. Level 1: 21-byte records of
-                    // ticks, kind (0 ask, 1 bid, 2 trade), price and size. Level 2: per quote a
-                    // 22-byte price record (1, side, price, 0) and a size record (0, side, size, 0).
-                    Func<string, string> backup = folder => csUtilities.backupDriveLetter + (folder + day).Substring(1);
-                    Assert.False(Directory.Exists(csUtilities.quareviaRawBinaryLevel1FolderPath + day));
-                    foreach (string symbol in new[] { es, nq })
-                    {
-                        string file = csExchangeRules.GetExchangeTickerFromQUAREVIASymbol(symbol) + ".bin";
-                        List<byte[]> level1 = Records(File.ReadAllBytes(backup(csUtilities.quareviaLevel1BinaryFolderPath) + file), 21);
-                        Assert.All(level1, r => Assert.InRange(new DateTime(BitConverter.ToInt64(r, 0)), started, DateTime.Now));
-                        Dictionary<string, int> kinds = new Dictionary<string, int>() { { "BESTASK", 0 }, { "BESTBID", 1 }, { "TRADE", 2 } };
-                        Assert.Equal(Quotes(input, symbol, "BESTBID", "BESTASK", "TRADE").Select(l => l.Split(' ')).Select(q => kinds[q[2]] + "/" + q[3] + "/" + q[4]),
-                                     level1.Select(r => r[8] + "/" + BitConverter.ToDouble(r, 9) + "/" + BitConverter.ToInt32(r, 17)));
-
-                        List<byte[]> level2 = Records(File.ReadAllBytes(backup(csUtilities.quareviaLevel2BinaryFolderPath) + file), 22);
-                        Assert.Equal(Quotes(input, symbol, "BID", "ASK").Select(l => l.Split(' ')).SelectMany(q => new[] { "1/" + (q[2] == "BID" ? 1 : 0) + "/" + q[3], "0/" + (q[2] == "BID" ? 1 : 0) + "/" + q[4] }),
-                                     level2.Select(r => r[8] + "/" + r[9] + "/" + BitConverter.ToDouble(r, 10)));
-                    }
-                });
-            }
-            finally
-            {
-                csUtilities.quareviaLevel1BinaryFolderPath = saved[0];
-                csUtilities.quareviaLevel2BinaryFolderPath = saved[1];
-                csUtilities.quareviaTimeAndSalesBinaryFolderPath = saved[2];
-            }
+                    List<byte[]> level2 = Records(File.ReadAllBytes(backup(csUtilities.quareviaLevel2BinaryFolderPath) + file), 22);
+                    Assert.Equal(Quotes(input, symbol, "BID", "ASK").Select(l => l.Split(' ')).SelectMany(q => new[] { "1/" + (q[2] == "BID" ? 1 : 0) + "/" + q[3], "0/" + (q[2] == "BID" ? 1 : 0) + "/" + q[4] }),
+                                 level2.Select(r => r[8] + "/" + r[9] + "/" + BitConverter.ToDouble(r, 10)));
+                }
+            });
         }
 
         private static List<byte[]> Records(byte[] file, int recordLength)
