@@ -1129,7 +1129,10 @@ namespace TradingRelated
             {
                 try
                 {
-                    string tempFullName = objFileSystemInfo.FullName;
+                    // The folder as csUtilities writes it, not FullName: under Mono FullName
+                    // turns the backslashes into '/', and the folder tests of
+                    // GetDataFromTickFilesBinaryData then find no layout and return no ticks.
+                    string tempFullName = pathToFollowList + objFileSystemInfo.Name;
                     // The run code is the file name with the folder prefix and a four-character
                     // extension removed. For example, "...\\2011\\7\\1\\ESU1.bin" gives "ESU1".
                     string tempRunCode = tempFullName.Substring(pathToFollowList.Length, tempFullName.Length - pathToFollowList.Length - 4);

@@ -206,7 +206,10 @@ namespace TradingRelated
             {
                 try
                 {
-                    string fileName = fsi.FullName;
+                    // The folder as csUtilities writes it, not FullName: under Mono FullName
+                    // turns the backslashes into '/', and the folder tests of
+                    // GetDataFromTickFilesBinaryData then find no layout and return no ticks.
+                    string fileName = folderPath + fsi.Name;
                     string apexCode = fileName.Substring(folderPath.Length, fileName.Length - folderPath.Length - 4);
                     List<csYieldData> ytmData = GetDataFromTickFilesBinaryData(fileName, rateDate);
 
