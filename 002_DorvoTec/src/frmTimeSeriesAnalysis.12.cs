@@ -349,8 +349,8 @@ namespace DorvoTec
         }
 
         /// <summary>
-        /// Closes the pipe, then writes out any buffered data for each level synchronously on this
-        /// thread, so nothing is lost at exit. It finally writes the collected errors to the log
+        /// Stops the live display's timer and closes the pipe, then writes out any buffered data for
+        /// each level synchronously on this thread, so nothing is lost at exit. It finally writes the collected errors to the log
         /// file.
         /// </summary>
         private void OrderlyHFFPipeServerShutdown()

@@ -684,8 +684,8 @@ namespace DorvoTec
         }
 
         /// <summary>
-        /// Stops the feed. It resets the state flags, closes all four sockets, then flushes and
-        /// logs. Unless a historical download ran, buffered level 1 and 2 bytes are written
+        /// Stops the feed and the live display's timer. It resets the state flags, closes all four
+        /// sockets, then flushes and logs. Unless a historical download ran, buffered level 1 and 2 bytes are written
         /// synchronously rather than on a thread, so nothing is lost when the program exits.
         /// </summary>
         private void OrderlyIQFeedShutdown()
