@@ -73,6 +73,7 @@ namespace EvriFen {
         private Dictionary<string, UInt32> requestedSymbolToContractId;
         private Dictionary<UInt32, string> contractIdToRequestedSymbol;
         private Dictionary<UInt32, string> idToFullName;
+        private readonly object contractMappingsLock = new object();
 	
 		//instrument metadata
         private Dictionary<UInt32, InstrumentData> m_Instruments;
@@ -285,12 +286,17 @@ namespace EvriFen {
 					
 					String quareviaHostName = String.Empty;	
 					try {
-						// Takes everything after the first "//" of the websocket address as the
-						// ping target. With no "//" the target stays empty. Ping.Send then throws,
+						// Takes the host name after the first "//" of the websocket address, up to
+						// any port or path, as the ping target. With no "//" the target stays
+						// empty. Ping.Send then throws,
 						// and the catch below counts that tick as time without internet.
 						int quareviaHostIdx = webhost.IndexOf("//");
 						if(quareviaHostIdx >= 0) {
 							quareviaHostName = webhost.Substring(quareviaHostIdx + 2);
+							int quareviaHostEnd = quareviaHostName.IndexOfAny(new char[] { ':', '/', '?' });
+							if(quareviaHostEnd >= 0) {
+								quareviaHostName = quareviaHostName.Substring(0, quareviaHostEnd);
+							}
 						}
 					} catch {}
 					
@@ -530,8 +536,18 @@ namespace EvriFen {
 
 		//Reconnect
 		try {
-			// A new socket is created each time. The handlers on the previous instance stay
-			// attached to it.
+			// A new socket is created each time. The previous instance is unhooked and closed
+			// first.
+			WebSocket4Net.WebSocket oldSocket = webSocket;
+			if (oldSocket != null) {
+				oldSocket.Opened -= new EventHandler(webSocket_Opened);
+				oldSocket.Closed -= new EventHandler(webSocket_Closed);
+				oldSocket.Error -= new EventHandler<SuperSocket.ClientEngine.ErrorEventArgs>(webSocket_Error);
+				oldSocket.DataReceived -= new EventHandler<DataReceivedEventArgs>(webSocket_DataReceived);
+				try {
+					oldSocket.Close();
+				} catch {}
+			}
 			webSocket = new WebSocket(webhost);
 			webSocket.Opened += new EventHandler(webSocket_Opened);
 			webSocket.Closed += new EventHandler(webSocket_Closed);
@@ -664,6 +680,8 @@ namespace EvriFen {
 	/// Leaves the heartbeat to reconnect. Nothing here reopens the socket.
 	/// </summary>
 	private void webSocket_Closed(Object sender, EventArgs e) {
+		if (!Object.ReferenceEquals(sender, webSocket))
+			return;
 		webSocket = null;
 		m_loggedIn = false;
 	}
@@ -752,6 +770,7 @@ namespace EvriFen {
 	
 	//  This method resets contract mappings containing symbols and static information.
 	private void ResetContractMappings() {
+		lock(contractMappingsLock) {
 		// Request ids restart at 1 with the next request, so late replies to old ids no longer
 		// match anything.
 		this.requestId = 0;
@@ -763,6 +782,15 @@ namespace EvriFen {
 		
 		instrumentFromQUAREVIAContractId.Clear();
 		m_Instruments.Clear();
+		}
+	}
+
+	//  This method closes the current websocket, if there is one.
+	private void CloseCurrentWebSocket() {
+		WebSocket4Net.WebSocket currentSocket = webSocket;
+		if (currentSocket != null) {
+			currentSocket.Close();
+		}
 	}
 
 	//  This method serializes and sends a message to the QUAREVIA gateway server.
@@ -895,14 +923,14 @@ namespace EvriFen {
 				
 				// Close raises webSocket_Closed, which also nulls the socket and clears
 				// m_loggedIn.
-				webSocket.Close();
+				CloseCurrentWebSocket();
 				m_loggedIn = false;
 				SessionStopped(msg);
 				ResetContractMappings();
 				OnDisconnected(new csDisconnectedEventArgs(DateTime.Now));
 				
 			} else if(msg.logoff_reason == LoggedOff.LogoffReason.REDIRECTED) {
-				webSocket.Close();
+				CloseCurrentWebSocket();
 				m_loggedIn = false;
 				SessionStopped(msg);
 				ResetContractMappings();
@@ -917,7 +945,7 @@ namespace EvriFen {
 				webhost = msg.redirect_url;
 				
 			} else if(msg.logoff_reason == LoggedOff.LogoffReason.FORCED) {
-				webSocket.Close();
+				CloseCurrentWebSocket();
 				m_loggedIn = false;
 				SessionStopped(msg);
 				ResetContractMappings();
@@ -928,7 +956,7 @@ namespace EvriFen {
                 OnLogMessage(new csLogMessageEventArgs(updateTimeStamp, messages));
 				
 			} else if(msg.logoff_reason == LoggedOff.LogoffReason.REASSIGNED) {
-				webSocket.Close();
+				CloseCurrentWebSocket();
 				m_loggedIn = false;
 				SessionStopped(msg);
 				ResetContractMappings();
@@ -1111,7 +1139,9 @@ namespace EvriFen {
 			} catch { 
 			}
 			
-			ProcessData(timeOfDataUpdate, dataToProcessBuffer);
+			lock(contractMappingsLock) {
+				ProcessData(timeOfDataUpdate, dataToProcessBuffer);
+			}
 			
 		}
 	}

@@ -132,6 +132,20 @@ namespace DorvoTec.Tests.EvriFen
             Assert.Equal(new[] { "7 399 5 True False", "7 401 6 False False", "7 399 0 True False" }, level2Quotes.ConvertAll(Text));
         }
 
+        // The heartbeat's ReConnect on a quiet session: the old socket is closed, so the gateway
+        // takes the new one and the client logs on again.
+        [Fact]
+        public void ReConnect_ClosesTheOldSocketAndLogsOnAgain()
+        {
+            Connect("secret", new string[0]);
+            Assert.True(connected.WaitOne(TimeoutMilliseconds));
+            connected.Reset();
+
+            client.ReConnect();
+
+            Assert.True(connected.WaitOne(TimeoutMilliseconds));
+        }
+
         [Fact]
         public void LoggedOffByGateway_RaisesDisconnectedEvent()
         {
