@@ -211,7 +211,7 @@ namespace DorvoTec
 
                         // Only the first bracketed group is consumed, so any later group, such as
                         // a yield type in brackets, is left as formula text.
-                        formulaBeingParsed = formulaBeingParsed.Remove(0, formulaBeingParsed.IndexOf("]") + 1);
+                        formulaBeingParsed = formulaBeingParsed.Remove(0, formulaBeingParsed.IndexOf("]") < 0 ? 2 : formulaBeingParsed.IndexOf("]") + 1);
                     }
                     else
                     {
@@ -474,8 +474,8 @@ namespace DorvoTec
                 }
             }
 
-            // Drops the shift range so that i + shift stays in bounds. For example, 100 common
-            // points with shifts -2 and 3 leave 100 - 5 = 95 points. The lowest shift is never
+            // Drops the shift range so that i - lowest shift + shift stays in bounds. For example,
+            // 100 common points with shifts -2 and 3 leave 100 - 5 = 95 points. The lowest shift is never
             // above 0, and the highest is never below 0.
             maxNumberOfInputValuesToReturn = maxNumberOfInputValuesToReturn - (indexOfTheHighestShift - indexOfTheLowestShift);
 
@@ -586,9 +586,9 @@ namespace DorvoTec
                                 {
                                     dateTimeAndYields = (System.Collections.ArrayList)m_runcodes_to_time_series_table[key];
                                     double[] yield_array_propogated = (double[])dateTimeAndYields[1];
-                                    // i + aShift is used to propogate any shift that might be present in the 
+                                    // i - indexOfTheLowestShift + aShift is used to propogate any shift that might be present in the 
                                     // RunCodeShiftYieldType structures that are added as strings to formulaStringAtBeginToEnd
-                                    formulaStringAtBeginToEnd = formulaStringAtBeginToEnd + Convert.ToString(yield_array_propogated[i + aShift]);
+                                    formulaStringAtBeginToEnd = formulaStringAtBeginToEnd + Convert.ToString(yield_array_propogated[i - indexOfTheLowestShift + aShift]);
                                     break;
                                 }
                             }
