@@ -1036,8 +1036,11 @@ namespace DorvoTec
                         hffPipeServerInstance.BeginRead(hffPipeServerInstanceBuffer, 0, hffPipeServerInstanceBuffer.Length, new System.AsyncCallback(HFFPipeDataArrival), objAux);
                         // Connecting resumes live plotting and keeps the context menu item in step
                         // with the checkbox.
-                        checkBoxPauseLivePlot.Checked = false;
-                        ((ToolStripMenuItem)tabPage8.ContextMenuStrip.Items[0]).Checked = checkBoxPauseLivePlot.Checked;
+                        this.Invoke((MethodInvoker)delegate
+                        {
+                            checkBoxPauseLivePlot.Checked = false;
+                            ((ToolStripMenuItem)tabPage8.ContextMenuStrip.Items[0]).Checked = checkBoxPauseLivePlot.Checked;
+                        });
                         this.Invoke(new UpdateTextBoxHandler(UpdateTextBox), new object[] { textBoxHFFConnectionStatus, "Connected" });
                         try
                         {
