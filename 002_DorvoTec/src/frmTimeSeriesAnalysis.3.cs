@@ -141,7 +141,8 @@ namespace DorvoTec
                     }
                     // If this section is missing, the minutes default of 1 and the empty per-row
                     // lists stay as set above.
-                    if (orderBookFXLivePlotVisibilityFileContents[row_index].Contains("delta divergence"))
+                    if (row_index < orderBookFXLivePlotVisibilityFileContents.Count &&
+                        orderBookFXLivePlotVisibilityFileContents[row_index].Contains("delta divergence"))
                     {
                         // Same header rule: the row must hold "//", and a missing row past the end
                         // throws.
@@ -186,7 +187,8 @@ namespace DorvoTec
                     }
                     // If this section is missing, the defaults set at the top stay in effect: time
                     // frame index 1 and 10 indices.
-                    if (orderBookFXLivePlotVisibilityFileContents[row_index].Contains("book size spike"))
+                    if (row_index < orderBookFXLivePlotVisibilityFileContents.Count &&
+                        orderBookFXLivePlotVisibilityFileContents[row_index].Contains("book size spike"))
                     {
                         while (orderBookFXLivePlotVisibilityFileContents[row_index].Contains("//") ||
                             orderBookFXLivePlotVisibilityFileContents[row_index].Length == 0)
