@@ -638,23 +638,27 @@ namespace DorvoTec
                     }
                 }
                 // Instruments beyond those configured in the file copy their settings from the
-                // first subscribed instrument with the same symbol prefix.
+                // first earlier subscribed instrument with the same symbol prefix, or else from
+                // the first subscribed instrument.
                 if ((this.iqFeedInstrumentsSubscribed).Count > (this.iqFeedDeltaDivergenceContractThreshold).Count)
                 {
                     for (int j = (this.iqFeedDeltaDivergenceContractThreshold).Count; j < (this.iqFeedInstrumentsSubscribed).Count; j++)
                     {
-                        // This assumes every symbol ends in a 3-character suffix. A match is
-                        // always found among the instruments, since the instrument itself starts
-                        // with its own prefix.
+                        // This assumes every symbol ends in a 3-character suffix. Only earlier
+                        // instruments, which already have settings, are searched.
                         string currPrefix = this.iqFeedInstrumentsSubscribed[j].Substring(0, (this.iqFeedInstrumentsSubscribed[j].Length - 3)); //3: cut off "-1T"
                         int corrMatchIndex = -1;
-                        for (int ik = 0; ik < (this.iqFeedInstrumentsSubscribed).Count; ik++)
+                        for (int ik = 0; ik < j; ik++)
                         {
                             if ((this.iqFeedInstrumentsSubscribed)[ik].StartsWith(currPrefix) == true)
                             {
                                 corrMatchIndex = ik;
                                 break;
                             }
+                        }
+                        if (corrMatchIndex < 0)
+                        {
+                            corrMatchIndex = 0;
                         }
                         iqFeedDisplayPriceDecimalsToRound.Add(iqFeedDisplayPriceDecimalsToRound[corrMatchIndex]);
                         iqFeedDisplayPriceFormat.Add(iqFeedDisplayPriceFormat[corrMatchIndex]);
