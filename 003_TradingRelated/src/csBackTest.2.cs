@@ -35,7 +35,7 @@ namespace TradingRelated
             Stopwatch hub3 = new Stopwatch();
             hub3.Start();
             DateTime startDate = DateTime.Parse("1/1/2014");
-            DateTime endDate = DateTime.Parse("10/30/2014");
+            DateTime endDate = DateTime.Parse("10/30/2014", System.Globalization.CultureInfo.InvariantCulture);
             DateTime currentDate = startDate;
             string iqFeedLevel1BinaryStoragePath = csUtilities.iqFeedLevel1BinaryStoragePath;
             string iqFeedLevel2BinaryStoragePath = csUtilities.iqFeedLevel2BinaryStoragePath;
