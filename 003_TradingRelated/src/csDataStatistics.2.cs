@@ -212,12 +212,12 @@ namespace TradingRelated
                             double price = timeSeriesAskYields[tempStart];
                             // The move start is moved forward to the most recent extreme within
                             // the segment. The pullback below then moves it back to the earliest
-                            // earlier tick at the segment's opening ask price, so flat stretches
-                            // at the start price count as part of the move.
+                            // earlier tick at the extreme's ask price, so flat stretches
+                            // at the extreme price count as part of the move.
                             referenceIndex = referenceIndex + IndexOfMostRecentExtreme(GetSubArray(timeSeriesAskYields, referenceIndex, currentIndex), results[0]);
-                            // Only indices before the new referenceIndex are scanned. The start
-                            // tick itself matches price, so the result is always tempStart unless
-                            // the extreme step already returned tempStart and the loop never runs.
+                            price = timeSeriesAskYields[referenceIndex];
+                            // Only indices before the new referenceIndex are scanned. If none of
+                            // them matches price, the extreme index is kept.
                             for (int i = tempStart; i < referenceIndex; i++)
                             {
                                 if (timeSeriesAskYields[i] == price)
