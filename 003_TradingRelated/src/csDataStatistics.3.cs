@@ -225,11 +225,11 @@ namespace TradingRelated {
                             // strictly forward.
                             while ((bestIndexCheck = (currentIndex + IndexOfFirstThresholdCrossing(GetSubArray(askYield, currentIndex, askYield.Length - 1), thresholds[0]))) > currentIndex) {
                                 int currentIndex2 = currentIndex;
-                                double yieldAtTheCurrentIndex = askYield[currentIndex2];
                                 // The move's start is placed at the extreme found between the
                                 // segment start and the crossing point, not at the segment start
                                 // itself.
                                 currentIndex += IndexOfMostRecentExtreme(GetSubArray(askYield, currentIndex, bestIndexCheck), thresholds[0]);
+                                double yieldAtTheCurrentIndex = askYield[currentIndex];
                                 for (int j = currentIndex2; j < currentIndex; j++) {
                                     if (askYield[j] == yieldAtTheCurrentIndex) {
                                         currentIndex = j;
@@ -552,8 +552,8 @@ namespace TradingRelated {
                             // once the crossing index no longer advances.
                             while ((bestIndexCheck = (currentIndex + IndexOfFirstThresholdCrossing(GetSubArray(askYield, currentIndex, askYield.Length - 1), thresholds[0]))) > currentIndex) {
                                 int currentIndex2 = currentIndex;
-                                double yieldAtTheCurrentIndex = askYield[currentIndex2];
                                 currentIndex += IndexOfMostRecentExtreme(GetSubArray(askYield, currentIndex, bestIndexCheck), thresholds[0]);
+                                double yieldAtTheCurrentIndex = askYield[currentIndex];
                                 for (int j = currentIndex2; j < currentIndex; j++) {
                                     if (askYield[j] == yieldAtTheCurrentIndex) {
                                         currentIndex = j;
