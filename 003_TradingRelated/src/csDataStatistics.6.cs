@@ -62,10 +62,9 @@ namespace TradingRelated
             int hourEnd = 14;
             int minuteEnd = 0;
 
-            List<string> ticketsList = new List<string>();
+            List<string> ticketsList = new List<string> { "ES" };
             Dictionary<string, string> ticketsRunCodeInitials = new Dictionary<string, string>();
-            // ticketsList is empty here, so no instruments are processed and the method returns an
-            // empty list.
+            // ticketsList holds the instruments to process, matching the other statistics methods.
             foreach (string key in ticketsList)
             {
                 ticketsRunCodeInitials.Add(key, csExchangeRules.TickFilesRunCodesToASARunCodeInitials(key));
