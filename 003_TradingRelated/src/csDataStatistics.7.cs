@@ -409,7 +409,7 @@ namespace TradingRelated
             string filePath = @"C:\Documents and Settings\analyst01\Desktop\TempData.csv";
             // The array width is taken from the first row. This relies on every row having the
             // same fixed length.
-            double[,] timeSeriesData = new double[deltaZonesData.Count, deltaZonesData[0].Count];
+            double[,] timeSeriesData = new double[deltaZonesData.Count, deltaZonesData.Count > 0 ? deltaZonesData[0].Count : 0];
             int i = 0, j;
             foreach (List<double> deltaZoneList in deltaZonesData)
             {
