@@ -48,25 +48,26 @@ namespace TradingRelated
                     if (sourceDataInitialFilePath == csUtilities.iqFeedLevel1BinaryStoragePath)
                     {
                         List<int> intsToKeep = new List<int>();
+                        intsToKeep.Add(0);
 
                         for (int i = 1; i < volume.Length; i++)
                         {
                             if (volume[i] < minVolume)
                             {
-                                if (prices[i] == prices[i - 1])
+                                if (prices[i] == prices[intsToKeep[intsToKeep.Count - 1]])
                                 {
                                     intsToKeep.Add(i);
                                 }
                                 else
                                 {
                                     // Skip the whole run of low-volume ticks whose price differs
-                                    // from prices[i - 1], the last price before the run. The run
+                                    // from the last kept price before the run. The run
                                     // stops at the first tick that has enough volume or returns to
                                     // that price.
                                     int j = i + 1;
                                     for (; j < volume.Length; j++)
                                     {
-                                        if (!(volume[j] < minVolume && prices[j] != prices[i - 1]))
+                                        if (!(volume[j] < minVolume && prices[j] != prices[intsToKeep[intsToKeep.Count - 1]]))
                                         {
                                             break;
                                         }
