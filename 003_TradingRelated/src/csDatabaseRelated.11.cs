@@ -402,8 +402,8 @@ namespace TradingRelated
                         }
                         else
                         {
-                            j++;
                             msgString.Add(inputData[j]);
+                            j++;
                         }
                     }
                     if (searchEnd == searchStart)
@@ -543,8 +543,8 @@ namespace TradingRelated
                         }
                         else
                         {
-                            j++;
                             msgString.Add(inputData[j]);
+                            j++;
                         }
                     }
                     if (searchEnd == searchStart)
