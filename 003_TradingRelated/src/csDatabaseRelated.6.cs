@@ -263,10 +263,12 @@ namespace TradingRelated
 
                                 string destinationFilePath = downloadedFileDayFolderPath + currencySymbol + ".txt";
 
-                                // With overwrite set to false, Copy throws if PAIR.txt already
-                                // exists. The catch below then ends the loop for the rest of this
-                                // currency's files.
-                                File.Copy(tempInfo.FullName, destinationFilePath, false);
+                                // An existing PAIR.txt is kept and skipped, so the remaining
+                                // files of this currency are still copied.
+                                if(File.Exists(destinationFilePath) == false)
+                                {
+                                    File.Copy(tempInfo.FullName, destinationFilePath, false);
+                                }
                             }
                         }
                     }
@@ -781,7 +783,7 @@ namespace TradingRelated
 
             // Starts from 2005-06-26 and steps 7 days, so only that weekday is processed each week
             // up to yesterday. Overwrite is false.
-            DateTime tempStartDate = DateTime.Parse("6/26/2005");
+            DateTime tempStartDate = new DateTime(2005, 6, 26);
 
             List<DateTime> datesToDownload = new List<DateTime>();
 
@@ -1052,9 +1054,12 @@ namespace TradingRelated
 
                                 string destinationFilePath = downloadedFileDayFolderPath + currencySymbol + ".txt";
 
-                                // An existing destination makes Copy throw. The catch then stops
-                                // the remaining files of this currency.
-                                File.Copy(tempInfo.FullName, destinationFilePath, false);
+                                // An existing destination is kept and skipped, so the remaining
+                                // files of this currency are still copied.
+                                if(File.Exists(destinationFilePath) == false)
+                                {
+                                    File.Copy(tempInfo.FullName, destinationFilePath, false);
+                                }
                             }
                         }
                     }
