@@ -39,8 +39,8 @@ namespace TradingRelated
             foreach (string pair in pairList)
             {
                 string filesFolderPath = sourcePath + pair + @"\";
-                // One try covers the whole date loop. An error on one date skips the remaining
-                // dates for that pair, but the other pairs still run.
+                // One try covers the whole date loop. An error outside the copy on one date skips
+                // the remaining dates for that pair, but the other pairs still run.
                 try
                 {
                     foreach (DateTime date in dateList)
@@ -60,8 +60,13 @@ namespace TradingRelated
                             }
                             string targetFilePath = targetFilesFolderPath + pair + ".txt";
                             // When overwrite is false and the target exists, File.Copy throws.
-                            // That exception is swallowed by the catch for this pair.
-                            File.Copy(sourceFilePath, targetFilePath, overwrite);
+                            // That exception is swallowed here, so only this date is skipped.
+                            try
+                            {
+                                File.Copy(sourceFilePath, targetFilePath, overwrite);
+                            }
+                            catch
+                            { }
                         }
                     }
                 }
@@ -685,7 +690,12 @@ namespace TradingRelated
                                 Directory.CreateDirectory(targetFilesFolderPath);
                             }
                             string targetFilePath = targetFilesFolderPath + pair + ".txt";
-                            File.Copy(sourceFilePath, targetFilePath, overwrite);
+                            try
+                            {
+                                File.Copy(sourceFilePath, targetFilePath, overwrite);
+                            }
+                            catch
+                            { }
                         }
                     }
                 }
@@ -730,9 +740,17 @@ namespace TradingRelated
                                 // copies, which rename files to pair.txt.
                                 string[] values = { targetPath, pair, @"\", tempFileName, fileSuffix };
                                 string targetFilePath = string.Concat(values);
-                                // The target pair folder is not created here. If it is missing,
-                                // File.Copy throws and the rest of that pair's dates are skipped.
-                                File.Copy(sourceFilePath, targetFilePath, overwrite);
+                                // The target pair folder is created when it is missing.
+                                if (!Directory.Exists(targetPath + pair + @"\"))
+                                {
+                                    Directory.CreateDirectory(targetPath + pair + @"\");
+                                }
+                                try
+                                {
+                                    File.Copy(sourceFilePath, targetFilePath, overwrite);
+                                }
+                                catch
+                                { }
                             }
                         }
                     }
@@ -783,7 +801,12 @@ namespace TradingRelated
                                 Directory.CreateDirectory(targetFilesFolderPath);
                             }
                             string targetFilePath = targetFilesFolderPath + pair + ".txt";
-                            File.Copy(sourceFilePath, targetFilePath, overwrite);
+                            try
+                            {
+                                File.Copy(sourceFilePath, targetFilePath, overwrite);
+                            }
+                            catch
+                            { }
                         }
                     }
                 }
