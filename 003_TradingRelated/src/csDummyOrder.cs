@@ -168,6 +168,7 @@ public class csDummyOrder {
 			// source value must be carried over.
 			newOrder.TimeToExceedToAdjustExitPrice = TimeToExceedToAdjustExitPrice;
 			newOrder.OrderBuySell = OrderBuySell;
+			newOrder.Type = Type;
 			newOrder.OrderNotModifiable = OrderNotModifiable;
 			newOrder.OrderTriggered = OrderTriggered;
 			newOrder.OrderPrice = OrderPrice;
@@ -191,6 +192,10 @@ public class csDummyOrder {
 			newOrder.BestLevelAfterWorstLevelWhileIn = BestLevelAfterWorstLevelWhileIn;
 			newOrder.WorstLevelAfterBestLevelWhileIn = WorstLevelAfterBestLevelWhileIn;
 			newOrder.WorstLevelBeforeBestLevelWhileIn = WorstLevelBeforeBestLevelWhileIn;
+			newOrder.WorstLevelBeforeTrigger = WorstLevelBeforeTrigger;
+			newOrder.BestLevelBeforeTrigger = BestLevelBeforeTrigger;
+			newOrder.OrderTriggerMoveFromWorstLevelBeforeTrigger = OrderTriggerMoveFromWorstLevelBeforeTrigger;
+			newOrder.OrderPriceDistanceFromWorstLevelBeforeTrigger = OrderPriceDistanceFromWorstLevelBeforeTrigger;
 			newOrder.DeltaAtEntry = DeltaAtEntry;
 			newOrder.BestDeltaWhileIn = BestDeltaWhileIn;
 			newOrder.WorstDeltaWhileIn = WorstDeltaWhileIn;
