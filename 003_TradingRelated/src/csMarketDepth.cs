@@ -87,8 +87,14 @@ namespace TradingRelated
                 changeOccurred = true;
                 bidMoved = false;
                 askMoved = false;
-                // Both sides are written at the same index, so this path assumes bids and asks
-                // always have the same Count. It grows both together below.
+                // Both sides are written at the same index, so the ask side is first padded with
+                // invalid levels up to the bid Count. It grows both together below.
+                while (asks.Count < bids.Count)
+                {
+                    asks.Add(0);
+                    askSizes.Add(0);
+                    askValid.Add(false);
+                }
                 if (updateData.Depth < bids.Count)
                 {//更新档口
                     if (bidValid[updateData.Depth])
@@ -249,6 +255,10 @@ namespace TradingRelated
                     bidValid.Add(true);
                     askValid.Add(true);
                 }
+                if (askMoved)
+                {
+                    changeOccurred = true;
+                }
                 return changeOccurred;
             }
         }
@@ -281,6 +291,7 @@ namespace TradingRelated
                             bidSizes[i] = bidSizes[i + 1];
                             bidValid[i] = bidValid[i + 1];
                         }
+                        bidValid[bids.Count - 1] = false;
                     }
                     else
                     {
@@ -487,6 +498,7 @@ namespace TradingRelated
                             askSizes[i] = askSizes[i + 1];
                             askValid[i] = askValid[i + 1];
                         }
+                        askValid[asks.Count - 1] = false;
                     }
                     else
                     {
@@ -668,13 +680,14 @@ namespace TradingRelated
                     {
                         bidMoved = true;
                         // The remove shifts levels up by one without shrinking the list, so the
-                        // last slot keeps its previous contents.
+                        // last slot is marked invalid.
                         for (int i = depth; i < bids.Count - 1; i++)
                         {
                             bids[i] = bids[i + 1];
                             bidSizes[i] = bidSizes[i + 1];
                             bidValid[i] = bidValid[i + 1];
                         }
+                        bidValid[bids.Count - 1] = false;
                     }
                     else if (operation == insert)
                     {
@@ -788,6 +801,7 @@ namespace TradingRelated
                             askSizes[i] = askSizes[i + 1];
                             askValid[i] = askValid[i + 1];
                         }
+                        askValid[asks.Count - 1] = false;
                     }
                     else if (operation == insert)
                     {
