@@ -393,10 +393,14 @@ namespace TradingRelated
             for (int _iData = 0; _iData < data.Length; _iData++)
             {
                 // While the down average is 0, for instance with steady rises or at the start, the
-                // RSI stays 0 rather than 100.
+                // RSI is 100.
                 if (downAverage[_iData] > 0)
                 {
                     rsi[_iData] = 100.0 - 100.0 / (1 + upAverage[_iData] / downAverage[_iData]);
+                }
+                else
+                {
+                    rsi[_iData] = 100.0;
                 }
             }
 
@@ -836,8 +840,8 @@ namespace TradingRelated
                 }
 
                 // The final bar is written only when the file ends right after a record that had
-                // entries. Its end time is rounded up to the next whole minute. This bar's depth
-                // fields receive the update counts, not average depths.
+                // entries. Its end time is rounded up to the next whole minute. Like every other
+                // bar, its depth fields receive the average depths.
                 if (position == tickData.Length && hasEntries)
                 {
                     DateTime lastBarEnd = new DateTime(tickTime.Year, tickTime.Month, tickTime.Day, tickTime.Hour, tickTime.Minute, 0);
@@ -846,7 +850,7 @@ namespace TradingRelated
                         lastBarEnd = lastBarEnd.AddMinutes(1.0);
                     }
 
-                    mfsiData.Add(new csOHLCData(symbol, intervalStart, lastBarEnd, bidUpdates, askUpdates, 0.0, askVolume - bidVolume, csOHLCData.BidAskLast.Last));
+                    mfsiData.Add(new csOHLCData(symbol, intervalStart, lastBarEnd, Mean(bidDepths.ToArray()), Mean(askDepths.ToArray()), 0.0, askVolume - bidVolume, csOHLCData.BidAskLast.Last));
                 }
             }
 
