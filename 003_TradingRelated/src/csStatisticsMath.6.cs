@@ -47,9 +47,9 @@ namespace TradingRelated
             // price (read as double).
             int dateTimeBytes = 8;
             int bidAskSizeBytes = 4;
-            // runCode is always empty here, so the JPY check below never matches and digitPip is
-            // always 0.00001.
-            string runCode = "";
+            // runCode is taken from the file name, after the last '\' of the path as the callers
+            // build it, so the JPY check below picks the pip step.
+            string runCode = System.IO.Path.GetFileNameWithoutExtension(filePath.Replace('\\', '/'));
             List<csOHLCData> twoUsedMFSIDataArray = new List<csOHLCData>();
             statisticsResult = new csOHLCData(runCode, startTime, 0, 0, 0, 0, 0);
             int dataIndex = 0;
@@ -829,8 +829,8 @@ namespace TradingRelated
 
 
         /// <summary>
-        /// This builds the day's file path from runCode and date. runCode is not passed on, so the
-        /// JPY pip size is never chosen from it.
+        /// This builds the day's file path from runCode and date. The JPY pip size is chosen from
+        /// the run code in the file name.
         /// </summary>
         public List<csOHLCData> GetMFSIVersion2FromOBFXTickData(string runCode, DateTime date,
             double obfxMFSIDepthInPips, int timeIntervalInMinutes)
