@@ -20,6 +20,8 @@ namespace TradingRelated
             double sum = 0.0;
             double maxVolume = 0.0;
             double modeForMostTraded = 0.0;
+            double lowestKey = 0.0;
+            double highestKey = 0.0;
 
             double sumOfPriceTimesVolume = 0.0;
             if (priceToVolume.Count == 0)
@@ -32,6 +34,8 @@ namespace TradingRelated
             foreach (double price in priceToVolume.Keys)
             {
                 modeForMostTraded = price;
+                lowestKey = price;
+                highestKey = price;
                 break;
             }
 
@@ -39,6 +43,8 @@ namespace TradingRelated
             {
                 sum += priceToVolume[price];
                 sumOfPriceTimesVolume += price * priceToVolume[price];
+                lowestKey = Math.Min(lowestKey, price);
+                highestKey = Math.Max(highestKey, price);
                 // Strict comparison: when two prices share the highest volume, the one met first
                 // in dictionary order stays the mode.
                 if (priceToVolume[price] > maxVolume)
@@ -66,9 +72,10 @@ namespace TradingRelated
             double currentSum = 0;
             double priceIncrement = 0.0;
             // Each pass collects volume at mean±increment and then widens the band by one tick. If
-            // the fraction is above 1, or keys lie off the grid so the target can never be
-            // reached, this loop never ends.
-            while (currentSum < toReach)
+            // the target can never be reached, the loop stops once the band has passed every key.
+            while (currentSum < toReach
+                && (Math.Round(sumOfPriceTimesVolume - priceIncrement, decimalsToRoundPricesTo) >= lowestKey
+                    || Math.Round(sumOfPriceTimesVolume + priceIncrement, decimalsToRoundPricesTo) <= highestKey))
             {
                 // Both ends are rounded so the dictionary lookups match keys despite accumulated
                 // floating-point drift in priceIncrement.
@@ -624,9 +631,9 @@ namespace TradingRelated
                 int numberOfIntervals = 0;
                 // Unlike the single-interval version, these windows step by a whole interval and
                 // include index i, so each one shares its end point with the start of the next. A
-                // ticksPerInterval of 0 would make this loop never end, which happens whenever an
-                // interval is shorter than the tick frequency.
-                for (int i = ticksPerInterval; i < times.Length; i += ticksPerInterval)
+                // ticksPerInterval of 0, which happens whenever an interval is shorter than the tick
+                // frequency, skips the loop and leaves the result at 0.
+                for (int i = ticksPerInterval; ticksPerInterval > 0 && i < times.Length; i += ticksPerInterval)
                 {
                     double[] setOfYields = GetSubArray(times, i - ticksPerInterval, i);
                     result += Range(setOfYields);
