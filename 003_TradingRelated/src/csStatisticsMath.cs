@@ -997,7 +997,7 @@ namespace TradingRelated
             {
                 int tempStart = start;
                 // Grows each new segment from tempStart until its range reaches the threshold.
-                while ((start < vector.Length-1) && (Range(GetSubArray(vector, tempStart, start)) < threshold))
+                while ((start < vector.Length-1) && ((start == tempStart) || (Range(GetSubArray(vector, tempStart, start)) < threshold)))
                 {
                     start++;
                 }
