@@ -702,7 +702,7 @@ namespace TradingRelated
             clone.LowSinceFirstReturnInsideLevelAfterFirstBreak = 
                 this.LowSinceFirstReturnInsideLevelAfterFirstBreak;
             clone.MaxBounceValue = this.MaxBounceValue;
-            clone.MaxExcursionsFromBounces = this.MaxExcursionsFromBounces;
+            clone.MaxExcursionsFromBounces.AddRange(this.MaxExcursionsFromBounces);
             clone.MaxHoursAfterABounce = this.MaxHoursAfterABounce;
             clone.MaxHoursBeforeABounce = this.MaxHoursBeforeABounce;
             clone.MaxHoursBeforeAndAfterABounce = this.MaxHoursBeforeAndAfterABounce;
