@@ -255,7 +255,7 @@ namespace TradingRelated
             string excelOutput = @"C:\Documents and Settings\analyst\Desktop\TempData.csv";
             // The column count is taken from the first row. This relies on every kept day
             // returning the same number of values.
-            double[,] temp = new double[hubbalubba.Count, hubbalubba[0].Count];
+            double[,] temp = new double[hubbalubba.Count, hubbalubba.Count > 0 ? hubbalubba[0].Count : 0];
             int i = 0;
             foreach (List<double> dfa in hubbalubba)
             {
@@ -513,7 +513,7 @@ namespace TradingRelated
             string excelOutput = @"C:\Documents and Settings\analyst\Desktop\TempData.csv";
             // This is sized by the first row. Every kept row has eleven values: the date plus ten
             // statistics.
-            double[,] temp = new double[hubbalubba.Count, hubbalubba[0].Count];
+            double[,] temp = new double[hubbalubba.Count, hubbalubba.Count > 0 ? hubbalubba[0].Count : 0];
             int i = 0;
             foreach (List<double> dfa in hubbalubba)
             {

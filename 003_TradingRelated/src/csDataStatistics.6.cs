@@ -30,9 +30,9 @@ namespace TradingRelated
             
             string outputFilePath = @"C:\Documents and Settings\jdoe\Desktop\TempData.csv";
             
-            // The row width is taken from the first row, so at least one day must have produced
-            // data. Every row is assumed to have that same width.
-            double[,] outputArray = new double[masterList.Count, masterList[0].Count];
+            // The row width is taken from the first row, and with no row the file is written
+            // empty. Every row is assumed to have that same width.
+            double[,] outputArray = new double[masterList.Count, masterList.Count > 0 ? masterList[0].Count : 0];
 
             int i = 0;
             foreach (List<double> iterList in masterList)
@@ -261,7 +261,7 @@ namespace TradingRelated
 
                 string outputFilePath = @"C:\Documents and Settings\jdoe\Desktop\TempData.csv";
 
-                double[,] outputArray = new double[masterList.Count, masterList[0].Count];
+                double[,] outputArray = new double[masterList.Count, masterList.Count > 0 ? masterList[0].Count : 0];
 
                 int i = 0;
                 foreach (List<double> iterList in masterList)
@@ -457,7 +457,7 @@ namespace TradingRelated
 
             string outputFilePath = @"C:\Documents and Settings\jdoe\Desktop\TempData.csv";
 
-            double[,] outputArray = new double[masterList.Count, masterList[0].Count];
+            double[,] outputArray = new double[masterList.Count, masterList.Count > 0 ? masterList[0].Count : 0];
 
             int i = 0;
             foreach (List<double> iterList in masterList)
