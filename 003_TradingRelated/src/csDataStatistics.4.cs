@@ -604,7 +604,7 @@ namespace TradingRelated
         public void TickDataVolumeRunningStatistics()
         {
             DateTime lStartDate = DateTime.Parse("1/1/2004");
-            DateTime lEndDate = DateTime.Parse("1/10/2009");
+            DateTime lEndDate = DateTime.Parse("1/10/2009", System.Globalization.CultureInfo.InvariantCulture);
 
             List<double[]> lResultList = new List<double[]>();
             while (lStartDate.Date < lEndDate.Date )
@@ -650,10 +650,10 @@ namespace TradingRelated
         public void TickDataVolumeRunningStatistics(double[] movesInTicks)
         {
             DateTime lStartDate = DateTime.Parse("1/1/2004");
-            DateTime lEndDate = DateTime.Parse("12/31/2009");
+            DateTime lEndDate = DateTime.Parse("12/31/2009", System.Globalization.CultureInfo.InvariantCulture);
 
             // This single date is excluded from the run.
-            DateTime lHoldOffDay = DateTime.Parse("7/26/2007");
+            DateTime lHoldOffDay = DateTime.Parse("7/26/2007", System.Globalization.CultureInfo.InvariantCulture);
             List<List<double[]>> lResultLists = new List<List<double[]>>();
             for(int lCount = 0; lCount < movesInTicks.Length; ++ lCount)
             {
@@ -726,7 +726,7 @@ namespace TradingRelated
         public void TickDataVolumeRunningStatistics2(double[] movesInTicks)
         {
             DateTime lStartDate = DateTime.Parse("1/1/2004");
-            DateTime lEndDate = DateTime.Parse("12/31/2009");
+            DateTime lEndDate = DateTime.Parse("12/31/2009", System.Globalization.CultureInfo.InvariantCulture);
 
             Dictionary<double, Dictionary<DateTime, double[]>> lResultMatrixLists = new Dictionary<double, Dictionary<DateTime, double[]>>();
             for (int lCount = 0; lCount < movesInTicks.Length; ++lCount)
@@ -769,7 +769,7 @@ namespace TradingRelated
                 // The dates are walked again in calendar order, because dictionary order is not
                 // relied on to sort the kept days.
                 lStartDate = DateTime.Parse("1/1/2004");
-                lEndDate = DateTime.Parse("12/31/2009");
+                lEndDate = DateTime.Parse("12/31/2009", System.Globalization.CultureInfo.InvariantCulture);
                 Dictionary<DateTime, double[]> lDatesToTempData = lResultMatrixLists[movesInTicks[lCount]];
                 List<DateTime> lUsedDates = new List<DateTime>();
                 List<double[]> lUsedDatesToTempData = new List<double[]>();

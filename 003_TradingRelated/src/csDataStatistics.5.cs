@@ -235,7 +235,7 @@ namespace TradingRelated
         public void OpenCloseDeltaStatistics()
         {
             DateTime startDate = DateTime.Parse("1/1/2004");
-            DateTime endDate = DateTime.Parse("12/31/2009");
+            DateTime endDate = DateTime.Parse("12/31/2009", System.Globalization.CultureInfo.InvariantCulture);
             List<List<double>> hubbalubba = new List<List<double>>();
             // The date is advanced before the first query, so the start date itself is never
             // computed. Each call covers exactly one weekday.
@@ -496,7 +496,7 @@ namespace TradingRelated
         public void OpenRangeStatistics()
         {
             DateTime startDate = DateTime.Parse("1/1/2004");
-            DateTime endDate = DateTime.Parse("12/31/2009");
+            DateTime endDate = DateTime.Parse("12/31/2009", System.Globalization.CultureInfo.InvariantCulture);
             List<List<double>> hubbalubba = new List<List<double>>();
             // Days are fetched one at a time, so a missing or rejected file only drops that date's
             // row.

@@ -11,8 +11,8 @@ namespace TradingRelated
     {    
         public void TickDataVolumeByTradeSizeStatistics()
         {
-            DateTime startDate = DateTime.Parse("11/1/2009");
-            DateTime endDate = DateTime.Parse("1/31/2010");
+            DateTime startDate = DateTime.Parse("11/1/2009", System.Globalization.CultureInfo.InvariantCulture);
+            DateTime endDate = DateTime.Parse("1/31/2010", System.Globalization.CultureInfo.InvariantCulture);
             List<List<double>> masterList = new List<List<double>>();
             while (startDate.Date < endDate.Date)
             {
@@ -243,8 +243,8 @@ namespace TradingRelated
 
             public void TickDataDeltaMovesPerTimeUnitStatistics()
             {
-                DateTime startDate = DateTime.Parse("11/1/2009");
-                DateTime endDate = DateTime.Parse("4/15/2010");
+                DateTime startDate = DateTime.Parse("11/1/2009", System.Globalization.CultureInfo.InvariantCulture);
+                DateTime endDate = DateTime.Parse("4/15/2010", System.Globalization.CultureInfo.InvariantCulture);
                 List<List<double>> masterList = new List<List<double>>();
                 while (startDate.Date < endDate.Date)
                 {
@@ -439,7 +439,7 @@ namespace TradingRelated
         public void TickDataDeltaReversalsPerSessionStatistics()
         {
             DateTime startDate = DateTime.Parse("1/1/2004");
-            DateTime endDate = DateTime.Parse("4/15/2010");
+            DateTime endDate = DateTime.Parse("4/15/2010", System.Globalization.CultureInfo.InvariantCulture);
             List<List<double>> masterList = new List<List<double>>();
             while (startDate.Date < endDate.Date)
             {
@@ -477,7 +477,7 @@ namespace TradingRelated
 
         public List<double> DeltaZonesDataOld(DateTime startDate, DateTime endDate, string yieldType)
         {
-            DateTime newRules = DateTime.Parse("10/16/2009");
+            DateTime newRules = DateTime.Parse("10/16/2009", System.Globalization.CultureInfo.InvariantCulture);
 
             csDatabaseRelated tradingDataProcess = new csDatabaseRelated();
 

@@ -13,7 +13,7 @@ namespace TradingRelated
     {
         public List<double> DeltaZonesData(DateTime startDate, DateTime endDate, string yieldType)
         {
-            DateTime dateOfSwitch = DateTime.Parse("10/16/2009");
+            DateTime dateOfSwitch = DateTime.Parse("10/16/2009", System.Globalization.CultureInfo.InvariantCulture);
             csDatabaseRelated dbObj = new csDatabaseRelated();
             csExchangeRules exchRulesObj = new csExchangeRules();
             DateTime currTime;
@@ -387,7 +387,7 @@ namespace TradingRelated
 
         public void DeltaZonesData()
         {
-            DateTime startDate = DateTime.Parse("1/1/2004"), endDate = DateTime.Parse("2/28/2010");
+            DateTime startDate = DateTime.Parse("1/1/2004"), endDate = DateTime.Parse("2/28/2010", System.Globalization.CultureInfo.InvariantCulture);
             List<List<double>> deltaZonesData = new List<List<double>>();
             // Processes one day at a time. The date is advanced before the first call, so the
             // first date processed is the weekday after the start date, and the last is the end
@@ -426,7 +426,7 @@ namespace TradingRelated
 
         public void OBFXTickDataStatistics()
         {
-            List<double[]> timeSeriesData = GetInfoFromOBFXTickData(DateTime.Parse("10/17/2011"), "USDJPY", 5, 60);
+            List<double[]> timeSeriesData = GetInfoFromOBFXTickData(DateTime.Parse("10/17/2011", System.Globalization.CultureInfo.InvariantCulture), "USDJPY", 5, 60);
             double[] yields = new double[timeSeriesData.Count];
             // Column 10 of each row is used as the price. yields[0] stays 0 because the loop
             // starts at 1.
@@ -462,7 +462,7 @@ namespace TradingRelated
         {
             csDatabaseRelated dbObj = new csDatabaseRelated();
             csExchangeRules exchRulesObj = new csExchangeRules();
-            DateTime currTime, dateOfSwitch = DateTime.Parse("10/16/2009");
+            DateTime currTime, dateOfSwitch = DateTime.Parse("10/16/2009", System.Globalization.CultureInfo.InvariantCulture);
 
             // Eleven buckets, [0,100), [100,200) and so on up to [900,1000), then [1000,1000000).
             // Values that are negative or at least 1000000 fall in no bucket and are dropped.

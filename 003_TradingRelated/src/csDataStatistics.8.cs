@@ -14,7 +14,7 @@ namespace TradingRelated
             csDatabaseRelated databaseRelated = new csDatabaseRelated();
             csExchangeRules exchangeRules = new csExchangeRules();
 
-            DateTime s = DateTime.Parse("10/16/2009");
+            DateTime s = DateTime.Parse("10/16/2009", System.Globalization.CultureInfo.InvariantCulture);
             DateTime t = DateTime.MinValue;
             double minVolume = 0.5;
 
@@ -135,8 +135,8 @@ namespace TradingRelated
         {
             DateTime t = DateTime.Now;
 
-            DateTime startDataLoadTime = DateTime.Parse("7/1/2014");
-            DateTime endDataLoadTime = DateTime.Parse("11/28/2014");
+            DateTime startDataLoadTime = DateTime.Parse("7/1/2014", System.Globalization.CultureInfo.InvariantCulture);
+            DateTime endDataLoadTime = DateTime.Parse("11/28/2014", System.Globalization.CultureInfo.InvariantCulture);
             string sourcePath = csUtilities.iqFeedLevel1BinaryStoragePath;
 
             DateTime currentStartDate = startDataLoadTime;

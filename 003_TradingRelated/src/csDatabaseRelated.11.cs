@@ -1025,8 +1025,8 @@ namespace TradingRelated
         {
             // DateTime.Parse uses the current culture, so the month and day order of these strings
             // depends on the machine's settings.
-            DateTime startDate = DateTime.Parse("06/01/2010");
-            DateTime endDate = DateTime.Parse("06/11/2010");
+            DateTime startDate = DateTime.Parse("06/01/2010", System.Globalization.CultureInfo.InvariantCulture);
+            DateTime endDate = DateTime.Parse("06/11/2010", System.Globalization.CultureInfo.InvariantCulture);
 
             for (DateTime date = startDate.Date; date.Date <= endDate.Date; date = date.AddDays(1))
             {

@@ -217,7 +217,7 @@ namespace TradingRelated
         public void RangesRelationToDirectionalExtremesCount(double[] percentThresholds)
         {
             DateTime startDate = DateTime.Parse("1/1/2001");
-            DateTime endDate = DateTime.Parse("12/31/2009");
+            DateTime endDate = DateTime.Parse("12/31/2009", System.Globalization.CultureInfo.InvariantCulture);
             List<string> fixedIncomeSecuritiesForexPairs = GetListOfForexPairsInterestedIn();
             string oneMinuteOHLCHistoryFolderPath = csUtilities.oneMinuteOHLCHistoryFolderPath;
 

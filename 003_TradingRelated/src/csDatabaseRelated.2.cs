@@ -149,7 +149,7 @@ namespace TradingRelated
 
             // Runs over the business days between the two fixed dates, using the month/day/year
             // order expected by the current culture's parser.
-            DateTime[] businessDays = GetBusinessDays(DateTime.Parse("5/5/2008"), DateTime.Parse("3/26/2009"));
+            DateTime[] businessDays = GetBusinessDays(DateTime.Parse("5/5/2008"), DateTime.Parse("3/26/2009", System.Globalization.CultureInfo.InvariantCulture));
 
 
             for (int count = 0; count < businessDays.Length; count++)
@@ -341,7 +341,7 @@ namespace TradingRelated
 
 
             // Covers a longer date range than the spread loader, ending at the later fixed date.
-            DateTime[] businessDays = GetBusinessDays(DateTime.Parse("5/5/2008"), DateTime.Parse("8/3/2009"));
+            DateTime[] businessDays = GetBusinessDays(DateTime.Parse("5/5/2008"), DateTime.Parse("8/3/2009", System.Globalization.CultureInfo.InvariantCulture));
 
 
             for (int count = 0; count < businessDays.Length; count++)
@@ -371,7 +371,7 @@ namespace TradingRelated
             string pathForStoringErrorsInProcessing = "\\\\fileserver.example\\DataArchive\\Tick Data Storage\\PopulateTblOpenHighLowClose.txt";
             // ES rows from this date onward are rescaled below, and this branch has no end date,
             // unlike the hourly loader.
-            DateTime dateFromWhichESTradesSplit = DateTime.Parse("10/16/2009");
+            DateTime dateFromWhichESTradesSplit = DateTime.Parse("10/16/2009", System.Globalization.CultureInfo.InvariantCulture);
 
             csExchangeRules objtempExchangeRules = new csExchangeRules();
             
@@ -649,7 +649,7 @@ namespace TradingRelated
         {
 
             string pathForStoringErrorsInProcessing = "\\\\fileserver.example\\DataArchive\\Tick Data Storage\\PopulateTblOpenHighLowClose.txt";
-            DateTime dateFromWhichESTradesSplit = DateTime.Parse("10/16/2009");
+            DateTime dateFromWhichESTradesSplit = DateTime.Parse("10/16/2009", System.Globalization.CultureInfo.InvariantCulture);
 
             csExchangeRules objtempExchangeRules = new csExchangeRules();
 
@@ -1102,8 +1102,8 @@ namespace TradingRelated
         {
 
             string pathForStoringErrorsInProcessing = csUtilities.splicedBinaryTickDataFolderPath + "errorsfile.txt";
-            DateTime dateFromWhichESTradesSplit = DateTime.Parse("10/16/2009");
-            DateTime dateToWhichESTradesSplit = DateTime.Parse("8/10/2010");
+            DateTime dateFromWhichESTradesSplit = DateTime.Parse("10/16/2009", System.Globalization.CultureInfo.InvariantCulture);
+            DateTime dateToWhichESTradesSplit = DateTime.Parse("8/10/2010", System.Globalization.CultureInfo.InvariantCulture);
             csExchangeRules objtempExchangeRules = new csExchangeRules();
 
 

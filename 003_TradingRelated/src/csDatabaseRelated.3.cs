@@ -14,8 +14,8 @@ namespace TradingRelated
         public void PopulateTblHourlyData2(DateTime rateDate)
         {
             string errorFileName = csUtilities.splicedBinaryTickDataFolderPath + "errorsfile.txt";
-            DateTime filterDate2 = DateTime.Parse("10/16/2009");
-            DateTime filterDate3 = DateTime.Parse("8/10/2010");
+            DateTime filterDate2 = DateTime.Parse("10/16/2009", CultureInfo.InvariantCulture);
+            DateTime filterDate3 = DateTime.Parse("8/10/2010", CultureInfo.InvariantCulture);
 
             csExchangeRules qlr = new csExchangeRules();
 
@@ -188,8 +188,8 @@ namespace TradingRelated
         public void PopulateTblDailyData(DateTime rateDate)
         {
             string errorFileName = csUtilities.splicedBinaryTickDataFolderPath + "errorsfile.txt";
-            DateTime filterDate2 = DateTime.Parse("10/16/2009");
-            DateTime filterDate3 = DateTime.Parse("8/10/2010");
+            DateTime filterDate2 = DateTime.Parse("10/16/2009", CultureInfo.InvariantCulture);
+            DateTime filterDate3 = DateTime.Parse("8/10/2010", CultureInfo.InvariantCulture);
             
             string s = rateDate.Year.ToString() + "\\" + rateDate.Month.ToString() + "\\" + rateDate.Day.ToString();
 

@@ -664,8 +664,8 @@ namespace TradingRelated
         public void DeleteEmptyTreasuries()
         {
             // 12/1/2009 has solid data for the treasuries and CT30Y. 12-14-2009 appears to have empty data
-            DateTime firstDate = DateTime.Parse("12/1/2009");
-            DateTime lastDate = DateTime.Parse("12/15/2009");
+            DateTime firstDate = DateTime.Parse("12/1/2009", System.Globalization.CultureInfo.InvariantCulture);
+            DateTime lastDate = DateTime.Parse("12/15/2009", System.Globalization.CultureInfo.InvariantCulture);
 
             // The last date is exclusive, so the loop covers 1 to 14 December 2009 on both the
             // shared and the local archive.

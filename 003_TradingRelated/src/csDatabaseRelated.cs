@@ -768,7 +768,7 @@ namespace TradingRelated
             // The date range is parsed with the current culture, so "12/31/2001" only parses where
             // month/day order is expected.
             DateTime startDateTime = DateTime.Parse("1/1/2001");
-            DateTime endDateTime = DateTime.Parse("12/31/2001");
+            DateTime endDateTime = DateTime.Parse("12/31/2001", System.Globalization.CultureInfo.InvariantCulture);
 
             List<string> runCodes = GetListOfForexPairsInterestedIn();
             string oneMinuteOHLCHistoryFolder = csUtilities.oneMinuteOHLCHistoryFolderPath;

@@ -1007,7 +1007,7 @@ namespace TradingRelated
             string[] runCodes = { "CT5A", "CT10A" };
             double tickFrequencyInSeconds = 5.0;
             double timeIntervalInSeconds = 300.0;
-            DateTime[] dates = GetBusinessDays(System.DateTime.Parse("3/20/2009"), System.DateTime.Parse("3/26/2009"));
+            DateTime[] dates = GetBusinessDays(System.DateTime.Parse("3/20/2009", System.Globalization.CultureInfo.InvariantCulture), System.DateTime.Parse("3/26/2009", System.Globalization.CultureInfo.InvariantCulture));
             for (int i = 0; i < dates.Length; i++)
             {
                 double[, ,] results = SpreadSeriesSpreadToRateMoveRatiosAndSpreads(dates[i], runCodes, 

@@ -735,7 +735,7 @@ namespace TradingRelated
             csDatabaseRelated DBObj = new csDatabaseRelated();
             csStatisticsMath stats = new csStatisticsMath();
             DateTime startDate = DateTime.Parse("1/1/2001");
-            DateTime endDate = DateTime.Parse("6/30/2010");
+            DateTime endDate = DateTime.Parse("6/30/2010", System.Globalization.CultureInfo.InvariantCulture);
             TimeSpan ts = endDate - startDate;
             double dateDiffInDays = (double)ts.TotalDays;
             List<csDummyTrade> trades = CreateListOfDummyTradesUsingDatabaseData(startDate, endDate, "GBPUSD", 0);
