@@ -235,7 +235,7 @@ namespace TradingRelated
         public void OpenCloseDeltaStatistics()
         {
             DateTime startDate = DateTime.Parse("1/1/2004");
-            DateTime endDate = DateTime.Parse("12/31/2009");
+            DateTime endDate = DateTime.Parse("12/31/2009", System.Globalization.CultureInfo.InvariantCulture);
             List<List<double>> hubbalubba = new List<List<double>>();
             // The date is advanced before the first query, so the start date itself is never
             // computed. Each call covers exactly one weekday.
@@ -255,7 +255,7 @@ namespace TradingRelated
             string excelOutput = @"C:\Documents and Settings\analyst\Desktop\TempData.csv";
             // The column count is taken from the first row. This relies on every kept day
             // returning the same number of values.
-            double[,] temp = new double[hubbalubba.Count, hubbalubba[0].Count];
+            double[,] temp = new double[hubbalubba.Count, hubbalubba.Count > 0 ? hubbalubba[0].Count : 0];
             int i = 0;
             foreach (List<double> dfa in hubbalubba)
             {
@@ -496,7 +496,7 @@ namespace TradingRelated
         public void OpenRangeStatistics()
         {
             DateTime startDate = DateTime.Parse("1/1/2004");
-            DateTime endDate = DateTime.Parse("12/31/2009");
+            DateTime endDate = DateTime.Parse("12/31/2009", System.Globalization.CultureInfo.InvariantCulture);
             List<List<double>> hubbalubba = new List<List<double>>();
             // Days are fetched one at a time, so a missing or rejected file only drops that date's
             // row.
@@ -513,7 +513,7 @@ namespace TradingRelated
             string excelOutput = @"C:\Documents and Settings\analyst\Desktop\TempData.csv";
             // This is sized by the first row. Every kept row has eleven values: the date plus ten
             // statistics.
-            double[,] temp = new double[hubbalubba.Count, hubbalubba[0].Count];
+            double[,] temp = new double[hubbalubba.Count, hubbalubba.Count > 0 ? hubbalubba[0].Count : 0];
             int i = 0;
             foreach (List<double> dfa in hubbalubba)
             {

@@ -11,8 +11,8 @@ namespace TradingRelated
     {    
         public void TickDataVolumeByTradeSizeStatistics()
         {
-            DateTime startDate = DateTime.Parse("11/1/2009");
-            DateTime endDate = DateTime.Parse("1/31/2010");
+            DateTime startDate = DateTime.Parse("11/1/2009", System.Globalization.CultureInfo.InvariantCulture);
+            DateTime endDate = DateTime.Parse("1/31/2010", System.Globalization.CultureInfo.InvariantCulture);
             List<List<double>> masterList = new List<List<double>>();
             while (startDate.Date < endDate.Date)
             {
@@ -30,9 +30,9 @@ namespace TradingRelated
             
             string outputFilePath = @"C:\Documents and Settings\jdoe\Desktop\TempData.csv";
             
-            // The row width is taken from the first row, so at least one day must have produced
-            // data. Every row is assumed to have that same width.
-            double[,] outputArray = new double[masterList.Count, masterList[0].Count];
+            // The row width is taken from the first row, and with no row the file is written
+            // empty. Every row is assumed to have that same width.
+            double[,] outputArray = new double[masterList.Count, masterList.Count > 0 ? masterList[0].Count : 0];
 
             int i = 0;
             foreach (List<double> iterList in masterList)
@@ -62,10 +62,9 @@ namespace TradingRelated
             int hourEnd = 14;
             int minuteEnd = 0;
 
-            List<string> ticketsList = new List<string>();
+            List<string> ticketsList = new List<string> { "ES" };
             Dictionary<string, string> ticketsRunCodeInitials = new Dictionary<string, string>();
-            // ticketsList is empty here, so no instruments are processed and the method returns an
-            // empty list.
+            // ticketsList holds the instruments to process, matching the other statistics methods.
             foreach (string key in ticketsList)
             {
                 ticketsRunCodeInitials.Add(key, csExchangeRules.TickFilesRunCodesToASARunCodeInitials(key));
@@ -244,8 +243,8 @@ namespace TradingRelated
 
             public void TickDataDeltaMovesPerTimeUnitStatistics()
             {
-                DateTime startDate = DateTime.Parse("11/1/2009");
-                DateTime endDate = DateTime.Parse("4/15/2010");
+                DateTime startDate = DateTime.Parse("11/1/2009", System.Globalization.CultureInfo.InvariantCulture);
+                DateTime endDate = DateTime.Parse("4/15/2010", System.Globalization.CultureInfo.InvariantCulture);
                 List<List<double>> masterList = new List<List<double>>();
                 while (startDate.Date < endDate.Date)
                 {
@@ -262,7 +261,7 @@ namespace TradingRelated
 
                 string outputFilePath = @"C:\Documents and Settings\jdoe\Desktop\TempData.csv";
 
-                double[,] outputArray = new double[masterList.Count, masterList[0].Count];
+                double[,] outputArray = new double[masterList.Count, masterList.Count > 0 ? masterList[0].Count : 0];
 
                 int i = 0;
                 foreach (List<double> iterList in masterList)
@@ -440,7 +439,7 @@ namespace TradingRelated
         public void TickDataDeltaReversalsPerSessionStatistics()
         {
             DateTime startDate = DateTime.Parse("1/1/2004");
-            DateTime endDate = DateTime.Parse("4/15/2010");
+            DateTime endDate = DateTime.Parse("4/15/2010", System.Globalization.CultureInfo.InvariantCulture);
             List<List<double>> masterList = new List<List<double>>();
             while (startDate.Date < endDate.Date)
             {
@@ -458,7 +457,7 @@ namespace TradingRelated
 
             string outputFilePath = @"C:\Documents and Settings\jdoe\Desktop\TempData.csv";
 
-            double[,] outputArray = new double[masterList.Count, masterList[0].Count];
+            double[,] outputArray = new double[masterList.Count, masterList.Count > 0 ? masterList[0].Count : 0];
 
             int i = 0;
             foreach (List<double> iterList in masterList)
@@ -478,7 +477,7 @@ namespace TradingRelated
 
         public List<double> DeltaZonesDataOld(DateTime startDate, DateTime endDate, string yieldType)
         {
-            DateTime newRules = DateTime.Parse("10/16/2009");
+            DateTime newRules = DateTime.Parse("10/16/2009", System.Globalization.CultureInfo.InvariantCulture);
 
             csDatabaseRelated tradingDataProcess = new csDatabaseRelated();
 

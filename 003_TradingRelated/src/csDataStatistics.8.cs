@@ -14,7 +14,7 @@ namespace TradingRelated
             csDatabaseRelated databaseRelated = new csDatabaseRelated();
             csExchangeRules exchangeRules = new csExchangeRules();
 
-            DateTime s = DateTime.Parse("10/16/2009");
+            DateTime s = DateTime.Parse("10/16/2009", System.Globalization.CultureInfo.InvariantCulture);
             DateTime t = DateTime.MinValue;
             double minVolume = 0.5;
 
@@ -48,25 +48,26 @@ namespace TradingRelated
                     if (sourceDataInitialFilePath == csUtilities.iqFeedLevel1BinaryStoragePath)
                     {
                         List<int> intsToKeep = new List<int>();
+                        intsToKeep.Add(0);
 
                         for (int i = 1; i < volume.Length; i++)
                         {
                             if (volume[i] < minVolume)
                             {
-                                if (prices[i] == prices[i - 1])
+                                if (prices[i] == prices[intsToKeep[intsToKeep.Count - 1]])
                                 {
                                     intsToKeep.Add(i);
                                 }
                                 else
                                 {
                                     // Skip the whole run of low-volume ticks whose price differs
-                                    // from prices[i - 1], the last price before the run. The run
+                                    // from the last kept price before the run. The run
                                     // stops at the first tick that has enough volume or returns to
                                     // that price.
                                     int j = i + 1;
                                     for (; j < volume.Length; j++)
                                     {
-                                        if (!(volume[j] < minVolume && prices[j] != prices[i - 1]))
+                                        if (!(volume[j] < minVolume && prices[j] != prices[intsToKeep[intsToKeep.Count - 1]]))
                                         {
                                             break;
                                         }
@@ -134,8 +135,8 @@ namespace TradingRelated
         {
             DateTime t = DateTime.Now;
 
-            DateTime startDataLoadTime = DateTime.Parse("7/1/2014");
-            DateTime endDataLoadTime = DateTime.Parse("11/28/2014");
+            DateTime startDataLoadTime = DateTime.Parse("7/1/2014", System.Globalization.CultureInfo.InvariantCulture);
+            DateTime endDataLoadTime = DateTime.Parse("11/28/2014", System.Globalization.CultureInfo.InvariantCulture);
             string sourcePath = csUtilities.iqFeedLevel1BinaryStoragePath;
 
             DateTime currentStartDate = startDataLoadTime;
