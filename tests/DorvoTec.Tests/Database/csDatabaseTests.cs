@@ -12,14 +12,14 @@ using Xunit;
 namespace DorvoTec.Tests.Database
 {
     // The library's SQL through DataAccess.csQuery against the real PostgreSQL that .ci/run starts
-    // with 003_TradingRelated/sql/DorvoTec.sql, using the shipped DatabaseSettings.txt. The tests
+    // with TradingRelated/sql/DorvoTec.sql, using the shipped DatabaseSettings.txt. The tests
     // set csGlobalDataAccess and csUtilities folder paths, so they run one at a time with the
     // other classes that do; each uses its own keys and deletes its rows before and after.
     [Collection("csUtilities folders")]
     public class csDatabaseTests : IDisposable
     {
         private static readonly string shippedSettingsPath = Path.GetFullPath(Path.Combine(SourceFolder(), "..", "..", "..",
-            "002_DorvoTec", "settings", "ApplicationSettingsIniFiles", "Database", "DatabaseSettings.txt"));
+            "DorvoTec", "settings", "ApplicationSettingsIniFiles", "Database", "DatabaseSettings.txt"));
 
         private string key = Guid.NewGuid().ToString("N").Substring(0, 5).ToUpper();
         private string scratchFolder;

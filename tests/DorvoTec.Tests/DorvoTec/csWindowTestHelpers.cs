@@ -14,7 +14,7 @@ namespace DorvoTec.Tests.DorvoTec
     // Runs window code on an STA thread and closes the dialogs the code opens on its way.
     public static class csWindowTestHelpers
     {
-        public static readonly string ShippedSettingsFolder = Path.GetFullPath(Path.Combine(SourceFolder(), "..", "..", "..", "002_DorvoTec", "settings"));
+        public static readonly string ShippedSettingsFolder = Path.GetFullPath(Path.Combine(SourceFolder(), "..", "..", "..", "DorvoTec", "settings"));
 
         private static string SourceFolder([CallerFilePath] string path = "")
         {

@@ -63,7 +63,7 @@ namespace DorvoTec.Tests.Slips
         public void TheReportsMaximumDrawdownCountsADrawdownStillOpenAtTheEnd()
         {
             csGlobalDataAccess.databaseSettingsFilePath = Path.GetFullPath(Path.Combine(SourceFolder(), "..", "..", "..",
-                "002_DorvoTec", "settings", "ApplicationSettingsIniFiles", "Database", "DatabaseSettings.txt"));
+                "DorvoTec", "settings", "ApplicationSettingsIniFiles", "Database", "DatabaseSettings.txt"));
             csGlobalDataAccess.LoadDatabaseSettings();
             // The report reads every GBPUSD trade with Parameter1 = 0 from 1/1/2001 to 6/30/2010.
             string delete = "DELETE FROM tblDummyTradeData WHERE SpreadType = 'GBPUSD' AND ValueTime BETWEEN '2006-01-01' AND '2006-06-01'";

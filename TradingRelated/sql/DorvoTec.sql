@@ -1,5 +1,5 @@
 -- Schema of the DorvoTec database on PostgreSQL: the tables, columns and procedure the SQL in
--- 003_TradingRelated names (csDatabaseRelated*.cs, csStatisticsMath.8.cs/.9.cs). That SQL was
+-- TradingRelated names (csDatabaseRelated*.cs, csStatisticsMath.8.cs/.9.cs). That SQL was
 -- written for Microsoft SQL Server; the settings below make it run here unchanged.
 -- Load it as a superuser into the database named in DatabaseSettings.txt, e.g.
 --   psql -v ON_ERROR_STOP=1 -d dorvotec -f DorvoTec.sql
