@@ -44,5 +44,59 @@ namespace DorvoTec.Tests.DorvoTec
                 }
             });
         }
+
+        // Columns: 0 bid size, 1 price, 2 ask size. 30 rows, the centre ask on row 14, prices
+        // falling one tick a row.
+        private static void SetSide(List<double> prices, List<int> sizes, List<bool> valid, double[] newPrices, int[] newSizes)
+        {
+            prices.Clear();
+            prices.AddRange(newPrices);
+            sizes.Clear();
+            sizes.AddRange(newSizes);
+            valid.Clear();
+            valid.AddRange(new List<double>(newPrices).ConvertAll(price => true));
+        }
+
+        [Fact]
+        public void InitializeShowsTheCentrePriceOnTheCentreRow()
+        {
+            RunOnSta(() =>
+            {
+                using (frmMarketDepth window = new frmMarketDepth())
+                {
+                    window.Initialize(0.25, 100, new csMarketDepth());
+
+                    DataGridView grid = Find<DataGridView>(window, "dataGridViewMarketDepth");
+                    Assert.Equal(new object[] { 103.5, 100.0 }, new[] { grid[1, 0].Value, grid[1, 14].Value });
+                }
+            });
+        }
+
+        [Fact]
+        public void CenterPricesClearsTheSizesOfLevelsThatLeftTheBook()
+        {
+            RunOnSta(() =>
+            {
+                csMarketDepth book = new csMarketDepth();
+                SetSide(book.Asks, book.AskSizes, book.AskValid, new[] { 100.0, 100.5 }, new[] { 5, 7 });
+                SetSide(book.Bids, book.BidSizes, book.BidValid, new[] { 99.75, 99.5, 99.0 }, new[] { 3, 2, 4 });
+                using (frmMarketDepth window = new frmMarketDepth())
+                {
+                    window.Initialize(0.25, 100, book);
+                    window.Show();
+                    DataGridView grid = Find<DataGridView>(window, "dataGridViewMarketDepth");
+                    Assert.Equal(7, grid[2, 12].Value);
+                    Assert.Equal(2, grid[0, 16].Value);
+
+                    // 100.5 and 99.5 leave the book; 100.75 joins it.
+                    SetSide(book.Asks, book.AskSizes, book.AskValid, new[] { 100.0, 100.75 }, new[] { 5, 9 });
+                    SetSide(book.Bids, book.BidSizes, book.BidValid, new[] { 99.75, 99.0 }, new[] { 3, 4 });
+                    window.ContextMenuStrip.Items[0].PerformClick();
+
+                    Assert.Equal(new object[] { 9, null, null, 5 }, new[] { grid[2, 11].Value, grid[2, 12].Value, grid[2, 13].Value, grid[2, 14].Value });
+                    Assert.Equal(new object[] { 3, null, null, 4 }, new[] { grid[0, 15].Value, grid[0, 16].Value, grid[0, 17].Value, grid[0, 18].Value });
+                }
+            });
+        }
     }
 }

@@ -242,7 +242,7 @@ namespace DorvoTec.Tests.TradingRelated
         [Fact]
         public void ForexiteDayFileIsSplitIntoOneFilePerPairIncludingTheLastPair()
         {
-            // Issue 11 slip (csDatabaseRelated.6.cs:731-769): the last pair of the file was never written.
+            // The last pair of the file is written too, after the last row.
             string text = "<TICKER>,<DTYYYYMMDD>,<TIME>,<OPEN>,<HIGH>,<LOW>,<CLOSE>\r\n"
                 + "EURUSD,20141105,000100,1.2500,1.2502,1.2499,1.2501\r\nEURUSD,20141105,000200,1.2501,1.2503,1.2500,1.2502\r\n"
                 + "GBPUSD,20141105,000100,1.6000,1.6002,1.5999,1.6001\r\nGBPUSD,20141105,000200,1.6001,1.6003,1.6000,1.6002\r\n";

@@ -6,7 +6,7 @@ using DataAccess;
 using TradingRelated;
 using Xunit;
 
-namespace DorvoTec.Tests.Slips
+namespace DorvoTec.Tests.TradingRelated
 {
     // The report test reads PostgreSQL and changes the current folder, so it runs apart from the
     // other classes that set csUtilities folders or use the current folder.
@@ -67,7 +67,7 @@ namespace DorvoTec.Tests.Slips
             csGlobalDataAccess.LoadDatabaseSettings();
             // The report reads every GBPUSD trade with Parameter1 = 0 from 1/1/2001 to 6/30/2010.
             string delete = "DELETE FROM tblDummyTradeData WHERE SpreadType = 'GBPUSD' AND ValueTime BETWEEN '2006-01-01' AND '2006-06-01'";
-            string scratch = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Slips-" + Guid.NewGuid().ToString("N"));
+            string scratch = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "csStrategyAnalyzerTests-" + Guid.NewGuid().ToString("N"));
             string currentFolder = Directory.GetCurrentDirectory();
             new csQuery().GenericNonQuery_Bool(delete, DataAccess.Database.Center);
             try

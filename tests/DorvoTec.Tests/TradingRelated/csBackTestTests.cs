@@ -4,7 +4,7 @@ using System.IO;
 using TradingRelated;
 using Xunit;
 
-namespace DorvoTec.Tests.Slips
+namespace DorvoTec.Tests.TradingRelated
 {
     // Sets a csUtilities folder, so it runs apart from the other classes that do.
     [Collection("csUtilities folders")]

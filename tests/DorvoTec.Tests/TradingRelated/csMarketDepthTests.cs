@@ -2,7 +2,7 @@ using System;
 using TradingRelated;
 using Xunit;
 
-namespace DorvoTec.Tests.Slips
+namespace DorvoTec.Tests.TradingRelated
 {
     public class csMarketDepthTests
     {

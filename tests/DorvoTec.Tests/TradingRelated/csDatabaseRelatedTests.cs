@@ -6,7 +6,7 @@ using System.Linq;
 using TradingRelated;
 using Xunit;
 
-namespace DorvoTec.Tests.Slips
+namespace DorvoTec.Tests.TradingRelated
 {
     // The archive routines use fixed F:\ and C:\ paths. Under Mono those are folders "F:" and "C:"
     // below the current one, so each test runs in a scratch current folder. Opening a file maps its
@@ -75,7 +75,7 @@ namespace DorvoTec.Tests.Slips
         // Runs the action with a new folder under the temp folder as the current one.
         private static void RunInScratchFolder(Action action)
         {
-            string scratch = Path.Combine(Path.GetTempPath(), "Slips-" + Guid.NewGuid().ToString("N"));
+            string scratch = Path.Combine(Path.GetTempPath(), "csDatabaseRelatedTests-" + Guid.NewGuid().ToString("N"));
             string currentFolder = Directory.GetCurrentDirectory();
             Directory.CreateDirectory(scratch);
             try

@@ -4,7 +4,7 @@ using System.IO;
 using TradingRelated;
 using Xunit;
 
-namespace DorvoTec.Tests.Slips
+namespace DorvoTec.Tests.TradingRelated
 {
     // Changes the current folder, so it runs apart from the other classes that use it.
     [Collection("csUtilities folders")]
@@ -15,7 +15,7 @@ namespace DorvoTec.Tests.Slips
         {
             // The tick root comes from the ini at S:\Analytics\..., which Mono takes as a folder "S:"
             // under the current one: a scratch folder here.
-            string scratch = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Slips-" + Guid.NewGuid().ToString("N"));
+            string scratch = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "csDataStatisticsTests-" + Guid.NewGuid().ToString("N"));
             string ini = Path.Combine(scratch, "S:", "Analytics", "Risk", "RiskAnalytics", "ElectronicTrading", "MathLibraryIni", "MathLibraryIni.txt");
             string currentFolder = Directory.GetCurrentDirectory();
             DateTime date = new DateTime(2015, 1, 5);
