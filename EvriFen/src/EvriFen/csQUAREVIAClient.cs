@@ -561,9 +561,8 @@ namespace EvriFen {
 	
 	//  Method to log off
 	public void Logoff() {
-		Logoff msg = new Logoff();
 		ClientMsg request = new ClientMsg();
-		request.logoff = msg;
+		request.logoff = new Logoff();
 		SendClientMessage(request);
 	}
 
@@ -630,17 +629,15 @@ namespace EvriFen {
 				instrumentFromQUAREVIAContractId[(int)report.contract_metadata.contract_id] = requestedSymbol;
 				// Listeners get a copy, so later additions on the processing thread do not change
 				// a list they are still reading.
-				List<string> tmpList = new List<string>(instrumentFromQUAREVIAContractId);
-				OnSecurityDefinitionResponse(new csSecurityDefinitionResponseEventArgs(tmpList));
+				OnSecurityDefinitionResponse(new csSecurityDefinitionResponseEventArgs(new List<string>(instrumentFromQUAREVIAContractId)));
 			} catch {
 			}
 		}
 		
 		//Add to QUAREVIA API internal collection
-		ContractMetadata md = report.contract_metadata;
-		InstrumentData ci = new InstrumentData();
-		ci.Metadata = md;
-		m_Instruments.Add(ci.Metadata.contract_id, ci);
+		InstrumentData instrument = new InstrumentData();
+		instrument.Metadata = report.contract_metadata;
+		m_Instruments.Add(instrument.Metadata.contract_id, instrument);
 	}
 	
 	//  Method for reporting that the third-party program has succesfully subscribed to an instrument.
@@ -859,9 +856,8 @@ namespace EvriFen {
 				sessionToken = msg.session_token;
 				OnConnected(new csConnectedEventArgs(DateTime.Now));
 
-				String mySessionToken = "SESSION TOKEN: received";
                 DateTime updateTimeStamp = DateTime.Now;
-                List<string> messages = new List<string>() { mySessionToken };
+                List<string> messages = new List<string>() { "SESSION TOKEN: received" };
                 OnLogMessage(new csLogMessageEventArgs(updateTimeStamp, messages));
 				
 				//Subscribe to instruments on logon, as they are lost upon disconnection
@@ -1162,40 +1158,39 @@ namespace EvriFen {
 	            if (dataToProcess[i] != null) {
 
 					var stream = new MemoryStream(dataToProcess[i]);
-					ServerMsg report = new ServerMsg();
 					// A frame can carry several message kinds at once. They are handled in a fixed
 					// order: logon, logoff, information reports, user messages, subscription
 					// status, then market data.
-					report = Serializer.Deserialize<ServerMsg>(stream);
+					ServerMsg serverMessage = Serializer.Deserialize<ServerMsg>(stream);
 					
-					if (report.logon_result != null) {
-						ProcessLogonResult(report.logon_result);
+					if (serverMessage.logon_result != null) {
+						ProcessLogonResult(serverMessage.logon_result);
 					}
 					
-					if (report.logged_off != null) {
-						ProcessLoggedOff(report.logged_off);
+					if (serverMessage.logged_off != null) {
+						ProcessLoggedOff(serverMessage.logged_off);
 					}
 				
-					if (report.information_report.Count > 0) {
-						foreach(InformationReport infoReport in report.information_report) {
+					if (serverMessage.information_report.Count > 0) {
+						foreach(InformationReport infoReport in serverMessage.information_report) {
 							ProcessInfoReport(infoReport);
 						}
 					}
 					
-					if (report.user_message.Count > 0) {
-						foreach(UserMessage userMessage in report.user_message) {
+					if (serverMessage.user_message.Count > 0) {
+						foreach(UserMessage userMessage in serverMessage.user_message) {
 							ProcessUserMessage(userMessage);
 						}
 					}
 					
-					if (report.market_data_subscription_status.Count > 0) {
-						foreach(MarketDataSubscriptionStatus status in report.market_data_subscription_status) {
+					if (serverMessage.market_data_subscription_status.Count > 0) {
+						foreach(MarketDataSubscriptionStatus status in serverMessage.market_data_subscription_status) {
 							ProcessMarketDataSubscriptionStatus(status);
 						}
 					}
 					
-					if (report.real_time_market_data.Count > 0) {
-						foreach(RealTimeMarketData update in report.real_time_market_data) {
+					if (serverMessage.real_time_market_data.Count > 0) {
+						foreach(RealTimeMarketData update in serverMessage.real_time_market_data) {
 							if (update.quote != null) {
 								List<Quote> quoteBulk = update.quote;
 								uint id = update.contract_id;
@@ -1254,13 +1249,11 @@ namespace EvriFen {
 		if (L1updates.Count > 0) {
 			// All quotes from every frame in the batch share timeOfUpdate, the receive time of the
 			// newest frame in the batch.
-			csBulkLevel1UpdateEventArgs arg1 = new csBulkLevel1UpdateEventArgs(timeOfUpdate, L1updates);
-			OnBulkLevel1Update(arg1);
+			OnBulkLevel1Update(new csBulkLevel1UpdateEventArgs(timeOfUpdate, L1updates));
 		}
 		
 		if (L2updates.Count > 0) {
-			csBulkLevel2UpdateEventArgs arg2 = new csBulkLevel2UpdateEventArgs(timeOfUpdate, L2updates);
-			OnBulkLevel2Update(arg2);
+			OnBulkLevel2Update(new csBulkLevel2UpdateEventArgs(timeOfUpdate, L2updates));
 		}
 		
 		lock(reconnectionLogicLock) {
