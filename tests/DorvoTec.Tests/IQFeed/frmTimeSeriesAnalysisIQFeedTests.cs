@@ -98,7 +98,7 @@ namespace DorvoTec.Tests.IQFeed
         {
             try
             {
-                new TcpClient("127.0.0.1", 9300).Close();
+                new TcpClient("127.0.0.1", global::IQFeed.csIQFeedStandIn.ADMIN_PORT).Close();
                 return false;
             }
             catch (SocketException)

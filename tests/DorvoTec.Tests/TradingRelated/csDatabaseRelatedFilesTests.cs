@@ -17,7 +17,7 @@ namespace DorvoTec.Tests.TradingRelated
     [Collection("csUtilities folders")]
     public class csDatabaseRelatedFilesTests : IDisposable
     {
-        private readonly string root = Path.Combine(Path.GetTempPath(), "DorvoTec.PartB." + Guid.NewGuid().ToString("N"));
+        private readonly string root = Path.Combine(Path.GetTempPath(), "csDatabaseRelatedFilesTests." + Guid.NewGuid().ToString("N"));
         private readonly DateTime date = new DateTime(2014, 11, 5);
         // The folder paths of csUtilities as they were before the test, put back afterwards.
         private readonly Dictionary<FieldInfo, object> savedPaths = typeof(csUtilities).GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => f.FieldType == typeof(string) && f.IsLiteral == false && f.IsInitOnly == false).ToDictionary(f => f, f => f.GetValue(null));
