@@ -1064,13 +1064,9 @@ namespace TradingRelated
 			char[] delimiterChars = {','};		
 			char[] delimiterChars1 = {':'};		
 			char[] delimiterChars2 = {'.'};			
-			// The names are offset by a factor of 1000. A DateTime tick is 100 ns, so
-			// secondInTicks (10,000) is one millisecond, milliSecondInTicks (10,000,000) is one
-			// second, minuteInTicks is 600,000,000 and hourInTicks is 36,000,000,000. The sum in
-			// timeInTicks pairs each constant with the right field.
-			long timeInTicks = 0, secondInTicks = 10000L;
-			long milliSecondInTicks = secondInTicks * 1000L;
-			long minuteInTicks = milliSecondInTicks * 60L;
+			long timeInTicks = 0, millisecondInTicks = 10000L;
+			long secondInTicks = millisecondInTicks * 1000L;
+			long minuteInTicks = secondInTicks * 60L;
 			long hourInTicks = minuteInTicks * 60L;
 			string hitString = "hit";
 			// This is reassigned on every trade line before it is used, so the value set here is
@@ -1115,8 +1111,8 @@ namespace TradingRelated
 						// that date should be at midnight.
 						timeInTicks = hourInTicks * hours 
 										+ minuteInTicks * minutes 
-										+ milliSecondInTicks * seconds 
-										+ secondInTicks * milliSeconds;
+										+ secondInTicks * seconds 
+										+ millisecondInTicks * milliSeconds;
 						DateTime tempDate = date.AddTicks(timeInTicks);
 						double price = Convert.ToDouble(words[4]);
 						double quantity = Convert.ToDouble(words[5]);
