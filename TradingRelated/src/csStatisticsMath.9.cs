@@ -393,12 +393,11 @@ namespace TradingRelated
 		public ArrayList SynchronizeTimeSeriesList(ArrayList timeSeriesList)
 		{
 			ArrayList selectedTimeSeriesList = new ArrayList();
-			// The names are swapped here: startTime holds the closing bound (14:00) and shrinks to
-			// the earliest last update, while endTime holds the opening bound (7:20) and grows to
-			// the latest first update. The SelectRangeSeries(endTime, startTime) call below
-			// therefore passes open, then close.
-			DateTime startTime = new DateTime(1, 1, 1);
+			// endTime starts at the closing bound (14:00) and shrinks to the earliest last update,
+			// while startTime starts at the opening bound (7:20) and grows to the latest first
+			// update. The SelectRangeSeries(startTime, endTime) call below passes open, then close.
 			DateTime endTime = new DateTime(1, 1, 1);
+			DateTime startTime = new DateTime(1, 1, 1);
 			// get reasonable starting and ending times
 			foreach (csTimeSeries csTimeSeries in timeSeriesList)
 			{
@@ -407,13 +406,13 @@ namespace TradingRelated
 					// The bounds use the value date of the first non-empty series, so all series
 					// are assumed to be on that date. If every series is empty, the list returned
 					// is empty.
-					startTime = new DateTime(	csTimeSeries.prop_value_date.Year, 
+					endTime = new DateTime(	csTimeSeries.prop_value_date.Year, 
 												csTimeSeries.prop_value_date.Month, 
 												csTimeSeries.prop_value_date.Day, 
 												14, 
 												0, 
 												0);
-					endTime = new DateTime(	csTimeSeries.prop_value_date.Year, 
+					startTime = new DateTime(	csTimeSeries.prop_value_date.Year, 
 											csTimeSeries.prop_value_date.Month, 
 											csTimeSeries.prop_value_date.Day, 
 											7, 
@@ -430,13 +429,13 @@ namespace TradingRelated
 				{	
 					csYieldData endYieldData = csTimeSeries.prop_time_series[(csTimeSeries.prop_time_series.Count - 1)];				
 					csYieldData startYieldData = csTimeSeries.prop_time_series[0];								
-					if (endYieldData.prop_value_time < startTime)
+					if (endYieldData.prop_value_time < endTime)
 					{
-						startTime = endYieldData.prop_value_time;
+						endTime = endYieldData.prop_value_time;
 					}
-					if (startYieldData.prop_value_time > endTime)
+					if (startYieldData.prop_value_time > startTime)
 					{
-						endTime = startYieldData.prop_value_time;
+						startTime = startYieldData.prop_value_time;
 					}
 					selectedTimeSeriesList.Add(csTimeSeries);
 				}
@@ -446,7 +445,7 @@ namespace TradingRelated
 			for (int i = 0; i < selectedTimeSeriesList.Count; i++)
 			{
 				tempCsTimeSeriesObject = (csTimeSeries)selectedTimeSeriesList[i];
-				selectedTimeSeriesList[i] = tempCsTimeSeriesObject.SelectRangeSeries(endTime, startTime, false);
+				selectedTimeSeriesList[i] = tempCsTimeSeriesObject.SelectRangeSeries(startTime, endTime, false);
 			}
 			
 			return selectedTimeSeriesList;
@@ -457,29 +456,29 @@ namespace TradingRelated
 													double closeTimeInHours)
 		{
 			ArrayList selectedTimeSeriesList = new ArrayList();
-			DateTime startTime = new DateTime(1, 1, 1);
 			DateTime endTime = new DateTime(1, 1, 1);
+			DateTime startTime = new DateTime(1, 1, 1);
 			// get reasonable starting and ending times
 			foreach (csTimeSeries csTimeSeries in timeSeriesList)
 			{
 				if (csTimeSeries.prop_time_series.Count > 0)
 				{	
-					// Same swapped roles as the overload above, with open and close given in
+					// Same roles as the overload above, with open and close given in
 					// fractional hours from midnight; 7.333 is about 7:20.
-					startTime = new DateTime(	csTimeSeries.prop_value_date.Year, 
+					endTime = new DateTime(	csTimeSeries.prop_value_date.Year, 
 												csTimeSeries.prop_value_date.Month, 
 												csTimeSeries.prop_value_date.Day, 
 												0, 
 												0, 
 												0);
-					startTime = startTime.AddHours(closeTimeInHours);
-					endTime = new DateTime(	csTimeSeries.prop_value_date.Year, 
+					endTime = endTime.AddHours(closeTimeInHours);
+					startTime = new DateTime(	csTimeSeries.prop_value_date.Year, 
 											csTimeSeries.prop_value_date.Month, 
 											csTimeSeries.prop_value_date.Day, 
 											0, 
 											0, 
 											0);
-					endTime = endTime.AddHours(openTimeInHours);
+					startTime = startTime.AddHours(openTimeInHours);
 					break;
 				}
 			}
@@ -491,13 +490,13 @@ namespace TradingRelated
 				{	
 					csYieldData endYieldData = csTimeSeries.prop_time_series[(csTimeSeries.prop_time_series.Count - 1)];				
 					csYieldData startYieldData = csTimeSeries.prop_time_series[0];								
-					if (endYieldData.prop_value_time < startTime)
+					if (endYieldData.prop_value_time < endTime)
 					{
-						startTime = endYieldData.prop_value_time;
+						endTime = endYieldData.prop_value_time;
 					}
-					if (startYieldData.prop_value_time > endTime)
+					if (startYieldData.prop_value_time > startTime)
 					{
-						endTime = startYieldData.prop_value_time;
+						startTime = startYieldData.prop_value_time;
 					}
 					selectedTimeSeriesList.Add(csTimeSeries);
 				}
@@ -507,7 +506,7 @@ namespace TradingRelated
 			for (int i = 0; i < selectedTimeSeriesList.Count; i++)
 			{
 				tempCsTimeSeriesObject = (csTimeSeries)selectedTimeSeriesList[i];
-				selectedTimeSeriesList[i] = tempCsTimeSeriesObject.SelectRangeSeries(endTime, startTime, false);
+				selectedTimeSeriesList[i] = tempCsTimeSeriesObject.SelectRangeSeries(startTime, endTime, false);
 			}
 			
 			return selectedTimeSeriesList;
