@@ -594,11 +594,10 @@ namespace TradingRelated
 			// decimate all quotes
 			double tickFrequencyInSeconds = 5.0;
 			csTimeSeries csTimeSeries; 
-			DateTime tempDate = (DateTime) rateDate;
+			DateTime tempDate = rateDate;
 			// get the common start and end times.
 			// the start time will be the latest first update at or after 7:20 am
 			// whereas the end time will be the earliest last update at or before 2:00 pm
-			tempDate = (DateTime)tempDate;
 			DateTime endTime = new DateTime(	tempDate.Year, 
 												tempDate.Month, 
 												tempDate.Day, 
@@ -688,11 +687,10 @@ namespace TradingRelated
 			// decimate all quotes
 			double tickFrequencyInSeconds = 5.0;
 			csTimeSeries csTimeSeries;
-			DateTime tempDate = (DateTime) rateDate;
+			DateTime tempDate = rateDate;
 			// get the common start and end times.
 			// the start time will be the latest first update at or after 7:20 am
 			// whereas the end time will be the earliest last update at or before 2:00 pm
-			tempDate = (DateTime)tempDate;
 			DateTime endTime = new DateTime(	tempDate.Year, 
 												tempDate.Month, 
 												tempDate.Day, 
