@@ -910,8 +910,8 @@ namespace TradingRelated
                 // makes Convert.ToInt32 throw.
                 if (runCode.ToUpper().StartsWith("ED"))
                 {
-                    int minutesAway = Convert.ToInt32(runCode.Substring(2, runCode.Length - 2));
-                    mostLikelyExpiryMonth = mostLikelyExpiryMonth.AddMonths(3 * (minutesAway - 1));
+                    int stripPosition = Convert.ToInt32(runCode.Substring(2, runCode.Length - 2));
+                    mostLikelyExpiryMonth = mostLikelyExpiryMonth.AddMonths(3 * (stripPosition - 1));
                 }
                 string tempExpiryStringExtension = csExchangeRules.DateToTickerExtension(mostLikelyExpiryMonth);
                 tempFilePath = tempDateFolderString2 + tempRunCodeInitial + tempExpiryStringExtension + ".bin";
@@ -939,8 +939,8 @@ namespace TradingRelated
                  DateTime mostLikelyExpiryMonth = csExchangeRules.MostLiquidExpiryMonth(tempRunCodeInitial, date);
                  if (runCode.ToUpper().StartsWith("ED"))
                  {
-                     int minutesAway = Convert.ToInt32(runCode.Substring(2, runCode.Length - 2));
-                     mostLikelyExpiryMonth = mostLikelyExpiryMonth.AddMonths(3 * (minutesAway - 1));
+                     int stripPosition = Convert.ToInt32(runCode.Substring(2, runCode.Length - 2));
+                     mostLikelyExpiryMonth = mostLikelyExpiryMonth.AddMonths(3 * (stripPosition - 1));
                  }
                  string tempExpiryStringExtension = csExchangeRules.DateToTickerExtension(mostLikelyExpiryMonth);
                  tempFilePath = tempDateFolderString2 + tempRunCodeInitial + tempExpiryStringExtension + ".bin";

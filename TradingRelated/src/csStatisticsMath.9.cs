@@ -1165,8 +1165,8 @@ namespace TradingRelated
 					// The digits after "ED" select the strip contract: ED1 keeps the most liquid
 					// expiry, and ED3 moves it 6 months later (3 months per step). A run code such
 					// as "ED" with no number throws here.
-					int num = Convert.ToInt32(runCode.Substring(2, runCode.Length - 2));
-					mostLiquidExpiryDate = mostLiquidExpiryDate.AddMonths(3 * (num - 1));
+					int stripPosition = Convert.ToInt32(runCode.Substring(2, runCode.Length - 2));
+					mostLiquidExpiryDate = mostLiquidExpiryDate.AddMonths(3 * (stripPosition - 1));
 				}					
 				string futuresTickerExtension = csExchangeRules.DateToTickerExtension(mostLiquidExpiryDate);
 				filePartialPath = temp + asaRunCodeToTickFilesRunCodeInitial + futuresTickerExtension + ".txt";
@@ -1195,8 +1195,8 @@ namespace TradingRelated
 				// take into account ED1 - ED18 runcodes
 				if (runCode.ToUpper().StartsWith("ED"))
 				{
-					int num = Convert.ToInt32(runCode.Substring(2, runCode.Length - 2));
-					mostLiquidExpiryDate = mostLiquidExpiryDate.AddMonths(3 * (num - 1));
+					int stripPosition = Convert.ToInt32(runCode.Substring(2, runCode.Length - 2));
+					mostLiquidExpiryDate = mostLiquidExpiryDate.AddMonths(3 * (stripPosition - 1));
 				}					
 				string futuresTickerExtension = csExchangeRules.DateToTickerExtension(mostLiquidExpiryDate);
 				filePartialPath = temp + asaRunCodeToTickFilesRunCodeInitial + futuresTickerExtension + ".txt";
