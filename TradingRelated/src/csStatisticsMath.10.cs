@@ -35,9 +35,10 @@ namespace TradingRelated
             char[] charSeparators3 = new char[] { '.' };
 
             long ticksFromMidnight = 0;
-            // Each unit of the fractional-second field counts as 10000 ticks, which is one
-            // millisecond. So "09:30:15.25" gives 9h + 30m + 15s + 250,000 ticks.
-            long tickMultiplier = 10000;
+            // Each unit of the fraction field after the seconds counts as one millisecond, so
+            // "09:30:15.250" gives 9h + 30m + 15s + 250 ms. The digits are not scaled:
+            // "09:30:15.25" gives 25 ms.
+            long millisecondMultiplier = TimeSpan.TicksPerMillisecond;
             long secondMultiplier = TimeSpan.TicksPerSecond;
             long minuteMultiplier = TimeSpan.TicksPerMinute;
             long hourMultiplier = TimeSpan.TicksPerHour;
@@ -65,7 +66,7 @@ namespace TradingRelated
                         long hourPart = 0;
                         long minutePart = 0;
                         long secondPart = 0;
-                        long tenthAndHunthSecondPart = 0;
+                        long millisecondPart = 0;
                         hourPart = Convert.ToInt64(tempTimeStrings[0]);
                         minutePart = Convert.ToInt64(tempTimeStrings[1]);
                         // A seconds part longer than two characters is taken to hold a '.'
@@ -74,13 +75,13 @@ namespace TradingRelated
                         {
                             String[] tempStrings4 = tempTimeStrings[2].Split(charSeparators3, 2);
                             secondPart = Convert.ToInt64(tempStrings4[0]);
-                            tenthAndHunthSecondPart = Convert.ToInt64(tempStrings4[1]);
+                            millisecondPart = Convert.ToInt64(tempStrings4[1]);
                         }
                         else
                         {
                             secondPart = Convert.ToInt64(tempTimeStrings[2]);
                         }
-                        ticksFromMidnight = hourMultiplier * hourPart + minuteMultiplier * minutePart + secondMultiplier * secondPart + tickMultiplier * tenthAndHunthSecondPart;
+                        ticksFromMidnight = hourMultiplier * hourPart + minuteMultiplier * minutePart + secondMultiplier * secondPart + millisecondMultiplier * millisecondPart;
 
                         DateTime tempStamp = date.AddTicks(ticksFromMidnight);
 
@@ -126,20 +127,20 @@ namespace TradingRelated
                         long hourPart = 0;
                         long minutePart = 0;
                         long secondPart = 0;
-                        long tenthAndHunthSecondPart = 0;
+                        long millisecondPart = 0;
                         hourPart = Convert.ToInt64(tempTimeStrings[0]);
                         minutePart = Convert.ToInt64(tempTimeStrings[1]);
                         if (tempTimeStrings[2].Length > 2)
                         {
                             String[] tempStrings4 = tempTimeStrings[2].Split(charSeparators3, 2);
                             secondPart = Convert.ToInt64(tempStrings4[0]);
-                            tenthAndHunthSecondPart = Convert.ToInt64(tempStrings4[1]);
+                            millisecondPart = Convert.ToInt64(tempStrings4[1]);
                         }
                         else
                         {
                             secondPart = Convert.ToInt64(tempTimeStrings[2]);
                         }
-                        ticksFromMidnight = hourMultiplier * hourPart + minuteMultiplier * minutePart + secondMultiplier * secondPart + tickMultiplier * tenthAndHunthSecondPart;
+                        ticksFromMidnight = hourMultiplier * hourPart + minuteMultiplier * minutePart + secondMultiplier * secondPart + millisecondMultiplier * millisecondPart;
 
                         DateTime tempStamp = date.AddTicks(ticksFromMidnight);
 
