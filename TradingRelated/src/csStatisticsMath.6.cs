@@ -34,8 +34,8 @@ namespace TradingRelated
 
             List<double> bidPriceList = new List<double>();
             List<double> askPriceList = new List<double>();
-            List<double> bidSizeList = new List<double>();
             List<double> askSizeList = new List<double>();
+            List<double> bidSizeList = new List<double>();
 
             double timeInterval = Convert.ToDouble(timeIntervalInMinutes);
             DateTime startTime = csDatabaseRelated.GetDateFromSourcePath(filePath).Date;
@@ -138,16 +138,15 @@ namespace TradingRelated
                     double orderSize = BitConverter.ToInt32(bidAskSizeInBytes, 0);
                     if (tickType == buyChar) // the tick is a buy
                     {
-                        // The lists are paired crosswise. askSizeList holds the sizes for
-                        // bidPriceList, and bidSizeList holds the sizes for askPriceList. Every
-                        // insert and remove must touch both lists of a pair at the same index.
+                        // Every insert and remove must touch a price list and its size list
+                        // (bidPriceList/bidSizeList, askPriceList/askSizeList) at the same index.
                         int bidCount = bidPriceList.Count;
                         if (orderSize > 0)
                         {
                             if (bidCount == 0)
                             {
                                 bidPriceList.Add(orderPrice);
-                                askSizeList.Add(orderSize);
+                                bidSizeList.Add(orderSize);
                                 bidBookSize += orderSize;
                             }
                             else if (orderPrice > bidPriceList[0] + confiningWindow)
@@ -169,7 +168,7 @@ namespace TradingRelated
                                 quantityToAddArray[0] = orderSize;
 
                                 bidPriceList.InsertRange(0, priceToAddArray);
-                                askSizeList.InsertRange(0, quantityToAddArray);
+                                bidSizeList.InsertRange(0, quantityToAddArray);
                                 bidBookSize += orderSize;
                             }
                             else if (orderPrice < bidPriceList[bidCount - 1] - confiningWindow)
@@ -187,7 +186,7 @@ namespace TradingRelated
                                 quantityToAddArray[priceToAddArray.Length - 1] = orderSize;
 
                                 bidPriceList.AddRange(priceToAddArray);
-                                askSizeList.AddRange(quantityToAddArray);
+                                bidSizeList.AddRange(quantityToAddArray);
 
                                 // Size is only counted when it falls within the significant window
                                 // below the best bid.
@@ -203,9 +202,9 @@ namespace TradingRelated
                                 int arrayOrderIndex = Convert.ToInt32(Math.Round((bidPriceList[0] - orderPrice) / digitPip, 0));
                                 if (orderPrice > bidPriceList[0] - windowToDetectSignificantBookSize)
                                 {
-                                    bidBookSize += orderSize - askSizeList[arrayOrderIndex];
+                                    bidBookSize += orderSize - bidSizeList[arrayOrderIndex];
                                 }
-                                askSizeList[arrayOrderIndex] = orderSize;
+                                bidSizeList[arrayOrderIndex] = orderSize;
                             }
 
                             // A bid at or above ask levels crosses them. Those ask levels are
@@ -217,7 +216,7 @@ namespace TradingRelated
                             {
                                 if (orderPrice > askPriceList[i] - confiningWindow)
                                 {
-                                    askBookSize -= bidSizeList[i];
+                                    askBookSize -= askSizeList[i];
                                     askSize = i + 1;
                                 }
                                 else
@@ -230,7 +229,7 @@ namespace TradingRelated
                             if (askSize > 0)
                             {
                                 askPriceList.RemoveRange(0, askSize);
-                                bidSizeList.RemoveRange(0, askSize);
+                                askSizeList.RemoveRange(0, askSize);
                             }
                         }
                         else // the tick is a cancel buy
@@ -240,9 +239,9 @@ namespace TradingRelated
                                 int arrayOrderIndex = Convert.ToInt32(Math.Round((bidPriceList[0] - orderPrice) / digitPip, 0));
                                 if (orderPrice > bidPriceList[0] - windowToDetectSignificantBookSize)
                                 {
-                                    bidBookSize += orderSize - askSizeList[arrayOrderIndex];
+                                    bidBookSize += orderSize - bidSizeList[arrayOrderIndex];
                                 }
-                                askSizeList[arrayOrderIndex] = orderSize;
+                                bidSizeList[arrayOrderIndex] = orderSize;
                             }
                         }
                     }
@@ -256,7 +255,7 @@ namespace TradingRelated
                             if (askCount == 0)
                             {
                                 askPriceList.Add(orderPrice);
-                                bidSizeList.Add(orderSize);
+                                askSizeList.Add(orderSize);
                                 askBookSize += orderSize;
                             }
                             else if (orderPrice < askPriceList[0] - confiningWindow)
@@ -274,7 +273,7 @@ namespace TradingRelated
                                 quantityToAddArray[0] = orderSize;
 
                                 askPriceList.InsertRange(0, priceToAddArray);
-                                bidSizeList.InsertRange(0, quantityToAddArray);
+                                askSizeList.InsertRange(0, quantityToAddArray);
                                 askBookSize += orderSize;
                             }
                             else if (orderPrice > askPriceList[askCount - 1] + confiningWindow)
@@ -292,7 +291,7 @@ namespace TradingRelated
                                 quantityToAddArray[priceToAddArray.Length - 1] = orderSize;
 
                                 askPriceList.AddRange(priceToAddArray);
-                                bidSizeList.AddRange(quantityToAddArray);
+                                askSizeList.AddRange(quantityToAddArray);
 
                                 if (orderPrice < askPriceList[0] + windowToDetectSignificantBookSize)
                                 {
@@ -304,9 +303,9 @@ namespace TradingRelated
                                 int arrayOrderIndex = Convert.ToInt32(Math.Round((orderPrice - askPriceList[0]) / digitPip, 0));
                                 if (orderPrice < askPriceList[0] + windowToDetectSignificantBookSize)
                                 {
-                                    askBookSize += orderSize - bidSizeList[arrayOrderIndex];
+                                    askBookSize += orderSize - askSizeList[arrayOrderIndex];
                                 }
-                                bidSizeList[arrayOrderIndex] = orderSize;
+                                askSizeList[arrayOrderIndex] = orderSize;
                             }
 
                             // A sell at or below bid levels crosses them. Those bid levels are
@@ -317,7 +316,7 @@ namespace TradingRelated
                             {
                                 if (orderPrice < bidPriceList[i] + confiningWindow)
                                 {
-                                    bidBookSize -= askSizeList[i];
+                                    bidBookSize -= bidSizeList[i];
                                     bidSize = i + 1;
                                 }
                                 else
@@ -329,7 +328,7 @@ namespace TradingRelated
                             if (bidSize > 0)
                             {
                                 bidPriceList.RemoveRange(0, bidSize);
-                                askSizeList.RemoveRange(0, bidSize);
+                                bidSizeList.RemoveRange(0, bidSize);
                             }
                         }
                         else // the tick is a cancel sell
@@ -339,9 +338,9 @@ namespace TradingRelated
                                 int arrayOrderIndex = Convert.ToInt32(Math.Round((orderPrice - askPriceList[0]) / digitPip, 0));
                                 if (orderPrice < askPriceList[0] + windowToDetectSignificantBookSize)
                                 {
-                                    askBookSize += orderSize - bidSizeList[arrayOrderIndex];
+                                    askBookSize += orderSize - askSizeList[arrayOrderIndex];
                                 }
-                                bidSizeList[arrayOrderIndex] = orderSize;
+                                askSizeList[arrayOrderIndex] = orderSize;
                             }
 
                         }
@@ -352,16 +351,6 @@ namespace TradingRelated
                 // non-zero size. An empty placeholder slot does not count.
                 if (bidPriceList.Count > 1 && askPriceList.Count > 1)
                 {
-                    int bidCount1 = 0;
-                    // bidSizeList holds the ask-side sizes and askSizeList holds the bid-side
-                    // sizes. Both sides still have to pass, so the result is the same.
-                    for (int i = 0; i < bidSizeList.Count; i++)
-                    {
-                        if (bidSizeList[i] > 0)
-                        {
-                            bidCount1++;
-                        }
-                    }
                     int askCount1 = 0;
                     for (int i = 0; i < askSizeList.Count; i++)
                     {
@@ -370,8 +359,16 @@ namespace TradingRelated
                             askCount1++;
                         }
                     }
+                    int bidCount1 = 0;
+                    for (int i = 0; i < bidSizeList.Count; i++)
+                    {
+                        if (bidSizeList[i] > 0)
+                        {
+                            bidCount1++;
+                        }
+                    }
 
-                    if (bidCount1 > 1 && askCount1 > 1)
+                    if (askCount1 > 1 && bidCount1 > 1)
                     {
                         priceReference = bidPriceList[0];
                         break;
@@ -387,8 +384,8 @@ namespace TradingRelated
             dateTimeInBytes = new byte[dateTimeBytes];
             bidPriceList.Clear();
             askPriceList.Clear();
-            bidSizeList.Clear();
             askSizeList.Clear();
+            bidSizeList.Clear();
             bidBookSize = 0;
             askBookSize = 0;
 
@@ -547,7 +544,7 @@ namespace TradingRelated
                                 if (bidCount == 0)
                                 {
                                     bidPriceList.Add(orderPrice);
-                                    askSizeList.Add(orderSize);
+                                    bidSizeList.Add(orderSize);
                                     bidBookSize += orderSize;
                                 }
                                 else if (orderPrice > bidPriceList[0] + confiningWindow)
@@ -564,7 +561,7 @@ namespace TradingRelated
                                     quantityToAddArray[0] = orderSize;
 
                                     bidPriceList.InsertRange(0, priceToAddArray);
-                                    askSizeList.InsertRange(0, quantityToAddArray);
+                                    bidSizeList.InsertRange(0, quantityToAddArray);
                                     bidBookSize += orderSize;
                                 }
                                 else if (orderPrice < bidPriceList[bidCount - 1] - confiningWindow)
@@ -582,7 +579,7 @@ namespace TradingRelated
                                     quantityToAddArray[priceToAddArray.Length - 1] = orderSize;
 
                                     bidPriceList.AddRange(priceToAddArray);
-                                    askSizeList.AddRange(quantityToAddArray);
+                                    bidSizeList.AddRange(quantityToAddArray);
 
                                     if (orderPrice > bidPriceList[0] - windowToDetectSignificantBookSize)
                                     {
@@ -594,9 +591,9 @@ namespace TradingRelated
                                     int arrayOrderIndex = Convert.ToInt32(Math.Round((bidPriceList[0] - orderPrice) / digitPip, 0));
                                     if (orderPrice > bidPriceList[0] - windowToDetectSignificantBookSize)
                                     {
-                                        bidBookSize += orderSize - askSizeList[arrayOrderIndex];
+                                        bidBookSize += orderSize - bidSizeList[arrayOrderIndex];
                                     }
-                                    askSizeList[arrayOrderIndex] = orderSize;
+                                    bidSizeList[arrayOrderIndex] = orderSize;
                                 }
 
                                 int askCount = askPriceList.Count;
@@ -605,7 +602,7 @@ namespace TradingRelated
                                 {
                                     if (orderPrice > askPriceList[i] - confiningWindow)
                                     {
-                                        askBookSize -= bidSizeList[i];
+                                        askBookSize -= askSizeList[i];
                                         askSize = i + 1;
                                     }
                                     else
@@ -617,7 +614,7 @@ namespace TradingRelated
                                 if (askSize > 0)
                                 {
                                     askPriceList.RemoveRange(0, askSize);
-                                    bidSizeList.RemoveRange(0, askSize);
+                                    askSizeList.RemoveRange(0, askSize);
                                 }
                             }
                             else // the tick is a cancel buy
@@ -629,9 +626,9 @@ namespace TradingRelated
                                     int arrayOrderIndex = Convert.ToInt32(Math.Round((bidPriceList[0] - orderPrice) / digitPip, 0));
                                     if (orderPrice > bidPriceList[0] - windowToDetectSignificantBookSize)
                                     {
-                                        bidBookSize += orderSize - askSizeList[arrayOrderIndex];
+                                        bidBookSize += orderSize - bidSizeList[arrayOrderIndex];
                                     }
-                                    askSizeList[arrayOrderIndex] = orderSize;
+                                    bidSizeList[arrayOrderIndex] = orderSize;
 
                                     // When the best bid is emptied, leading empty slots are
                                     // trimmed so index 0 is again a non-empty level. If none
@@ -641,7 +638,7 @@ namespace TradingRelated
                                         int startIndex = bidCount;
                                         for (int i = 1; i < bidCount; i++)
                                         {
-                                            if (askSizeList[i] > 0)
+                                            if (bidSizeList[i] > 0)
                                             {
                                                 startIndex = i;
                                                 break;
@@ -649,7 +646,7 @@ namespace TradingRelated
                                         }
 
                                         bidPriceList.RemoveRange(0, startIndex);
-                                        askSizeList.RemoveRange(0, startIndex);
+                                        bidSizeList.RemoveRange(0, startIndex);
                                     }
                                 }
                             }
@@ -662,7 +659,7 @@ namespace TradingRelated
                                 if (askCount == 0)
                                 {
                                     askPriceList.Add(orderPrice);
-                                    bidSizeList.Add(orderSize);
+                                    askSizeList.Add(orderSize);
                                     askBookSize += orderSize;
                                 }
                                 else if (orderPrice < askPriceList[0] - confiningWindow)
@@ -679,7 +676,7 @@ namespace TradingRelated
                                     quantityToAddArray[0] = orderSize;
 
                                     askPriceList.InsertRange(0, priceToAddArray);
-                                    bidSizeList.InsertRange(0, quantityToAddArray);
+                                    askSizeList.InsertRange(0, quantityToAddArray);
                                     askBookSize += orderSize;
                                 }
                                 else if (orderPrice > askPriceList[askCount - 1] + confiningWindow)
@@ -697,7 +694,7 @@ namespace TradingRelated
                                     quantityToAddArray[priceToAddArray.Length - 1] = orderSize;
 
                                     askPriceList.AddRange(priceToAddArray);
-                                    bidSizeList.AddRange(quantityToAddArray);
+                                    askSizeList.AddRange(quantityToAddArray);
 
                                     if (orderPrice < askPriceList[0] + windowToDetectSignificantBookSize)
                                     {
@@ -709,9 +706,9 @@ namespace TradingRelated
                                     int arrayOrderIndex = Convert.ToInt32(Math.Round((orderPrice - askPriceList[0]) / digitPip, 0));
                                     if (orderPrice < askPriceList[0] + windowToDetectSignificantBookSize)
                                     {
-                                        askBookSize += orderSize - bidSizeList[arrayOrderIndex];
+                                        askBookSize += orderSize - askSizeList[arrayOrderIndex];
                                     }
-                                    bidSizeList[arrayOrderIndex] = orderSize;
+                                    askSizeList[arrayOrderIndex] = orderSize;
                                 }
 
                                 int bidCount = bidPriceList.Count;
@@ -720,7 +717,7 @@ namespace TradingRelated
                                 {
                                     if (orderPrice < bidPriceList[i] + confiningWindow)
                                     {
-                                        bidBookSize -= askSizeList[i];
+                                        bidBookSize -= bidSizeList[i];
                                         bidSize = i + 1;
                                     }
                                     else
@@ -732,7 +729,7 @@ namespace TradingRelated
                                 if (bidSize > 0)
                                 {
                                     bidPriceList.RemoveRange(0, bidSize);
-                                    askSizeList.RemoveRange(0, bidSize);
+                                    bidSizeList.RemoveRange(0, bidSize);
                                 }
                             }
                             else // the tick is a cancel sell
@@ -742,9 +739,9 @@ namespace TradingRelated
                                     int arrayOrderIndex = Convert.ToInt32(Math.Round((orderPrice - askPriceList[0]) / digitPip, 0));
                                     if (orderPrice < askPriceList[0] + windowToDetectSignificantBookSize)
                                     {
-                                        askBookSize += orderSize - bidSizeList[arrayOrderIndex];
+                                        askBookSize += orderSize - askSizeList[arrayOrderIndex];
                                     }
-                                    bidSizeList[arrayOrderIndex] = orderSize;
+                                    askSizeList[arrayOrderIndex] = orderSize;
 
                                     // When the best ask is emptied, the ask ladder is trimmed in
                                     // the same way.
@@ -753,7 +750,7 @@ namespace TradingRelated
                                         int startIndex = askCount;
                                         for (int i = 1; i < askCount; i++)
                                         {
-                                            if (bidSizeList[i] > 0)
+                                            if (askSizeList[i] > 0)
                                             {
                                                 startIndex = i;
                                                 break;
@@ -761,7 +758,7 @@ namespace TradingRelated
                                         }
 
                                         askPriceList.RemoveRange(0, startIndex);
-                                        bidSizeList.RemoveRange(0, startIndex);
+                                        askSizeList.RemoveRange(0, startIndex);
                                     }
                                 }
 
