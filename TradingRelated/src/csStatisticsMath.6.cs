@@ -211,13 +211,13 @@ namespace TradingRelated
                             // dropped from the front, and their sizes are removed from
                             // askBookSize.
                             int askCount = askPriceList.Count;
-                            int askSize = 0;
+                            int crossedAskLevels = 0;
                             for (int i = 0; i < askCount; i++)
                             {
                                 if (orderPrice > askPriceList[i] - confiningWindow)
                                 {
                                     askBookSize -= askSizeList[i];
-                                    askSize = i + 1;
+                                    crossedAskLevels = i + 1;
                                 }
                                 else
                                 {
@@ -226,10 +226,10 @@ namespace TradingRelated
                             }
 
 
-                            if (askSize > 0)
+                            if (crossedAskLevels > 0)
                             {
-                                askPriceList.RemoveRange(0, askSize);
-                                askSizeList.RemoveRange(0, askSize);
+                                askPriceList.RemoveRange(0, crossedAskLevels);
+                                askSizeList.RemoveRange(0, crossedAskLevels);
                             }
                         }
                         else // the tick is a cancel buy
@@ -311,13 +311,13 @@ namespace TradingRelated
                             // A sell at or below bid levels crosses them. Those bid levels are
                             // dropped from the front.
                             int bidCount = bidPriceList.Count;
-                            int bidSize = 0;
+                            int crossedBidLevels = 0;
                             for (int i = 0; i < bidCount; i++)
                             {
                                 if (orderPrice < bidPriceList[i] + confiningWindow)
                                 {
                                     bidBookSize -= bidSizeList[i];
-                                    bidSize = i + 1;
+                                    crossedBidLevels = i + 1;
                                 }
                                 else
                                 {
@@ -325,10 +325,10 @@ namespace TradingRelated
                                 }
                             }
 
-                            if (bidSize > 0)
+                            if (crossedBidLevels > 0)
                             {
-                                bidPriceList.RemoveRange(0, bidSize);
-                                bidSizeList.RemoveRange(0, bidSize);
+                                bidPriceList.RemoveRange(0, crossedBidLevels);
+                                bidSizeList.RemoveRange(0, crossedBidLevels);
                             }
                         }
                         else // the tick is a cancel sell
@@ -597,13 +597,13 @@ namespace TradingRelated
                                 }
 
                                 int askCount = askPriceList.Count;
-                                int askSize = 0;
+                                int crossedAskLevels = 0;
                                 for (int i = 0; i < askCount; i++)
                                 {
                                     if (orderPrice > askPriceList[i] - confiningWindow)
                                     {
                                         askBookSize -= askSizeList[i];
-                                        askSize = i + 1;
+                                        crossedAskLevels = i + 1;
                                     }
                                     else
                                     {
@@ -611,10 +611,10 @@ namespace TradingRelated
                                     }
                                 }
 
-                                if (askSize > 0)
+                                if (crossedAskLevels > 0)
                                 {
-                                    askPriceList.RemoveRange(0, askSize);
-                                    askSizeList.RemoveRange(0, askSize);
+                                    askPriceList.RemoveRange(0, crossedAskLevels);
+                                    askSizeList.RemoveRange(0, crossedAskLevels);
                                 }
                             }
                             else // the tick is a cancel buy
@@ -712,13 +712,13 @@ namespace TradingRelated
                                 }
 
                                 int bidCount = bidPriceList.Count;
-                                int bidSize = 0;
+                                int crossedBidLevels = 0;
                                 for (int i = 0; i < bidCount; i++)
                                 {
                                     if (orderPrice < bidPriceList[i] + confiningWindow)
                                     {
                                         bidBookSize -= bidSizeList[i];
-                                        bidSize = i + 1;
+                                        crossedBidLevels = i + 1;
                                     }
                                     else
                                     {
@@ -726,10 +726,10 @@ namespace TradingRelated
                                     }
                                 }
 
-                                if (bidSize > 0)
+                                if (crossedBidLevels > 0)
                                 {
-                                    bidPriceList.RemoveRange(0, bidSize);
-                                    bidSizeList.RemoveRange(0, bidSize);
+                                    bidPriceList.RemoveRange(0, crossedBidLevels);
+                                    bidSizeList.RemoveRange(0, crossedBidLevels);
                                 }
                             }
                             else // the tick is a cancel sell
