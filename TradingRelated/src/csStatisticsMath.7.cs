@@ -27,39 +27,39 @@ namespace TradingRelated
       List<double> closeDepthAll = new List<double>();
       List<double> openDepthAllVolumes = new List<double>();
       List<double> closeDepthAllVolumes = new List<double>();
-      double epoch = Convert.ToDouble(timeIntervalInMinutes);
+      double intervalMinutes = Convert.ToDouble(timeIntervalInMinutes);
       // The day comes from the file path. The first interval runs from midnight of that day for
       // timeIntervalInMinutes.
-      DateTime upperLimitTime = csDatabaseRelated.GetDateFromSourcePath(filePath).Date;
-      DateTime lowerLimitTime = upperLimitTime.AddMinutes(epoch);
+      DateTime intervalStart = csDatabaseRelated.GetDateFromSourcePath(filePath).Date;
+      DateTime intervalEnd = intervalStart.AddMinutes(intervalMinutes);
       double openDepthTotalVolume = 0.0, closeDepthTotalVolume = 0.0;
-      int decimalsOffsetForNumbersToBeRounded = 8, decimalsOffsetForVolumesToBeRounded = 4;
+      int doubleByteCount = 8, intByteCount = 4;
 
-      string legNameToLookFor = "";
-      string legNameToLookFor1 = "";
-      int forwardSlashIndex;
+      string pairName = "";
+      string pathWithoutExtension = "";
+      int backslashIndex;
       if (filePath.EndsWith(".bin"))
       {
-        legNameToLookFor1 = filePath.Substring(0, filePath.Length - 4);//first strip extenion
-        forwardSlashIndex = legNameToLookFor1.LastIndexOf("\\");
-        if (forwardSlashIndex >= 0)
+        pathWithoutExtension = filePath.Substring(0, filePath.Length - 4);//first strip extenion
+        backslashIndex = pathWithoutExtension.LastIndexOf("\\");
+        if (backslashIndex >= 0)
         {
-          legNameToLookFor = legNameToLookFor1.Substring(forwardSlashIndex + 1);
+          pairName = pathWithoutExtension.Substring(backslashIndex + 1);
         }
       }
 
       int bytesCount = 0;
       int charCount = 0;
 
-      byte[] timeBytes = new byte[decimalsOffsetForNumbersToBeRounded];
-      byte[] volumeBytes = new byte[decimalsOffsetForVolumesToBeRounded];
+      byte[] timeBytes = new byte[doubleByteCount];
+      byte[] volumeBytes = new byte[intByteCount];
 
       double pipSize = 0.0;
       double tinyPipSize = 0.00001, normalPipSize = 0.001;
       // The pip size depends only on whether the file name, without folder or ".bin", contains
       // "JPY". If the path does not end in ".bin", the name stays empty and the non-JPY size is
       // used.
-      if (legNameToLookFor.Contains("JPY"))
+      if (pairName.Contains("JPY"))
       {
         pipSize = normalPipSize;
       }
@@ -95,7 +95,7 @@ namespace TradingRelated
 
         charCount = 0;
         //now get time bytes
-        while (charCount < decimalsOffsetForNumbersToBeRounded)
+        while (charCount < doubleByteCount)
         {
           timeBytes[charCount] = sourceFileAsBytes[bytesCount];
           charCount++;
@@ -112,7 +112,7 @@ namespace TradingRelated
             bytesCount++;//move to the price bytes
             charCount = 0;
             //now get price bytes
-            while (charCount < decimalsOffsetForNumbersToBeRounded)
+            while (charCount < doubleByteCount)
             {
               // timeBytes is reused as the 8-byte buffer for the price, because the price has the
               // same width as the time.
@@ -121,10 +121,10 @@ namespace TradingRelated
               bytesCount++;//move to the volume bytes 
             }
 
-            double eurusdPrice = BitConverter.ToDouble(timeBytes, 0);
+            double price = BitConverter.ToDouble(timeBytes, 0);
 
             charCount = 0;
-            while (charCount < decimalsOffsetForVolumesToBeRounded)
+            while (charCount < intByteCount)
             {
               volumeBytes[charCount] = sourceFileAsBytes[bytesCount];
               charCount++;
@@ -142,18 +142,18 @@ namespace TradingRelated
               {
                 if (count == 0)
                 {
-                  openDepthAll.Add(eurusdPrice);
+                  openDepthAll.Add(price);
                   openDepthAllVolumes.Add(volume);
                   openDepthTotalVolume += volume;
                 }
-                else if (eurusdPrice > openDepthAll[0] + halfPipSize)
+                else if (price > openDepthAll[0] + halfPipSize)
                 {
-                  double currentPrice = eurusdPrice;
+                  double currentPrice = price;
                   // The new price is above the best bid, so the levels from it down to just above
                   // the old top are added at the front. The bid ladder stays in descending order
                   // with one slot per pipSize. For example, with top 1.30000, price 1.30003 and
                   // pip 0.00001, Round(3) gives 3 slots: 1.30003, 1.30002, 1.30001.
-                  double[] insertDepthOpenValues = new double[Convert.ToInt32(Math.Round((eurusdPrice - openDepthAll[0]) / pipSize, 0))];
+                  double[] insertDepthOpenValues = new double[Convert.ToInt32(Math.Round((price - openDepthAll[0]) / pipSize, 0))];
                   for (int x = 0; x < insertDepthOpenValues.Length; x++)
                   {
                     insertDepthOpenValues[x] = currentPrice;
@@ -170,13 +170,13 @@ namespace TradingRelated
 
                   openDepthTotalVolume += volume;
                 }
-                else if (eurusdPrice < openDepthAll[count - 1] - halfPipSize)
+                else if (price < openDepthAll[count - 1] - halfPipSize)
                 {
-                  double currentPrice = eurusdPrice;
+                  double currentPrice = price;
                   // The new price is below the lowest bid level, so the levels are appended at the
                   // back. The array is filled from its end so that its last slot is the new price
                   // and the rest step up by pipSize toward the old bottom.
-                  double[] insertDepthOpenValues = new double[Convert.ToInt32(Math.Round((openDepthAll[count - 1] - eurusdPrice) / pipSize, 0))];
+                  double[] insertDepthOpenValues = new double[Convert.ToInt32(Math.Round((openDepthAll[count - 1] - price) / pipSize, 0))];
                   for (int x = insertDepthOpenValues.Length - 1; x >= 0; x--)
                   {
                     insertDepthOpenValues[x] = currentPrice;
@@ -191,7 +191,7 @@ namespace TradingRelated
 
                   // Volume is added to the running total only when the level lies within
                   // maxObfxDepthInPrice of the best bid.
-                  if (eurusdPrice > openDepthAll[0] - maxObfxDepthInPrice)
+                  if (price > openDepthAll[0] - maxObfxDepthInPrice)
                   {
                     openDepthTotalVolume += volume;
                   }
@@ -202,9 +202,9 @@ namespace TradingRelated
                   // The price lies inside the bid ladder, so its slot index is the number of pips
                   // below the top. For example, top 1.30010 and price 1.30007 give index 3. The
                   // total moves by the change in volume, not by the full new volume.
-                  int index = Convert.ToInt32(Math.Round((openDepthAll[0] - eurusdPrice) / pipSize, 0));
+                  int index = Convert.ToInt32(Math.Round((openDepthAll[0] - price) / pipSize, 0));
 
-                  if (eurusdPrice > openDepthAll[0] - maxObfxDepthInPrice)
+                  if (price > openDepthAll[0] - maxObfxDepthInPrice)
                   {
                     openDepthTotalVolume += volume - openDepthAllVolumes[index];
                   }
@@ -218,7 +218,7 @@ namespace TradingRelated
                 int count2 = closeDepthAll.Count;
                 for (int x = 0; x < count2; x++)
                 {
-                  if (eurusdPrice > closeDepthAll[x] - halfPipSize)
+                  if (price > closeDepthAll[x] - halfPipSize)
                   {
                     closeDepthTotalVolume -= closeDepthAllVolumes[x];
                     noOfRemoves = x + 1;
@@ -235,11 +235,11 @@ namespace TradingRelated
                   closeDepthAllVolumes.RemoveRange(0, noOfRemoves);
                 }
               }
-              else if (count > 0 && (eurusdPrice > openDepthAll[count - 1] - halfPipSize) && eurusdPrice < openDepthAll[0] + halfPipSize)
+              else if (count > 0 && (price > openDepthAll[count - 1] - halfPipSize) && price < openDepthAll[0] + halfPipSize)
               {
-                int index = Convert.ToInt32(Math.Round((openDepthAll[0] - eurusdPrice) / pipSize, 0));
+                int index = Convert.ToInt32(Math.Round((openDepthAll[0] - price) / pipSize, 0));
 
-                if (eurusdPrice > openDepthAll[0] - maxObfxDepthInPrice)
+                if (price > openDepthAll[0] - maxObfxDepthInPrice)
                 {
                   openDepthTotalVolume += volume - openDepthAllVolumes[index];
                 }
@@ -253,16 +253,16 @@ namespace TradingRelated
               {
                 if (count == 0)
                 {
-                  closeDepthAll.Add(eurusdPrice);
+                  closeDepthAll.Add(price);
                   closeDepthAllVolumes.Add(volume);
                   closeDepthTotalVolume += volume;
                 }
-                else if (eurusdPrice < closeDepthAll[0] - halfPipSize)
+                else if (price < closeDepthAll[0] - halfPipSize)
                 {
-                  double currentPrice = eurusdPrice;
+                  double currentPrice = price;
                   // The mirror of the bid case. A new best ask below the current lowest is
                   // prepended, with zero-volume gap levels up to the old lowest ask.
-                  double[] insertDepthCloseValues = new double[Convert.ToInt32(Math.Round((closeDepthAll[0] - eurusdPrice) / pipSize, 0))];
+                  double[] insertDepthCloseValues = new double[Convert.ToInt32(Math.Round((closeDepthAll[0] - price) / pipSize, 0))];
                   for (int x = 0; x < insertDepthCloseValues.Length; x++)
                   {
                     insertDepthCloseValues[x] = currentPrice;
@@ -277,10 +277,10 @@ namespace TradingRelated
 
                   closeDepthTotalVolume += volume;
                 }
-                else if (eurusdPrice > closeDepthAll[count - 1] + halfPipSize)
+                else if (price > closeDepthAll[count - 1] + halfPipSize)
                 {
-                  double currentPrice = eurusdPrice;
-                  double[] insertDepthCloseValues = new double[Convert.ToInt32(Math.Round((eurusdPrice - closeDepthAll[count - 1]) / pipSize, 0))];
+                  double currentPrice = price;
+                  double[] insertDepthCloseValues = new double[Convert.ToInt32(Math.Round((price - closeDepthAll[count - 1]) / pipSize, 0))];
                   for (int x = insertDepthCloseValues.Length - 1; x >= 0; x--)
                   {
                     insertDepthCloseValues[x] = currentPrice;
@@ -293,7 +293,7 @@ namespace TradingRelated
                   closeDepthAll.AddRange(insertDepthCloseValues);
                   closeDepthAllVolumes.AddRange(insertDepthCloseVolumeValues);
 
-                  if (eurusdPrice < closeDepthAll[0] + maxObfxDepthInPrice)
+                  if (price < closeDepthAll[0] + maxObfxDepthInPrice)
                   {
                     closeDepthTotalVolume += volume;
                   }
@@ -302,8 +302,8 @@ namespace TradingRelated
                 {
                   // Ask index is the number of pips above the lowest ask. For example, lowest
                   // 1.30020 and price 1.30022 give index 2.
-                  int index = Convert.ToInt32(Math.Round((eurusdPrice - closeDepthAll[0]) / pipSize, 0));
-                  if (eurusdPrice < closeDepthAll[0] + maxObfxDepthInPrice)
+                  int index = Convert.ToInt32(Math.Round((price - closeDepthAll[0]) / pipSize, 0));
+                  if (price < closeDepthAll[0] + maxObfxDepthInPrice)
                   {
                     closeDepthTotalVolume += volume - closeDepthAllVolumes[index];
                   }
@@ -316,7 +316,7 @@ namespace TradingRelated
                 int count2 = openDepthAll.Count;
                 for (int x = 0; x < count2; x++)
                 {
-                  if (eurusdPrice < openDepthAll[x] + halfPipSize)
+                  if (price < openDepthAll[x] + halfPipSize)
                   {
                     openDepthTotalVolume -= openDepthAllVolumes[x];
                     noOfRemoves = x + 1;
@@ -333,10 +333,10 @@ namespace TradingRelated
                   openDepthAllVolumes.RemoveRange(0, noOfRemoves);
                 }
               }
-              else if (count > 0 && (eurusdPrice < closeDepthAll[count - 1] + halfPipSize) && eurusdPrice > closeDepthAll[0] - halfPipSize)
+              else if (count > 0 && (price < closeDepthAll[count - 1] + halfPipSize) && price > closeDepthAll[0] - halfPipSize)
               {
-                int index = Convert.ToInt32(Math.Round((eurusdPrice - closeDepthAll[0]) / pipSize, 0));
-                if (eurusdPrice < closeDepthAll[0] + maxObfxDepthInPrice)
+                int index = Convert.ToInt32(Math.Round((price - closeDepthAll[0]) / pipSize, 0));
+                if (price < closeDepthAll[0] + maxObfxDepthInPrice)
                 {
                   closeDepthTotalVolume += volume - closeDepthAllVolumes[index];
                 }
@@ -364,7 +364,7 @@ namespace TradingRelated
       bytesCount = 0;
       charCount = 0;
 
-      timeBytes = new byte[decimalsOffsetForNumbersToBeRounded];
+      timeBytes = new byte[doubleByteCount];
 
       openDepthAll.Clear();
       closeDepthAll.Clear();
@@ -387,7 +387,7 @@ namespace TradingRelated
 
         charCount = 0;
         //now get time bytes
-        while (charCount < decimalsOffsetForNumbersToBeRounded)
+        while (charCount < doubleByteCount)
         {
           timeBytes[charCount] = sourceFileAsBytes[bytesCount];
           charCount++;
@@ -410,15 +410,15 @@ namespace TradingRelated
 
         // Once a tick passes the end of the current interval, both depth totals restart. The new
         // interval begins at the tick's whole minute and lasts timeIntervalInMinutes.
-        if (timeFromFile > lowerLimitTime)
+        if (timeFromFile > intervalEnd)
         {
           DateTime upperLimitTimeActual = new DateTime(timeFromFile.Year, timeFromFile.Month, timeFromFile.Day, timeFromFile.Hour, timeFromFile.Minute, 0);//this removes the seconds, milli-seconds, etc. 
 
           closeDepthTotalVolume = 0.0;
           openDepthTotalVolume = 0.0;
 
-          upperLimitTime = upperLimitTimeActual;//we do this because in repeated calls the upper time is changed to the next start time and is not what the user entered
-          lowerLimitTime = upperLimitTime.AddMinutes(epoch);
+          intervalStart = upperLimitTimeActual;//we do this because in repeated calls the upper time is changed to the next start time and is not what the user entered
+          intervalEnd = intervalStart.AddMinutes(intervalMinutes);
         }
 
         bool openDepthTickFoundThisTime = false;
@@ -430,17 +430,17 @@ namespace TradingRelated
             bytesCount++;//move to the price bytes
             charCount = 0;
             //now get price bytes
-            while (charCount < decimalsOffsetForNumbersToBeRounded)
+            while (charCount < doubleByteCount)
             {
               timeBytes[charCount] = sourceFileAsBytes[bytesCount];
               charCount++;
               bytesCount++;//move to the volume bytes 
             }
 
-            double eurusdPrice = BitConverter.ToDouble(timeBytes, 0);
+            double price = BitConverter.ToDouble(timeBytes, 0);
 
             charCount = 0;
-            while (charCount < decimalsOffsetForVolumesToBeRounded)
+            while (charCount < intByteCount)
             {
               volumeBytes[charCount] = sourceFileAsBytes[bytesCount];
               charCount++;
@@ -448,12 +448,12 @@ namespace TradingRelated
             }
 
             double volume = BitConverter.ToInt32(volumeBytes, 0);
-            if (eurusdPrice > minPrice && eurusdPrice < maxPrice)
+            if (price > minPrice && price < maxPrice)
             {
               if (labelCharacter == byteOpenDepthStartCharacter)
               {
                 inputRowToAdd.Add(1);
-                inputRowToAdd.Add(eurusdPrice);
+                inputRowToAdd.Add(price);
                 inputRowToAdd.Add(volume);
 
                 //handle the old open depth stuff
@@ -462,14 +462,14 @@ namespace TradingRelated
                 {
                   if (count == 0)
                   {
-                    openDepthAll.Add(eurusdPrice);
+                    openDepthAll.Add(price);
                     openDepthAllVolumes.Add(volume);
                     openDepthTotalVolume += volume;
                   }
-                  else if (eurusdPrice > openDepthAll[0] + halfPipSize)
+                  else if (price > openDepthAll[0] + halfPipSize)
                   {
-                    double currentPrice = eurusdPrice;
-                    double[] insertDepthOpenValues = new double[Convert.ToInt32(Math.Round((eurusdPrice - openDepthAll[0]) / pipSize, 0))];
+                    double currentPrice = price;
+                    double[] insertDepthOpenValues = new double[Convert.ToInt32(Math.Round((price - openDepthAll[0]) / pipSize, 0))];
                     for (int x = 0; x < insertDepthOpenValues.Length; x++)
                     {
                       insertDepthOpenValues[x] = currentPrice;
@@ -484,10 +484,10 @@ namespace TradingRelated
 
                     openDepthTotalVolume += volume;
                   }
-                  else if (eurusdPrice < openDepthAll[count - 1] - halfPipSize)
+                  else if (price < openDepthAll[count - 1] - halfPipSize)
                   {
-                    double currentPrice = eurusdPrice;
-                    double[] insertDepthOpenValues = new double[Convert.ToInt32(Math.Round((openDepthAll[count - 1] - eurusdPrice) / pipSize, 0))];
+                    double currentPrice = price;
+                    double[] insertDepthOpenValues = new double[Convert.ToInt32(Math.Round((openDepthAll[count - 1] - price) / pipSize, 0))];
                     for (int x = insertDepthOpenValues.Length - 1; x >= 0; x--)
                     {
                       insertDepthOpenValues[x] = currentPrice;
@@ -500,7 +500,7 @@ namespace TradingRelated
                     openDepthAll.AddRange(insertDepthOpenValues);
                     openDepthAllVolumes.AddRange(insertDepthOpenVolumeValues);
 
-                    if (eurusdPrice > openDepthAll[0] - maxObfxDepthInPrice)
+                    if (price > openDepthAll[0] - maxObfxDepthInPrice)
                     {
                       openDepthTotalVolume += volume;
                     }
@@ -508,9 +508,9 @@ namespace TradingRelated
                   else
                   {
 
-                    int index = Convert.ToInt32(Math.Round((openDepthAll[0] - eurusdPrice) / pipSize, 0));
+                    int index = Convert.ToInt32(Math.Round((openDepthAll[0] - price) / pipSize, 0));
 
-                    if (eurusdPrice > openDepthAll[0] - maxObfxDepthInPrice)
+                    if (price > openDepthAll[0] - maxObfxDepthInPrice)
                     {
                       openDepthTotalVolume += volume - openDepthAllVolumes[index];
                     }
@@ -521,7 +521,7 @@ namespace TradingRelated
                   int count2 = closeDepthAll.Count;
                   for (int x = 0; x < count2; x++)
                   {
-                    if (eurusdPrice > closeDepthAll[x] - halfPipSize)
+                    if (price > closeDepthAll[x] - halfPipSize)
                     {
                       closeDepthTotalVolume -= closeDepthAllVolumes[x];
                       noOfRemoves = x + 1;
@@ -538,11 +538,11 @@ namespace TradingRelated
                     closeDepthAllVolumes.RemoveRange(0, noOfRemoves);
                   }
                 }
-                else if (count > 0 && (eurusdPrice > openDepthAll[count - 1] - halfPipSize) && eurusdPrice < openDepthAll[0] + halfPipSize)
+                else if (count > 0 && (price > openDepthAll[count - 1] - halfPipSize) && price < openDepthAll[0] + halfPipSize)
                 {
-                  int index = Convert.ToInt32(Math.Round((openDepthAll[0] - eurusdPrice) / pipSize, 0));
+                  int index = Convert.ToInt32(Math.Round((openDepthAll[0] - price) / pipSize, 0));
 
-                  if (eurusdPrice > openDepthAll[0] - maxObfxDepthInPrice)
+                  if (price > openDepthAll[0] - maxObfxDepthInPrice)
                   {
                     openDepthTotalVolume += volume - openDepthAllVolumes[index];
                   }
@@ -572,7 +572,7 @@ namespace TradingRelated
               else
               {
                 inputRowToAdd.Add(0);
-                inputRowToAdd.Add(eurusdPrice);
+                inputRowToAdd.Add(price);
                 inputRowToAdd.Add(volume);
 
                 //handle the old open depth stuff
@@ -581,14 +581,14 @@ namespace TradingRelated
                 {
                   if (count == 0)
                   {
-                    closeDepthAll.Add(eurusdPrice);
+                    closeDepthAll.Add(price);
                     closeDepthAllVolumes.Add(volume);
                     closeDepthTotalVolume += volume;
                   }
-                  else if (eurusdPrice < closeDepthAll[0] - halfPipSize)
+                  else if (price < closeDepthAll[0] - halfPipSize)
                   {
-                    double currentPrice = eurusdPrice;
-                    double[] insertDepthCloseValues = new double[Convert.ToInt32(Math.Round((closeDepthAll[0] - eurusdPrice) / pipSize, 0))];
+                    double currentPrice = price;
+                    double[] insertDepthCloseValues = new double[Convert.ToInt32(Math.Round((closeDepthAll[0] - price) / pipSize, 0))];
                     for (int x = 0; x < insertDepthCloseValues.Length; x++)
                     {
                       insertDepthCloseValues[x] = currentPrice;
@@ -603,10 +603,10 @@ namespace TradingRelated
 
                     closeDepthTotalVolume += volume;
                   }
-                  else if (eurusdPrice > closeDepthAll[count - 1] + halfPipSize)
+                  else if (price > closeDepthAll[count - 1] + halfPipSize)
                   {
-                    double currentPrice = eurusdPrice;
-                    double[] insertDepthCloseValues = new double[Convert.ToInt32(Math.Round((eurusdPrice - closeDepthAll[count - 1]) / pipSize, 0))];
+                    double currentPrice = price;
+                    double[] insertDepthCloseValues = new double[Convert.ToInt32(Math.Round((price - closeDepthAll[count - 1]) / pipSize, 0))];
                     for (int x = insertDepthCloseValues.Length - 1; x >= 0; x--)
                     {
                       insertDepthCloseValues[x] = currentPrice;
@@ -619,15 +619,15 @@ namespace TradingRelated
                     closeDepthAll.AddRange(insertDepthCloseValues);
                     closeDepthAllVolumes.AddRange(insertDepthCloseVolumeValues);
 
-                    if (eurusdPrice < closeDepthAll[0] + maxObfxDepthInPrice)
+                    if (price < closeDepthAll[0] + maxObfxDepthInPrice)
                     {
                       closeDepthTotalVolume += volume;
                     }
                   }
                   else
                   {
-                    int index = Convert.ToInt32(Math.Round((eurusdPrice - closeDepthAll[0]) / pipSize, 0));
-                    if (eurusdPrice < closeDepthAll[0] + maxObfxDepthInPrice)
+                    int index = Convert.ToInt32(Math.Round((price - closeDepthAll[0]) / pipSize, 0));
+                    if (price < closeDepthAll[0] + maxObfxDepthInPrice)
                     {
                       closeDepthTotalVolume += volume - closeDepthAllVolumes[index];
                     }
@@ -638,7 +638,7 @@ namespace TradingRelated
                   int count2 = openDepthAll.Count;
                   for (int x = 0; x < count2; x++)
                   {
-                    if (eurusdPrice < openDepthAll[x] + halfPipSize)
+                    if (price < openDepthAll[x] + halfPipSize)
                     {
                       openDepthTotalVolume -= openDepthAllVolumes[x];
                       noOfRemoves = x + 1;
@@ -655,10 +655,10 @@ namespace TradingRelated
                     openDepthAllVolumes.RemoveRange(0, noOfRemoves);
                   }
                 }
-                else if (count > 0 && (eurusdPrice < closeDepthAll[count - 1] + halfPipSize) && eurusdPrice > closeDepthAll[0] - halfPipSize)
+                else if (count > 0 && (price < closeDepthAll[count - 1] + halfPipSize) && price > closeDepthAll[0] - halfPipSize)
                 {
-                  int index = Convert.ToInt32(Math.Round((eurusdPrice - closeDepthAll[0]) / pipSize, 0));
-                  if (eurusdPrice < closeDepthAll[0] + maxObfxDepthInPrice)
+                  int index = Convert.ToInt32(Math.Round((price - closeDepthAll[0]) / pipSize, 0));
+                  if (price < closeDepthAll[0] + maxObfxDepthInPrice)
                   {
                     closeDepthTotalVolume += volume - closeDepthAllVolumes[index];
                   }
