@@ -80,25 +80,24 @@ namespace TradingRelated
             return (mean);
         }//end sub
         /// <summary>
-        /// EWMA standard deviation. Despite its name, "variance" holds the running EWMA mean and
-        /// "prevVariance" holds the running variance.
+        /// EWMA standard deviation.
         /// </summary>
         public double EWMAStandardDeviation(double[] values, double decayFactor)
         {
             double stdev = 0;
+            double mean = 0;
             double variance = 0;
-            double prevVariance = 0;
             if (values.Length > 0)
-                variance = values[0];//alternatively wrap stuff inside an if(a>0)...
+                mean = values[0];//alternatively wrap stuff inside an if(a>0)...
             for (int a = 0; a < values.Length; a++)
             {
                 // The squared deviation is taken against the mean before it absorbs values[a], so
                 // this line must stay ahead of the mean update. Reordering it would shrink every
                 // deviation.
-                prevVariance = (1 - decayFactor) * (values[a] - variance) * (values[a] - variance) + decayFactor * prevVariance;
-                variance = (1 - decayFactor) * values[a] + decayFactor * variance;
+                variance = (1 - decayFactor) * (values[a] - mean) * (values[a] - mean) + decayFactor * variance;
+                mean = (1 - decayFactor) * values[a] + decayFactor * mean;
             }
-            stdev = Math.Sqrt(prevVariance);
+            stdev = Math.Sqrt(variance);
             return (stdev);
         }//end sub
         /// <summary>
@@ -108,16 +107,16 @@ namespace TradingRelated
         public double EWMAStandardDeviation(double[,] values, double decayFactor, int column)
         {
             double stdev = 0;
+            double mean = 0;
             double variance = 0;
-            double prevVariance = 0;
             if (values.GetLength(0) > 0)
-                variance = values[0, column];//alternatively wrap stuff inside an if(a>0)...
+                mean = values[0, column];//alternatively wrap stuff inside an if(a>0)...
             for (int a = 0; a < values.GetLength(0); a++)
             {
-                prevVariance = (1 - decayFactor) * (values[a, column] - variance) * (values[a, column] - variance) + decayFactor * prevVariance;
-                variance = (1 - decayFactor) * values[a, column] + decayFactor * variance;
+                variance = (1 - decayFactor) * (values[a, column] - mean) * (values[a, column] - mean) + decayFactor * variance;
+                mean = (1 - decayFactor) * values[a, column] + decayFactor * mean;
             }
-            stdev = Math.Sqrt(prevVariance);
+            stdev = Math.Sqrt(variance);
             return (stdev);
         }//end sub
         /// <summary>
