@@ -33,15 +33,13 @@ namespace TradingRelated
             List<double> bidSizeStack = new List<double>();
             List<double> askSizeStack = new List<double>();
 
-            // This holds the interval length in minutes as a double and is passed to AddMinutes,
-            // so a value of 5 gives 5-minute intervals.
-            double timeIntervalInMs = Convert.ToDouble(timeIntervalInMinutes);
+            double intervalMinutes = Convert.ToDouble(timeIntervalInMinutes);
 
             // The first interval starts at midnight of the date taken from the file path, not at
             // the first tick's time.
             DateTime currentDate = csDatabaseRelated.GetDateFromSourcePath(filePath).Date;
 
-            DateTime nextDate = currentDate.AddMinutes(timeIntervalInMs);
+            DateTime nextDate = currentDate.AddMinutes(intervalMinutes);
 
             double bidTotal = 0;
             double askTotal = 0;
@@ -559,7 +557,7 @@ namespace TradingRelated
                     askTotal=0;
 
                     currentDate = dt2;
-                    nextDate = currentDate.AddMinutes(timeIntervalInMs);
+                    nextDate = currentDate.AddMinutes(intervalMinutes);
 
 
 
