@@ -48,7 +48,7 @@ namespace TradingRelated
       int endHour = 14;
       int endMinute = 0;
       //
-      double numberOfTicksPerSecond = 1.0 * 24 * 60 * 60;
+      double numOfSecondsInOneDay = 1.0 * 24 * 60 * 60;
       //
       List<string> tickerInitials = new List<string>();
       // Maps each code to its ASA run-code initials; it is filled here but not read later in this
@@ -285,7 +285,7 @@ namespace TradingRelated
               askPriceChange5.Add(values[6][i] - values[6][lastIndex]);
               // Column 0 holds OLE Automation dates, which count days, so multiplying by 86400
               // turns the gap into seconds; a gap of 0.0001 days gives 8.64 seconds.
-              duration5.Add((values[0][i] - values[0][lastIndex]) * numberOfTicksPerSecond);
+              duration5.Add((values[0][i] - values[0][lastIndex]) * numOfSecondsInOneDay);
               cumulate5 = cumulate5 + 1;
               lastIndex = i;
               }
@@ -294,7 +294,7 @@ namespace TradingRelated
               priceChange9.Add(values[4][i] - values[4][lastIndex]);
               bidPriceChange9.Add(values[5][i] - values[5][lastIndex]);
               askPriceChange9.Add(values[6][i] - values[6][lastIndex]);
-              duration9.Add((values[0][i] - values[0][lastIndex]) * numberOfTicksPerSecond);
+              duration9.Add((values[0][i] - values[0][lastIndex]) * numOfSecondsInOneDay);
               cumulate9 = cumulate9 + 1;
               lastIndex = i;
               }
