@@ -799,10 +799,10 @@ namespace TradingRelated
                                 if (bidMove)
                                 {
                                     double cumulative = 0;
-                                    double rangeLowX = bidPrices[0] - depthMFSI;
+                                    double depthLimit = bidPrices[0] - depthMFSI;
                                     for (int priceCounter = 0; priceCounter < bidPrices.Count; priceCounter++)
                                     {
-                                        if (bidPrices[priceCounter] > rangeLowX)
+                                        if (bidPrices[priceCounter] > depthLimit)
                                         {
                                             cumulative += bidVolumes[priceCounter];
                                         }
@@ -1058,10 +1058,10 @@ namespace TradingRelated
                                     double cumulative = 0;
                                     // Because the ask ladder ascends, the sum stops at the first
                                     // ask at or beyond best ask plus depthMFSI.
-                                    double rangeLowX = askPrices[0] + depthMFSI;
+                                    double depthLimit = askPrices[0] + depthMFSI;
                                     for (int priceCounter = 0; priceCounter < askPrices.Count; priceCounter++)
                                     {
-                                        if (askPrices[priceCounter] < rangeLowX)
+                                        if (askPrices[priceCounter] < depthLimit)
                                         {
                                             cumulative += askVolumes[priceCounter];
                                         }
