@@ -180,15 +180,15 @@ namespace TradingRelated
                                 if (microPrice > bidPrices[0] + halfPipSize)
                                 {
                                     // update both lists
-                                    double doubleUnderButton = microPrice;
+                                    double levelPrice = microPrice;
                                     // Math.Round absorbs double error in the price difference, so
                                     // that a difference of 2.9999 points still gives 3 levels.
                                     double[] newBids = new double[Convert.ToInt32(Math.Round(((microPrice - bidPrices[0]) / pointSize), 0))];
 
                                     for (int priceCounterToFillUp = 0; priceCounterToFillUp < newBids.Length; priceCounterToFillUp++)
                                     {
-                                        newBids[priceCounterToFillUp] = doubleUnderButton;
-                                        doubleUnderButton -= pointSize;
+                                        newBids[priceCounterToFillUp] = levelPrice;
+                                        levelPrice -= pointSize;
                                     }
 
                                     // micro - work arround
@@ -202,13 +202,13 @@ namespace TradingRelated
                                 else if (microPrice < bidPrices[bidPricesDimension - 1] - halfPipSize)
                                 {
                                     // update both lists
-                                    double doubleUnderButton = microPrice;
+                                    double levelPrice = microPrice;
                                     double[] newBids = new double[Convert.ToInt32(Math.Round(((bidPrices[bidPricesDimension - 1] - microPrice) / pointSize), 0))];
 
                                     for (int priceCounterToFillUp = newBids.Length - 1; priceCounterToFillUp >= 0; priceCounterToFillUp--)
                                     {
-                                        newBids[priceCounterToFillUp] = doubleUnderButton;
-                                        doubleUnderButton += pointSize;
+                                        newBids[priceCounterToFillUp] = levelPrice;
+                                        levelPrice += pointSize;
                                     }
 
                                     // micro - work arround
@@ -297,13 +297,13 @@ namespace TradingRelated
                                 {
                                     // update both lists
 
-                                    double doubleUnderButton = microPrice;
+                                    double levelPrice = microPrice;
                                     double[] newAsks = new double[Convert.ToInt32(Math.Round(((microPrice - askPrices[askPricesDimension - 1]) / pointSize), 0))];
 
                                     for (int priceCounterToFillUp = newAsks.Length - 1; priceCounterToFillUp >= 0; priceCounterToFillUp--)
                                     {
-                                        newAsks[priceCounterToFillUp] = doubleUnderButton;
-                                        doubleUnderButton -= pointSize;
+                                        newAsks[priceCounterToFillUp] = levelPrice;
+                                        levelPrice -= pointSize;
                                     }
 
                                     // micro - work arround
@@ -320,13 +320,13 @@ namespace TradingRelated
                                 else if (microPrice < askPrices[0] - halfPipSize)
                                 {
                                     // update both lists
-                                    double doubleUnderButton = microPrice;
+                                    double levelPrice = microPrice;
                                     double[] newAsks = new double[Convert.ToInt32(Math.Round(((askPrices[0] - microPrice) / pointSize), 0))];
 
                                     for (int priceCounterToFillUp = 0; priceCounterToFillUp < newAsks.Length; priceCounterToFillUp++)
                                     {
-                                        newAsks[priceCounterToFillUp] = doubleUnderButton;
-                                        doubleUnderButton += pointSize;
+                                        newAsks[priceCounterToFillUp] = levelPrice;
+                                        levelPrice += pointSize;
                                     }
 
                                     // micro - work arround
@@ -677,7 +677,7 @@ namespace TradingRelated
                                     if (valueInMoney2 > minAmount)
                                     {
                                         // update both lists
-                                        double doubleUnderButton = microPrice2;
+                                        double levelPrice = microPrice2;
                                         // The front gap is measured from the best bid as it was
                                         // before matching. Matching changes only the ask side, so
                                         // bidPrices[0] is still valid here.
@@ -685,8 +685,8 @@ namespace TradingRelated
 
                                         for (int priceCounterToFillUp = 0; priceCounterToFillUp < newBids.Length; priceCounterToFillUp++)
                                         {
-                                            newBids[priceCounterToFillUp] = doubleUnderButton;
-                                            doubleUnderButton -= pointSize;
+                                            newBids[priceCounterToFillUp] = levelPrice;
+                                            levelPrice -= pointSize;
                                         }
 
                                         // micro - work arround
@@ -703,13 +703,13 @@ namespace TradingRelated
                                 else if (microPrice2 < bidPrices[bidPricesDimension - 1] - halfPipSize)
                                 {
                                     // update both lists
-                                    double doubleUnderButton = microPrice2;
+                                    double levelPrice = microPrice2;
                                     double[] newBids = new double[Convert.ToInt32(Math.Round(((bidPrices[bidPricesDimension - 1] - microPrice2) / pointSize), 0))];
 
                                     for (int priceCounterToFillUp = newBids.Length - 1; priceCounterToFillUp >= 0; priceCounterToFillUp--)
                                     {
-                                        newBids[priceCounterToFillUp] = doubleUnderButton;
-                                        doubleUnderButton += pointSize;
+                                        newBids[priceCounterToFillUp] = levelPrice;
+                                        levelPrice += pointSize;
                                     }
 
                                     // micro - work arround
@@ -942,13 +942,13 @@ namespace TradingRelated
                                     if (valueInMoney2 > minAmount)
                                     {
                                         // update both lists
-                                        double doubleUnderButton = microPrice2;
+                                        double levelPrice = microPrice2;
                                         double[] newAsks = new double[Convert.ToInt32(Math.Round(((askPrices[0] - microPrice2) / pointSize), 0))];
 
                                         for (int priceCounterToFillUp = 0; priceCounterToFillUp < newAsks.Length; priceCounterToFillUp++)
                                         {
-                                            newAsks[priceCounterToFillUp] = doubleUnderButton;
-                                            doubleUnderButton += pointSize;
+                                            newAsks[priceCounterToFillUp] = levelPrice;
+                                            levelPrice += pointSize;
                                         }
 
                                         // micro - work arround
@@ -966,13 +966,13 @@ namespace TradingRelated
                                 {
                                     // update both lists
 
-                                    double doubleUnderButton = microPrice2;
+                                    double levelPrice = microPrice2;
                                     double[] newAsks = new double[Convert.ToInt32(Math.Round(((microPrice2 - askPrices[askPricesDimension - 1]) / pointSize), 0))];
 
                                     for (int priceCounterToFillUp = newAsks.Length - 1; priceCounterToFillUp >= 0; priceCounterToFillUp--)
                                     {
-                                        newAsks[priceCounterToFillUp] = doubleUnderButton;
-                                        doubleUnderButton -= pointSize;
+                                        newAsks[priceCounterToFillUp] = levelPrice;
+                                        levelPrice -= pointSize;
                                     }
 
                                     // micro - work arround
