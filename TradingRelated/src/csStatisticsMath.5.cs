@@ -155,7 +155,7 @@ namespace TradingRelated
                     }
                     // The size is read as a 32-bit int and held as a double so that it can be used
                     // directly in the volume sums.
-                    double valueInMoney = Convert.ToInt32(BitConverter.ToInt32(readerByteArray4, 0));
+                    double valueInMoney = BitConverter.ToInt32(readerByteArray4, 0);
 
                     if (entryType == entryTypeBid)
                     {
@@ -536,7 +536,7 @@ namespace TradingRelated
                         readerByteArray4[readerIncrement] = orderBookDataInList[readerPosition];
                         readerPosition++;
                     }
-                    double valueInMoney2 = Convert.ToInt32(BitConverter.ToInt32(readerByteArray4, 0));
+                    double valueInMoney2 = BitConverter.ToInt32(readerByteArray4, 0);
 
                     // The window is open at both ends. A price exactly on either bound is skipped.
                     if (microPrice2 > minBidInTimeInterval && microPrice2 < maxAskInTimeInterval)
