@@ -100,7 +100,7 @@ namespace TradingRelated
             byte bidOrAsk = askFlag;
             // In the file, each order-book entry starts with the byte for "E". A run of such
             // entries follows every timestamp.
-            byte eightAsciiChar = encoding.GetBytes("E")[0];
+            byte entryMarker = encoding.GetBytes("E")[0];
             double currentMidPrice = 0;
 
             // First of all, let's find out the median/mid price of the current tick data file.
@@ -121,7 +121,7 @@ namespace TradingRelated
                 }
                 // Each entry is laid out as "E", then one side byte ("B" for bid, anything else
                 // counts as ask), then an 8-byte double price, then a 4-byte int volume.
-                while (i < byteArray.LongLength && byteArray[i] == eightAsciiChar)
+                while (i < byteArray.LongLength && byteArray[i] == entryMarker)
                 {
                     i++;
                     bidOrAsk = byteArray[i];
@@ -429,7 +429,7 @@ namespace TradingRelated
                     previousTimePlusResultInterval = previousTime.AddMinutes(resultTimeInterval);
                 }
                 bool hasRecorded = false;
-                while (i < byteArray.LongLength && byteArray[i] == eightAsciiChar)
+                while (i < byteArray.LongLength && byteArray[i] == entryMarker)
                 {
                     hasRecorded = true;
                     i++;
