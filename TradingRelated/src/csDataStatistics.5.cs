@@ -236,7 +236,7 @@ namespace TradingRelated
         {
             DateTime startDate = DateTime.Parse("1/1/2004");
             DateTime endDate = DateTime.Parse("12/31/2009", System.Globalization.CultureInfo.InvariantCulture);
-            List<List<double>> hubbalubba = new List<List<double>>();
+            List<List<double>> dailyRows = new List<List<double>>();
             // The date is advanced before the first query, so the start date itself is never
             // computed. Each call covers exactly one weekday.
             while (startDate.Date < endDate.Date)
@@ -249,20 +249,20 @@ namespace TradingRelated
                     // The date is put in front as an OLE Automation number, so each row is the
                     // date followed by the statistics for that day.
                     tempList.Insert(0, startDate.ToOADate());
-                    hubbalubba.Add(tempList);
+                    dailyRows.Add(tempList);
                 }
             }
             string excelOutput = @"C:\Documents and Settings\analyst\Desktop\TempData.csv";
             // The column count is taken from the first row. This relies on every kept day
             // returning the same number of values.
-            double[,] temp = new double[hubbalubba.Count, hubbalubba.Count > 0 ? hubbalubba[0].Count : 0];
+            double[,] temp = new double[dailyRows.Count, dailyRows.Count > 0 ? dailyRows[0].Count : 0];
             int i = 0;
-            foreach (List<double> dfa in hubbalubba)
+            foreach (List<double> row in dailyRows)
             {
                 int j = 0;
-                foreach (double tempcake in dfa )
+                foreach (double value in row )
                 {
-                    temp[i, j] = dfa[j];
+                    temp[i, j] = row[j];
                     j +=1;
                 }
                 i += 1;
@@ -332,8 +332,8 @@ namespace TradingRelated
                         tempY.LoadUsingSuppliedData(GetDataFromTickFiles(fileString, tempDate));
                         tempY.LoadedUsingTickFiles = true;
                         double tickSize = GetTickSize(tempY.GetYieldDataColumn("lastYield", false));
-                        // Volume is made cumulative here, so the values at hin, lac and loc below
-                        // are running totals at those times.
+                        // Volume is made cumulative here, so the values at startIndex,
+                        // openRangeEndIndex and endIndex below are running totals at those times.
                         tempY = tempY.SwitchToCumulativeVolume();
 
                         tempDateTickerTimeSeriesDict.Add(tempDate, tempY);
@@ -397,7 +397,7 @@ namespace TradingRelated
                     double finishStart = finishStartTime.ToOADate();
                     double localEnd = localEndTime.ToOADate();
 
-                    int hin = 0, lac = 0, loc = 0;
+                    int startIndex = 0, openRangeEndIndex = 0, endIndex = 0;
                     double[] timeStampArray = tempList[0];
                     double[] tempLast = tempList[1];
                     double[] tempVol = tempList[2];
@@ -412,33 +412,35 @@ namespace TradingRelated
 
                             if (timeStampArray[i] > localStart)
                             { 
-                                if (i > 0 && hin == 0)
+                                if (i > 0 && startIndex == 0)
                                 {
-                                    // hin, lac and loc are set together here, so lac == hin and
-                                    // loc == lac mean that the later boundary has not been reached
-                                    // yet. Each one then moves forward once, to the last tick at
-                                    // or before 8:20 and at or before 14:00.
-                                    hin = lac = loc = i - 1;
+                                    // startIndex, openRangeEndIndex and endIndex are set together
+                                    // here, so openRangeEndIndex == startIndex and endIndex ==
+                                    // openRangeEndIndex mean that the later boundary has not been
+                                    // reached yet. Each one then moves forward once, to the last
+                                    // tick at or before 8:20 and at or before 14:00.
+                                    startIndex = openRangeEndIndex = endIndex = i - 1;
                                     // The opening range high and low start from the first price
-                                    // after 7:20, not from the price at the hin index.
+                                    // after 7:20, not from the price at startIndex.
                                     openHighVal = openLowVal = tempLast[i];
                                 }
                             }
                             if (timeStampArray[i] > finishStart)
                             {
-                                if (i > 0 && lac == hin)
+                                if (i > 0 && openRangeEndIndex == startIndex)
                                 {
-                                    // Setting loc together with lac keeps loc == lac true until a
-                                    // tick after 14:00 is seen. The 8:20 to 14:00 high and low
-                                    // start from the first price after 8:20.
-                                    lac = loc = i - 1;
+                                    // Setting endIndex together with openRangeEndIndex keeps
+                                    // endIndex == openRangeEndIndex true until a tick after 14:00
+                                    // is seen. The 8:20 to 14:00 high and low start from the first
+                                    // price after 8:20.
+                                    openRangeEndIndex = endIndex = i - 1;
                                     timeHighVal = timeLowVal = tempLast[i];
                                 }
                                 
                             }
                             if (timeStampArray[i] > localEnd)
                             {
-                                if (i > 0 && loc == lac) loc = i - 1;
+                                if (i > 0 && endIndex == openRangeEndIndex) endIndex = i - 1;
                             }
 
                             // Ticks exactly on 7:20, 8:20 or 14:00 fall in neither range, because
@@ -464,22 +466,22 @@ namespace TradingRelated
                        // A day is emitted only if there are ticks before 7:20, and boundaries
                        // exist in strict order for 8:20 and 14:00. Otherwise it adds nothing, and
                        // the caller skips the empty list.
-                       if (hin > 0 && hin < lac && lac < loc)
+                       if (startIndex > 0 && startIndex < openRangeEndIndex && openRangeEndIndex < endIndex)
                         {
                             // Each day adds ten values: the price at 7:20, the high and low from
                             // 7:20 to 8:20, the price at 8:20, the high and low from 8:20 to
                             // 14:00, the price at 14:00, then the volume at each of those three
                             // points.
-                            dataReturn.Add(tempLast[hin]);
+                            dataReturn.Add(tempLast[startIndex]);
                             dataReturn.Add(openHighVal);
                             dataReturn.Add(openLowVal);
-                            dataReturn.Add(tempLast[lac]);
+                            dataReturn.Add(tempLast[openRangeEndIndex]);
                             dataReturn.Add(timeHighVal);
                             dataReturn.Add(timeLowVal);
-                            dataReturn.Add(tempLast[loc]);
-                            dataReturn.Add(tempVol[hin]);
-                            dataReturn.Add(tempVol[lac]);
-                            dataReturn.Add(tempVol[loc]);
+                            dataReturn.Add(tempLast[endIndex]);
+                            dataReturn.Add(tempVol[startIndex]);
+                            dataReturn.Add(tempVol[openRangeEndIndex]);
+                            dataReturn.Add(tempVol[endIndex]);
                             
                         }
                     }
@@ -497,7 +499,7 @@ namespace TradingRelated
         {
             DateTime startDate = DateTime.Parse("1/1/2004");
             DateTime endDate = DateTime.Parse("12/31/2009", System.Globalization.CultureInfo.InvariantCulture);
-            List<List<double>> hubbalubba = new List<List<double>>();
+            List<List<double>> dailyRows = new List<List<double>>();
             // Days are fetched one at a time, so a missing or rejected file only drops that date's
             // row.
             while (startDate.Date < endDate.Date)
@@ -507,20 +509,20 @@ namespace TradingRelated
                 if (tempList.Count > 0)
                 {
                     tempList.Insert(0, startDate.ToOADate());
-                    hubbalubba.Add(tempList);
+                    dailyRows.Add(tempList);
                 }
             }
             string excelOutput = @"C:\Documents and Settings\analyst\Desktop\TempData.csv";
             // This is sized by the first row. Every kept row has eleven values: the date plus ten
             // statistics.
-            double[,] temp = new double[hubbalubba.Count, hubbalubba.Count > 0 ? hubbalubba[0].Count : 0];
+            double[,] temp = new double[dailyRows.Count, dailyRows.Count > 0 ? dailyRows[0].Count : 0];
             int i = 0;
-            foreach (List<double> dfa in hubbalubba)
+            foreach (List<double> row in dailyRows)
             {
                 int j = 0;
-                foreach (double tempCake in dfa)
+                foreach (double value in row)
                 {
-                    temp[i, j] = dfa[j];
+                    temp[i, j] = row[j];
                     j += 1;
                 }
                 i += 1;
