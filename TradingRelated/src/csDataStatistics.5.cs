@@ -196,10 +196,10 @@ namespace TradingRelated
                         // IndexOfMax works on the slice that begins at startTimeStampIndex, so the
                         // start index is added back to turn its offset into an index into
                         // tempLast.
-                        timeStampIndexOfMax = startTimeStampIndex + (int)IndexOfMax(GetSubArray(tempLast, startTimeStampIndex, endTimeStampIndex));
+                        timeStampIndexOfMax = startTimeStampIndex + IndexOfMax(GetSubArray(tempLast, startTimeStampIndex, endTimeStampIndex));
                         // This uses the same offset rule as the maximum: the low's position in the
                         // slice plus the slice's start index.
-                        timeStampIndexOfMin = startTimeStampIndex + (int)IndexOfMin(GetSubArray(tempLast, startTimeStampIndex, endTimeStampIndex));
+                        timeStampIndexOfMin = startTimeStampIndex + IndexOfMin(GetSubArray(tempLast, startTimeStampIndex, endTimeStampIndex));
 
                         // A day is reported only if some tick falls before the 7:20 start (index
                         // above zero) and some tick falls after 14:00 (end index moved past
