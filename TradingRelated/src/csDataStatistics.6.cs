@@ -62,12 +62,11 @@ namespace TradingRelated
             int hourEnd = 14;
             int minuteEnd = 0;
 
-            List<string> ticketsList = new List<string> { "ES" };
-            Dictionary<string, string> ticketsRunCodeInitials = new Dictionary<string, string>();
-            // ticketsList holds the instruments to process, matching the other statistics methods.
-            foreach (string key in ticketsList)
+            List<string> instrumentList = new List<string> { "ES" };
+            Dictionary<string, string> instrumentRunCodeInitials = new Dictionary<string, string>();
+            foreach (string key in instrumentList)
             {
-                ticketsRunCodeInitials.Add(key, csExchangeRules.TickFilesRunCodesToASARunCodeInitials(key));
+                instrumentRunCodeInitials.Add(key, csExchangeRules.TickFilesRunCodesToASARunCodeInitials(key));
             }
 
             // Dates
@@ -78,7 +77,7 @@ namespace TradingRelated
             foreach (DateTime date in dateRange)
             {                
                 Dictionary<string, string> tickerList = new Dictionary<string, string>();
-                foreach (string product in ticketsList)
+                foreach (string product in instrumentList)
                 {
                     string termExtension = "";
                     // Products starting with CT use the bare product code with no expiry suffix.
@@ -89,7 +88,7 @@ namespace TradingRelated
                         termExtension = csExchangeRules.DateToTickerExtension(expiry); 
                     }
                     string ticker = product + termExtension;
-                    // The guard keeps duplicate product codes in ticketsList from throwing. The
+                    // The guard keeps duplicate product codes in instrumentList from throwing. The
                     // first ticker for a code wins.
                     if (!tickerList.ContainsKey(product)) { tickerList.Add(product, ticker); }
                 }
@@ -110,7 +109,7 @@ namespace TradingRelated
             if (iniData.Count > 0) { rootTickFilesDirectory = iniData[0].Trim(); }
 
             Dictionary<string, Dictionary<DateTime, csTimeSeries>> tickerDataDayList = new Dictionary<string, Dictionary<DateTime, csTimeSeries>>();
-            foreach (string instrument in ticketsList)
+            foreach (string instrument in instrumentList)
             {
                 Dictionary<DateTime, csTimeSeries> datesData = new Dictionary<DateTime, csTimeSeries>();
                 foreach (DateTime date in dateRange)
@@ -130,15 +129,15 @@ namespace TradingRelated
                         DateTime start = new DateTime(date.Year, date.Month, date.Day, hourStart, minuteStart, 0);
                         DateTime end = new DateTime(date.Year, date.Month, date.Day, hourEnd, minuteEnd, 0);
 
-                        csTimeSeries ess = new csTimeSeries();
-                        ess.LoadUsingSuppliedData(GetDataFromTickFiles(filePath, date));
-                        ess.LoadedUsingTickFiles = true;
+                        csTimeSeries daySeries = new csTimeSeries();
+                        daySeries.LoadUsingSuppliedData(GetDataFromTickFiles(filePath, date));
+                        daySeries.LoadedUsingTickFiles = true;
                         // The series is resampled before it is cut to session hours, so the bar
                         // boundaries come from the full day's data.
-                        ess = ess.TransformFrequency(returnFrequency);
-                        ess = ess.SelectRangeSeries(start, end, false);
+                        daySeries = daySeries.TransformFrequency(returnFrequency);
+                        daySeries = daySeries.SelectRangeSeries(start, end, false);
 
-                        datesData.Add(date, ess);
+                        datesData.Add(date, daySeries);
                     }
                 }
                 tickerDataDayList.Add(instrument, datesData);
@@ -152,16 +151,16 @@ namespace TradingRelated
             {
                 Dictionary<DateTime, List<double[]>> temp1 = new Dictionary<DateTime, List<double[]>>();
                 Dictionary<DateTime, List<csDummyTrade>> temp2 = new Dictionary<DateTime, List<csDummyTrade>>();
-                var tempASS = tickerDataDayList[instrument];
-                foreach (DateTime date in tempASS.Keys)
+                var seriesByDate = tickerDataDayList[instrument];
+                foreach (DateTime date in seriesByDate.Keys)
                 {
-                    csTimeSeries ess = tempASS[date];
+                    csTimeSeries daySeries = seriesByDate[date];
                     
                     List<double[]> returnsData = new List<double[]>();
                     
-                    double[] timeColumn = ess.GetDateColumnAsDoubles(false);
-                     double[] bidVolume = ess.GetYieldDataColumn("BIDVOLUME", false);
-                     double[] askVolume = ess.GetYieldDataColumn("ASKVOLUME", false);
+                    double[] timeColumn = daySeries.GetDateColumnAsDoubles(false);
+                     double[] bidVolume = daySeries.GetYieldDataColumn("BIDVOLUME", false);
+                     double[] askVolume = daySeries.GetYieldDataColumn("ASKVOLUME", false);
                      // Per-bar net volume, ask minus bid. It is positive when more volume traded
                      // at the ask.
                      double[] deltaVolume = AddArrays(askVolume, MultiplyArray(bidVolume, -1));
@@ -291,11 +290,11 @@ namespace TradingRelated
             int minuteEnd = 15;
 
 
-            List<string> ticketsList = new List<string> {"ES"};
-            Dictionary<string, string> ticketsRunCodeInitials = new Dictionary<string, string>();
-            foreach (string key in ticketsList)
+            List<string> instrumentList = new List<string> {"ES"};
+            Dictionary<string, string> instrumentRunCodeInitials = new Dictionary<string, string>();
+            foreach (string key in instrumentList)
             {
-                ticketsRunCodeInitials.Add(key, csExchangeRules.TickFilesRunCodesToASARunCodeInitials(key));
+                instrumentRunCodeInitials.Add(key, csExchangeRules.TickFilesRunCodesToASARunCodeInitials(key));
             }
 
             // Dates
@@ -306,7 +305,7 @@ namespace TradingRelated
             foreach (DateTime date in dateRange)
             {
                 Dictionary<string, string> tickerList = new Dictionary<string, string>();
-                foreach (string product in ticketsList)
+                foreach (string product in instrumentList)
                 {
                     string termExtension = "";
                     if (!product.StartsWith("CT"))
@@ -333,7 +332,7 @@ namespace TradingRelated
             if (iniData.Count > 0) { rootTickFilesDirectory = iniData[0].Trim(); }
 
             Dictionary<string, Dictionary<DateTime, csTimeSeries>> tickerDataDayList = new Dictionary<string, Dictionary<DateTime, csTimeSeries>>();
-            foreach (string instrument in ticketsList)
+            foreach (string instrument in instrumentList)
             {
                 Dictionary<DateTime, csTimeSeries> datesData = new Dictionary<DateTime, csTimeSeries>();
                 foreach (DateTime date in dateRange)
@@ -348,13 +347,13 @@ namespace TradingRelated
                         DateTime start = new DateTime(date.Year, date.Month, date.Day, hourStart, minuteStart, 0);
                         DateTime end = new DateTime(date.Year, date.Month, date.Day, hourEnd, minuteEnd, 0);
 
-                        csTimeSeries ess = new csTimeSeries();
-                        ess.LoadUsingSuppliedData(GetDataFromTickFiles(filePath, date));
-                        ess.LoadedUsingTickFiles = true;
-                        ess = ess.TransformFrequency(returnFrequency);
-                        ess = ess.SelectRangeSeries(start, end, false);
+                        csTimeSeries daySeries = new csTimeSeries();
+                        daySeries.LoadUsingSuppliedData(GetDataFromTickFiles(filePath, date));
+                        daySeries.LoadedUsingTickFiles = true;
+                        daySeries = daySeries.TransformFrequency(returnFrequency);
+                        daySeries = daySeries.SelectRangeSeries(start, end, false);
 
-                        datesData.Add(date, ess);
+                        datesData.Add(date, daySeries);
                     }
                 }
                 tickerDataDayList.Add(instrument, datesData);
@@ -368,16 +367,16 @@ namespace TradingRelated
             {
                 Dictionary<DateTime, List<double[]>> temp1 = new Dictionary<DateTime, List<double[]>>();
                 Dictionary<DateTime, List<csDummyTrade>> temp2 = new Dictionary<DateTime, List<csDummyTrade>>();
-                var tempASS = tickerDataDayList[instrument];
-                foreach (DateTime date in tempASS.Keys)
+                var seriesByDate = tickerDataDayList[instrument];
+                foreach (DateTime date in seriesByDate.Keys)
                 {
-                    csTimeSeries ess = tempASS[date];
+                    csTimeSeries daySeries = seriesByDate[date];
 
                     List<double[]> returnsData = new List<double[]>();
 
-                    double[] timeColumn = ess.GetDateColumnAsDoubles(false);
-                    double[] bidVolume = ess.GetYieldDataColumn("BIDVOLUME", false);
-                    double[] askVolume = ess.GetYieldDataColumn("ASKVOLUME", false);
+                    double[] timeColumn = daySeries.GetDateColumnAsDoubles(false);
+                    double[] bidVolume = daySeries.GetYieldDataColumn("BIDVOLUME", false);
+                    double[] askVolume = daySeries.GetYieldDataColumn("ASKVOLUME", false);
                     double[] deltaVolume = AddArrays(askVolume, MultiplyArray(bidVolume, -1));
 
                     returnsData.Add(timeColumn);
@@ -486,11 +485,11 @@ namespace TradingRelated
             int hourEnd = 15;
             int minuteEnd = 15;
 
-            List<string> ticketsList = new List<string> { "ES" };
-            Dictionary<string, string> ticketsRunCodeInitials = new Dictionary<string, string>();
-            foreach (string key in ticketsList)
+            List<string> instrumentList = new List<string> { "ES" };
+            Dictionary<string, string> instrumentRunCodeInitials = new Dictionary<string, string>();
+            foreach (string key in instrumentList)
             {
-                ticketsRunCodeInitials.Add(key, csExchangeRules.TickFilesRunCodesToASARunCodeInitials(key));
+                instrumentRunCodeInitials.Add(key, csExchangeRules.TickFilesRunCodesToASARunCodeInitials(key));
             }
 
 
@@ -503,7 +502,7 @@ namespace TradingRelated
             {
                 //Quick calculation of what expiry month we should pay attention to
                 Dictionary<string, string> tickerList = new Dictionary<string, string>();
-                foreach (string instrument in ticketsList)
+                foreach (string instrument in instrumentList)
                 {
                     string termExtension = "";
                     if (!instrument.StartsWith("CT"))
@@ -529,7 +528,7 @@ namespace TradingRelated
             if (iniData.Count > 0) { rootTickFilesDirectory = iniData[0].Trim(); }
 
             Dictionary<string, Dictionary<DateTime, csTimeSeries>> tickerDataDayList = new Dictionary<string, Dictionary<DateTime, csTimeSeries>>();
-            foreach (string instrument in ticketsList)
+            foreach (string instrument in instrumentList)
             {
                 Dictionary<DateTime, csTimeSeries> datesData = new Dictionary<DateTime, csTimeSeries>();
                 foreach (DateTime day in dateRange)
@@ -543,10 +542,10 @@ namespace TradingRelated
                     {
                         // This method loads the unresampled tick series, and session trimming
                         // happens later against the end time.
-                        csTimeSeries ess = new csTimeSeries();
-                        ess.LoadUsingSuppliedData(GetDataFromTickFiles(dataFile, day));
-                        ess.LoadedUsingTickFiles = true;
-                        datesData.Add(day, ess);
+                        csTimeSeries daySeries = new csTimeSeries();
+                        daySeries.LoadUsingSuppliedData(GetDataFromTickFiles(dataFile, day));
+                        daySeries.LoadedUsingTickFiles = true;
+                        datesData.Add(day, daySeries);
                     }
                 }
                 tickerDataDayList.Add(instrument, datesData);
@@ -565,17 +564,17 @@ namespace TradingRelated
                 Dictionary<DateTime, List<double[]>> temp1 = new Dictionary<DateTime, List<double[]>>();
                 Dictionary<DateTime, double> temp11 = new Dictionary<DateTime, double>();
                 Dictionary<DateTime, List<csDummyTrade>> temp2 = new Dictionary<DateTime, List<csDummyTrade>>();
-                var tempASS = tickerDataDayList[instrument];
-                foreach (DateTime day in tempASS.Keys)
+                var seriesByDate = tickerDataDayList[instrument];
+                foreach (DateTime day in seriesByDate.Keys)
                 {
-                    csTimeSeries ess = tempASS[day];
+                    csTimeSeries daySeries = seriesByDate[day];
 
                     List<double[]> returnsData = new List<double[]>();
 
-                    double[] timeColumn = ess.GetDateColumnAsDoubles(false);
-                    double[] yieldData = ess.GetYieldDataColumn("LASTYIELD", false);
-                    double[] bidVolume = ess.GetYieldDataColumn("BIDVOLUME", false);
-                    double[] askVolume = ess.GetYieldDataColumn("ASKVOLUME", false);
+                    double[] timeColumn = daySeries.GetDateColumnAsDoubles(false);
+                    double[] yieldData = daySeries.GetYieldDataColumn("LASTYIELD", false);
+                    double[] bidVolume = daySeries.GetYieldDataColumn("BIDVOLUME", false);
+                    double[] askVolume = daySeries.GetYieldDataColumn("ASKVOLUME", false);
                     // Running total of ask volume minus running total of bid volume. Entry i is
                     // the net aggressor volume from the first bar through bar i.
                     double[] cumulativeDeltaVolume = AddArrays(PartialSumArray(askVolume), MultiplyArray(PartialSumArray(bidVolume), -1));
