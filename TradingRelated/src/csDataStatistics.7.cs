@@ -18,23 +18,23 @@ namespace TradingRelated
             csExchangeRules exchRulesObj = new csExchangeRules();
             DateTime currTime;
             currTime = new DateTime(2007, 6, 7, 8, 30, 0);
-            double likelyToHavePriceMovements, priceDiffToQualifyAsSignificant;
+            double likelyToHavePriceMovements, deltaDiffToQualifyAsSignificant;
             Dictionary<string, string> lookupTable;
             string appendStr;
             DateTime mostLiquidDate;
             string tickDataObj;
             likelyToHavePriceMovements = 12;
-            priceDiffToQualifyAsSignificant = 2000;
+            deltaDiffToQualifyAsSignificant = 2000;
 
 
             //change here to affect indices to get data about in these regards
             List<string> globalIndexToUse = new List<string>();
-            Dictionary<string, string> tickerUppercaseExchangeLowerCaseMap = new Dictionary<string, string>();
+            Dictionary<string, string> runCodeInitials = new Dictionary<string, string>();
 
             globalIndexToUse.Add("ES");
-            foreach (string contractDetailsForGlobalIndexObj in globalIndexToUse)
+            foreach (string runCode in globalIndexToUse)
             {
-                tickerUppercaseExchangeLowerCaseMap.Add(contractDetailsForGlobalIndexObj, csExchangeRules.TickFilesRunCodesToASARunCodeInitials(contractDetailsForGlobalIndexObj));
+                runCodeInitials.Add(runCode, csExchangeRules.TickFilesRunCodesToASARunCodeInitials(runCode));
             }
 
 
@@ -152,23 +152,23 @@ namespace TradingRelated
 
 
                     double[] dateColCsTimeSeriesDoubles = myTsObj.GetDateColumnAsDoubles(false);
-                    double[] yieldDataColumString = myTsObj.GetYieldDataColumn("LASTYIELD", false);
-                    double[] yieldDataColumBidString = myTsObj.GetYieldDataColumn("BIDVOLUME", false);
-                    double[] yieldDataColumnString = myTsObj.GetYieldDataColumn("ASKVOLUME", false);
+                    double[] lastYields = myTsObj.GetYieldDataColumn("LASTYIELD", false);
+                    double[] bidVolumes = myTsObj.GetYieldDataColumn("BIDVOLUME", false);
+                    double[] askVolumes = myTsObj.GetYieldDataColumn("ASKVOLUME", false);
                     // Running delta: the cumulative ask volume minus the cumulative bid volume.
                     // For example, asks [3,1] and bids [1,2] give [3,4] - [1,3] = [2,1].
-                    double[] newVol = this.AddArrays(this.PartialSumArray(yieldDataColumnString), this.MultiplyArray(this.PartialSumArray(yieldDataColumBidString), -1));
+                    double[] cumulativeDelta = this.AddArrays(this.PartialSumArray(askVolumes), this.MultiplyArray(this.PartialSumArray(bidVolumes), -1));
 
 
                     dataList.Add(dateColCsTimeSeriesDoubles);
-                    dataList.Add(yieldDataColumString);
-                    dataList.Add(yieldDataColumBidString);
-                    dataList.Add(yieldDataColumnString);
-                    dataList.Add(newVol);
+                    dataList.Add(lastYields);
+                    dataList.Add(bidVolumes);
+                    dataList.Add(askVolumes);
+                    dataList.Add(cumulativeDelta);
                     dataListsOfContracts.Add(tsKey, dataList);
                     // The tick size is measured from the day's own prices and scales the strike
-                    // distance at 240.
-                    byDateIndexTickDifferences.Add(tsKey, GetTickSize(yieldDataColumString));
+                    // distance (firstStrikeUp/firstStrikeDown).
+                    byDateIndexTickDifferences.Add(tsKey, GetTickSize(lastYields));
                     tradesForCurrContractByDate.Add(tsKey, new List<csDummyTrade>());
                 }
 
@@ -198,15 +198,15 @@ namespace TradingRelated
                     int lastTimeWithinRange = 0;
 
                     double[] dateColCsTimeSeriesDoubles = dataListObj[0];
-                    double[] yieldDataColumString = dataListObj[1];
-                    double[] yieldDataColumnBidsString = dataListObj[2];
-                    double[] yieldDataColumnAsksString = dataListObj[3];
-                    double[] newVol = dataListObj[4];
+                    double[] lastYields = dataListObj[1];
+                    double[] bidVolumes = dataListObj[2];
+                    double[] askVolumes = dataListObj[3];
+                    double[] cumulativeDelta = dataListObj[4];
 
 
                     // Days with no prices add nothing, so the result can be empty or shorter than
                     // ten values per requested day.
-                    if (yieldDataColumString.Length > 0)
+                    if (lastYields.Length > 0)
                     {
 
 
@@ -228,7 +228,7 @@ namespace TradingRelated
                             // it stays 0.
                             if (dateColCsTimeSeriesDates[i1] <= firstStartTime)
                             {
-                                firstStartTimeLastVal = yieldDataColumString[i1];
+                                firstStartTimeLastVal = lastYields[i1];
                             }
 
 
@@ -237,31 +237,31 @@ namespace TradingRelated
                         // All five columns are trimmed with the same bounds so their indices stay
                         // aligned.
                         dateColCsTimeSeriesDoubles = csStatisticsMath.GetSubArray(dateColCsTimeSeriesDoubles, 0, lastTimeWithinRange);
-                        yieldDataColumString = csStatisticsMath.GetSubArray(yieldDataColumString, 0, lastTimeWithinRange);
-                        yieldDataColumnBidsString = csStatisticsMath.GetSubArray(yieldDataColumnBidsString, 0, lastTimeWithinRange);
-                        yieldDataColumnAsksString = csStatisticsMath.GetSubArray(yieldDataColumnAsksString, 0, lastTimeWithinRange);
-                        newVol = csStatisticsMath.GetSubArray(newVol, 0, lastTimeWithinRange);
+                        lastYields = csStatisticsMath.GetSubArray(lastYields, 0, lastTimeWithinRange);
+                        bidVolumes = csStatisticsMath.GetSubArray(bidVolumes, 0, lastTimeWithinRange);
+                        askVolumes = csStatisticsMath.GetSubArray(askVolumes, 0, lastTimeWithinRange);
+                        cumulativeDelta = csStatisticsMath.GetSubArray(cumulativeDelta, 0, lastTimeWithinRange);
 
                         //these give a 0 based relative index
-                        int indexOfMaxPriceRel = this.IndexOfMax(newVol, true);
-                        int indexOfMinPriceRel = this.IndexOfMin(newVol, true);
+                        int indexOfMaxDelta = this.IndexOfMax(cumulativeDelta, true);
+                        int indexOfMinDelta = this.IndexOfMin(cumulativeDelta, true);
                         // From each delta extreme, search back for the most recent earlier extreme
-                        // that differs by at least priceDiffToQualifyAsSignificant (2000). That
+                        // that differs by at least deltaDiffToQualifyAsSignificant (2000). That
                         // marks where the move into the extreme began.
-                        int mostRecentExtremeFromIndexOfMaxRel = this.IndexOfMostRecentExtreme(csStatisticsMath.GetSubArray(newVol, 0, indexOfMaxPriceRel), priceDiffToQualifyAsSignificant);
-                        int mostRecentExtremeFromIndexOfMinRel = this.IndexOfMostRecentExtreme(csStatisticsMath.GetSubArray(newVol, 0, indexOfMinPriceRel), priceDiffToQualifyAsSignificant);
+                        int mostRecentExtremeFromIndexOfMaxRel = this.IndexOfMostRecentExtreme(csStatisticsMath.GetSubArray(cumulativeDelta, 0, indexOfMaxDelta), deltaDiffToQualifyAsSignificant);
+                        int mostRecentExtremeFromIndexOfMinRel = this.IndexOfMostRecentExtreme(csStatisticsMath.GetSubArray(cumulativeDelta, 0, indexOfMinDelta), deltaDiffToQualifyAsSignificant);
                         // The price high is searched only from that earlier extreme to the end of
                         // the day. Adding the offset turns the sub-array index back into a day
                         // index.
-                        int nextMaxClosestAfterMostRecentExtremeFromIndexOfMaxRel = mostRecentExtremeFromIndexOfMaxRel + this.IndexOfMax(csStatisticsMath.GetSubArray(yieldDataColumString, mostRecentExtremeFromIndexOfMaxRel, yieldDataColumString.Length - 1), true);
-                        int nextMinClosestAfterMostRecentExtremeFromIndexOfMinRel = mostRecentExtremeFromIndexOfMinRel + this.IndexOfMin(csStatisticsMath.GetSubArray(yieldDataColumString, mostRecentExtremeFromIndexOfMinRel, yieldDataColumString.Length - 1), true);
+                        int nextMaxClosestAfterMostRecentExtremeFromIndexOfMaxRel = mostRecentExtremeFromIndexOfMaxRel + this.IndexOfMax(csStatisticsMath.GetSubArray(lastYields, mostRecentExtremeFromIndexOfMaxRel, lastYields.Length - 1), true);
+                        int nextMinClosestAfterMostRecentExtremeFromIndexOfMinRel = mostRecentExtremeFromIndexOfMinRel + this.IndexOfMin(csStatisticsMath.GetSubArray(lastYields, mostRecentExtremeFromIndexOfMinRel, lastYields.Length - 1), true);
 
 
 
 
 
-                        double firstMaxYielddataColumn = yieldDataColumString[nextMaxClosestAfterMostRecentExtremeFromIndexOfMaxRel];
-                        double firstMinYielddataColumn = yieldDataColumString[nextMinClosestAfterMostRecentExtremeFromIndexOfMinRel];
+                        double firstMaxYielddataColumn = lastYields[nextMaxClosestAfterMostRecentExtremeFromIndexOfMaxRel];
+                        double firstMinYielddataColumn = lastYields[nextMinClosestAfterMostRecentExtremeFromIndexOfMinRel];
 
                         // The strike lies likelyToHavePriceMovements ticks inside the extreme
                         // price. For example, a high of 1100.00 with a 0.25 tick gives 1100.00 -
@@ -272,19 +272,19 @@ namespace TradingRelated
 
                         int lastMatchingIndexFromFirstMax = 0, lastMatchingIndexFromFirstMin = 0;
 
-                        int indexOfFirstMax = indexOfMaxPriceRel;
-                        int indexOfFirstMin = indexOfMinPriceRel;
+                        int indexOfFirstMax = indexOfMaxDelta;
+                        int indexOfFirstMin = indexOfMinDelta;
                         int indexOfSecondMax = nextMaxClosestAfterMostRecentExtremeFromIndexOfMaxRel, indexOfSecondMin = nextMinClosestAfterMostRecentExtremeFromIndexOfMinRel;
                         int k2;
                         // Records the last tick of the day at or beyond each strike. If no tick
                         // qualifies, the index stays 0.
-                        for (k2 = 0; k2 < yieldDataColumString.Length; k2++)
+                        for (k2 = 0; k2 < lastYields.Length; k2++)
                         {
-                            if (yieldDataColumString[k2] >= firstStrikeUp)
+                            if (lastYields[k2] >= firstStrikeUp)
                             {
                                 lastMatchingIndexFromFirstMax = k2;
                             }
-                            if (yieldDataColumString[k2] <= firstStrikeDown)
+                            if (lastYields[k2] <= firstStrikeDown)
                             {
                                 lastMatchingIndexFromFirstMin = k2;
                             }
@@ -293,9 +293,9 @@ namespace TradingRelated
                         // The first tick after the price high that falls back below the up strike.
                         // If price never falls back, indexOfSecondMax stays equal to the high's
                         // index.
-                        for (k3 = nextMaxClosestAfterMostRecentExtremeFromIndexOfMaxRel; k3 < yieldDataColumString.Length; k3++)
+                        for (k3 = nextMaxClosestAfterMostRecentExtremeFromIndexOfMaxRel; k3 < lastYields.Length; k3++)
                         {
-                            if (yieldDataColumString[k3] < firstStrikeUp)
+                            if (lastYields[k3] < firstStrikeUp)
                             {
                                 indexOfSecondMax = k3;
                                 break;
@@ -304,9 +304,9 @@ namespace TradingRelated
                         int k4;
                         // The same search for the low: the first tick after it that rises above
                         // the down strike.
-                        for (k4 = nextMinClosestAfterMostRecentExtremeFromIndexOfMinRel; k4 < yieldDataColumString.Length; k4++)
+                        for (k4 = nextMinClosestAfterMostRecentExtremeFromIndexOfMinRel; k4 < lastYields.Length; k4++)
                         {
-                            if (yieldDataColumString[k4] > firstStrikeDown)
+                            if (lastYields[k4] > firstStrikeDown)
                             {
                                 indexOfSecondMin = k4;
                                 break;
@@ -317,23 +317,23 @@ namespace TradingRelated
                         double Zone11 = 0, Zone12 = 0, Zone21 = 0, Zone22 = 0;
                         // A zone is the change in cumulative delta between two indices. It is
                         // counted only when the later index comes after the delta extreme, and
-                        // stays 0 otherwise. For example, newVol of 500 at the extreme and 350 at
-                        // the exit gives Zone11 = -150.
+                        // stays 0 otherwise. For example, cumulativeDelta of 500 at the extreme
+                        // and 350 at the exit gives Zone11 = -150.
                         if (indexOfSecondMax > indexOfFirstMax)
                         {
-                            Zone11 = newVol[indexOfSecondMax] - newVol[indexOfFirstMax];
+                            Zone11 = cumulativeDelta[indexOfSecondMax] - cumulativeDelta[indexOfFirstMax];
                         }
                         if (indexOfSecondMin > indexOfFirstMin)
                         {
-                            Zone12 = newVol[indexOfSecondMin] - newVol[indexOfFirstMin];
+                            Zone12 = cumulativeDelta[indexOfSecondMin] - cumulativeDelta[indexOfFirstMin];
                         }
                         if (lastMatchingIndexFromFirstMax > indexOfFirstMax)
                         {
-                            Zone21 = newVol[lastMatchingIndexFromFirstMax] - newVol[indexOfFirstMax];
+                            Zone21 = cumulativeDelta[lastMatchingIndexFromFirstMax] - cumulativeDelta[indexOfFirstMax];
                         }
                         if (lastMatchingIndexFromFirstMin > indexOfFirstMin)
                         {
-                            Zone22 = newVol[lastMatchingIndexFromFirstMin] - newVol[indexOfFirstMin];
+                            Zone22 = cumulativeDelta[lastMatchingIndexFromFirstMin] - cumulativeDelta[indexOfFirstMin];
                         }
 
                         double maxBetIndexFirstMaxLastMaxZoneMax = 0, maxBetIndexFirstMinLastMinZoneMin = 0;
@@ -344,16 +344,16 @@ namespace TradingRelated
                         // which is a plain difference.
                         for (n = indexOfFirstMax; n <= lastMatchingIndexFromFirstMax; n++)
                         {
-                            if (yieldDataColumString[n] >= firstStrikeUp)
+                            if (lastYields[n] >= firstStrikeUp)
                             {
-                                maxBetIndexFirstMaxLastMaxZoneMax = maxBetIndexFirstMaxLastMaxZoneMax + yieldDataColumnAsksString[n] - yieldDataColumnBidsString[n];
+                                maxBetIndexFirstMaxLastMaxZoneMax = maxBetIndexFirstMaxLastMaxZoneMax + askVolumes[n] - bidVolumes[n];
                             }
                         }
                         for (n2 = indexOfFirstMin; n2 <= lastMatchingIndexFromFirstMin; n2++)
                         {
-                            if (yieldDataColumString[n2] <= firstStrikeDown)
+                            if (lastYields[n2] <= firstStrikeDown)
                             {
-                                maxBetIndexFirstMinLastMinZoneMin = maxBetIndexFirstMinLastMinZoneMin + yieldDataColumnAsksString[n2] - yieldDataColumnBidsString[n2];
+                                maxBetIndexFirstMinLastMinZoneMin = maxBetIndexFirstMinLastMinZoneMin + askVolumes[n2] - bidVolumes[n2];
                             }
                         }
                         double tickSizingFactorToRenderTickPerTickDiffMultipliers = 1;
@@ -370,7 +370,7 @@ namespace TradingRelated
                         deltaZonesData.Add(tickSizingFactorToRenderTickPerTickDiffMultipliers * firstStartTimeLastVal);
                         deltaZonesData.Add(tickSizingFactorToRenderTickPerTickDiffMultipliers * firstMaxYielddataColumn);
                         deltaZonesData.Add(tickSizingFactorToRenderTickPerTickDiffMultipliers * firstMinYielddataColumn);
-                        deltaZonesData.Add(tickSizingFactorToRenderTickPerTickDiffMultipliers * yieldDataColumString[yieldDataColumString.Length - 1]);
+                        deltaZonesData.Add(tickSizingFactorToRenderTickPerTickDiffMultipliers * lastYields[lastYields.Length - 1]);
                         deltaZonesData.Add(Zone11);
                         deltaZonesData.Add(Zone21);
                         deltaZonesData.Add(maxBetIndexFirstMaxLastMaxZoneMax);
