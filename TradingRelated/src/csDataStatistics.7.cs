@@ -467,7 +467,7 @@ namespace TradingRelated
             // Eleven buckets, [0,100), [100,200) and so on up to [900,1000), then [1000,1000000).
             // Values that are negative or at least 1000000 fall in no bucket and are dropped.
             int[] rangeArray = {0,100,200,300,400,500,600,700,800,900,1000,1000000};
-            List<int[]> thingsList = new List<int[]>();
+            List<int[]> dailyBucketVolumes = new List<int[]>();
             double timeResolution = 1;
             
             List<DateTime> listOfDays = GetDaysList(startDate, endDate, false, true);
@@ -484,8 +484,8 @@ namespace TradingRelated
                 csTimeSeries timeSeriesObj = new csTimeSeries();
                 timeSeriesObj.LoadUsingSuppliedData(GetDataFromTickFilesBinaryData(currDateOb, initialTicker, sourceDataInitialFilePath), false);
                 timeSeriesObj.LoadedUsingTickFiles = true;
-                // Resampled to one-second rows, so each difference at 453 is the volume between
-                // consecutive seconds.
+                // Resampled to one-second rows, so each difference in volumePerSecond is the
+                // volume between consecutive seconds.
                 timeSeriesObj = timeSeriesObj.TransformFrequency(timeResolution);
 
 
@@ -498,36 +498,36 @@ namespace TradingRelated
 
 
                     double[] dateColCsTimeSeriesDoubles = timeSeriesObj.GetDateColumnAsDoubles(false);
-                    double[] yieldDataColumString = timeSeriesObj.GetYieldDataColumn("LASTYIELD", false);
+                    double[] lastYields = timeSeriesObj.GetYieldDataColumn("LASTYIELD", false);
                     double[] volDataColumn = timeSeriesObj.GetYieldDataColumn("VOLUME", false);
                     double[] bidVolDataColumn = timeSeriesObj.GetYieldDataColumn("BIDVOLUME", false);
                     double[] askVolDataColumn = timeSeriesObj.GetYieldDataColumn("ASKVOLUME", false);
                     double[] newVol = AddArrays(askVolDataColumn, MultiplyArray(bidVolDataColumn, -1));
                     dataList.Add(dateColCsTimeSeriesDoubles);
-                    dataList.Add(yieldDataColumString);
+                    dataList.Add(lastYields);
                     dataList.Add(volDataColumn);
                     dataList.Add(bidVolDataColumn);
                     dataList.Add(askVolDataColumn);
                     dataList.Add(newVol);
                     dataListOfFINJudgedByContractAndDate.Add(currDateOb, dataList);
                     contractNamesOfFINJudgedByContractAndDate.Add(currDateOb, timeSeriesObj.prop_run_code);
-                    double tickDiff = GetTickSize(yieldDataColumString, 10000, true);
+                    double tickDiff = GetTickSize(lastYields, 10000, true);
 
 
-                    int[] thingsCurr = new int[volDataColumn.Length - 1];
+                    int[] volumePerSecond = new int[volDataColumn.Length - 1];
                     for (int i = 0; i < volDataColumn.Length - 1; i++)
                     {
                         // Adding 0.1 before truncating keeps a stored volume such as 99.9999 from
                         // becoming 99.
-                        thingsCurr[i] = (int)(volDataColumn[i + 1] + 0.1) - (int)(volDataColumn[i] + 0.1);
+                        volumePerSecond[i] = (int)(volDataColumn[i + 1] + 0.1) - (int)(volDataColumn[i] + 0.1);
 
                     }
                     // The vector has one slot per bucket, which is one less than the number of
                     // edges in rangeArray.
-                    int[] quicknessVec = new int[11];
-                    for (int j = 0; j < thingsCurr.Length; j++)
+                    int[] volumeByRateBucket = new int[11];
+                    for (int j = 0; j < volumePerSecond.Length; j++)
                     {
-                        int currVal = thingsCurr[j];
+                        int currVal = volumePerSecond[j];
                         int k;
                         for (k = 0; k < rangeArray.Length - 1; k++)
                         {
@@ -536,31 +536,31 @@ namespace TradingRelated
                                 // This accumulates the volume itself, not a count of seconds. A
                                 // bucket therefore holds how much volume traded at that per-second
                                 // rate.
-                                quicknessVec[k] = quicknessVec[k] + currVal;
+                                volumeByRateBucket[k] = volumeByRateBucket[k] + currVal;
                                 break;
                             }
                         }
                     }
 
 
-                    thingsList.Add(quicknessVec);
+                    dailyBucketVolumes.Add(volumeByRateBucket);
                 }
             }
             List<string> resultsList = new List<string>();
-            for (int i = 0; i < thingsList.Count; i++)
+            for (int i = 0; i < dailyBucketVolumes.Count; i++)
             {
                 string writerStr = string.Empty;
-                for (int j = 0; j < thingsList[i].Length; j++)
+                for (int j = 0; j < dailyBucketVolumes[i].Length; j++)
                 {
                     // Each day becomes one comma-separated line of eleven totals, with no trailing
                     // comma and no header.
-                    if (j < thingsList[i].Length - 1)
+                    if (j < dailyBucketVolumes[i].Length - 1)
                     {
-                        writerStr = writerStr + thingsList[i][j].ToString() + ",";
+                        writerStr = writerStr + dailyBucketVolumes[i][j].ToString() + ",";
                     }
                     else
                     {
-                        writerStr = writerStr + thingsList[i][j].ToString();
+                        writerStr = writerStr + dailyBucketVolumes[i][j].ToString();
                     }
                 }
                 resultsList.Add(writerStr);
