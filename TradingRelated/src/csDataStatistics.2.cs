@@ -49,15 +49,15 @@ namespace TradingRelated
                 Dictionary<string, string> instrumentToInstrumentNamesDic = new Dictionary<string, string>();
                 foreach (string instrument in instrumentList)
                 {
-                    string weekOffSet = "";
+                    string tickerExtension = "";
                     // Instruments starting with CT get no expiry suffix, so their file name is the
                     // bare code.
                     if (instrument.StartsWith("CT") == false)
                     {
                         DateTime mostLiquidExpiryMonth = csExchangeRules.MostLiquidExpiryMonth(instrument, date);
-                        weekOffSet = csExchangeRules.DateToTickerExtension(mostLiquidExpiryMonth);
+                        tickerExtension = csExchangeRules.DateToTickerExtension(mostLiquidExpiryMonth);
                     }
-                    string tempInstrument = instrument + weekOffSet;
+                    string tempInstrument = instrument + tickerExtension;
                     // The guard keeps a repeated instrument in the list from throwing on a
                     // duplicate key.
                     if (instrumentToInstrumentNamesDic.ContainsKey(instrument) == false)
@@ -90,17 +90,17 @@ namespace TradingRelated
                     // over the stored dates only, so they are never looked up.
                     if (File.Exists(fileNamePath))
                     {
-                        DateTime firstTownDate = new DateTime();
-                        DateTime lastTownDate = new DateTime();
+                        DateTime sessionStart = new DateTime();
+                        DateTime sessionEnd = new DateTime();
                         // The session window runs from 07:20 to 14:00 on the file's date.
-                        firstTownDate = new DateTime(date.Year, date.Month, date.Day, startHour, startMinute, 00);
-                        lastTownDate = new DateTime(date.Year, date.Month, date.Day, endHour, endMinute, 00);
+                        sessionStart = new DateTime(date.Year, date.Month, date.Day, startHour, startMinute, 00);
+                        sessionEnd = new DateTime(date.Year, date.Month, date.Day, endHour, endMinute, 00);
                         csTimeSeries timeSeries = new csTimeSeries();
                         timeSeries.LoadUsingSuppliedData(GetDataFromTickFiles(fileNamePath, date));
                         timeSeries.LoadedUsingTickFiles = true;
                         // The series is cut to the session window before the tick size is
                         // measured, so the tick size reflects only that window.
-                        timeSeries = timeSeries.SelectRangeSeries(firstTownDate, lastTownDate, false);
+                        timeSeries = timeSeries.SelectRangeSeries(sessionStart, sessionEnd, false);
                         double tickSize = GetTickSize(timeSeries.GetYieldDataColumn("lastYield", false));
                         timeSeries = timeSeries.FillInTheoreticalOneTickSpreadBidAskQuotes(tickSize);
                         // The switch to cumulative volume must come after the range cut and the
