@@ -34,8 +34,8 @@ namespace TradingRelated {
             List<string> runCodes = new List<string>();
             Dictionary<string, string> runCodeInitials = new Dictionary<string, string>();
             runCodes.Add("ZN");
-            foreach (string list in runCodes) {
-                runCodeInitials.Add(list, csExchangeRules.TickFilesRunCodesToASARunCodeInitials(list));
+            foreach (string runCode in runCodes) {
+                runCodeInitials.Add(runCode, csExchangeRules.TickFilesRunCodesToASARunCodeInitials(runCode));
             }
 
             List<DateTime> alreadyConsideredDates = new List<DateTime>();
@@ -392,8 +392,8 @@ namespace TradingRelated {
             List<string> runCodes = new List<string>();
             Dictionary<string, string> runCodeInitials = new Dictionary<string, string>();
             runCodes.Add("ES");
-            foreach (string list in runCodes) {
-                runCodeInitials.Add(list, csExchangeRules.TickFilesRunCodesToASARunCodeInitials(list));
+            foreach (string runCode in runCodes) {
+                runCodeInitials.Add(runCode, csExchangeRules.TickFilesRunCodesToASARunCodeInitials(runCode));
             }
 
             List<DateTime> alreadyConsideredDates = new List<DateTime>();
