@@ -170,8 +170,7 @@ namespace TradingRelated {
 
             List<double[]> finalData = new List<double[]>();
 
-            foreach (double daTick in movesInTicks) {
-                double gatheredTick = (double)daTick;
+            foreach (double gatheredTick in movesInTicks) {
 
                 List<double> gatheredBidDeltas = new List<double>();
                 List<double> gatheredAskDeltas = new List<double>();
@@ -510,8 +509,7 @@ namespace TradingRelated {
 
             List<double[]> finalData = new List<double[]>();
 
-            foreach (double daTick in movesInTicks) {
-                double gatheredTick = (double)daTick;
+            foreach (double gatheredTick in movesInTicks) {
 
                 List<double> gatheredTicksMoved = new List<double>();
                 List<double> gatheredTimePassed = new List<double>();
