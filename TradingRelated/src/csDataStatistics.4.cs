@@ -176,7 +176,7 @@ namespace TradingRelated
             // statistics.
             for(double lMove1 = 0; lMove1 < movesInTicks.Length; ++ lMove1)
             {
-                double lMove = (double)movesInTicks[(int)lMove1];
+                double lMove = movesInTicks[(int)lMove1];
                 List<double> lMinMaxThenZero = new List<double>();
                 foreach (string lRunCode in lRunCodeByDateToArrays.Keys)
                 {
@@ -474,7 +474,7 @@ namespace TradingRelated
             List<double[]> lMovesToStatistics = new List<double[]>();
             for (double lMove1 = 0; lMove1 < movesInTicks.Length; ++lMove1)
             {
-                double lMove = (double)movesInTicks[(int)lMove1];
+                double lMove = movesInTicks[(int)lMove1];
                 List<double> lMinMaxThenZero = new List<double>();
                 foreach (string lRunCode in lRunCodeByDateToArrays.Keys)
                 {
