@@ -737,7 +737,7 @@ namespace TradingRelated
             DateTime startDate = DateTime.Parse("1/1/2001");
             DateTime endDate = DateTime.Parse("6/30/2010", System.Globalization.CultureInfo.InvariantCulture);
             TimeSpan ts = endDate - startDate;
-            double dateDiffInDays = (double)ts.TotalDays;
+            double dateDiffInDays = ts.TotalDays;
             List<csDummyTrade> trades = CreateListOfDummyTradesUsingDatabaseData(startDate, endDate, "GBPUSD", 0);
             
             // These three windows remove entries between 8:00 and 11:00, between 12:00 and 13:00,
