@@ -501,7 +501,7 @@ namespace TradingRelated
                 // 3 + 4 = 9, and a total of 10.
                 for (int i = 0; i < this.tradingHoursPassedBetweenBounces.Count; ++i)
                 {
-                    totalHours += (double)this.tradingHoursPassedBetweenBounces[i];
+                    totalHours += this.tradingHoursPassedBetweenBounces[i];
 
                     if (i <= lastBounceIndex)
                     {
