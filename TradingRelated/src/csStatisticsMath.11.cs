@@ -113,8 +113,8 @@ namespace TradingRelated
       long tickCount = 0;
       // A DateTime tick is 100 ns, so one millisecond is 10,000 ticks. For example, 09:30:15.250
       // gives 9*36e9 + 30*6e8 + 15*1e7 + 250*1e4 = 342,152,500,000 ticks.
-      long ticksPerMillisecond = (long)10000;
-      long ticksPerSecond = ticksPerMillisecond * (long)1000;
+      long ticksPerMillisecond = 10000L;
+      long ticksPerSecond = ticksPerMillisecond * 1000L;
       long ticksPerMinute = ticksPerSecond * 60;
       long ticksPerHour = ticksPerMinute * 60;
 
@@ -265,8 +265,8 @@ namespace TradingRelated
       char[] periodDelimiter = { '.' };
 
       long tickCount = 0;
-      long ticksPerMillisecond = (long)10000;
-      long ticksPerSecond = ticksPerMillisecond * (long)1000;
+      long ticksPerMillisecond = 10000L;
+      long ticksPerSecond = ticksPerMillisecond * 1000L;
       long ticksPerMinute = ticksPerSecond * 60;
       long ticksPerHour = ticksPerMinute * 60;
 
