@@ -68,7 +68,7 @@ namespace TradingRelated
             double result = 0;
             foreach (csDummyOrder theOrder in orders)
             {
-                if ((int)theOrder.OrderBuySell == (int)csDummyOrder.BuySell.Buy) result -= theOrder.OrderQuantity;
+                if (theOrder.OrderBuySell == csDummyOrder.BuySell.Buy) result -= theOrder.OrderQuantity;
                 else result += theOrder.OrderQuantity;
             }
             return result;
@@ -85,7 +85,7 @@ namespace TradingRelated
             double plInBuyTicks = 0;
             double plInSellTicks = 0;
             foreach (csDummyOrder theOrder in orders){
-                if((int)theOrder.OrderBuySell == (int)csDummyOrder.BuySell.Buy)
+                if(theOrder.OrderBuySell == csDummyOrder.BuySell.Buy)
                     plInBuyTicks += theOrder.OrderQuantity * theOrder.OrderPrice / theOrder.SecurityTickSize;
                 else
                     plInSellTicks += theOrder.OrderQuantity * theOrder.OrderPrice / theOrder.SecurityTickSize;
