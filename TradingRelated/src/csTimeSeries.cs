@@ -288,8 +288,7 @@ namespace TradingRelated
         {
           // Truncates to the minute and then adds one minute. 10:59:59.9 goes under 11:00, and
           // 11:00:00.0 goes under 11:01.
-          DateTime dummy = myYieldData.prop_value_time;
-          DateTime myTimeAtMinute = new DateTime(dummy.Year, myYieldData.prop_value_time.Month, myYieldData.prop_value_time.Day, myYieldData.prop_value_time.Hour, myYieldData.prop_value_time.Minute, 0);
+          DateTime myTimeAtMinute = new DateTime(myYieldData.prop_value_time.Year, myYieldData.prop_value_time.Month, myYieldData.prop_value_time.Day, myYieldData.prop_value_time.Hour, myYieldData.prop_value_time.Minute, 0);
           DateTime correspondingMinuteTime = myTimeAtMinute.AddMinutes(1);
 
           if (myYieldData.prop_last_quantity > 0)
@@ -445,8 +444,7 @@ namespace TradingRelated
         //2017.12.22 round down to the minute floor, then add one minute to get the minute time
         foreach (csYieldData myYieldData in myTimeSeries)
         {
-          DateTime dummy = myYieldData.prop_value_time;
-          DateTime myTimeAtMinute = new DateTime(dummy.Year, myYieldData.prop_value_time.Month, myYieldData.prop_value_time.Day, myYieldData.prop_value_time.Hour, myYieldData.prop_value_time.Minute, 0);
+          DateTime myTimeAtMinute = new DateTime(myYieldData.prop_value_time.Year, myYieldData.prop_value_time.Month, myYieldData.prop_value_time.Day, myYieldData.prop_value_time.Hour, myYieldData.prop_value_time.Minute, 0);
           DateTime correspondingMinuteTime = myTimeAtMinute.AddMinutes(1);
 
           if (myYieldData.prop_last_quantity > 0)
@@ -607,8 +605,7 @@ namespace TradingRelated
         //2017.12.22 round down to the minute floor, then add one minute to get the minute time
         foreach (csYieldData myYieldData in myTimeSeries)
         {
-          DateTime dummy = myYieldData.prop_value_time;
-          DateTime myTimeAtMinute = new DateTime(dummy.Year, myYieldData.prop_value_time.Month, myYieldData.prop_value_time.Day, myYieldData.prop_value_time.Hour, myYieldData.prop_value_time.Minute, 0);
+          DateTime myTimeAtMinute = new DateTime(myYieldData.prop_value_time.Year, myYieldData.prop_value_time.Month, myYieldData.prop_value_time.Day, myYieldData.prop_value_time.Hour, myYieldData.prop_value_time.Minute, 0);
           DateTime correspondingMinuteTime = myTimeAtMinute.AddMinutes(1);
 
           if (myYieldData.prop_last_quantity > 0)
@@ -767,8 +764,7 @@ namespace TradingRelated
         //2017.12.22 round down to the minute floor, then add one minute to get the minute time
         foreach (csYieldData myYieldData in myTimeSeries)
         {
-          DateTime dummy = myYieldData.prop_value_time;
-          DateTime myTimeAtMinute = new DateTime(dummy.Year, myYieldData.prop_value_time.Month, myYieldData.prop_value_time.Day, myYieldData.prop_value_time.Hour, myYieldData.prop_value_time.Minute, 0);
+          DateTime myTimeAtMinute = new DateTime(myYieldData.prop_value_time.Year, myYieldData.prop_value_time.Month, myYieldData.prop_value_time.Day, myYieldData.prop_value_time.Hour, myYieldData.prop_value_time.Minute, 0);
           DateTime correspondingMinuteTime = myTimeAtMinute.AddMinutes(1);
 
           if (myYieldData.prop_last_quantity > 0)
@@ -910,8 +906,7 @@ namespace TradingRelated
 
       foreach (csYieldData myYieldData in myTimeSeries)
       {
-        DateTime dummy = myYieldData.prop_value_time;
-        DateTime myTimeAtMinute = new DateTime(dummy.Year, myYieldData.prop_value_time.Month, myYieldData.prop_value_time.Day, myYieldData.prop_value_time.Hour, myYieldData.prop_value_time.Minute, 0);
+        DateTime myTimeAtMinute = new DateTime(myYieldData.prop_value_time.Year, myYieldData.prop_value_time.Month, myYieldData.prop_value_time.Day, myYieldData.prop_value_time.Hour, myYieldData.prop_value_time.Minute, 0);
         DateTime correspondingMinuteTime = myTimeAtMinute.AddMinutes(1);
 
         if (myYieldData.prop_last_quantity > 0)
