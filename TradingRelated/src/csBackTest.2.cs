@@ -31,9 +31,8 @@ namespace TradingRelated
         {
             // The stopwatch is started before any setup so the elapsed time covers the whole
             // chunked run, not only the tests.
-            DateTime script37SimulationDateTime = DateTime.Now;
-            Stopwatch hub3 = new Stopwatch();
-            hub3.Start();
+            Stopwatch stopwatch = new Stopwatch();
+            stopwatch.Start();
             DateTime startDate = DateTime.Parse("1/1/2014");
             DateTime endDate = DateTime.Parse("10/30/2014", System.Globalization.CultureInfo.InvariantCulture);
             DateTime currentDate = startDate;
@@ -66,8 +65,8 @@ namespace TradingRelated
                 // share a day; 1/1 to 1/6 is followed by a chunk from NextTradingDay(1/6).
                 currentDate = csUtilities.NextTradingDay(endIterationDate);
             }
-            hub3.Stop();
-            double benchmark2DebugSearchTicksBreakDown = hub3.Elapsed.TotalMilliseconds;
+            stopwatch.Stop();
+            double elapsedMilliseconds = stopwatch.Elapsed.TotalMilliseconds;
         }
     }
 }
