@@ -34,8 +34,8 @@ namespace TradingRelated {
             List<string> runCodes = new List<string>();
             Dictionary<string, string> runCodeInitials = new Dictionary<string, string>();
             runCodes.Add("ZN");
-            foreach (string list in runCodes) {
-                runCodeInitials.Add(list, csExchangeRules.TickFilesRunCodesToASARunCodeInitials(list));
+            foreach (string runCode in runCodes) {
+                runCodeInitials.Add(runCode, csExchangeRules.TickFilesRunCodesToASARunCodeInitials(runCode));
             }
 
             List<DateTime> alreadyConsideredDates = new List<DateTime>();
@@ -170,8 +170,7 @@ namespace TradingRelated {
 
             List<double[]> finalData = new List<double[]>();
 
-            foreach (double daTick in movesInTicks) {
-                double gatheredTick = (double)daTick;
+            foreach (double gatheredTick in movesInTicks) {
 
                 List<double> gatheredBidDeltas = new List<double>();
                 List<double> gatheredAskDeltas = new List<double>();
@@ -392,8 +391,8 @@ namespace TradingRelated {
             List<string> runCodes = new List<string>();
             Dictionary<string, string> runCodeInitials = new Dictionary<string, string>();
             runCodes.Add("ES");
-            foreach (string list in runCodes) {
-                runCodeInitials.Add(list, csExchangeRules.TickFilesRunCodesToASARunCodeInitials(list));
+            foreach (string runCode in runCodes) {
+                runCodeInitials.Add(runCode, csExchangeRules.TickFilesRunCodesToASARunCodeInitials(runCode));
             }
 
             List<DateTime> alreadyConsideredDates = new List<DateTime>();
@@ -510,8 +509,7 @@ namespace TradingRelated {
 
             List<double[]> finalData = new List<double[]>();
 
-            foreach (double daTick in movesInTicks) {
-                double gatheredTick = (double)daTick;
+            foreach (double gatheredTick in movesInTicks) {
 
                 List<double> gatheredTicksMoved = new List<double>();
                 List<double> gatheredTimePassed = new List<double>();

@@ -155,7 +155,7 @@ namespace TradingRelated
                     }
                     // The size is read as a 32-bit int and held as a double so that it can be used
                     // directly in the volume sums.
-                    double valueInMoney = Convert.ToInt32(BitConverter.ToInt32(readerByteArray4, 0));
+                    double valueInMoney = BitConverter.ToInt32(readerByteArray4, 0);
 
                     if (entryType == entryTypeBid)
                     {
@@ -180,15 +180,15 @@ namespace TradingRelated
                                 if (microPrice > bidPrices[0] + halfPipSize)
                                 {
                                     // update both lists
-                                    double doubleUnderButton = microPrice;
+                                    double levelPrice = microPrice;
                                     // Math.Round absorbs double error in the price difference, so
                                     // that a difference of 2.9999 points still gives 3 levels.
                                     double[] newBids = new double[Convert.ToInt32(Math.Round(((microPrice - bidPrices[0]) / pointSize), 0))];
 
                                     for (int priceCounterToFillUp = 0; priceCounterToFillUp < newBids.Length; priceCounterToFillUp++)
                                     {
-                                        newBids[priceCounterToFillUp] = doubleUnderButton;
-                                        doubleUnderButton -= pointSize;
+                                        newBids[priceCounterToFillUp] = levelPrice;
+                                        levelPrice -= pointSize;
                                     }
 
                                     // micro - work arround
@@ -202,13 +202,13 @@ namespace TradingRelated
                                 else if (microPrice < bidPrices[bidPricesDimension - 1] - halfPipSize)
                                 {
                                     // update both lists
-                                    double doubleUnderButton = microPrice;
+                                    double levelPrice = microPrice;
                                     double[] newBids = new double[Convert.ToInt32(Math.Round(((bidPrices[bidPricesDimension - 1] - microPrice) / pointSize), 0))];
 
                                     for (int priceCounterToFillUp = newBids.Length - 1; priceCounterToFillUp >= 0; priceCounterToFillUp--)
                                     {
-                                        newBids[priceCounterToFillUp] = doubleUnderButton;
-                                        doubleUnderButton += pointSize;
+                                        newBids[priceCounterToFillUp] = levelPrice;
+                                        levelPrice += pointSize;
                                     }
 
                                     // micro - work arround
@@ -297,13 +297,13 @@ namespace TradingRelated
                                 {
                                     // update both lists
 
-                                    double doubleUnderButton = microPrice;
+                                    double levelPrice = microPrice;
                                     double[] newAsks = new double[Convert.ToInt32(Math.Round(((microPrice - askPrices[askPricesDimension - 1]) / pointSize), 0))];
 
                                     for (int priceCounterToFillUp = newAsks.Length - 1; priceCounterToFillUp >= 0; priceCounterToFillUp--)
                                     {
-                                        newAsks[priceCounterToFillUp] = doubleUnderButton;
-                                        doubleUnderButton -= pointSize;
+                                        newAsks[priceCounterToFillUp] = levelPrice;
+                                        levelPrice -= pointSize;
                                     }
 
                                     // micro - work arround
@@ -320,13 +320,13 @@ namespace TradingRelated
                                 else if (microPrice < askPrices[0] - halfPipSize)
                                 {
                                     // update both lists
-                                    double doubleUnderButton = microPrice;
+                                    double levelPrice = microPrice;
                                     double[] newAsks = new double[Convert.ToInt32(Math.Round(((askPrices[0] - microPrice) / pointSize), 0))];
 
                                     for (int priceCounterToFillUp = 0; priceCounterToFillUp < newAsks.Length; priceCounterToFillUp++)
                                     {
-                                        newAsks[priceCounterToFillUp] = doubleUnderButton;
-                                        doubleUnderButton += pointSize;
+                                        newAsks[priceCounterToFillUp] = levelPrice;
+                                        levelPrice += pointSize;
                                     }
 
                                     // micro - work arround
@@ -536,7 +536,7 @@ namespace TradingRelated
                         readerByteArray4[readerIncrement] = orderBookDataInList[readerPosition];
                         readerPosition++;
                     }
-                    double valueInMoney2 = Convert.ToInt32(BitConverter.ToInt32(readerByteArray4, 0));
+                    double valueInMoney2 = BitConverter.ToInt32(readerByteArray4, 0);
 
                     // The window is open at both ends. A price exactly on either bound is skipped.
                     if (microPrice2 > minBidInTimeInterval && microPrice2 < maxAskInTimeInterval)
@@ -677,7 +677,7 @@ namespace TradingRelated
                                     if (valueInMoney2 > minAmount)
                                     {
                                         // update both lists
-                                        double doubleUnderButton = microPrice2;
+                                        double levelPrice = microPrice2;
                                         // The front gap is measured from the best bid as it was
                                         // before matching. Matching changes only the ask side, so
                                         // bidPrices[0] is still valid here.
@@ -685,8 +685,8 @@ namespace TradingRelated
 
                                         for (int priceCounterToFillUp = 0; priceCounterToFillUp < newBids.Length; priceCounterToFillUp++)
                                         {
-                                            newBids[priceCounterToFillUp] = doubleUnderButton;
-                                            doubleUnderButton -= pointSize;
+                                            newBids[priceCounterToFillUp] = levelPrice;
+                                            levelPrice -= pointSize;
                                         }
 
                                         // micro - work arround
@@ -703,13 +703,13 @@ namespace TradingRelated
                                 else if (microPrice2 < bidPrices[bidPricesDimension - 1] - halfPipSize)
                                 {
                                     // update both lists
-                                    double doubleUnderButton = microPrice2;
+                                    double levelPrice = microPrice2;
                                     double[] newBids = new double[Convert.ToInt32(Math.Round(((bidPrices[bidPricesDimension - 1] - microPrice2) / pointSize), 0))];
 
                                     for (int priceCounterToFillUp = newBids.Length - 1; priceCounterToFillUp >= 0; priceCounterToFillUp--)
                                     {
-                                        newBids[priceCounterToFillUp] = doubleUnderButton;
-                                        doubleUnderButton += pointSize;
+                                        newBids[priceCounterToFillUp] = levelPrice;
+                                        levelPrice += pointSize;
                                     }
 
                                     // micro - work arround
@@ -799,10 +799,10 @@ namespace TradingRelated
                                 if (bidMove)
                                 {
                                     double cumulative = 0;
-                                    double rangeLowX = bidPrices[0] - depthMFSI;
+                                    double depthLimit = bidPrices[0] - depthMFSI;
                                     for (int priceCounter = 0; priceCounter < bidPrices.Count; priceCounter++)
                                     {
-                                        if (bidPrices[priceCounter] > rangeLowX)
+                                        if (bidPrices[priceCounter] > depthLimit)
                                         {
                                             cumulative += bidVolumes[priceCounter];
                                         }
@@ -942,13 +942,13 @@ namespace TradingRelated
                                     if (valueInMoney2 > minAmount)
                                     {
                                         // update both lists
-                                        double doubleUnderButton = microPrice2;
+                                        double levelPrice = microPrice2;
                                         double[] newAsks = new double[Convert.ToInt32(Math.Round(((askPrices[0] - microPrice2) / pointSize), 0))];
 
                                         for (int priceCounterToFillUp = 0; priceCounterToFillUp < newAsks.Length; priceCounterToFillUp++)
                                         {
-                                            newAsks[priceCounterToFillUp] = doubleUnderButton;
-                                            doubleUnderButton += pointSize;
+                                            newAsks[priceCounterToFillUp] = levelPrice;
+                                            levelPrice += pointSize;
                                         }
 
                                         // micro - work arround
@@ -966,13 +966,13 @@ namespace TradingRelated
                                 {
                                     // update both lists
 
-                                    double doubleUnderButton = microPrice2;
+                                    double levelPrice = microPrice2;
                                     double[] newAsks = new double[Convert.ToInt32(Math.Round(((microPrice2 - askPrices[askPricesDimension - 1]) / pointSize), 0))];
 
                                     for (int priceCounterToFillUp = newAsks.Length - 1; priceCounterToFillUp >= 0; priceCounterToFillUp--)
                                     {
-                                        newAsks[priceCounterToFillUp] = doubleUnderButton;
-                                        doubleUnderButton -= pointSize;
+                                        newAsks[priceCounterToFillUp] = levelPrice;
+                                        levelPrice -= pointSize;
                                     }
 
                                     // micro - work arround
@@ -1058,10 +1058,10 @@ namespace TradingRelated
                                     double cumulative = 0;
                                     // Because the ask ladder ascends, the sum stops at the first
                                     // ask at or beyond best ask plus depthMFSI.
-                                    double rangeLowX = askPrices[0] + depthMFSI;
+                                    double depthLimit = askPrices[0] + depthMFSI;
                                     for (int priceCounter = 0; priceCounter < askPrices.Count; priceCounter++)
                                     {
-                                        if (askPrices[priceCounter] < rangeLowX)
+                                        if (askPrices[priceCounter] < depthLimit)
                                         {
                                             cumulative += askVolumes[priceCounter];
                                         }

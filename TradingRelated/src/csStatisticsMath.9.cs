@@ -393,12 +393,11 @@ namespace TradingRelated
 		public ArrayList SynchronizeTimeSeriesList(ArrayList timeSeriesList)
 		{
 			ArrayList selectedTimeSeriesList = new ArrayList();
-			// The names are swapped here: startTime holds the closing bound (14:00) and shrinks to
-			// the earliest last update, while endTime holds the opening bound (7:20) and grows to
-			// the latest first update. The SelectRangeSeries(endTime, startTime) call below
-			// therefore passes open, then close.
-			DateTime startTime = new DateTime(1, 1, 1);
+			// endTime starts at the closing bound (14:00) and shrinks to the earliest last update,
+			// while startTime starts at the opening bound (7:20) and grows to the latest first
+			// update. The SelectRangeSeries(startTime, endTime) call below passes open, then close.
 			DateTime endTime = new DateTime(1, 1, 1);
+			DateTime startTime = new DateTime(1, 1, 1);
 			// get reasonable starting and ending times
 			foreach (csTimeSeries csTimeSeries in timeSeriesList)
 			{
@@ -407,13 +406,13 @@ namespace TradingRelated
 					// The bounds use the value date of the first non-empty series, so all series
 					// are assumed to be on that date. If every series is empty, the list returned
 					// is empty.
-					startTime = new DateTime(	csTimeSeries.prop_value_date.Year, 
+					endTime = new DateTime(	csTimeSeries.prop_value_date.Year, 
 												csTimeSeries.prop_value_date.Month, 
 												csTimeSeries.prop_value_date.Day, 
 												14, 
 												0, 
 												0);
-					endTime = new DateTime(	csTimeSeries.prop_value_date.Year, 
+					startTime = new DateTime(	csTimeSeries.prop_value_date.Year, 
 											csTimeSeries.prop_value_date.Month, 
 											csTimeSeries.prop_value_date.Day, 
 											7, 
@@ -430,13 +429,13 @@ namespace TradingRelated
 				{	
 					csYieldData endYieldData = csTimeSeries.prop_time_series[(csTimeSeries.prop_time_series.Count - 1)];				
 					csYieldData startYieldData = csTimeSeries.prop_time_series[0];								
-					if (endYieldData.prop_value_time < startTime)
+					if (endYieldData.prop_value_time < endTime)
 					{
-						startTime = endYieldData.prop_value_time;
+						endTime = endYieldData.prop_value_time;
 					}
-					if (startYieldData.prop_value_time > endTime)
+					if (startYieldData.prop_value_time > startTime)
 					{
-						endTime = startYieldData.prop_value_time;
+						startTime = startYieldData.prop_value_time;
 					}
 					selectedTimeSeriesList.Add(csTimeSeries);
 				}
@@ -446,7 +445,7 @@ namespace TradingRelated
 			for (int i = 0; i < selectedTimeSeriesList.Count; i++)
 			{
 				tempCsTimeSeriesObject = (csTimeSeries)selectedTimeSeriesList[i];
-				selectedTimeSeriesList[i] = tempCsTimeSeriesObject.SelectRangeSeries(endTime, startTime, false);
+				selectedTimeSeriesList[i] = tempCsTimeSeriesObject.SelectRangeSeries(startTime, endTime, false);
 			}
 			
 			return selectedTimeSeriesList;
@@ -457,29 +456,29 @@ namespace TradingRelated
 													double closeTimeInHours)
 		{
 			ArrayList selectedTimeSeriesList = new ArrayList();
-			DateTime startTime = new DateTime(1, 1, 1);
 			DateTime endTime = new DateTime(1, 1, 1);
+			DateTime startTime = new DateTime(1, 1, 1);
 			// get reasonable starting and ending times
 			foreach (csTimeSeries csTimeSeries in timeSeriesList)
 			{
 				if (csTimeSeries.prop_time_series.Count > 0)
 				{	
-					// Same swapped roles as the overload above, with open and close given in
+					// Same roles as the overload above, with open and close given in
 					// fractional hours from midnight; 7.333 is about 7:20.
-					startTime = new DateTime(	csTimeSeries.prop_value_date.Year, 
+					endTime = new DateTime(	csTimeSeries.prop_value_date.Year, 
 												csTimeSeries.prop_value_date.Month, 
 												csTimeSeries.prop_value_date.Day, 
 												0, 
 												0, 
 												0);
-					startTime = startTime.AddHours(closeTimeInHours);
-					endTime = new DateTime(	csTimeSeries.prop_value_date.Year, 
+					endTime = endTime.AddHours(closeTimeInHours);
+					startTime = new DateTime(	csTimeSeries.prop_value_date.Year, 
 											csTimeSeries.prop_value_date.Month, 
 											csTimeSeries.prop_value_date.Day, 
 											0, 
 											0, 
 											0);
-					endTime = endTime.AddHours(openTimeInHours);
+					startTime = startTime.AddHours(openTimeInHours);
 					break;
 				}
 			}
@@ -491,13 +490,13 @@ namespace TradingRelated
 				{	
 					csYieldData endYieldData = csTimeSeries.prop_time_series[(csTimeSeries.prop_time_series.Count - 1)];				
 					csYieldData startYieldData = csTimeSeries.prop_time_series[0];								
-					if (endYieldData.prop_value_time < startTime)
+					if (endYieldData.prop_value_time < endTime)
 					{
-						startTime = endYieldData.prop_value_time;
+						endTime = endYieldData.prop_value_time;
 					}
-					if (startYieldData.prop_value_time > endTime)
+					if (startYieldData.prop_value_time > startTime)
 					{
-						endTime = startYieldData.prop_value_time;
+						startTime = startYieldData.prop_value_time;
 					}
 					selectedTimeSeriesList.Add(csTimeSeries);
 				}
@@ -507,7 +506,7 @@ namespace TradingRelated
 			for (int i = 0; i < selectedTimeSeriesList.Count; i++)
 			{
 				tempCsTimeSeriesObject = (csTimeSeries)selectedTimeSeriesList[i];
-				selectedTimeSeriesList[i] = tempCsTimeSeriesObject.SelectRangeSeries(endTime, startTime, false);
+				selectedTimeSeriesList[i] = tempCsTimeSeriesObject.SelectRangeSeries(startTime, endTime, false);
 			}
 			
 			return selectedTimeSeriesList;
@@ -595,11 +594,10 @@ namespace TradingRelated
 			// decimate all quotes
 			double tickFrequencyInSeconds = 5.0;
 			csTimeSeries csTimeSeries; 
-			DateTime tempDate = (DateTime) rateDate;
+			DateTime tempDate = rateDate;
 			// get the common start and end times.
 			// the start time will be the latest first update at or after 7:20 am
 			// whereas the end time will be the earliest last update at or before 2:00 pm
-			tempDate = (DateTime)tempDate;
 			DateTime endTime = new DateTime(	tempDate.Year, 
 												tempDate.Month, 
 												tempDate.Day, 
@@ -689,11 +687,10 @@ namespace TradingRelated
 			// decimate all quotes
 			double tickFrequencyInSeconds = 5.0;
 			csTimeSeries csTimeSeries;
-			DateTime tempDate = (DateTime) rateDate;
+			DateTime tempDate = rateDate;
 			// get the common start and end times.
 			// the start time will be the latest first update at or after 7:20 am
 			// whereas the end time will be the earliest last update at or before 2:00 pm
-			tempDate = (DateTime)tempDate;
 			DateTime endTime = new DateTime(	tempDate.Year, 
 												tempDate.Month, 
 												tempDate.Day, 
@@ -1064,13 +1061,9 @@ namespace TradingRelated
 			char[] delimiterChars = {','};		
 			char[] delimiterChars1 = {':'};		
 			char[] delimiterChars2 = {'.'};			
-			// The names are offset by a factor of 1000. A DateTime tick is 100 ns, so
-			// secondInTicks (10,000) is one millisecond, milliSecondInTicks (10,000,000) is one
-			// second, minuteInTicks is 600,000,000 and hourInTicks is 36,000,000,000. The sum in
-			// timeInTicks pairs each constant with the right field.
-			long timeInTicks = 0, secondInTicks = 10000L;
-			long milliSecondInTicks = secondInTicks * 1000L;
-			long minuteInTicks = milliSecondInTicks * 60L;
+			long timeInTicks = 0, millisecondInTicks = 10000L;
+			long secondInTicks = millisecondInTicks * 1000L;
+			long minuteInTicks = secondInTicks * 60L;
 			long hourInTicks = minuteInTicks * 60L;
 			string hitString = "hit";
 			// This is reassigned on every trade line before it is used, so the value set here is
@@ -1115,8 +1108,8 @@ namespace TradingRelated
 						// that date should be at midnight.
 						timeInTicks = hourInTicks * hours 
 										+ minuteInTicks * minutes 
-										+ milliSecondInTicks * seconds 
-										+ secondInTicks * milliSeconds;
+										+ secondInTicks * seconds 
+										+ millisecondInTicks * milliSeconds;
 						DateTime tempDate = date.AddTicks(timeInTicks);
 						double price = Convert.ToDouble(words[4]);
 						double quantity = Convert.ToDouble(words[5]);
@@ -1172,8 +1165,8 @@ namespace TradingRelated
 					// The digits after "ED" select the strip contract: ED1 keeps the most liquid
 					// expiry, and ED3 moves it 6 months later (3 months per step). A run code such
 					// as "ED" with no number throws here.
-					int num = Convert.ToInt32(runCode.Substring(2, runCode.Length - 2));
-					mostLiquidExpiryDate = mostLiquidExpiryDate.AddMonths(3 * (num - 1));
+					int stripPosition = Convert.ToInt32(runCode.Substring(2, runCode.Length - 2));
+					mostLiquidExpiryDate = mostLiquidExpiryDate.AddMonths(3 * (stripPosition - 1));
 				}					
 				string futuresTickerExtension = csExchangeRules.DateToTickerExtension(mostLiquidExpiryDate);
 				filePartialPath = temp + asaRunCodeToTickFilesRunCodeInitial + futuresTickerExtension + ".txt";
@@ -1202,8 +1195,8 @@ namespace TradingRelated
 				// take into account ED1 - ED18 runcodes
 				if (runCode.ToUpper().StartsWith("ED"))
 				{
-					int num = Convert.ToInt32(runCode.Substring(2, runCode.Length - 2));
-					mostLiquidExpiryDate = mostLiquidExpiryDate.AddMonths(3 * (num - 1));
+					int stripPosition = Convert.ToInt32(runCode.Substring(2, runCode.Length - 2));
+					mostLiquidExpiryDate = mostLiquidExpiryDate.AddMonths(3 * (stripPosition - 1));
 				}					
 				string futuresTickerExtension = csExchangeRules.DateToTickerExtension(mostLiquidExpiryDate);
 				filePartialPath = temp + asaRunCodeToTickFilesRunCodeInitial + futuresTickerExtension + ".txt";
