@@ -693,10 +693,9 @@ namespace TradingRelated
 
             // The band reaches 5000 ticks either side of the mid point (10 * 500). For a non-JPY
             // pair that is 0.05; with a mid of 1.2500, rates between 1.2000 and 1.3000 count and
-            // all others are ignored. The variable named max holds the lower bound and min the
-            // upper.
-            double maxMarketPoint = atMiddleMarketYield - (10 * numericTick) * 500;
-            double minMarketPoint = atMiddleMarketYield + (10 * numericTick) * 500;
+            // all others are ignored.
+            double lowerMarketPoint = atMiddleMarketYield - (10 * numericTick) * 500;
+            double upperMarketPoint = atMiddleMarketYield + (10 * numericTick) * 500;
 
             List<double> bidTops = new List<double>();
             List<double> askTops = new List<double>();
@@ -751,7 +750,7 @@ namespace TradingRelated
                     // This second pass rebuilds the books from empty and keeps only rates inside
                     // the band around the mid point from the first pass. If the first pass never
                     // found a mid point, the mid point stays 0 and the band lies around zero.
-                    if (newRate > maxMarketPoint && newRate < minMarketPoint)
+                    if (newRate > lowerMarketPoint && newRate < upperMarketPoint)
                     {
                         if (lastReadByte == bidByte)
                         {
