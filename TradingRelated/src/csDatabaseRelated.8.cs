@@ -510,15 +510,15 @@ namespace TradingRelated
                                 // volume.
                                 if (newRate > newBidYields[0] + halfNumericTick)
                                 {
-                                    double changerItem = newRate;
+                                    double levelPrice = newRate;
                                     // The half-tick margins in these comparisons absorb floating
                                     // point error, so a rate within half a tick of an existing
                                     // slot counts as that slot.
                                     double[] insertItems = new double[Convert.ToInt32(Math.Round((newRate - newBidYields[0]) / numericTick, 0))];
                                     for (int itemIndex = 0; itemIndex < insertItems.Length; itemIndex++)
                                     {
-                                        insertItems[itemIndex] = changerItem;
-                                        changerItem -= numericTick;
+                                        insertItems[itemIndex] = levelPrice;
+                                        levelPrice -= numericTick;
                                     }
                                     double[] insertItemVolumes = new double[insertItems.Length];
                                     insertItemVolumes[0] = newVolume;
@@ -527,12 +527,12 @@ namespace TradingRelated
                                 }
                                 else if (newRate < newBidYields[newBidCount - 1] - halfNumericTick)
                                 {
-                                    double changerItem = newRate;
+                                    double levelPrice = newRate;
                                     double[] insertItems = new double[Convert.ToInt32(Math.Round((newBidYields[newBidCount - 1] - newRate) / numericTick, 0))];
                                     for (int itemIndex = insertItems.Length - 1; itemIndex >= 0; itemIndex--)
                                     {
-                                        insertItems[itemIndex] = changerItem;
-                                        changerItem += numericTick;
+                                        insertItems[itemIndex] = levelPrice;
+                                        levelPrice += numericTick;
                                     }
                                     double[] insertItemVolumes = new double[insertItems.Length];
                                     insertItemVolumes[insertItems.Length - 1] = newVolume;
@@ -593,12 +593,12 @@ namespace TradingRelated
                                 // with rising prices, so index 0 stays the best (lowest) ask.
                                 if (newRate < newAskYields[0] - halfNumericTick)
                                 {
-                                    double changerItem = newRate;
+                                    double levelPrice = newRate;
                                     double[] insertItems = new double[Convert.ToInt32(Math.Round((newAskYields[0] - newRate) / numericTick, 0))];
                                     for (int itemIndex = 0; itemIndex < insertItems.Length; itemIndex++)
                                     {
-                                        insertItems[itemIndex] = changerItem;
-                                        changerItem += numericTick;
+                                        insertItems[itemIndex] = levelPrice;
+                                        levelPrice += numericTick;
                                     }
                                     double[] insertItemVolumes = new double[insertItems.Length];
                                     insertItemVolumes[0] = newVolume;
@@ -607,12 +607,12 @@ namespace TradingRelated
                                 }
                                 else if (newRate > newAskYields[newAskCount - 1] + halfNumericTick)
                                 {
-                                    double changerItem = newRate;
+                                    double levelPrice = newRate;
                                     double[] insertItems = new double[Convert.ToInt32(Math.Round((newRate - newAskYields[newAskCount - 1]) / numericTick, 0))];
                                     for (int itemIndex = insertItems.Length - 1; itemIndex >= 0; itemIndex--)
                                     {
-                                        insertItems[itemIndex] = changerItem;
-                                        changerItem -= numericTick;
+                                        insertItems[itemIndex] = levelPrice;
+                                        levelPrice -= numericTick;
                                     }
                                     double[] insertItemVolumes = new double[insertItems.Length];
                                     insertItemVolumes[insertItems.Length - 1] = newVolume;
@@ -767,12 +767,12 @@ namespace TradingRelated
                                 {
                                     if (newRate > newBidYields[0] + halfNumericTick)
                                     {
-                                        double changerItem = newRate;
+                                        double levelPrice = newRate;
                                         double[] insertItems = new double[Convert.ToInt32(Math.Round((newRate - newBidYields[0]) / numericTick, 0))];
                                         for (int itemIndex = 0; itemIndex < insertItems.Length; itemIndex++)
                                         {
-                                            insertItems[itemIndex] = changerItem;
-                                            changerItem -= numericTick;
+                                            insertItems[itemIndex] = levelPrice;
+                                            levelPrice -= numericTick;
                                         }
                                         double[] insertItemVolumes = new double[insertItems.Length];
                                         insertItemVolumes[0] = newVolume;
@@ -781,12 +781,12 @@ namespace TradingRelated
                                     }
                                     else if (newRate < newBidYields[newBidCount - 1] - halfNumericTick)
                                     {
-                                        double changerItem = newRate;
+                                        double levelPrice = newRate;
                                         double[] insertItems = new double[Convert.ToInt32(Math.Round((newBidYields[newBidCount - 1] - newRate) / numericTick, 0))];
                                         for (int itemIndex = insertItems.Length - 1; itemIndex >= 0; itemIndex--)
                                         {
-                                            insertItems[itemIndex] = changerItem;
-                                            changerItem += numericTick;
+                                            insertItems[itemIndex] = levelPrice;
+                                            levelPrice += numericTick;
                                         }
                                         double[] insertItemVolumes = new double[insertItems.Length];
                                         insertItemVolumes[insertItems.Length - 1] = newVolume;
@@ -863,12 +863,12 @@ namespace TradingRelated
 
                                     if (newRate < newAskYields[0] - halfNumericTick)
                                     {
-                                        double changerItem = newRate;
+                                        double levelPrice = newRate;
                                         double[] insertItems = new double[Convert.ToInt32(Math.Round((newAskYields[0] - newRate) / numericTick, 0))];
                                         for (int itemIndex = 0; itemIndex < insertItems.Length; itemIndex++)
                                         {
-                                            insertItems[itemIndex] = changerItem;
-                                            changerItem += numericTick;
+                                            insertItems[itemIndex] = levelPrice;
+                                            levelPrice += numericTick;
                                         }
                                         double[] insertItemVolumes = new double[insertItems.Length];
                                         insertItemVolumes[0] = newVolume;
@@ -877,12 +877,12 @@ namespace TradingRelated
                                     }
                                     else if (newRate > newAskYields[newAskCount - 1] + halfNumericTick)
                                     {
-                                        double changerItem = newRate;
+                                        double levelPrice = newRate;
                                         double[] insertItems = new double[Convert.ToInt32(Math.Round((newRate - newAskYields[newAskCount - 1]) / numericTick, 0))];
                                         for (int itemIndex = insertItems.Length - 1; itemIndex >= 0; itemIndex--)
                                         {
-                                            insertItems[itemIndex] = changerItem;
-                                            changerItem -= numericTick;
+                                            insertItems[itemIndex] = levelPrice;
+                                            levelPrice -= numericTick;
                                         }
                                         double[] insertItemVolumes = new double[insertItems.Length];
                                         insertItemVolumes[insertItems.Length - 1] = newVolume;
