@@ -234,14 +234,14 @@ namespace TradingRelated
                             {
                                 // Names are built as Month-Day-Year elsewhere in this class, so
                                 // part 0 is the month and part 1 is the day. The folders come out
-                                // as year\month\day, whatever these variable names say.
-                                int monthNumberFileNameWasDownloaded = Convert.ToInt32(delimitedFileDateParts[1].Trim());
-                                int adjustedDayWhenDukascopyAdds1ToDayHour = Convert.ToInt32(delimitedFileDateParts[0].Trim());
+                                // as year\month\day.
+                                int day = Convert.ToInt32(delimitedFileDateParts[1].Trim());
+                                int month = Convert.ToInt32(delimitedFileDateParts[0].Trim());
                                 int yearOfFile = Convert.ToInt32(delimitedFileDateParts[2].Trim());
 
                                 string downloadedFileYearFolderPath = destinationFolderPath + yearOfFile + "\\";
-                                string downloadedFileMonthFolderPath = destinationFolderPath + yearOfFile + "\\" + adjustedDayWhenDukascopyAdds1ToDayHour + "\\";
-                                string downloadedFileDayFolderPath = destinationFolderPath + yearOfFile + "\\" + adjustedDayWhenDukascopyAdds1ToDayHour + "\\" + monthNumberFileNameWasDownloaded + "\\";
+                                string downloadedFileMonthFolderPath = destinationFolderPath + yearOfFile + "\\" + month + "\\";
+                                string downloadedFileDayFolderPath = destinationFolderPath + yearOfFile + "\\" + month + "\\" + day + "\\";
 
                                 // CreateDirectory already creates missing parents. These three
                                 // checks make each level explicit and are harmless when the folder
@@ -1028,14 +1028,14 @@ namespace TradingRelated
                             if(delimitedFileDateParts.Length == 3)
                             {
                                 // Part 0 is the month and part 1 is the day, so 3-7-2010 goes to
-                                // 2010\3\7. The variable names do not follow this order.
-                                int monthNumberFileNameWasDownloaded = Convert.ToInt32(delimitedFileDateParts[1].Trim());
-                                int adjustedDayWhenDukascopyAdds1ToDayHour = Convert.ToInt32(delimitedFileDateParts[0].Trim());
+                                // 2010\3\7.
+                                int day = Convert.ToInt32(delimitedFileDateParts[1].Trim());
+                                int month = Convert.ToInt32(delimitedFileDateParts[0].Trim());
                                 int yearOfFile = Convert.ToInt32(delimitedFileDateParts[2].Trim());
 
                                 string downloadedFileYearFolderPath = destinationFolderPath + yearOfFile + "\\";
-                                string downloadedFileMonthFolderPath = destinationFolderPath + yearOfFile + "\\" + adjustedDayWhenDukascopyAdds1ToDayHour + "\\";
-                                string downloadedFileDayFolderPath = destinationFolderPath + yearOfFile + "\\" + adjustedDayWhenDukascopyAdds1ToDayHour + "\\" + monthNumberFileNameWasDownloaded + "\\";
+                                string downloadedFileMonthFolderPath = destinationFolderPath + yearOfFile + "\\" + month + "\\";
+                                string downloadedFileDayFolderPath = destinationFolderPath + yearOfFile + "\\" + month + "\\" + day + "\\";
 
                                 if(Directory.Exists(downloadedFileYearFolderPath) == false)
                                 {
