@@ -27,9 +27,9 @@ namespace TradingRelated
                 multiplier = 100;
             }
 
-            // Despite the variable name, this is the Central Europe zone. Its UTC offset is 1 hour
-            // in winter and 2 in summer, and the rows are shifted by that offset.
-            TimeZoneInfo easternStandardTimeZone = TimeZoneInfo.FindSystemTimeZoneById("Central Europe Standard Time");
+            // Its UTC offset is 1 hour in winter and 2 in summer, and the rows are shifted by that
+            // offset.
+            TimeZoneInfo centralEuropeTimeZone = TimeZoneInfo.FindSystemTimeZoneById("Central Europe Standard Time");
 
             string sourceDataCurrencyFolderPath = csUtilities.webDownloadFolderPath + "Forexite\\SourceData\\ByCurrencyPair\\" + currencySymbol + "\\" ;
             string destinationDataCurrencyFolderForDateFoldersStructurePath = "F:\\TickDataStorage\\OneMinuteOHLCHistory\\FirstIterationSplit\\" + currencySymbol + "\\";
@@ -97,7 +97,7 @@ namespace TradingRelated
 
                         // Hours drops any minute part of the offset. That causes no loss for a
                         // zone whose offsets are whole hours.
-                        bufferInHours = easternStandardTimeZone.GetUtcOffset(preLocalDateTimeAdjustmentForTimezone).Hours;
+                        bufferInHours = centralEuropeTimeZone.GetUtcOffset(preLocalDateTimeAdjustmentForTimezone).Hours;
 
                         // The same wall-clock fields are relabelled as UTC so that subtracting the
                         // offset gives true UTC. For example, 10:00 in winter becomes 09:00 UTC.
@@ -901,7 +901,7 @@ namespace TradingRelated
 
                 string currencyOneMinuteDataFolderPath = csUtilities.oneMinuteOHLCHistoryFolderPath + "FirstIterationSplit\\" + currencySymbol + "\\";
 
-                TimeZoneInfo easternStandardTimeZone = TimeZoneInfo.FindSystemTimeZoneById("Central Europe Standard Time");
+                TimeZoneInfo centralEuropeTimeZone = TimeZoneInfo.FindSystemTimeZoneById("Central Europe Standard Time");
 
                 // This mutates StartTime on the caller's objects, shifting them from Central
                 // Europe time to this machine's local time. The shift runs before grouping by
@@ -912,7 +912,7 @@ namespace TradingRelated
 
                     // The offset is taken before StartTime is replaced, using the original
                     // wall-clock time, for example +2 on a summer date.
-                    bufferInHours = easternStandardTimeZone.GetUtcOffset(dataObject.StartTime).Hours;
+                    bufferInHours = centralEuropeTimeZone.GetUtcOffset(dataObject.StartTime).Hours;
 
                     DateTime soughtFullLocalDateTime = new DateTime(dataObject.StartTime.Year, dataObject.StartTime.Month, dataObject.StartTime.Day, dataObject.StartTime.Hour, dataObject.StartTime.Minute, dataObject.StartTime.Second, DateTimeKind.Utc);
 
