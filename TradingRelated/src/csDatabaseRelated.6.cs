@@ -55,15 +55,15 @@ namespace TradingRelated
                 {
                     // This reads the source file that has the same name as the destination file,
                     // not the destination file itself.
-                    List<string> desinationFile = csIO.ReadFile(tempSourceFileInfo.FullName);
+                    List<string> sourceFileLines = csIO.ReadFile(tempSourceFileInfo.FullName);
 
                     List<string> tempFixedDestinationData = new List<string>();
 
-                    for(int tt = 0; tt < desinationFile.Count; tt++)
+                    for(int tt = 0; tt < sourceFileLines.Count; tt++)
                     {
                         // The limit of 8 keeps any trailing text in the last element, so fields 0
                         // to 6 keep fixed positions.
-                        string[] delimitedString = desinationFile[tt].Split(delimiterChars, 8);
+                        string[] delimitedString = sourceFileLines[tt].Split(delimiterChars, 8);
 
                         string tempDate = delimitedString[1].Trim();
 
