@@ -61,9 +61,9 @@ namespace TradingRelated
             // appear.
             Dictionary<string, string> symbolToTicker = csExchangeRules.GetIQFeedSymbolsToWatch(date);
 
-            // This is a byte limit, not a file count. Files are appended until the batch holds at
-            // least this many bytes, so one batch can go past it by up to one file.
-            int numFiles = 100000000;
+            // Files are appended until the batch holds at least this many bytes, so one batch can
+            // go past it by up to one file.
+            int batchByteLimit = 100000000;
 
             int i, j;
             // i is not reset per batch, so each batch resumes at the next unread file. j starts at
@@ -71,7 +71,7 @@ namespace TradingRelated
             for (i = 0, j = 0; i < filesLevel2.Length; j++)
             {
                 List<byte> sharedFileData = new List<byte>();
-                for(; i<filesLevel2.Length && sharedFileData.Count<numFiles; i++)
+                for(; i<filesLevel2.Length && sharedFileData.Count<batchByteLimit; i++)
                 {
                     // The file is opened by its numbered name, File0.bin, File1.bin and so on. The
                     // GetFiles list only gives the count, so a gap in the numbering makes this
@@ -633,13 +633,13 @@ namespace TradingRelated
             //Read in the data files
             FileInfo[] files = dir.GetFiles("File*.bin");
 
-            int numFiles = 100000000;
+            int batchByteLimit = 100000000;
 
             int i, j;
             for (i = 0, j = 0; i < files.Length; j++)
             {
                 List<byte> sharedFileData = new List<byte>();
-                for (; i < files.Length && sharedFileData.Count < numFiles; i++)
+                for (; i < files.Length && sharedFileData.Count < batchByteLimit; i++)
                 {
                     sharedFileData.AddRange(csIO.ReadBinaryFile(directory + "File" + i.ToString() + ".bin"));
                 }
@@ -851,13 +851,13 @@ namespace TradingRelated
             //Read in the data files
             FileInfo[] files = dir.GetFiles("File*.bin");
 
-            int numFiles = 100000000;
+            int batchByteLimit = 100000000;
 
             int i, j;
             for (i = 0, j = 0; i < files.Length; j++)
             {
                 List<byte> sharedFileData = new List<byte>();
-                for (; i < files.Length && sharedFileData.Count < numFiles; i++)
+                for (; i < files.Length && sharedFileData.Count < batchByteLimit; i++)
                 {
                     sharedFileData.AddRange(csIO.ReadBinaryFile(directory + "File" + i.ToString() + ".bin"));
                 }
