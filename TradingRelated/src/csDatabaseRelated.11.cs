@@ -33,7 +33,7 @@ namespace TradingRelated
             // Each captured block starts with these three bytes, and the byte 11 positions later
             // must be ';'. The quote text starts at that ';'.
             byte[] level2Indicator = enc.GetBytes("\n2~");
-            byte oneByteCheck = enc.GetBytes(";")[0];
+            byte frameDelimiterByte = enc.GetBytes(";")[0];
 
             char[] quoteSplitChars = {'\r', '\n'};
             char[] commaSplitChars = { ',' };
@@ -119,7 +119,7 @@ namespace TradingRelated
                             (sharedFileData[streamStart] == level2Indicator[0]) &&
                             (sharedFileData[streamStart + 1] == level2Indicator[1]) &&
                             (sharedFileData[streamStart + 2] == level2Indicator[2]) &&
-                            (sharedFileData[streamStart + 11] == oneByteCheck)
+                            (sharedFileData[streamStart + 11] == frameDelimiterByte)
                             )
                         {
                             // searchEnd marks the next block header. The current block runs from
@@ -349,7 +349,7 @@ namespace TradingRelated
 
             ASCIIEncoding enc = new ASCIIEncoding();
             char[] symbolSplitChars = { ',' };
-            int ring = enc.GetBytes("\n")[0];
+            int newlineByte = enc.GetBytes("\n")[0];
             // A line needs at least 11 comma fields to be used.
             int msgLength = 11;
             byte quoteChar = enc.GetBytes("T")[0];
@@ -395,7 +395,7 @@ namespace TradingRelated
                     // split into enough fields are parsed.
                     while (j < dataLength)
                     {
-                        if (inputData[j] == ring)
+                        if (inputData[j] == newlineByte)
                         {
                             searchEnd = j;
                             break;
@@ -496,7 +496,7 @@ namespace TradingRelated
 
             ASCIIEncoding enc = new ASCIIEncoding();
             char[] symbolSplitChars = { ',' };
-            int ring = enc.GetBytes("\n")[0];
+            int newlineByte = enc.GetBytes("\n")[0];
             int msgLength = 11;
             string qualifierNeeded = "C";
             int qualifierField = 8;
@@ -536,7 +536,7 @@ namespace TradingRelated
                     msgString.Clear();
                     while (j < dataLength)
                     {
-                        if (inputData[j] == ring)
+                        if (inputData[j] == newlineByte)
                         {
                             searchEnd = j;
                             break;
