@@ -136,16 +136,16 @@ namespace TradingRelated
                             rawDataCurrentPacketByteArray[j] = bytesList[startByteIndex + 11 + j];
                         }
                         string rawDataCurrentPacketString = enc.GetString(rawDataCurrentPacketByteArray);
-                        char[] parseAndSeparateByteBitstringArray = { '\r', '\n' };
+                        char[] lineBreakChars = { '\r', '\n' };
                         // Splitting on both CR and LF leaves empty strings between them. The "Q"
                         // prefix test skips those empty strings.
-                        string[] tmparray0 = rawDataCurrentPacketString.Split(parseAndSeparateByteBitstringArray);
-                        char[] parseBySemiColon = { ',' };
+                        string[] tmparray0 = rawDataCurrentPacketString.Split(lineBreakChars);
+                        char[] commaSeparator = { ',' };
                         foreach (string item in tmparray0)
                         {
                             if (item.StartsWith("Q"))
                             {
-                                string[] tmparray = item.Split(parseBySemiColon);
+                                string[] tmparray = item.Split(commaSeparator);
                                 // Lines where field 3 starts with "Not" are skipped, as are lines
                                 // too short to hold all the fields read below.
                                 if (tmparray.Length >= MIN_NUM_PARSE && !tmparray[3].StartsWith("Not"))
@@ -412,14 +412,14 @@ namespace TradingRelated
                             rawDataCurrentPacketByteArray[j] = bytesList[startByteIndex + 11 + j];
                         }
                         string rawDataCurrentPacketString = enc.GetString(rawDataCurrentPacketByteArray);
-                        char[] parseAndSeparateByteBitstringArray = { '\r', '\n' };
-                        string[] tmparray0 = rawDataCurrentPacketString.Split(parseAndSeparateByteBitstringArray);
-                        char[] parseBySemiColon = { ',' };
+                        char[] lineBreakChars = { '\r', '\n' };
+                        string[] tmparray0 = rawDataCurrentPacketString.Split(lineBreakChars);
+                        char[] commaSeparator = { ',' };
                         foreach (string item in tmparray0)
                         {
                             if (item.StartsWith("Q"))
                             {
-                                string[] tmparray = item.Split(parseBySemiColon);
+                                string[] tmparray = item.Split(commaSeparator);
                                 // Shorter lines are skipped, and so are lines where field 3 starts
                                 // with "Not".
                                 if (tmparray.Length >= MIN_NUM_PARSE && !tmparray[3].StartsWith("Not"))
