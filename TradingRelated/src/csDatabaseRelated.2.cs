@@ -281,8 +281,6 @@ namespace TradingRelated
                                     csQuery queryObject = new csQuery();
 
                                     Boolean boolSuccess = queryObject.GenericNonQuery_Bool(queryString, Database.Iqfeed);
-
-                                    boolSuccess = boolSuccess;
                                 }
 
 

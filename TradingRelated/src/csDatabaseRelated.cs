@@ -746,7 +746,6 @@ namespace TradingRelated
                                 {
                                     csQuery q = new csQuery();
                                     bool success = q.GenericNonQuery_Bool(sqlQuery, Database.Center);
-                                    success = success;
                                 }
                             }
 
