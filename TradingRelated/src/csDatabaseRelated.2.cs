@@ -96,9 +96,8 @@ namespace TradingRelated
 
                                     Boolean boolSuccess = queryObject.GenericNonQuery_Bool(queryString, Database.Iqfeed);
 
-                                    // The insert result is assigned to itself and never checked,
-                                    // so failed inserts pass silently.
-                                    boolSuccess = boolSuccess;
+                                    // The insert result is never checked, so failed inserts pass
+                                    // silently.
                                 }
 
 
