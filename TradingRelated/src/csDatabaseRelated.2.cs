@@ -432,7 +432,7 @@ namespace TradingRelated
 
                     // On Sundays no session window is looked up. Open and close are the first and
                     // last ticks of the file, and high and low span every tick.
-                    if ((int)rateDate.DayOfWeek == (int)DayOfWeek.Sunday)
+                    if (rateDate.DayOfWeek == DayOfWeek.Sunday)
                     {
 
 
