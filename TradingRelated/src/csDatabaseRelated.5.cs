@@ -516,10 +516,9 @@ namespace TradingRelated
             // contract months.
             if (date.Month % 3 == 0)
             {
-                var activeDate = date;
                 // The ticker extension is the month code followed by the last digit of the
                 // four-digit year. For example, December 2009 gives the month code plus "9".
-                var instrumentExtension = csExchangeRules.MonthToMonthCode(activeDate.Month) + activeDate.Year.ToString().Substring(3, 1);
+                var instrumentExtension = csExchangeRules.MonthToMonthCode(date.Month) + date.Year.ToString().Substring(3, 1);
                 var newInstrumentPath = initialReadPath + directoryExtension + tickerInitial + instrumentExtension + ".txt";
                 var oldInstrumentPath = initialWritePath + directoryExtension + tickerInitial + instrumentExtension + ".txt";
                 try
