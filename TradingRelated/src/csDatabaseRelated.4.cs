@@ -229,7 +229,7 @@ namespace TradingRelated
 
             string surroundDir = "F:\\TickDataStorage\\PurchasedTickData\\TY\\" + futTicker + "_TRADE_QUOTE";
             string dir1 = "";
-            string radDir = "\\" + futTicker + "_TRADE_QUOTE\\";
+            string tradeQuoteSubDir = "\\" + futTicker + "_TRADE_QUOTE\\";
             string year = "";
             string month = "";
 
@@ -243,7 +243,7 @@ namespace TradingRelated
             {
 
                 dir1 = " part00" + i.ToString();
-                DirectoryInfo d = new DirectoryInfo(surroundDir +  dir1 + radDir);
+                DirectoryInfo d = new DirectoryInfo(surroundDir +  dir1 + tradeQuoteSubDir);
                 DirectoryInfo[] Yr = d.GetDirectories();
                 foreach (DirectoryInfo Year in Yr)
                 {
@@ -266,7 +266,7 @@ namespace TradingRelated
                         prevMostLiquidExpiry = csExchangeRules.MostLiquidExpiryMonth(globexTicker1, curDate);
                         prevExtension = csExchangeRules.DateToTickerExtension(prevMostLiquidExpiry);
 
-                        string path1 = surroundDir +  dir1 + radDir + year + @"\" + month + @"\T\" + futTicker + "_TRADE_QUOTE-" +
+                        string path1 = surroundDir +  dir1 + tradeQuoteSubDir + year + @"\" + month + @"\T\" + futTicker + "_TRADE_QUOTE-" +
                             year + "-" + month + "-" + tickerPrefix + prevExtension + ".csv.gz";
                         if (File.Exists(path1))
                         {
@@ -280,7 +280,7 @@ namespace TradingRelated
                         if (iMonth % 3 == 0)
                         {
                             string nextExtension = csExchangeRules.DateToTickerExtension(curDate.AddMonths(3));
-                            string path22 = surroundDir + dir1 + radDir + year + @"\" + month + @"\T\" + futTicker + "_TRADE_QUOTE-" +
+                            string path22 = surroundDir + dir1 + tradeQuoteSubDir + year + @"\" + month + @"\T\" + futTicker + "_TRADE_QUOTE-" +
                             year + "-" + month + "-" + tickerPrefix + nextExtension + ".csv.gz";
 
                             if (File.Exists(path22))
@@ -318,7 +318,7 @@ namespace TradingRelated
                         dir2 = dirPath + dir2 + "\\";
                         path = dir2 + xFileNames[i] + ".txt";
                         string tickLine = "";
-                        string someWriteLine = "";
+                        string outputLine = "";
                         while ((tickLine = reader.ReadLine()) != null) 
                         {
                             try
@@ -356,7 +356,7 @@ namespace TradingRelated
                                         // This uses the same nine-column layout that the raw-file
                                         // pass reads: local ticks, time of day, type, price or
                                         // bid, field 10, side, volume and two empty columns.
-                                        someWriteLine = cTicks + "," + cTimeOfDay + "," + curTradeType + "," + curQuote + "," +
+                                        outputLine = cTicks + "," + cTimeOfDay + "," + curTradeType + "," + curQuote + "," +
                                              curBidVol + "," + curSide + "," + curVol + "," + unknown1 + "," + unknown2;
 
                                         // sw starts as the dummy writer; only a Sunday tick
@@ -389,18 +389,18 @@ namespace TradingRelated
                                                 // rerunning the unpack adds duplicate lines to files
                                                 // that already exist.
                                                 sw = fileInfo2.AppendText();
-                                                sw.WriteLine(someWriteLine); 
+                                                sw.WriteLine(outputLine); 
                                                 prevDate = curDateLocal;
                                             }
                                             else if (sw != null)
                                             {
-                                                sw.WriteLine(someWriteLine);
+                                                sw.WriteLine(outputLine);
                                             }
                                         }
                                         else
                                         {
                                             // entries that are on same day
-                                            sw.WriteLine(someWriteLine);
+                                            sw.WriteLine(outputLine);
                                         }
                                     }
                                 }
