@@ -1018,7 +1018,7 @@ namespace TradingRelated
                             }
                         }
                     }
-                    if (depth > 9)
+                    if (depth > bookMaxDepth - 1)
                     {
                         if (operation == remove)
                         {
@@ -1029,7 +1029,7 @@ namespace TradingRelated
                             // Clamping to Count appends a new level at the end when the book is
                             // short. Clamping to 9 puts it on the last slot of a full book, where
                             // the insert then pushes the old tenth level out.
-                            depth = (byte)(9 < bids.Count ? 9 : bids.Count);
+                            depth = (byte)(bookMaxDepth - 1 < bids.Count ? bookMaxDepth - 1 : bids.Count);
                         }
                     }
                 }
@@ -1068,7 +1068,7 @@ namespace TradingRelated
                             }
                         }
                     }
-                    if (depth > 9)
+                    if (depth > bookMaxDepth - 1)
                     {
                         if (operation == remove)
                         {
@@ -1076,7 +1076,7 @@ namespace TradingRelated
                         }
                         else
                         {
-                            depth = (byte)(9 < asks.Count ? 9 : asks.Count);
+                            depth = (byte)(bookMaxDepth - 1 < asks.Count ? bookMaxDepth - 1 : asks.Count);
                         }
                     }
                 }
