@@ -33,7 +33,7 @@ namespace TradingRelated
             // Each captured block starts with these three bytes, and the byte 11 positions later
             // must be ';'. The quote text starts at that ';'.
             byte[] level2Indicator = enc.GetBytes("\n2~");
-            byte oneByteCheck = enc.GetBytes(";")[0];
+            byte frameDelimiterByte = enc.GetBytes(";")[0];
 
             char[] quoteSplitChars = {'\r', '\n'};
             char[] commaSplitChars = { ',' };
@@ -61,9 +61,9 @@ namespace TradingRelated
             // appear.
             Dictionary<string, string> symbolToTicker = csExchangeRules.GetIQFeedSymbolsToWatch(date);
 
-            // This is a byte limit, not a file count. Files are appended until the batch holds at
-            // least this many bytes, so one batch can go past it by up to one file.
-            int numFiles = 100000000;
+            // Files are appended until the batch holds at least this many bytes, so one batch can
+            // go past it by up to one file.
+            int batchByteLimit = 100000000;
 
             int i, j;
             // i is not reset per batch, so each batch resumes at the next unread file. j starts at
@@ -71,7 +71,7 @@ namespace TradingRelated
             for (i = 0, j = 0; i < filesLevel2.Length; j++)
             {
                 List<byte> sharedFileData = new List<byte>();
-                for(; i<filesLevel2.Length && sharedFileData.Count<numFiles; i++)
+                for(; i<filesLevel2.Length && sharedFileData.Count<batchByteLimit; i++)
                 {
                     // The file is opened by its numbered name, File0.bin, File1.bin and so on. The
                     // GetFiles list only gives the count, so a gap in the numbering makes this
@@ -119,7 +119,7 @@ namespace TradingRelated
                             (sharedFileData[streamStart] == level2Indicator[0]) &&
                             (sharedFileData[streamStart + 1] == level2Indicator[1]) &&
                             (sharedFileData[streamStart + 2] == level2Indicator[2]) &&
-                            (sharedFileData[streamStart + 11] == oneByteCheck)
+                            (sharedFileData[streamStart + 11] == frameDelimiterByte)
                             )
                         {
                             // searchEnd marks the next block header. The current block runs from
@@ -349,7 +349,7 @@ namespace TradingRelated
 
             ASCIIEncoding enc = new ASCIIEncoding();
             char[] symbolSplitChars = { ',' };
-            int ring = enc.GetBytes("\n")[0];
+            int newlineByte = enc.GetBytes("\n")[0];
             // A line needs at least 11 comma fields to be used.
             int msgLength = 11;
             byte quoteChar = enc.GetBytes("T")[0];
@@ -395,7 +395,7 @@ namespace TradingRelated
                     // split into enough fields are parsed.
                     while (j < dataLength)
                     {
-                        if (inputData[j] == ring)
+                        if (inputData[j] == newlineByte)
                         {
                             searchEnd = j;
                             break;
@@ -496,7 +496,7 @@ namespace TradingRelated
 
             ASCIIEncoding enc = new ASCIIEncoding();
             char[] symbolSplitChars = { ',' };
-            int ring = enc.GetBytes("\n")[0];
+            int newlineByte = enc.GetBytes("\n")[0];
             int msgLength = 11;
             string qualifierNeeded = "C";
             int qualifierField = 8;
@@ -536,7 +536,7 @@ namespace TradingRelated
                     msgString.Clear();
                     while (j < dataLength)
                     {
-                        if (inputData[j] == ring)
+                        if (inputData[j] == newlineByte)
                         {
                             searchEnd = j;
                             break;
@@ -633,13 +633,13 @@ namespace TradingRelated
             //Read in the data files
             FileInfo[] files = dir.GetFiles("File*.bin");
 
-            int numFiles = 100000000;
+            int batchByteLimit = 100000000;
 
             int i, j;
             for (i = 0, j = 0; i < files.Length; j++)
             {
                 List<byte> sharedFileData = new List<byte>();
-                for (; i < files.Length && sharedFileData.Count < numFiles; i++)
+                for (; i < files.Length && sharedFileData.Count < batchByteLimit; i++)
                 {
                     sharedFileData.AddRange(csIO.ReadBinaryFile(directory + "File" + i.ToString() + ".bin"));
                 }
@@ -851,13 +851,13 @@ namespace TradingRelated
             //Read in the data files
             FileInfo[] files = dir.GetFiles("File*.bin");
 
-            int numFiles = 100000000;
+            int batchByteLimit = 100000000;
 
             int i, j;
             for (i = 0, j = 0; i < files.Length; j++)
             {
                 List<byte> sharedFileData = new List<byte>();
-                for (; i < files.Length && sharedFileData.Count < numFiles; i++)
+                for (; i < files.Length && sharedFileData.Count < batchByteLimit; i++)
                 {
                     sharedFileData.AddRange(csIO.ReadBinaryFile(directory + "File" + i.ToString() + ".bin"));
                 }

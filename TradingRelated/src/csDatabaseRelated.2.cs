@@ -96,9 +96,8 @@ namespace TradingRelated
 
                                     Boolean boolSuccess = queryObject.GenericNonQuery_Bool(queryString, Database.Iqfeed);
 
-                                    // The insert result is assigned to itself and never checked,
-                                    // so failed inserts pass silently.
-                                    boolSuccess = boolSuccess;
+                                    // The insert result is never checked, so failed inserts pass
+                                    // silently.
                                 }
 
 
@@ -281,8 +280,6 @@ namespace TradingRelated
                                     csQuery queryObject = new csQuery();
 
                                     Boolean boolSuccess = queryObject.GenericNonQuery_Bool(queryString, Database.Iqfeed);
-
-                                    boolSuccess = boolSuccess;
                                 }
 
 
@@ -435,7 +432,7 @@ namespace TradingRelated
 
                     // On Sundays no session window is looked up. Open and close are the first and
                     // last ticks of the file, and high and low span every tick.
-                    if ((int)rateDate.DayOfWeek == (int)DayOfWeek.Sunday)
+                    if (rateDate.DayOfWeek == DayOfWeek.Sunday)
                     {
 
 

@@ -27,9 +27,9 @@ namespace TradingRelated
                 multiplier = 100;
             }
 
-            // Despite the variable name, this is the Central Europe zone. Its UTC offset is 1 hour
-            // in winter and 2 in summer, and the rows are shifted by that offset.
-            TimeZoneInfo easternStandardTimeZone = TimeZoneInfo.FindSystemTimeZoneById("Central Europe Standard Time");
+            // Its UTC offset is 1 hour in winter and 2 in summer, and the rows are shifted by that
+            // offset.
+            TimeZoneInfo centralEuropeTimeZone = TimeZoneInfo.FindSystemTimeZoneById("Central Europe Standard Time");
 
             string sourceDataCurrencyFolderPath = csUtilities.webDownloadFolderPath + "Forexite\\SourceData\\ByCurrencyPair\\" + currencySymbol + "\\" ;
             string destinationDataCurrencyFolderForDateFoldersStructurePath = "F:\\TickDataStorage\\OneMinuteOHLCHistory\\FirstIterationSplit\\" + currencySymbol + "\\";
@@ -55,15 +55,15 @@ namespace TradingRelated
                 {
                     // This reads the source file that has the same name as the destination file,
                     // not the destination file itself.
-                    List<string> desinationFile = csIO.ReadFile(tempSourceFileInfo.FullName);
+                    List<string> sourceFileLines = csIO.ReadFile(tempSourceFileInfo.FullName);
 
                     List<string> tempFixedDestinationData = new List<string>();
 
-                    for(int tt = 0; tt < desinationFile.Count; tt++)
+                    for(int tt = 0; tt < sourceFileLines.Count; tt++)
                     {
                         // The limit of 8 keeps any trailing text in the last element, so fields 0
                         // to 6 keep fixed positions.
-                        string[] delimitedString = desinationFile[tt].Split(delimiterChars, 8);
+                        string[] delimitedString = sourceFileLines[tt].Split(delimiterChars, 8);
 
                         string tempDate = delimitedString[1].Trim();
 
@@ -97,7 +97,7 @@ namespace TradingRelated
 
                         // Hours drops any minute part of the offset. That causes no loss for a
                         // zone whose offsets are whole hours.
-                        bufferInHours = easternStandardTimeZone.GetUtcOffset(preLocalDateTimeAdjustmentForTimezone).Hours;
+                        bufferInHours = centralEuropeTimeZone.GetUtcOffset(preLocalDateTimeAdjustmentForTimezone).Hours;
 
                         // The same wall-clock fields are relabelled as UTC so that subtracting the
                         // offset gives true UTC. For example, 10:00 in winter becomes 09:00 UTC.
@@ -234,14 +234,14 @@ namespace TradingRelated
                             {
                                 // Names are built as Month-Day-Year elsewhere in this class, so
                                 // part 0 is the month and part 1 is the day. The folders come out
-                                // as year\month\day, whatever these variable names say.
-                                int monthNumberFileNameWasDownloaded = Convert.ToInt32(delimitedFileDateParts[1].Trim());
-                                int adjustedDayWhenDukascopyAdds1ToDayHour = Convert.ToInt32(delimitedFileDateParts[0].Trim());
+                                // as year\month\day.
+                                int day = Convert.ToInt32(delimitedFileDateParts[1].Trim());
+                                int month = Convert.ToInt32(delimitedFileDateParts[0].Trim());
                                 int yearOfFile = Convert.ToInt32(delimitedFileDateParts[2].Trim());
 
                                 string downloadedFileYearFolderPath = destinationFolderPath + yearOfFile + "\\";
-                                string downloadedFileMonthFolderPath = destinationFolderPath + yearOfFile + "\\" + adjustedDayWhenDukascopyAdds1ToDayHour + "\\";
-                                string downloadedFileDayFolderPath = destinationFolderPath + yearOfFile + "\\" + adjustedDayWhenDukascopyAdds1ToDayHour + "\\" + monthNumberFileNameWasDownloaded + "\\";
+                                string downloadedFileMonthFolderPath = destinationFolderPath + yearOfFile + "\\" + month + "\\";
+                                string downloadedFileDayFolderPath = destinationFolderPath + yearOfFile + "\\" + month + "\\" + day + "\\";
 
                                 // CreateDirectory already creates missing parents. These three
                                 // checks make each level explicit and are harmless when the folder
@@ -901,7 +901,7 @@ namespace TradingRelated
 
                 string currencyOneMinuteDataFolderPath = csUtilities.oneMinuteOHLCHistoryFolderPath + "FirstIterationSplit\\" + currencySymbol + "\\";
 
-                TimeZoneInfo easternStandardTimeZone = TimeZoneInfo.FindSystemTimeZoneById("Central Europe Standard Time");
+                TimeZoneInfo centralEuropeTimeZone = TimeZoneInfo.FindSystemTimeZoneById("Central Europe Standard Time");
 
                 // This mutates StartTime on the caller's objects, shifting them from Central
                 // Europe time to this machine's local time. The shift runs before grouping by
@@ -912,7 +912,7 @@ namespace TradingRelated
 
                     // The offset is taken before StartTime is replaced, using the original
                     // wall-clock time, for example +2 on a summer date.
-                    bufferInHours = easternStandardTimeZone.GetUtcOffset(dataObject.StartTime).Hours;
+                    bufferInHours = centralEuropeTimeZone.GetUtcOffset(dataObject.StartTime).Hours;
 
                     DateTime soughtFullLocalDateTime = new DateTime(dataObject.StartTime.Year, dataObject.StartTime.Month, dataObject.StartTime.Day, dataObject.StartTime.Hour, dataObject.StartTime.Minute, dataObject.StartTime.Second, DateTimeKind.Utc);
 
@@ -1028,14 +1028,14 @@ namespace TradingRelated
                             if(delimitedFileDateParts.Length == 3)
                             {
                                 // Part 0 is the month and part 1 is the day, so 3-7-2010 goes to
-                                // 2010\3\7. The variable names do not follow this order.
-                                int monthNumberFileNameWasDownloaded = Convert.ToInt32(delimitedFileDateParts[1].Trim());
-                                int adjustedDayWhenDukascopyAdds1ToDayHour = Convert.ToInt32(delimitedFileDateParts[0].Trim());
+                                // 2010\3\7.
+                                int day = Convert.ToInt32(delimitedFileDateParts[1].Trim());
+                                int month = Convert.ToInt32(delimitedFileDateParts[0].Trim());
                                 int yearOfFile = Convert.ToInt32(delimitedFileDateParts[2].Trim());
 
                                 string downloadedFileYearFolderPath = destinationFolderPath + yearOfFile + "\\";
-                                string downloadedFileMonthFolderPath = destinationFolderPath + yearOfFile + "\\" + adjustedDayWhenDukascopyAdds1ToDayHour + "\\";
-                                string downloadedFileDayFolderPath = destinationFolderPath + yearOfFile + "\\" + adjustedDayWhenDukascopyAdds1ToDayHour + "\\" + monthNumberFileNameWasDownloaded + "\\";
+                                string downloadedFileMonthFolderPath = destinationFolderPath + yearOfFile + "\\" + month + "\\";
+                                string downloadedFileDayFolderPath = destinationFolderPath + yearOfFile + "\\" + month + "\\" + day + "\\";
 
                                 if(Directory.Exists(downloadedFileYearFolderPath) == false)
                                 {

@@ -510,15 +510,15 @@ namespace TradingRelated
                                 // volume.
                                 if (newRate > newBidYields[0] + halfNumericTick)
                                 {
-                                    double changerItem = newRate;
+                                    double levelPrice = newRate;
                                     // The half-tick margins in these comparisons absorb floating
                                     // point error, so a rate within half a tick of an existing
                                     // slot counts as that slot.
                                     double[] insertItems = new double[Convert.ToInt32(Math.Round((newRate - newBidYields[0]) / numericTick, 0))];
                                     for (int itemIndex = 0; itemIndex < insertItems.Length; itemIndex++)
                                     {
-                                        insertItems[itemIndex] = changerItem;
-                                        changerItem -= numericTick;
+                                        insertItems[itemIndex] = levelPrice;
+                                        levelPrice -= numericTick;
                                     }
                                     double[] insertItemVolumes = new double[insertItems.Length];
                                     insertItemVolumes[0] = newVolume;
@@ -527,12 +527,12 @@ namespace TradingRelated
                                 }
                                 else if (newRate < newBidYields[newBidCount - 1] - halfNumericTick)
                                 {
-                                    double changerItem = newRate;
+                                    double levelPrice = newRate;
                                     double[] insertItems = new double[Convert.ToInt32(Math.Round((newBidYields[newBidCount - 1] - newRate) / numericTick, 0))];
                                     for (int itemIndex = insertItems.Length - 1; itemIndex >= 0; itemIndex--)
                                     {
-                                        insertItems[itemIndex] = changerItem;
-                                        changerItem += numericTick;
+                                        insertItems[itemIndex] = levelPrice;
+                                        levelPrice += numericTick;
                                     }
                                     double[] insertItemVolumes = new double[insertItems.Length];
                                     insertItemVolumes[insertItems.Length - 1] = newVolume;
@@ -593,12 +593,12 @@ namespace TradingRelated
                                 // with rising prices, so index 0 stays the best (lowest) ask.
                                 if (newRate < newAskYields[0] - halfNumericTick)
                                 {
-                                    double changerItem = newRate;
+                                    double levelPrice = newRate;
                                     double[] insertItems = new double[Convert.ToInt32(Math.Round((newAskYields[0] - newRate) / numericTick, 0))];
                                     for (int itemIndex = 0; itemIndex < insertItems.Length; itemIndex++)
                                     {
-                                        insertItems[itemIndex] = changerItem;
-                                        changerItem += numericTick;
+                                        insertItems[itemIndex] = levelPrice;
+                                        levelPrice += numericTick;
                                     }
                                     double[] insertItemVolumes = new double[insertItems.Length];
                                     insertItemVolumes[0] = newVolume;
@@ -607,12 +607,12 @@ namespace TradingRelated
                                 }
                                 else if (newRate > newAskYields[newAskCount - 1] + halfNumericTick)
                                 {
-                                    double changerItem = newRate;
+                                    double levelPrice = newRate;
                                     double[] insertItems = new double[Convert.ToInt32(Math.Round((newRate - newAskYields[newAskCount - 1]) / numericTick, 0))];
                                     for (int itemIndex = insertItems.Length - 1; itemIndex >= 0; itemIndex--)
                                     {
-                                        insertItems[itemIndex] = changerItem;
-                                        changerItem -= numericTick;
+                                        insertItems[itemIndex] = levelPrice;
+                                        levelPrice -= numericTick;
                                     }
                                     double[] insertItemVolumes = new double[insertItems.Length];
                                     insertItemVolumes[insertItems.Length - 1] = newVolume;
@@ -693,10 +693,9 @@ namespace TradingRelated
 
             // The band reaches 5000 ticks either side of the mid point (10 * 500). For a non-JPY
             // pair that is 0.05; with a mid of 1.2500, rates between 1.2000 and 1.3000 count and
-            // all others are ignored. The variable named max holds the lower bound and min the
-            // upper.
-            double maxMarketPoint = atMiddleMarketYield - (10 * numericTick) * 500;
-            double minMarketPoint = atMiddleMarketYield + (10 * numericTick) * 500;
+            // all others are ignored.
+            double lowerMarketPoint = atMiddleMarketYield - (10 * numericTick) * 500;
+            double upperMarketPoint = atMiddleMarketYield + (10 * numericTick) * 500;
 
             List<double> bidTops = new List<double>();
             List<double> askTops = new List<double>();
@@ -751,7 +750,7 @@ namespace TradingRelated
                     // This second pass rebuilds the books from empty and keeps only rates inside
                     // the band around the mid point from the first pass. If the first pass never
                     // found a mid point, the mid point stays 0 and the band lies around zero.
-                    if (newRate > maxMarketPoint && newRate < minMarketPoint)
+                    if (newRate > lowerMarketPoint && newRate < upperMarketPoint)
                     {
                         if (lastReadByte == bidByte)
                         {
@@ -768,12 +767,12 @@ namespace TradingRelated
                                 {
                                     if (newRate > newBidYields[0] + halfNumericTick)
                                     {
-                                        double changerItem = newRate;
+                                        double levelPrice = newRate;
                                         double[] insertItems = new double[Convert.ToInt32(Math.Round((newRate - newBidYields[0]) / numericTick, 0))];
                                         for (int itemIndex = 0; itemIndex < insertItems.Length; itemIndex++)
                                         {
-                                            insertItems[itemIndex] = changerItem;
-                                            changerItem -= numericTick;
+                                            insertItems[itemIndex] = levelPrice;
+                                            levelPrice -= numericTick;
                                         }
                                         double[] insertItemVolumes = new double[insertItems.Length];
                                         insertItemVolumes[0] = newVolume;
@@ -782,12 +781,12 @@ namespace TradingRelated
                                     }
                                     else if (newRate < newBidYields[newBidCount - 1] - halfNumericTick)
                                     {
-                                        double changerItem = newRate;
+                                        double levelPrice = newRate;
                                         double[] insertItems = new double[Convert.ToInt32(Math.Round((newBidYields[newBidCount - 1] - newRate) / numericTick, 0))];
                                         for (int itemIndex = insertItems.Length - 1; itemIndex >= 0; itemIndex--)
                                         {
-                                            insertItems[itemIndex] = changerItem;
-                                            changerItem += numericTick;
+                                            insertItems[itemIndex] = levelPrice;
+                                            levelPrice += numericTick;
                                         }
                                         double[] insertItemVolumes = new double[insertItems.Length];
                                         insertItemVolumes[insertItems.Length - 1] = newVolume;
@@ -864,12 +863,12 @@ namespace TradingRelated
 
                                     if (newRate < newAskYields[0] - halfNumericTick)
                                     {
-                                        double changerItem = newRate;
+                                        double levelPrice = newRate;
                                         double[] insertItems = new double[Convert.ToInt32(Math.Round((newAskYields[0] - newRate) / numericTick, 0))];
                                         for (int itemIndex = 0; itemIndex < insertItems.Length; itemIndex++)
                                         {
-                                            insertItems[itemIndex] = changerItem;
-                                            changerItem += numericTick;
+                                            insertItems[itemIndex] = levelPrice;
+                                            levelPrice += numericTick;
                                         }
                                         double[] insertItemVolumes = new double[insertItems.Length];
                                         insertItemVolumes[0] = newVolume;
@@ -878,12 +877,12 @@ namespace TradingRelated
                                     }
                                     else if (newRate > newAskYields[newAskCount - 1] + halfNumericTick)
                                     {
-                                        double changerItem = newRate;
+                                        double levelPrice = newRate;
                                         double[] insertItems = new double[Convert.ToInt32(Math.Round((newRate - newAskYields[newAskCount - 1]) / numericTick, 0))];
                                         for (int itemIndex = insertItems.Length - 1; itemIndex >= 0; itemIndex--)
                                         {
-                                            insertItems[itemIndex] = changerItem;
-                                            changerItem -= numericTick;
+                                            insertItems[itemIndex] = levelPrice;
+                                            levelPrice -= numericTick;
                                         }
                                         double[] insertItemVolumes = new double[insertItems.Length];
                                         insertItemVolumes[insertItems.Length - 1] = newVolume;
