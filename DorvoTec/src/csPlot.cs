@@ -295,7 +295,7 @@ namespace DorvoTec
             System.Collections.ArrayList selectedTimeSeriesInFormula = new System.Collections.ArrayList();
             System.Collections.ArrayList arrayListOfDateTimeArrayLists = new System.Collections.ArrayList();
             System.Collections.ArrayList dateTimesInCommon = new System.Collections.ArrayList();
-            System.Collections.ArrayList dateTimesNotInCommon = new System.Collections.ArrayList();
+            System.Collections.ArrayList candidateDateTimes = new System.Collections.ArrayList();
 
             foreach (string[] runCodeYieldTypePair in m_run_codes_and_yield_types)
             {
@@ -325,12 +325,12 @@ namespace DorvoTec
             {
                 if (anArrayListOfDateTimes.Count > 0)
                 {
-                    dateTimesNotInCommon = anArrayListOfDateTimes;
+                    candidateDateTimes = anArrayListOfDateTimes;
                     break;
                 }
             }
 
-            foreach (DateTime aDateTime in dateTimesNotInCommon)
+            foreach (DateTime aDateTime in candidateDateTimes)
             {
                 bool dateTimeInCommon = true;
                 foreach (System.Collections.ArrayList anArrayListOfDateTimes in arrayListOfDateTimeArrayLists)
@@ -594,8 +594,8 @@ namespace DorvoTec
                             }
                         }
                     }
-                    string mope = anRPNParser.EvaluateExpression(formulaStringAtBeginToEnd, System.Type.GetType("System.Double"), false, null).ToString();
-                    m_y_values[i] = Convert.ToDouble(mope);
+                    string evaluatedValue = anRPNParser.EvaluateExpression(formulaStringAtBeginToEnd, typeof(double), false, null).ToString();
+                    m_y_values[i] = Convert.ToDouble(evaluatedValue);
                 }
             }
 
@@ -603,11 +603,11 @@ namespace DorvoTec
             // directly or indirectly (tick data -> minute files -> time series objects);
             // NOTE (2/1/12) this also includes data loaded from liquid spreads into the
             // time series object
-            foreach (string formulaOperator in allAvailableSecurities)
+            foreach (string securityVariable in allAvailableSecurities)
             {
                 // Volume and price/volume outputs are filled only when the formula is exactly one
                 // bare variable name, such as "S1".
-                if (m_formula_to_parse == formulaOperator)
+                if (m_formula_to_parse == securityVariable)
                 {
                     foreach (string[] runCodeYieldTypePair in m_run_codes_and_yield_types)
                     {
@@ -627,7 +627,7 @@ namespace DorvoTec
                                         // The key is the current count of positive volumes, so
                                         // keys run 0, 1, 2, … in the same order as the arrays
                                         // below.
-                                        positiveVolumeIndicesToOriginalIndices.Add(volumes.Count(), i);
+                                        positiveVolumeIndicesToOriginalIndices.Add(volumes.Count, i);
 
                                         dateTimesAllTimeSeriesPositiveVolumes.Add(dateTimesAllTimeSeries[i]);
                                         
@@ -732,7 +732,7 @@ namespace DorvoTec
                     // index map links each one back to its interval.
                     if (aYieldData.prop_volume > 0.0)
                     {
-                        positiveVolumeIndicesToOriginalIndices.Add(volumes.Count(), i);
+                        positiveVolumeIndicesToOriginalIndices.Add(volumes.Count, i);
 
                         dateTimesAllTimeSeriesPositiveVolumes.Add(aYieldData.prop_value_time);
                         
