@@ -62,16 +62,16 @@ namespace DorvoTec
                             // span gives 3 minutes left and 6 minutes right.
                             double minXRescale = minXvalue - 0.05 * (roundMaxXvalue - minXvalue);
                             double maxXRescale = roundMaxXvalue + 0.1 * (roundMaxXvalue - minXvalue);
-                            double bestBid = pricecurve.Points[pricecurve.NPts - 1].Y;
-                            double bestAsk = pricecurve.Points[pricecurve.NPts - 1].Y;
+                            double rangeHigh = pricecurve.Points[pricecurve.NPts - 1].Y;
+                            double rangeLow = pricecurve.Points[pricecurve.NPts - 1].Y;
                             // The default price axis is last price ±5 ticks, stretched to 1.5×
                             // below the top. For example, with a tick of 0.25 the range is
                             // last+1.25 down to last−2.5, then 0.25 headroom is added on top,
                             // giving last−2.5 to last+1.5.
-                            double maxYvalue = bestBid + 5 * this.iqFeedInstrumentsTickSize[inst];
-                            double minYvalue = bestAsk - 5 * this.iqFeedInstrumentsTickSize[inst];
-                            double minyValue = maxYvalue - 1.5 * (maxYvalue - minYvalue);
-                            double maxyValue = maxYvalue + 0.1 * (maxYvalue - minYvalue);
+                            double paddedHigh = rangeHigh + 5 * this.iqFeedInstrumentsTickSize[inst];
+                            double paddedLow = rangeLow - 5 * this.iqFeedInstrumentsTickSize[inst];
+                            double axisMinY = paddedHigh - 1.5 * (paddedHigh - paddedLow);
+                            double axisMaxY = paddedHigh + 0.1 * (paddedHigh - paddedLow);
                             for (int io = 0; io < this.iqFeedCurrentTimeFrameForm[tf][inst].Length; io++)
                             {
                                 if (!this.iqFeedCurrentTimeFrameForm[tf][inst][io].IsDisposed)
@@ -83,8 +83,8 @@ namespace DorvoTec
                                             ZedGraph.GraphPane tfpane = this.iqFeedCurrentTimeFrameZedGraphControl[tf][inst][io].GraphPane;
                                             bool flagRescale = false;
                                             bool plotFromLastUpdatedTime = false;
-                                            double y1AxisMin = -1;
-                                            double y1AxisMax = 4; //start with high frequency chart in the lower half of the bar chart screen
+                                            double y2AxisMin = -1;
+                                            double y2AxisMax = 4; //start with high frequency chart in the lower half of the bar chart screen
                                             // Window 3 of time frame 0 is the footprint chart. It
                                             // has its own time span and a tighter price range of
                                             // ±2 ticks around the cached extremes.
@@ -95,22 +95,22 @@ namespace DorvoTec
                                                 minXvalue = Math.Max(minXvalue, roundMaxXvalue - lastXValueTimeToShow);
                                                 minXRescale = minXvalue - 0.05 * (roundMaxXvalue - minXvalue);
                                                 maxXRescale = roundMaxXvalue + 0.1 * (roundMaxXvalue - minXvalue);
-                                                bestBid = pricecurve.Points[pricecurve.NPts - 1].Y;
-                                                bestAsk = pricecurve.Points[pricecurve.NPts - 1].Y;
-                                                // This is the maximum bid-ask span the footprint
+                                                rangeHigh = pricecurve.Points[pricecurve.NPts - 1].Y;
+                                                rangeLow = pricecurve.Points[pricecurve.NPts - 1].Y;
+                                                // This is the maximum high-low span the footprint
                                                 // shows. For example, 10 ticks at 0.25 gives 2.625.
-                                                double maxYvalueBestAsk = (0.5 + this.iqFeedShowMaxFootprintTicks) * this.iqFeedInstrumentsTickSize[inst];
-                                                double reqLowerPriceDifferential = maxYvalueBestAsk + 3 * this.iqFeedInstrumentsTickSize[inst];
+                                                double maxFootprintRange = (0.5 + this.iqFeedShowMaxFootprintTicks) * this.iqFeedInstrumentsTickSize[inst];
+                                                double reqLowerPriceDifferential = maxFootprintRange + 3 * this.iqFeedInstrumentsTickSize[inst];
                                                 double lastXvalueChart = this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][0];
                                                 double lastXvalueToChart = this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][1];
-                                                double lastBestAskToChart = this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][2];
-                                                double lastBestBidToChart = this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][3];
+                                                double cachedRangeLow = this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][2];
+                                                double cachedRangeHigh = this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][3];
                                                 // The footprint window keeps its cached price range
                                                 // unless a new price breaks out of it, the time
                                                 // window start moved, or the cached span is more
                                                 // than three ticks wider than the footprint allows.
                                                 // Any of these forces a full rescan from minXvalue.
-                                                if ((bestBid > lastBestBidToChart) || (bestAsk < lastBestAskToChart) || (minXvalue != lastXvalueChart) || ((lastBestBidToChart - lastBestAskToChart) > reqLowerPriceDifferential)) //recheck which prices to display
+                                                if ((rangeHigh > cachedRangeHigh) || (rangeLow < cachedRangeLow) || (minXvalue != lastXvalueChart) || ((cachedRangeHigh - cachedRangeLow) > reqLowerPriceDifferential)) //recheck which prices to display
                                                 {
                                                     plotFromLastUpdatedTime = true;
                                                 }
@@ -118,7 +118,7 @@ namespace DorvoTec
                                                 {
                                                     // This is the incremental scan. It walks back only
                                                     // over points newer than the last charted time,
-                                                    // widening bid and ask by new extremes. It stops
+                                                    // widening high and low by new extremes. It stops
                                                     // early once the span exceeds the footprint limit.
                                                     for (int il = (pricecurve.NPts - 2); il >= 0; il--)
                                                     {
@@ -126,15 +126,15 @@ namespace DorvoTec
                                                         {
                                                             break;
                                                         }
-                                                        else if (pricecurve.Points[il].Y > bestBid)
+                                                        else if (pricecurve.Points[il].Y > rangeHigh)
                                                         {
-                                                            bestBid = pricecurve.Points[il].Y;
+                                                            rangeHigh = pricecurve.Points[il].Y;
                                                         }
-                                                        else if (pricecurve.Points[il].Y < bestAsk)
+                                                        else if (pricecurve.Points[il].Y < rangeLow)
                                                         {
-                                                            bestAsk = pricecurve.Points[il].Y;
+                                                            rangeLow = pricecurve.Points[il].Y;
                                                         }
-                                                        if ((bestBid - bestAsk) > maxYvalueBestAsk)
+                                                        if ((rangeHigh - rangeLow) > maxFootprintRange)
                                                         {
                                                             break;
                                                         }
@@ -142,23 +142,23 @@ namespace DorvoTec
                                                     // A new extreme still invalidates the cache.
                                                     // Otherwise the cached bounds are reused, so the
                                                     // axis stays put and no full redraw is triggered.
-                                                    if ((bestBid > lastBestBidToChart) || (bestAsk < lastBestAskToChart))
+                                                    if ((rangeHigh > cachedRangeHigh) || (rangeLow < cachedRangeLow))
                                                     {
                                                         plotFromLastUpdatedTime = true;
                                                     }
                                                     else
                                                     {
-                                                        bestBid = lastBestBidToChart;
-                                                        bestAsk = lastBestAskToChart;
+                                                        rangeHigh = cachedRangeHigh;
+                                                        rangeLow = cachedRangeLow;
                                                     }
                                                 }
                                                 if (plotFromLastUpdatedTime)
                                                 {
-                                                    bestBid = pricecurve.Points[pricecurve.NPts - 1].Y;
-                                                    bestAsk = pricecurve.Points[pricecurve.NPts - 1].Y;
-                                                    // The full rescan rebuilds bid and ask from the
+                                                    rangeHigh = pricecurve.Points[pricecurve.NPts - 1].Y;
+                                                    rangeLow = pricecurve.Points[pricecurve.NPts - 1].Y;
+                                                    // The full rescan rebuilds high and low from the
                                                     // newest point back to the window start. It also
-                                                    // stops once the span exceeds maxYvalueBestAsk, so
+                                                    // stops once the span exceeds maxFootprintRange, so
                                                     // the axis never grows past the configured footprint
                                                     // tick count.
                                                     for (int ij = (pricecurve.NPts - 2); ij >= 0; ij--)
@@ -167,15 +167,15 @@ namespace DorvoTec
                                                         {
                                                             break;
                                                         }
-                                                        else if (pricecurve.Points[ij].Y > bestBid)
+                                                        else if (pricecurve.Points[ij].Y > rangeHigh)
                                                         {
-                                                            bestBid = pricecurve.Points[ij].Y;
+                                                            rangeHigh = pricecurve.Points[ij].Y;
                                                         }
-                                                        else if (pricecurve.Points[ij].Y < bestAsk)
+                                                        else if (pricecurve.Points[ij].Y < rangeLow)
                                                         {
-                                                            bestAsk = pricecurve.Points[ij].Y;
+                                                            rangeLow = pricecurve.Points[ij].Y;
                                                         }
-                                                        if ((bestBid - bestAsk) > maxYvalueBestAsk)
+                                                        if ((rangeHigh - rangeLow) > maxFootprintRange)
                                                         {
                                                             break;
                                                         }
@@ -186,26 +186,26 @@ namespace DorvoTec
                                                 // newest point's time in slot 1.
                                                 this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][0] = minXvalue;
                                                 this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][1] = lastXvalue;
-                                                this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][2] = bestAsk;
-                                                this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][3] = bestBid;
-                                                maxYvalue = bestBid + 2 * this.iqFeedInstrumentsTickSize[inst];
-                                                minYvalue = bestAsk - 2 * this.iqFeedInstrumentsTickSize[inst];
-                                                minyValue = minYvalue;
-                                                maxyValue = maxYvalue;
+                                                this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][2] = rangeLow;
+                                                this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][3] = rangeHigh;
+                                                paddedHigh = rangeHigh + 2 * this.iqFeedInstrumentsTickSize[inst];
+                                                paddedLow = rangeLow - 2 * this.iqFeedInstrumentsTickSize[inst];
+                                                axisMinY = paddedLow;
+                                                axisMaxY = paddedHigh;
                                             }
                                             else
                                             {
                                                 calcMaxXvalue = this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][1];
-                                                bestBid = pricecurve.Points[pricecurve.NPts - 1].Y;
-                                                bestAsk = pricecurve.Points[pricecurve.NPts - 1].Y;
+                                                rangeHigh = pricecurve.Points[pricecurve.NPts - 1].Y;
+                                                rangeLow = pricecurve.Points[pricecurve.NPts - 1].Y;
                                                 double lastXvalueChart = this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][0];
                                                 double lastXvalueToChart = this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][1];
-                                                double lastBestAskToChart = this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][2];
-                                                double lastBestBidToChart = this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][3];
+                                                double cachedRangeLow = this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][2];
+                                                double cachedRangeHigh = this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][3];
                                                 // Non-footprint windows use the same cache test
                                                 // without the span-width check. Their scans are not
                                                 // capped by a tick count.
-                                                if ((bestBid > lastBestBidToChart) || (bestAsk < lastBestAskToChart) || (minXvalue != lastXvalueChart))
+                                                if ((rangeHigh > cachedRangeHigh) || (rangeLow < cachedRangeLow) || (minXvalue != lastXvalueChart))
                                                 {
                                                     plotFromLastUpdatedTime = true;
                                                 }
@@ -217,42 +217,42 @@ namespace DorvoTec
                                                         {
                                                             break;
                                                         }
-                                                        else if (pricecurve.Points[il].Y > bestBid)
+                                                        else if (pricecurve.Points[il].Y > rangeHigh)
                                                         {
-                                                            bestBid = pricecurve.Points[il].Y;
+                                                            rangeHigh = pricecurve.Points[il].Y;
                                                         }
-                                                        else if (pricecurve.Points[il].Y < bestAsk)
+                                                        else if (pricecurve.Points[il].Y < rangeLow)
                                                         {
-                                                            bestAsk = pricecurve.Points[il].Y;
+                                                            rangeLow = pricecurve.Points[il].Y;
                                                         }
                                                     }
-                                                    if ((bestBid > lastBestBidToChart) || (bestAsk < lastBestAskToChart))
+                                                    if ((rangeHigh > cachedRangeHigh) || (rangeLow < cachedRangeLow))
                                                     {
                                                         plotFromLastUpdatedTime = true;
                                                     }
                                                     else
                                                     {
-                                                        bestBid = lastBestBidToChart;
-                                                        bestAsk = lastBestAskToChart;
+                                                        rangeHigh = cachedRangeHigh;
+                                                        rangeLow = cachedRangeLow;
                                                     }
                                                 }
                                                 if (plotFromLastUpdatedTime)
                                                 {
-                                                    bestBid = pricecurve.Points[pricecurve.NPts - 1].Y;
-                                                    bestAsk = pricecurve.Points[pricecurve.NPts - 1].Y;
+                                                    rangeHigh = pricecurve.Points[pricecurve.NPts - 1].Y;
+                                                    rangeLow = pricecurve.Points[pricecurve.NPts - 1].Y;
                                                     for (int ij = (pricecurve.NPts - 2); ij >= 0; ij--)
                                                     {
                                                         if (pricecurve.Points[ij].X <= minXvalue)
                                                         {
                                                             break;
                                                         }
-                                                        else if (pricecurve.Points[ij].Y > bestBid)
+                                                        else if (pricecurve.Points[ij].Y > rangeHigh)
                                                         {
-                                                            bestBid = pricecurve.Points[ij].Y;
+                                                            rangeHigh = pricecurve.Points[ij].Y;
                                                         }
-                                                        else if (pricecurve.Points[ij].Y < bestAsk)
+                                                        else if (pricecurve.Points[ij].Y < rangeLow)
                                                         {
-                                                            bestAsk = pricecurve.Points[ij].Y;
+                                                            rangeLow = pricecurve.Points[ij].Y;
                                                         }
                                                     }
                                                 }
@@ -269,12 +269,12 @@ namespace DorvoTec
                                                 {
                                                     this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][1] = lastXvalue;
                                                 }
-                                                this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][2] = bestAsk;
-                                                this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][3] = bestBid;
-                                                maxYvalue = bestBid + 5 * this.iqFeedInstrumentsTickSize[inst];
-                                                minYvalue = bestAsk - 5 * this.iqFeedInstrumentsTickSize[inst];
-                                                minyValue = maxYvalue - 1.5 * (maxYvalue - minYvalue);
-                                                maxyValue = maxYvalue + 0.1 * (maxYvalue - minYvalue);
+                                                this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][2] = rangeLow;
+                                                this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][3] = rangeHigh;
+                                                paddedHigh = rangeHigh + 5 * this.iqFeedInstrumentsTickSize[inst];
+                                                paddedLow = rangeLow - 5 * this.iqFeedInstrumentsTickSize[inst];
+                                                axisMinY = paddedHigh - 1.5 * (paddedHigh - paddedLow);
+                                                axisMaxY = paddedHigh + 0.1 * (paddedHigh - paddedLow);
                                                 // Slots 4 and 5 cache the secondary-axis min and max
                                                 // from the previous pass.
                                                 double lastOverallMin = this.iqFeedCurrentTimeFramePlotTimeAndPriceRange[tf][inst][io][4];
@@ -361,21 +361,21 @@ namespace DorvoTec
                                                 // from 8 to 38.
                                                 if ((overallMax != double.NegativeInfinity) && (overallMin != double.PositiveInfinity) && (overallMax != overallMin))
                                                 {
-                                                    y1AxisMin = overallMin - 0.2 * (overallMax - overallMin);
-                                                    y1AxisMax = y1AxisMin + 3 * (overallMax - overallMin);
+                                                    y2AxisMin = overallMin - 0.2 * (overallMax - overallMin);
+                                                    y2AxisMax = y2AxisMin + 3 * (overallMax - overallMin);
                                                 }
                                             }
                                             // Axes are reassigned, and the whole control redrawn,
                                             // only when a limit actually differs. Otherwise the
                                             // partial repaint further down is used.
-                                            if ((minXRescale != tfpane.XAxis.Scale.Min) || (maxXRescale != tfpane.XAxis.Scale.Max) || (minyValue != tfpane.YAxis.Scale.Min) || (maxyValue != tfpane.YAxis.Scale.Max) || (y1AxisMin != tfpane.Y2Axis.Scale.Min) || (y1AxisMax != tfpane.Y2Axis.Scale.Max))
+                                            if ((minXRescale != tfpane.XAxis.Scale.Min) || (maxXRescale != tfpane.XAxis.Scale.Max) || (axisMinY != tfpane.YAxis.Scale.Min) || (axisMaxY != tfpane.YAxis.Scale.Max) || (y2AxisMin != tfpane.Y2Axis.Scale.Min) || (y2AxisMax != tfpane.Y2Axis.Scale.Max))
                                             {
                                                 tfpane.XAxis.Scale.Min = minXRescale;
                                                 tfpane.XAxis.Scale.Max = maxXRescale;
-                                                tfpane.YAxis.Scale.Min = minyValue;
-                                                tfpane.YAxis.Scale.Max = maxyValue;
-                                                tfpane.Y2Axis.Scale.Min = y1AxisMin;
-                                                tfpane.Y2Axis.Scale.Max = y1AxisMax;
+                                                tfpane.YAxis.Scale.Min = axisMinY;
+                                                tfpane.YAxis.Scale.Max = axisMaxY;
+                                                tfpane.Y2Axis.Scale.Min = y2AxisMin;
+                                                tfpane.Y2Axis.Scale.Max = y2AxisMax;
                                                 flagRescale = true;
                                             }
                                             // Price labels are positioned once per instrument,
@@ -387,11 +387,11 @@ namespace DorvoTec
                                                 if ((tf != 0) || (io != 3))
                                                 {
                                                     priceRangeFlag = true;
-                                                    ((ZedGraph.TextObj)(this.iqFeedDisplayedBidPriceTextObject[tf][inst])).Location.X = (lastXvalue + 0.1 * (tfpane.XAxis.Scale.Max - lastXvalue));
-                                                    ((ZedGraph.TextObj)(this.iqFeedDisplayedAskPriceTextObject[tf][inst])).Location.X = ((ZedGraph.TextObj)(this.iqFeedDisplayedBidPriceTextObject[tf][inst])).Location.X;
-                                                    ((ZedGraph.TextObj)(this.iqFeedDisplayedBidPriceTextObject[tf][inst])).Location.Y = (this.iqFeedCurrentTimeFrameBestBid[0][inst] - 0.025 * (tfpane.YAxis.Scale.Max - tfpane.YAxis.Scale.Min));
+                                                    this.iqFeedDisplayedBidPriceTextObject[tf][inst].Location.X = (lastXvalue + 0.1 * (tfpane.XAxis.Scale.Max - lastXvalue));
+                                                    this.iqFeedDisplayedAskPriceTextObject[tf][inst].Location.X = this.iqFeedDisplayedBidPriceTextObject[tf][inst].Location.X;
+                                                    this.iqFeedDisplayedBidPriceTextObject[tf][inst].Location.Y = (this.iqFeedCurrentTimeFrameBestBid[0][inst] - 0.025 * (tfpane.YAxis.Scale.Max - tfpane.YAxis.Scale.Min));
                                                     this.iqFeedDisplayedBidPriceTextObject[tf][inst].Text = Math.Round(this.iqFeedCurrentTimeFrameBestBid[0][inst], this.iqFeedDisplayPriceDecimalsToRound[inst]).ToString(this.iqFeedDisplayPriceFormat[inst]);
-                                                    ((ZedGraph.TextObj)(this.iqFeedDisplayedAskPriceTextObject[tf][inst])).Location.Y = (((ZedGraph.TextObj)(this.iqFeedDisplayedBidPriceTextObject[tf][inst])).Location.Y + 0.05 * (tfpane.YAxis.Scale.Max - tfpane.YAxis.Scale.Min));
+                                                    this.iqFeedDisplayedAskPriceTextObject[tf][inst].Location.Y = (this.iqFeedDisplayedBidPriceTextObject[tf][inst].Location.Y + 0.05 * (tfpane.YAxis.Scale.Max - tfpane.YAxis.Scale.Min));
                                                     this.iqFeedDisplayedAskPriceTextObject[tf][inst].Text = Math.Round(this.iqFeedCurrentTimeFrameBestAsk[0][inst], this.iqFeedDisplayPriceDecimalsToRound[inst]).ToString(this.iqFeedDisplayPriceFormat[inst]);
                                                 }
                                             }
@@ -498,7 +498,6 @@ namespace DorvoTec
                 // lines (containing "//") and blank lines are skipped. Value lines are then read
                 // in a fixed order, so adding or removing a line shifts every later value.
                 System.Collections.Generic.List<string> file = DataAccess.csIO.ReadFile(TradingRelated.csUtilities.iqFeedTimeFrameToInstrumentToLivePlotVisibilityFilePath);
-                char[] spliton = { ',' };
                 string[] splitLine;
                 for (int i = 0; i < file.Count; i++)
                 {
@@ -507,15 +506,15 @@ namespace DorvoTec
                         // The first non-comment line after the header is read and then discarded.
                         // The per-time-frame point counts come from the line after it.
                         for (; ((file[i].Contains("//") == true) || (file[i].Length == 0)); i++) ;
-                        splitLine = file[i].Split(spliton);
+                        splitLine = file[i].Split(this.commaDelimiter);
                         i++;
-                        splitLine = file[i].Split(spliton);
+                        splitLine = file[i].Split(this.commaDelimiter);
                         for (int j = 0; j < splitLine.Length; j++)
                         {
                             (this.iqFeedShowNTimeFramePoints).Add(System.Convert.ToInt32(splitLine[j].Trim()));
                         }
                         i++;
-                        splitLine = file[i].Split(spliton);
+                        splitLine = file[i].Split(this.commaDelimiter);
                         for (int j = 0; j < splitLine.Length; j++)
                         {
                             (this.iqFeedStoreNTimeFrameHoursOfDataPoints).Add(System.Convert.ToInt32(splitLine[j].Trim()));
@@ -523,17 +522,17 @@ namespace DorvoTec
                         i++;
                         this.iqFeedStoreNTimeFrameDataPoints = System.Convert.ToInt32(file[i].Trim());
                         i++;
-                        splitLine = file[i].Split(spliton);
+                        splitLine = file[i].Split(this.commaDelimiter);
                         for (int j = 0; j < splitLine.Length; j++)
                         {
                             (this.iqFeedDisplayPriceDecimalsToRound).Add(System.Convert.ToInt32(splitLine[j].Trim()));
                             (this.iqFeedDisplayPriceFormat).Add("N" + (this.iqFeedDisplayPriceDecimalsToRound)[(this.iqFeedDisplayPriceDecimalsToRound).Count - 1].ToString());
                         }
                         i++;
-                        int tempValue = System.Convert.ToInt32(file[i].Trim());
+                        int plotRedrawStepMilliseconds = System.Convert.ToInt32(file[i].Trim());
                         // The redraw interval is converted to timer ticks, with at least 1. For
                         // example, 1000 with a timer interval of 250 gives 4, and 100 gives 1.
-                        this.obfxLivePlotTimerTicksToRedraw = Math.Max(1, (int)System.Math.Floor(((decimal)tempValue / (decimal)this.m_download_frequency_Timer.Interval)));
+                        this.obfxLivePlotTimerTicksToRedraw = Math.Max(1, (int)System.Math.Floor(((decimal)plotRedrawStepMilliseconds / (decimal)this.m_download_frequency_Timer.Interval)));
                         i++;
                         this.iqFeedShowNMinutesFootprint = System.Convert.ToInt32(file[i].Trim());
                         i++;
@@ -548,7 +547,7 @@ namespace DorvoTec
                         // and a positive value makes the form visible.
                         for (; ((i < file.Count) && (((file[i]).Length > 0) && ((file[i]).Contains("//") == false))); i++)
                         {
-                            splitLine = (file[i]).Split(spliton);
+                            splitLine = (file[i]).Split(this.commaDelimiter);
                             // Rows with a different column count are ignored, and j is not
                             // advanced, so they do not shift later instruments.
                             if ((splitLine.Length - 1) == (this.iqFeedTimeFramesInSeconds).Count)
@@ -576,7 +575,7 @@ namespace DorvoTec
                         for (; ((file[i].Contains("//") == true) || (file[i].Length == 0)); i++) ;
                         for (; ((i < file.Count) && (((file[i]).Length > 0) && ((file[i]).Contains("//") == false))); i++)
                         {
-                            splitLine = (file[i]).Split(spliton);
+                            splitLine = (file[i]).Split(this.commaDelimiter);
                             // Rows with fewer than 11 columns are ignored, so their instrument
                             // gets no entry and all later instruments shift down one.
                             if (splitLine.Length >= 11)
