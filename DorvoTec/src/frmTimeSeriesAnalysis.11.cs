@@ -27,9 +27,9 @@ namespace DorvoTec
                     {
                         for (int j = 0; j < iqFeedCurrentTimeFrameForm[i].Count; j++)
                         {
-                            bool ok = false;
+                            bool priceLabelsPlaced = false;
                             CurveItem curveItem = iqFeedCurrentTimeFrameZedGraphControl[i][j][0].GraphPane.CurveList[0];
-                            double verifiedMinX = curveItem.Points[0].X;
+                            double windowStartX = curveItem.Points[0].X;
                             // The flat per-chart settings arrays use the index 3 * j + i, so each
                             // instrument j owns three consecutive slots, one per time frame i.
                             // This is only valid while there are at most three time frames.
@@ -38,9 +38,9 @@ namespace DorvoTec
                                 // When the curve has more points than the configured count, the
                                 // left edge is the point that many positions back from the end.
                                 // Otherwise the first point is used.
-                                verifiedMinX = curveItem.Points[curveItem.NPts - iqFeedShowNTimeFramePoints[3 * j + i]].X;
+                                windowStartX = curveItem.Points[curveItem.NPts - iqFeedShowNTimeFramePoints[3 * j + i]].X;
                             }
-                            DateTime minDateTime = DateTime.FromOADate(verifiedMinX);
+                            DateTime minDateTime = DateTime.FromOADate(windowStartX);
                             minDateTime = new DateTime(minDateTime.Year, minDateTime.Month, minDateTime.Day, minDateTime.Hour, minDateTime.Minute, 0);
                             // Truncate to the whole minute, then step back to an even minute, so
                             // the left edge lands on even minutes. For example 10:37:45 becomes
@@ -49,45 +49,45 @@ namespace DorvoTec
                             {
                                 minDateTime = minDateTime.AddMinutes(-1);
                             }
-                            verifiedMinX = minDateTime.ToOADate();
-                            DateTime timeRef = new DateTime(iqFeedTimeFrameEnd[i].Year, iqFeedTimeFrameEnd[i].Month, iqFeedTimeFrameEnd[i].Day, iqFeedTimeFrameEnd[i].Hour, iqFeedTimeFrameEnd[i].Minute, 0);
+                            windowStartX = minDateTime.ToOADate();
+                            DateTime timeFrameEndMinute = new DateTime(iqFeedTimeFrameEnd[i].Year, iqFeedTimeFrameEnd[i].Month, iqFeedTimeFrameEnd[i].Day, iqFeedTimeFrameEnd[i].Hour, iqFeedTimeFrameEnd[i].Minute, 0);
                             // The right edge is two minutes past the minute in which the current
                             // time frame ends.
-                            double verifiedMaxX = timeRef.AddMinutes(2).ToOADate();
+                            double windowEndX = timeFrameEndMinute.AddMinutes(2).ToOADate();
                             // This is the default start of the partial redraw: half a minute
                             // before the two-minute window that precedes the current minute.
-                            double minimumXToUpdate = timeRef.AddMinutes(-2.5).ToOADate();
-                            double maximumXToUpdate = curveItem.Points[curveItem.NPts - 1].X;
+                            double minimumXToUpdate = timeFrameEndMinute.AddMinutes(-2.5).ToOADate();
+                            double lastPointX = curveItem.Points[curveItem.NPts - 1].X;
                             // Minutes are converted to OLE Automation days. For example 60 minutes
                             // gives 60 / 1440 = 0.041667.
                             double newXRange = iqFeedShowNTimeFrameMins[3 * j + i] / (24d * 60d);
                             // Never show more than the configured number of minutes, even if the
                             // point-count edge is further left.
-                            verifiedMinX = Math.Max(verifiedMinX, verifiedMaxX - newXRange);
+                            windowStartX = Math.Max(windowStartX, windowEndX - newXRange);
                             // Pad 5% of the span on the left and 10% on the right, which leaves
                             // room for the bid and ask labels.
-                            double verifiedMin = verifiedMinX - 0.05 * (verifiedMaxX - verifiedMinX);
-                            double verifiedMax = verifiedMaxX + 0.1 * (verifiedMaxX - verifiedMinX);
-                            // Bid and ask both start from the last price, so the default band is
+                            double axisMinX = windowStartX - 0.05 * (windowEndX - windowStartX);
+                            double axisMaxX = windowEndX + 0.1 * (windowEndX - windowStartX);
+                            // High and low both start from the last price, so the default band is
                             // centred on the last trade.
-                            double p1BestBid = curveItem.Points[curveItem.NPts - 1].Y;
-                            double p1BestAsk = curveItem.Points[curveItem.NPts - 1].Y;
-                            double newBestBid = p1BestBid + 5d * iqFeedInstrumentsTickSize[j];
-                            double newBestAsk = p1BestAsk - 5d * iqFeedInstrumentsTickSize[j];
+                            double rangeHigh = curveItem.Points[curveItem.NPts - 1].Y;
+                            double rangeLow = curveItem.Points[curveItem.NPts - 1].Y;
+                            double paddedHigh = rangeHigh + 5d * iqFeedInstrumentsTickSize[j];
+                            double paddedLow = rangeLow - 5d * iqFeedInstrumentsTickSize[j];
                             // This band runs from 10 ticks below to 6 ticks above the last price.
-                            // For example, with tick 0.25 and last price 100: bid 101.25, ask
+                            // For example, with tick 0.25 and last price 100: high 101.25, low
                             // 98.75, so min is 97.5 and max is 101.5.
-                            double minPrice = newBestBid - 1.5 * (newBestBid - newBestAsk);
-                            double maxPrice = newBestBid + 0.1 * (newBestBid - newBestAsk);
+                            double minPrice = paddedHigh - 1.5 * (paddedHigh - paddedLow);
+                            double maxPrice = paddedHigh + 0.1 * (paddedHigh - paddedLow);
                             for (int k = 0; k < iqFeedCurrentTimeFrameForm[i][j].Length; k++)
                             {
                                 if ((iqFeedCurrentTimeFrameForm[i][j][k].IsDisposed == false) && iqFeedCurrentTimeFrameForm[i][j][k].Visible && (iqFeedCurrentTimeFrameForm[i][j][k].WindowState != FormWindowState.Minimized))
                                 {
                                     GraphPane graphPane = iqFeedCurrentTimeFrameZedGraphControl[i][j][k].GraphPane;
-                                    bool rescaleAxesKO = false;
-                                    bool updateRectKO = false;
-                                    double verifiedMinY2 = -1d;
-                                    double verifiedMaxY2Shift = 4d;
+                                    bool fullRescan = false;
+                                    bool axesRescaled = false;
+                                    double y2AxisMin = -1d;
+                                    double y2AxisMax = 4d;
                                     // Pane 3 of time frame 0 is the footprint chart. It is scaled
                                     // by its own minute and tick limits. The values it narrows
                                     // below stay in these shared variables for any later pane k of
@@ -95,13 +95,13 @@ namespace DorvoTec
                                     if ((i == 0) && (k == 3))
                                     {
                                         //Update footPrint in most recent minutes
-                                        minimumXToUpdate = timeRef.AddMinutes(-2.5).ToOADate();
+                                        minimumXToUpdate = timeFrameEndMinute.AddMinutes(-2.5).ToOADate();
                                         newXRange = (iqFeedShowNMinutesFootprintHFF[j]) / (24d * 60d);
-                                        verifiedMinX = Math.Max(verifiedMinX, verifiedMaxX - newXRange);
-                                        verifiedMin = verifiedMinX - 0.05 * (verifiedMaxX - verifiedMinX);
-                                        verifiedMax = verifiedMaxX + 0.1 * (verifiedMaxX - verifiedMinX);
-                                        p1BestBid = curveItem.Points[curveItem.NPts - 1].Y;
-                                        p1BestAsk = curveItem.Points[curveItem.NPts - 1].Y;
+                                        windowStartX = Math.Max(windowStartX, windowEndX - newXRange);
+                                        axisMinX = windowStartX - 0.05 * (windowEndX - windowStartX);
+                                        axisMaxX = windowEndX + 0.1 * (windowEndX - windowStartX);
+                                        rangeHigh = curveItem.Points[curveItem.NPts - 1].Y;
+                                        rangeLow = curveItem.Points[curveItem.NPts - 1].Y;
                                         // This is the allowed footprint height. For example, 10
                                         // ticks at 0.25 gives 10.5 * 0.25 = 2.625, and the refit
                                         // limit adds three ticks, giving 3.375.
@@ -111,17 +111,17 @@ namespace DorvoTec
                                         // the last X already scanned, [2] and [3] the low and high
                                         // of the price band, and [4] and [5] the low and high of
                                         // the volume band.
-                                        double p1MinimumXToUpdate = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][0];
-                                        double p2MinimumXToUpdate = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][1];
-                                        double p2MinimumPriceToUpdate = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][2];
-                                        double p2MaximumPriceToUpdate = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][3];
+                                        double cachedWindowStartX = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][0];
+                                        double cachedLastScannedX = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][1];
+                                        double cachedRangeLow = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][2];
+                                        double cachedRangeHigh = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][3];
                                         // The cached band is reused only if the last price is
                                         // still inside it, the left edge has not moved, and the
                                         // band is not taller than the refit limit. Otherwise a
                                         // full refit is forced.
-                                        if ((p1BestAsk > p2MaximumPriceToUpdate) || (p1BestBid < p2MinimumPriceToUpdate) || (verifiedMinX != p1MinimumXToUpdate) || ((p2MaximumPriceToUpdate - p2MinimumPriceToUpdate) > priceRangeMax))
+                                        if ((rangeLow > cachedRangeHigh) || (rangeHigh < cachedRangeLow) || (windowStartX != cachedWindowStartX) || ((cachedRangeHigh - cachedRangeLow) > priceRangeMax))
                                         {
-                                            rescaleAxesKO = true;
+                                            fullRescan = true;
                                         }
                                         else
                                         {
@@ -130,21 +130,21 @@ namespace DorvoTec
                                             // exceeds the footprint height.
                                             for (int m = curveItem.NPts - 2; m >= 0; m--)
                                             {
-                                                if (curveItem.Points[m].X < p2MinimumXToUpdate)
+                                                if (curveItem.Points[m].X < cachedLastScannedX)
                                                 {
                                                     break;
                                                 }
                                                 else
                                                 {
-                                                    if (curveItem.Points[m].Y > p1BestBid)
+                                                    if (curveItem.Points[m].Y > rangeHigh)
                                                     {
-                                                        p1BestBid = curveItem.Points[m].Y;
+                                                        rangeHigh = curveItem.Points[m].Y;
                                                     }
-                                                    else if (curveItem.Points[m].Y < p1BestAsk)
+                                                    else if (curveItem.Points[m].Y < rangeLow)
                                                     {
-                                                        p1BestAsk = curveItem.Points[m].Y;
+                                                        rangeLow = curveItem.Points[m].Y;
                                                     }
-                                                    if ((p1BestBid - p1BestAsk) > priceRange)
+                                                    if ((rangeHigh - rangeLow) > priceRange)
                                                     {
                                                         break;
                                                     }
@@ -154,40 +154,40 @@ namespace DorvoTec
                                             // refit. Otherwise keep the cached band exactly, so
                                             // the axis values stay equal and only a partial redraw
                                             // happens.
-                                            if ((p1BestBid > p2MaximumPriceToUpdate) || (p1BestAsk < p2MinimumPriceToUpdate))
+                                            if ((rangeHigh > cachedRangeHigh) || (rangeLow < cachedRangeLow))
                                             {
-                                                rescaleAxesKO = true;
+                                                fullRescan = true;
                                             }
                                             else
                                             {
-                                                p1BestBid = p2MaximumPriceToUpdate;
-                                                p1BestAsk = p2MinimumPriceToUpdate;
+                                                rangeHigh = cachedRangeHigh;
+                                                rangeLow = cachedRangeLow;
                                             }
                                         }
-                                        if (rescaleAxesKO == true)
+                                        if (fullRescan == true)
                                         {
                                             // On a full refit, rebuild the band from every point
                                             // right of the left edge, still capped at the
                                             // footprint height.
-                                            p1BestBid = curveItem.Points[curveItem.NPts - 1].Y;
-                                            p1BestAsk = curveItem.Points[curveItem.NPts - 1].Y;
+                                            rangeHigh = curveItem.Points[curveItem.NPts - 1].Y;
+                                            rangeLow = curveItem.Points[curveItem.NPts - 1].Y;
                                             for (int m = curveItem.NPts - 2; m >= 0; m--)
                                             {
-                                                if (curveItem.Points[m].X <= verifiedMinX)
+                                                if (curveItem.Points[m].X <= windowStartX)
                                                 {
                                                     break;
                                                 }
                                                 else
                                                 {
-                                                    if (curveItem.Points[m].Y > p1BestBid)
+                                                    if (curveItem.Points[m].Y > rangeHigh)
                                                     {
-                                                        p1BestBid = curveItem.Points[m].Y;
+                                                        rangeHigh = curveItem.Points[m].Y;
                                                     }
-                                                    else if (curveItem.Points[m].Y < p1BestAsk)
+                                                    else if (curveItem.Points[m].Y < rangeLow)
                                                     {
-                                                        p1BestAsk = curveItem.Points[m].Y;
+                                                        rangeLow = curveItem.Points[m].Y;
                                                     }
-                                                    if ((p1BestBid - p1BestAsk) > priceRange)
+                                                    if ((rangeHigh - rangeLow) > priceRange)
                                                     {
                                                         break;
                                                     }
@@ -196,31 +196,31 @@ namespace DorvoTec
                                         }
                                         // The cached band is stored before padding, so the next
                                         // call compares against raw prices.
-                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][0] = verifiedMinX;
-                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][1] = maximumXToUpdate;
-                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][2] = p1BestAsk;
-                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][3] = p1BestBid;
+                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][0] = windowStartX;
+                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][1] = lastPointX;
+                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][2] = rangeLow;
+                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][3] = rangeHigh;
                                         // The footprint uses a symmetric 2-tick margin instead of
                                         // the 5-tick, 1.5x/0.1x layout used by the other panes.
-                                        newBestBid = p1BestBid + 2d * iqFeedInstrumentsTickSize[j];
-                                        newBestAsk = p1BestAsk - 2d * iqFeedInstrumentsTickSize[j];
-                                        minPrice = newBestAsk;
-                                        maxPrice = newBestBid;
+                                        paddedHigh = rangeHigh + 2d * iqFeedInstrumentsTickSize[j];
+                                        paddedLow = rangeLow - 2d * iqFeedInstrumentsTickSize[j];
+                                        minPrice = paddedLow;
+                                        maxPrice = paddedHigh;
                                     }
                                     else
                                     {
                                         // For the other panes, the partial redraw starts at the
                                         // last X scanned on the previous call.
                                         minimumXToUpdate = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][1];
-                                        p1BestBid = curveItem.Points[curveItem.NPts - 1].Y;
-                                        p1BestAsk = curveItem.Points[curveItem.NPts - 1].Y;
-                                        double p1MinimumXToUpdate = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][0];
-                                        double p2MaximumXToUpdate = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][1];
-                                        double p2MinimumPriceToUpdate = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][2];
-                                        double p2MaximumPriceToUpdate = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][3];
-                                        if ((p1BestBid > p2MaximumPriceToUpdate) || (p1BestAsk < p2MinimumPriceToUpdate) || (verifiedMinX != p1MinimumXToUpdate))
+                                        rangeHigh = curveItem.Points[curveItem.NPts - 1].Y;
+                                        rangeLow = curveItem.Points[curveItem.NPts - 1].Y;
+                                        double cachedWindowStartX = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][0];
+                                        double cachedLastScannedX = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][1];
+                                        double cachedRangeLow = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][2];
+                                        double cachedRangeHigh = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][3];
+                                        if ((rangeHigh > cachedRangeHigh) || (rangeLow < cachedRangeLow) || (windowStartX != cachedWindowStartX))
                                         {
-                                            rescaleAxesKO = true;
+                                            fullRescan = true;
                                         }
                                         else
                                         {
@@ -228,58 +228,58 @@ namespace DorvoTec
                                             // band can grow without limit until the next refit.
                                             for (int m = curveItem.NPts - 2; m >= 0; m--)
                                             {
-                                                if (curveItem.Points[m].X < p2MaximumXToUpdate)
+                                                if (curveItem.Points[m].X < cachedLastScannedX)
                                                 {
                                                     break;
                                                 }
                                                 else
                                                 {
-                                                    if (curveItem.Points[m].Y > p1BestBid)
+                                                    if (curveItem.Points[m].Y > rangeHigh)
                                                     {
-                                                        p1BestBid = curveItem.Points[m].Y;
+                                                        rangeHigh = curveItem.Points[m].Y;
                                                     }
-                                                    else if (curveItem.Points[m].Y < p1BestAsk)
+                                                    else if (curveItem.Points[m].Y < rangeLow)
                                                     {
-                                                        p1BestAsk = curveItem.Points[m].Y;
+                                                        rangeLow = curveItem.Points[m].Y;
                                                     }
                                                 }
                                             }
-                                            if ((p1BestBid > p2MaximumPriceToUpdate) || (p1BestAsk < p2MinimumPriceToUpdate))
+                                            if ((rangeHigh > cachedRangeHigh) || (rangeLow < cachedRangeLow))
                                             {
-                                                rescaleAxesKO = true;
+                                                fullRescan = true;
                                             }
                                             else
                                             {
-                                                p1BestBid = p2MaximumPriceToUpdate;
-                                                p1BestAsk = p2MinimumPriceToUpdate;
+                                                rangeHigh = cachedRangeHigh;
+                                                rangeLow = cachedRangeLow;
                                             }
                                         }
-                                        if (rescaleAxesKO == true)
+                                        if (fullRescan == true)
                                         {
-                                            p1BestBid = curveItem.Points[curveItem.NPts - 1].Y;
-                                            p1BestAsk = curveItem.Points[curveItem.NPts - 1].Y;
+                                            rangeHigh = curveItem.Points[curveItem.NPts - 1].Y;
+                                            rangeLow = curveItem.Points[curveItem.NPts - 1].Y;
                                             // On a full refit, rebuild the band from every point
                                             // right of the left edge.
                                             for (int m = curveItem.NPts - 2; m >= 0; m--)
                                             {
-                                                if (curveItem.Points[m].X <= verifiedMinX)
+                                                if (curveItem.Points[m].X <= windowStartX)
                                                 {
                                                     break;
                                                 }
                                                 else
                                                 {
-                                                    if (curveItem.Points[m].Y > p1BestBid)
+                                                    if (curveItem.Points[m].Y > rangeHigh)
                                                     {
-                                                        p1BestBid = curveItem.Points[m].Y;
+                                                        rangeHigh = curveItem.Points[m].Y;
                                                     }
-                                                    else if (curveItem.Points[m].Y < p1BestAsk)
+                                                    else if (curveItem.Points[m].Y < rangeLow)
                                                     {
-                                                        p1BestAsk = curveItem.Points[m].Y;
+                                                        rangeLow = curveItem.Points[m].Y;
                                                     }
                                                 }
                                             }
                                         }
-                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][0] = verifiedMinX;
+                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][0] = windowStartX;
                                         // Store the X of the point before the last, so the next
                                         // call rescans the current last point again. With a single
                                         // point, fall back to the last X.
@@ -289,16 +289,16 @@ namespace DorvoTec
                                         }
                                         else
                                         {
-                                            iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][1] = maximumXToUpdate;
+                                            iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][1] = lastPointX;
                                         }
-                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][2] = p1BestAsk;
-                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][3] = p1BestBid;
-                                        newBestBid = p1BestBid + 5d * iqFeedInstrumentsTickSize[j];
-                                        newBestAsk = p1BestAsk - 5d * iqFeedInstrumentsTickSize[j];
+                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][2] = rangeLow;
+                                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][3] = rangeHigh;
+                                        paddedHigh = rangeHigh + 5d * iqFeedInstrumentsTickSize[j];
+                                        paddedLow = rangeLow - 5d * iqFeedInstrumentsTickSize[j];
                                         // This is the same layout as the default band, now built
                                         // from the scanned low and high.
-                                        minPrice = newBestBid - 1.5 * (newBestBid - newBestAsk);
-                                        maxPrice = newBestBid + 0.1 * (newBestBid - newBestAsk);
+                                        minPrice = paddedHigh - 1.5 * (paddedHigh - paddedLow);
+                                        maxPrice = paddedHigh + 0.1 * (paddedHigh - paddedLow);
                                         double volMinDisplay = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][4];
                                         double volMaxDisplay = iqFeedCurrentTimeFramePlotTimeAndPriceRange[i][j][k][5];
                                         // These sentinels mark that no volume point has been seen
@@ -307,7 +307,7 @@ namespace DorvoTec
                                         double foundVolMin = double.PositiveInfinity;
                                         // Volume curves are every curve after index 0. Curve 0 is
                                         // the price curve used for scaling.
-                                        if (rescaleAxesKO == false)
+                                        if (fullRescan == false)
                                         {
                                             for (int l = 1; l < iqFeedCurrentTimeFrameZedGraphControl[i][j][k].GraphPane.CurveList.Count; l++)
                                             {
@@ -318,7 +318,7 @@ namespace DorvoTec
                                                 {
                                                     for (int m = curveItemAux.NPts - 1; m >= 0; m--)
                                                     {
-                                                        if (curveItemAux.Points[m].X < p2MaximumXToUpdate)
+                                                        if (curveItemAux.Points[m].X < cachedLastScannedX)
                                                         {
                                                             break;
                                                         }
@@ -341,7 +341,7 @@ namespace DorvoTec
                                             // is kept unchanged.
                                             if ((foundVolMax > volMaxDisplay) || (foundVolMin < volMinDisplay))
                                             {
-                                                rescaleAxesKO = true;
+                                                fullRescan = true;
                                             }
                                             else
                                             {
@@ -349,7 +349,7 @@ namespace DorvoTec
                                                 foundVolMin = volMinDisplay;
                                             }
                                         }
-                                        if (rescaleAxesKO == true)
+                                        if (fullRescan == true)
                                         {
                                             foundVolMax = double.NegativeInfinity;
                                             foundVolMin = double.PositiveInfinity;
@@ -360,7 +360,7 @@ namespace DorvoTec
                                                 {
                                                     for (int m = curveItemAux.NPts - 1; m >= 0; m--)
                                                     {
-                                                        if (curveItemAux.Points[m].X <= verifiedMinX)
+                                                        if (curveItemAux.Points[m].X <= windowStartX)
                                                         {
                                                             break;
                                                         }
@@ -386,37 +386,37 @@ namespace DorvoTec
                                         // zero-height scale.
                                         if ((foundVolMax != double.NegativeInfinity) && (foundVolMin != double.PositiveInfinity) && (foundVolMax != foundVolMin))
                                         {
-                                            verifiedMinY2 = foundVolMin - 0.2 * (foundVolMax - foundVolMin);
+                                            y2AxisMin = foundVolMin - 0.2 * (foundVolMax - foundVolMin);
                                             // The volume axis spans three times the data range,
                                             // which keeps bars in the lower part of the pane. For
                                             // example, volumes 100 to 400 give a minimum of 40 and
                                             // a maximum of 940.
-                                            verifiedMaxY2Shift = verifiedMinY2 + 3d * (foundVolMax - foundVolMin);
+                                            y2AxisMax = y2AxisMin + 3d * (foundVolMax - foundVolMin);
                                         }
                                     }
                                     // Axes are touched only when a value differs. An unchanged
-                                    // scale keeps updateRectKO false and allows the cheaper
+                                    // scale keeps axesRescaled false and allows the cheaper
                                     // partial repaint.
-                                    if ((verifiedMin != graphPane.XAxis.Scale.Min) || (verifiedMax != graphPane.XAxis.Scale.Max) || (minPrice != graphPane.YAxis.Scale.Min) || (maxPrice != graphPane.YAxis.Scale.Max) || (verifiedMinY2 != graphPane.Y2Axis.Scale.Min) || (verifiedMaxY2Shift != graphPane.Y2Axis.Scale.Max))
+                                    if ((axisMinX != graphPane.XAxis.Scale.Min) || (axisMaxX != graphPane.XAxis.Scale.Max) || (minPrice != graphPane.YAxis.Scale.Min) || (maxPrice != graphPane.YAxis.Scale.Max) || (y2AxisMin != graphPane.Y2Axis.Scale.Min) || (y2AxisMax != graphPane.Y2Axis.Scale.Max))
                                     {
-                                        graphPane.XAxis.Scale.Min = verifiedMin;
-                                        graphPane.XAxis.Scale.Max = verifiedMax;
+                                        graphPane.XAxis.Scale.Min = axisMinX;
+                                        graphPane.XAxis.Scale.Max = axisMaxX;
                                         graphPane.YAxis.Scale.Min = minPrice;
                                         graphPane.YAxis.Scale.Max = maxPrice;
-                                        graphPane.Y2Axis.Scale.Min = verifiedMinY2;
-                                        graphPane.Y2Axis.Scale.Max = verifiedMaxY2Shift;
-                                        updateRectKO = true;
+                                        graphPane.Y2Axis.Scale.Min = y2AxisMin;
+                                        graphPane.Y2Axis.Scale.Max = y2AxisMax;
+                                        axesRescaled = true;
                                     }
-                                    if (ok == false)
+                                    if (priceLabelsPlaced == false)
                                     {
                                         // Labels are placed once per time frame and instrument, on
                                         // the first visible pane that is not the footprint. The
                                         // flag is reset for each instrument.
                                         if ((i != 0) || (k != 3))
                                         {
-                                            ok = true;
+                                            priceLabelsPlaced = true;
                                             //Display text objects for prices
-                                            iqFeedDisplayedBidPriceTextObject[i][j].Location.X = maximumXToUpdate + 0.1 * (graphPane.XAxis.Scale.Max - maximumXToUpdate);
+                                            iqFeedDisplayedBidPriceTextObject[i][j].Location.X = lastPointX + 0.1 * (graphPane.XAxis.Scale.Max - lastPointX);
                                             iqFeedDisplayedAskPriceTextObject[i][j].Location.X = iqFeedDisplayedBidPriceTextObject[i][j].Location.X;
                                             // The bid and ask always come from time frame 0,
                                             // whatever i is. The ask label is placed 5% of the
@@ -429,7 +429,7 @@ namespace DorvoTec
                                     }
                                     // Changed scales need AxisChange and a full repaint. Otherwise
                                     // only the area right of minimumXToUpdate is repainted.
-                                    if (updateRectKO == true)
+                                    if (axesRescaled == true)
                                     {
                                         iqFeedCurrentTimeFrameZedGraphControl[i][j][k].AxisChange();
                                         iqFeedCurrentTimeFrameZedGraphControl[i][j][k].Refresh();
