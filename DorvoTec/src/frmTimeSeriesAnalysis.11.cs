@@ -935,7 +935,7 @@ namespace DorvoTec
                 }
                 catch (Exception e)
                 {
-                    string errorMsg = (e as Exception).Message;
+                    string errorMsg = e.Message;
                     try
                     {
                         this.Invoke(new UpdateListBoxLogsHandler(UpdateListBoxLogs), new object[] { errorMsg });
@@ -958,18 +958,16 @@ namespace DorvoTec
                     // PipeOptions.Asynchronous is required for BeginWaitForConnection and
                     // BeginRead to run without blocking a thread.
                     hffPipeServerInstance = new NamedPipeServerStream(hffPipeName, PipeDirection.InOut, 2, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
-                    int asyncState = 0;
-                    object objAux = (object)asyncState;
                     // The method returns immediately. HFFOnPipeClientConnection runs later on a
                     // thread-pool thread when a client connects.
-                    hffPipeServerInstance.BeginWaitForConnection(new AsyncCallback(HFFOnPipeClientConnection), objAux);
+                    hffPipeServerInstance.BeginWaitForConnection(new AsyncCallback(HFFOnPipeClientConnection), 0);
                     // This flag is set only when the wait started without throwing.
                     hffConnectionToPlatformDataAttempted = true;
                     this.Invoke(new UpdateTextBoxHandler(UpdateTextBox), new object[] { textBoxHFFConnectionStatus, "Attempting connection..." });
                 }
                 catch (IOException e)
                 {
-                    string errorMsg = (e as IOException).Message;
+                    string errorMsg = e.Message;
                     try
                     {
                         this.Invoke(new UpdateListBoxLogsHandler(UpdateListBoxLogs), new object[] { "hffPipeServerInstance-input output exception: " + errorMsg });
@@ -978,7 +976,7 @@ namespace DorvoTec
                 }
                 catch (PlatformNotSupportedException e)
                 {
-                    string errorMsg = (e as PlatformNotSupportedException).Message;
+                    string errorMsg = e.Message;
                     try
                     {
                         this.Invoke(new UpdateListBoxLogsHandler(UpdateListBoxLogs), new object[] { "hffPipeServerInstance-platform not supported exception: " + errorMsg });
@@ -987,7 +985,7 @@ namespace DorvoTec
                 }
                 catch (Exception e)
                 {
-                    string errorMsg = (e as Exception).Message;
+                    string errorMsg = e.Message;
                     try
                     {
                         this.Invoke(new UpdateListBoxLogsHandler(UpdateListBoxLogs), new object[] { "hffPipeServerInstance-exception: " + errorMsg });
@@ -997,7 +995,7 @@ namespace DorvoTec
             }
             catch (Exception e)
             {
-                string errorMsg = (e as Exception).Message;
+                string errorMsg = e.Message;
                 try
                 {
                     this.Invoke(new UpdateListBoxLogsHandler(UpdateListBoxLogs), new object[] { errorMsg });
@@ -1014,8 +1012,6 @@ namespace DorvoTec
         {
             try
             {
-                int state = (int)ar.AsyncState;
-                ++state;
                 try
                 {
                     this.Invoke(new UpdateListBoxLogsHandler(UpdateListBoxLogs), new object[] { "OnPipeClientConnection..." });
@@ -1029,11 +1025,9 @@ namespace DorvoTec
                     hffPipeServerInstance.EndWaitForConnection(ar);
                     if (hffPipeServerInstance.IsConnected == true)
                     {
-                        int asyncState = 0;
-                        object objAux = (object)asyncState;
                         // Reading starts before the UI is updated, so incoming data is not delayed
                         // by the Invoke calls below.
-                        hffPipeServerInstance.BeginRead(hffPipeServerInstanceBuffer, 0, hffPipeServerInstanceBuffer.Length, new System.AsyncCallback(HFFPipeDataArrival), objAux);
+                        hffPipeServerInstance.BeginRead(hffPipeServerInstanceBuffer, 0, hffPipeServerInstanceBuffer.Length, new System.AsyncCallback(HFFPipeDataArrival), 0);
                         // Connecting resumes live plotting and keeps the context menu item in step
                         // with the checkbox.
                         this.Invoke((MethodInvoker)delegate
@@ -1069,7 +1063,7 @@ namespace DorvoTec
             }
             catch (Exception e)
             {
-                string errorMsg = (e as Exception).Message;
+                string errorMsg = e.Message;
                 try
                 {
                     this.Invoke(new UpdateListBoxLogsHandler(UpdateListBoxLogs), new object[] { "failed-OnPipeClientConnection-" + errorMsg });
