@@ -127,7 +127,7 @@ namespace DorvoTec
                         // A message tail left over from the previous read goes first, so that it
                         // joins up with the bytes that have just arrived. This one carry-over
                         // buffer serves both levels because routing happens only after the split.
-                        if (iqFeedLevel1PartialMessage.Count > 0) // HandlePartialMessage
+                        if (iqFeedLevel1PartialMessage.Count > 0)
                         {
                             hffPipeBytesReadFromPipe.AddRange(iqFeedLevel1PartialMessage);
                             iqFeedLevel1PartialMessage.Clear();
@@ -137,7 +137,7 @@ namespace DorvoTec
                             hffPipeBytesReadFromPipe.Add(hffPipeServerInstanceBuffer[i]);
                         }
                         // now handle cuttoff
-                        if (hffPipeBytesReadFromPipe.Count > 0) // HandleCutOffOfMessage
+                        if (hffPipeBytesReadFromPipe.Count > 0)
                         {
                             // Scan backwards for the last newline. If none is found, bytesIndex
                             // ends at -1, so the whole buffer is held back as a partial message.
@@ -589,18 +589,18 @@ namespace DorvoTec
                                     // Errors are caught per instrument, so one chart with a
                                     // missing pane or a GraphObj without a byte[] Tag does not
                                     // stop the others from being updated.
-                                    int numberOfGraphObjectsI = ((List<GraphObj>)iqFeedCurrentTimeFrameZedGraphControl[0][i][3].GraphPane.GraphObjList).Count;
+                                    int numberOfGraphObjectsI = iqFeedCurrentTimeFrameZedGraphControl[0][i][3].GraphPane.GraphObjList.Count;
                                     for (int j = 0; j < numberOfGraphObjectsI; j++)
                                     {
-                                        byte[] temp = (byte[])((List<GraphObj>)iqFeedCurrentTimeFrameZedGraphControl[0][i][3].GraphPane.GraphObjList)[j].Tag;
+                                        byte[] temp = (byte[])iqFeedCurrentTimeFrameZedGraphControl[0][i][3].GraphPane.GraphObjList[j].Tag;
                                         int graphObjectsTag = temp[0];
                                         if (graphObjectsTag != iqFeedTextToBeDisplayedIndex)
                                         {
-                                            ((List<GraphObj>)iqFeedCurrentTimeFrameZedGraphControl[0][i][3].GraphPane.GraphObjList)[j].IsVisible = false;
+                                            iqFeedCurrentTimeFrameZedGraphControl[0][i][3].GraphPane.GraphObjList[j].IsVisible = false;
                                         }
                                         else
                                         {
-                                            ((List<GraphObj>)iqFeedCurrentTimeFrameZedGraphControl[0][i][3].GraphPane.GraphObjList)[j].IsVisible = true;
+                                            iqFeedCurrentTimeFrameZedGraphControl[0][i][3].GraphPane.GraphObjList[j].IsVisible = true;
                                         }
                                     }
                                 }
@@ -647,18 +647,18 @@ namespace DorvoTec
                             {
                                 try
                                 {
-                                    int numberOfGraphObjectsI = ((List<GraphObj>)iqFeedCurrentTimeFrameZedGraphControl[0][i][3].GraphPane.GraphObjList).Count;
+                                    int numberOfGraphObjectsI = iqFeedCurrentTimeFrameZedGraphControl[0][i][3].GraphPane.GraphObjList.Count;
                                     for (int j = 0; j < numberOfGraphObjectsI; j++)
                                     {
-                                        byte[] temp = (byte[])((List<GraphObj>)iqFeedCurrentTimeFrameZedGraphControl[0][i][3].GraphPane.GraphObjList)[j].Tag;
+                                        byte[] temp = (byte[])iqFeedCurrentTimeFrameZedGraphControl[0][i][3].GraphPane.GraphObjList[j].Tag;
                                         int graphObjectsTag = temp[0];
                                         if (graphObjectsTag != iqFeedTextToBeDisplayedIndex)
                                         {
-                                            ((List<GraphObj>)iqFeedCurrentTimeFrameZedGraphControl[0][i][3].GraphPane.GraphObjList)[j].IsVisible = false;
+                                            iqFeedCurrentTimeFrameZedGraphControl[0][i][3].GraphPane.GraphObjList[j].IsVisible = false;
                                         }
                                         else
                                         {
-                                            ((List<GraphObj>)iqFeedCurrentTimeFrameZedGraphControl[0][i][3].GraphPane.GraphObjList)[j].IsVisible = true;
+                                            iqFeedCurrentTimeFrameZedGraphControl[0][i][3].GraphPane.GraphObjList[j].IsVisible = true;
                                         }
                                     }
                                 }
@@ -761,12 +761,12 @@ namespace DorvoTec
                 // The saved file holds the platform name on its first line and the Sierra port
                 // number on its second. It is read at the next start, so the change does not apply
                 // to the running session.
-                string platformToConnectToText = csUtilities.applicationSettingsIniFilesFolderPath + @"\General\PlatformToConnectTo.txt";
+                string platformToConnectToFilePath = csUtilities.applicationSettingsIniFilesFolderPath + @"\General\PlatformToConnectTo.txt";
                 List<string> lines = new List<string>();
                 lines.Add(Enum.GetName(typeof(HFFPlatformToConnectTo), newPlatformToConnectTo));
                 lines.Add(sierraPortNumber.ToString());
 
-                csIO.WriteToFile(platformToConnectToText, lines, true);
+                csIO.WriteToFile(platformToConnectToFilePath, lines, true);
 
             }
             catch
