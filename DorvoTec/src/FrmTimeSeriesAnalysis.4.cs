@@ -133,7 +133,7 @@ namespace DorvoTec
                                     // Case 1 - We'll ignore this level because it has been broken already
                                 }
 
-                                // Do step 3 - where we add a new support level because it wasn't close to any existing supports
+                                // where we add a new support level because it wasn't close to any existing supports
                                 if (addAsNewSupportLevel)
                                 {
                                     // This is reached only when no unbroken support took the
@@ -212,7 +212,7 @@ namespace DorvoTec
                                     // Case 1 - We'll ignore this level because it has been broken already
                                 }
 
-                                // Do step 3 - where we add a new resistance level because it wasn't close to any existing resistances
+                                // where we add a new resistance level because it wasn't close to any existing resistances
                                 if (addAsNewResistanceLevel)
                                 {
                                     // This is reached only when no unbroken resistance took the
@@ -306,19 +306,19 @@ namespace DorvoTec
             try
             {
                 // Get x-value if we want to set the scale in multiple ways
-                double xValUpperLimit = obfxPricePlotCurve.Points[0].X;
+                double xValWindowStart = obfxPricePlotCurve.Points[0].X;
 
                 // The first point's time is cut to the whole minute and then stepped back to an
                 // even minute, so the left edge falls on a 2-minute grid. Example: 10:37:45
                 // becomes 10:37 and then 10:36.
-                DateTime rounderHelper = DateTime.FromOADate(xValUpperLimit);
+                DateTime rounderHelper = DateTime.FromOADate(xValWindowStart);
                 rounderHelper = new DateTime(rounderHelper.Year, rounderHelper.Month,
                     rounderHelper.Day, rounderHelper.Hour, rounderHelper.Minute, 0);
                 while (rounderHelper.Minute % 2 != 0)
                 {
                     rounderHelper = rounderHelper.AddMinutes(-1);
                 }
-                xValUpperLimit = rounderHelper.ToOADate();
+                xValWindowStart = rounderHelper.ToOADate();
                 double xValMaxOfScaleRange = obfxPricePlotCurve.Points[obfxPricePlotCurve.NPts - 1].X;
                 rounderHelper = DateTime.FromOADate(xValMaxOfScaleRange);
                 rounderHelper = new DateTime(rounderHelper.Year, rounderHelper.Month,
@@ -329,12 +329,12 @@ namespace DorvoTec
                 // The window is capped at obfxLivePlotShowNMinutes. OLE Automation dates count in
                 // days, hence the divide by 1440. Example: 120 minutes is 0.0833 days. After the
                 // cap is applied, the left edge may no longer be on an even minute.
-                xValUpperLimit = Math.Max(xValUpperLimit, xValMaxOfScaleRange - plotDaySpan);
+                xValWindowStart = Math.Max(xValWindowStart, xValMaxOfScaleRange - plotDaySpan);
                 // 5% of the span is added as padding on the left and 10% on the right, both worked
                 // out from the unpadded span. Example: a span of 0.02 days gives 0.001 of padding
                 // on the left and 0.002 on the right.
-                double xValLowerLimit = xValUpperLimit - 0.05 * (xValMaxOfScaleRange - xValUpperLimit);
-                xValMaxOfScaleRange = xValMaxOfScaleRange + 0.1 * (xValMaxOfScaleRange - xValUpperLimit);
+                double xValLowerLimit = xValWindowStart - 0.05 * (xValMaxOfScaleRange - xValWindowStart);
+                xValMaxOfScaleRange = xValMaxOfScaleRange + 0.1 * (xValMaxOfScaleRange - xValWindowStart);
 
                 // Now get y-values for the primary (left-side) y-axis
                 double maxOfUpperLimitRange = obfxPricePlotCurve.Points[obfxPricePlotCurve.NPts - 1].Y;
@@ -343,7 +343,7 @@ namespace DorvoTec
                 // or before the left edge. This relies on the points being in ascending X order.
                 for (int i = obfxPricePlotCurve.NPts - 2; i >= 0; i--)
                 {
-                    if (obfxPricePlotCurve.Points[i].X <= xValUpperLimit)
+                    if (obfxPricePlotCurve.Points[i].X <= xValWindowStart)
                         break;
                     // Because of the else-if, a point that sets a new maximum is never tested as a
                     // minimum. This is harmless only because both start from the same last value.
@@ -378,7 +378,7 @@ namespace DorvoTec
                     {
                         for (int j = obfxMFSIColoredBarCurves[i].NPts - 1; j >= 0; j--)
                         {
-                            if (obfxMFSIColoredBarCurves[i].Points[j].X <= xValUpperLimit)
+                            if (obfxMFSIColoredBarCurves[i].Points[j].X <= xValWindowStart)
                                 break;
                             if (obfxMFSIColoredBarCurves[i].Points[j].Y > maxOfUpperLimitRangeForY2axis)
                             {
@@ -405,7 +405,7 @@ namespace DorvoTec
                     {
                         for (int j = obfxMFSIVersion2ColoredBarCurves[i].NPts - 1; j >= 0; j--)
                         {
-                            if (obfxMFSIVersion2ColoredBarCurves[i].Points[j].X <= xValUpperLimit)
+                            if (obfxMFSIVersion2ColoredBarCurves[i].Points[j].X <= xValWindowStart)
                                 break;
                             if (obfxMFSIVersion2ColoredBarCurves[i].Points[j].Y > maxOfUpperLimitRangeForY2axis)
                             {
@@ -513,9 +513,9 @@ namespace DorvoTec
                             // The right edge is driven by obfxTimeFrameEnd[a] rather than by the
                             // last plotted point, cut to the whole minute with 2 minutes of room
                             // added.
-                            DateTime dateTimeOfLastPlotPoint = new DateTime(obfxTimeFrameEnd[a].Year, obfxTimeFrameEnd[a].Month,
+                            DateTime timeFrameEndMinute = new DateTime(obfxTimeFrameEnd[a].Year, obfxTimeFrameEnd[a].Month,
                                 obfxTimeFrameEnd[a].Day, obfxTimeFrameEnd[a].Hour, obfxTimeFrameEnd[a].Minute, 0);
-                            xValMaxOfScaleRange = dateTimeOfLastPlotPoint.AddMinutes(2).ToOADate();
+                            xValMaxOfScaleRange = timeFrameEndMinute.AddMinutes(2).ToOADate();
                             plotDaySpan = obfxLivePlotShowNMinutes / 1440.0;
                             valueX = Math.Max(valueX, xValMaxOfScaleRange - plotDaySpan);
                             xValLowerLimit = valueX - 0.05 * (xValMaxOfScaleRange - valueX);
