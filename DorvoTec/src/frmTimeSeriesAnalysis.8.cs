@@ -32,7 +32,7 @@ namespace DorvoTec
                 // upward, which the actualIndex calculation below depends on.
                 int numberOfTickersSubscribed = iqFeedInstrumentsSubscribed.Count;
 
-                List<string> symbolsForExchangeTickers = new List<string>();
+                List<string> exchangeTickersForSymbols = new List<string>();
                 List<string> readInSymbolsToAdd = csIO.ReadFile(csUtilities.iqFeedSymbolsToAddToLivePlotFilePath);
                 List<string> symbolsToAdd = new List<string>();
                 for (int i = 0; i < readInSymbolsToAdd.Count; i++)
@@ -176,12 +176,12 @@ namespace DorvoTec
                     iqFeedSweptReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Add(iqFeedSweptReplenishedVolumeAtPriceFootprintColorChangeContractThreshold[tickerCopiedFromIndex[i]]);
                     // The same three-character trim as the lookup above, giving the root passed to
                     // the exchange rules.
-                    string newTicker = newTickers[i].Substring(0, newTickers[i].Length - 3);
-                    string exchangeTickerRoot = csExchangeRules.GetExchangeTickerRootFromIQFeedSymbolRoot(newTicker);
+                    string newTickerRoot = newTickers[i].Substring(0, newTickers[i].Length - 3);
+                    string exchangeTickerRoot = csExchangeRules.GetExchangeTickerRootFromIQFeedSymbolRoot(newTickerRoot);
                     string exchangeTicker = csExchangeRules.GetExchangeTickerFromIQFeedSymbol(newTickers[i]);
-                    // symbolsForExchangeTickers is indexed by j in the second loop. It must
+                    // exchangeTickersForSymbols is indexed by j in the second loop. It must
                     // therefore be filled in the same order as newTickers.
-                    symbolsForExchangeTickers.Add(exchangeTicker);
+                    exchangeTickersForSymbols.Add(exchangeTicker);
                     // Tick sizes are looked up by exchange root. A root missing from the map gets
                     // a tick size of 1.
                     if (exchangeTickerRootToTickSize.ContainsKey(exchangeTickerRoot))
@@ -279,48 +279,48 @@ namespace DorvoTec
                         DisplayedBidPriceTextObject.FontSpec.Border.IsVisible = false;
                         DisplayedBidPriceTextObject.FontSpec.FontColor = Color.Green;
                         DisplayedBidPriceTextObject.FontSpec.Fill.IsVisible = false;
-                        DisplayedBidPriceTextObject.FontSpec.Size = TextObj.Default.FontSize / 1.0f;
+                        DisplayedBidPriceTextObject.FontSpec.Size = TextObj.Default.FontSize;
 
                         TextObj DisplayedAskPriceTextObject = new TextObj("DummyAsk", 0, 0, CoordType.AxisXYScale, AlignH.Left, AlignV.Bottom);
                         DisplayedAskPriceTextObject.FontSpec.Border.IsVisible = false;
                         DisplayedAskPriceTextObject.FontSpec.FontColor = Color.Red;
                         DisplayedAskPriceTextObject.FontSpec.Fill.IsVisible = false;
-                        DisplayedAskPriceTextObject.FontSpec.Size = TextObj.Default.FontSize / 1.0f;
+                        DisplayedAskPriceTextObject.FontSpec.Size = TextObj.Default.FontSize;
 
                         iqFeedDisplayedBidPriceTextObject[i].Add(DisplayedBidPriceTextObject);
                         iqFeedDisplayedAskPriceTextObject[i].Add(DisplayedAskPriceTextObject);
 
                         // Every curve starts with a single point: the end of the current time
                         // frame with value 0.
-                        iqFeedCurrentTimeFrameBestBidPlot[i].Add(new LineItem(symbolsForExchangeTickers[j] + " BestBid", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Blue, SymbolType.None));
+                        iqFeedCurrentTimeFrameBestBidPlot[i].Add(new LineItem(exchangeTickersForSymbols[j] + " BestBid", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Blue, SymbolType.None));
                         // The same best-bid curve object is added to several panes in this time
                         // frame, so changes to it show on each of them.
                         iqFeedCurrentTimeFrameBestBidPlot[i][iqFeedCurrentTimeFrameBestBidPlot[i].Count - 1].Label.IsVisible = false;
 
-                        iqFeedCurrentTimeFrameBidDeltaPlot[i].Add(new LineItem(symbolsForExchangeTickers[j] + " BidDelta", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Green, SymbolType.None));
+                        iqFeedCurrentTimeFrameBidDeltaPlot[i].Add(new LineItem(exchangeTickersForSymbols[j] + " BidDelta", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Green, SymbolType.None));
 
-                        iqFeedCurrentTimeFrameAskDeltaPlot[i].Add(new LineItem(symbolsForExchangeTickers[j] + " AskDelta", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Red, SymbolType.None));
+                        iqFeedCurrentTimeFrameAskDeltaPlot[i].Add(new LineItem(exchangeTickersForSymbols[j] + " AskDelta", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Red, SymbolType.None));
                         iqFeedCurrentTimeFrameBidDeltaPlot[i][iqFeedCurrentTimeFrameBidDeltaPlot[i].Count - 1].IsY2Axis = true;
                         iqFeedCurrentTimeFrameAskDeltaPlot[i][iqFeedCurrentTimeFrameAskDeltaPlot[i].Count - 1].IsY2Axis = true;
 
                         HiLowBarItem[] BidAskDeltaSeries = new HiLowBarItem[2];
                         // Two bar series share one label, one green and one red. They are stored
                         // together as a two-element array per instrument.
-                        BidAskDeltaSeries[0] = new HiLowBarItem(symbolsForExchangeTickers[j] + " BidAskDelta", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, new double[] { 0 }, Color.Green);
+                        BidAskDeltaSeries[0] = new HiLowBarItem(exchangeTickersForSymbols[j] + " BidAskDelta", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, new double[] { 0 }, Color.Green);
                         BidAskDeltaSeries[0].Label.IsVisible = true;
                         BidAskDeltaSeries[0].IsY2Axis = true;
                         BidAskDeltaSeries[0].Bar.Fill = new Fill(Color.Green);
-                        BidAskDeltaSeries[1] = new HiLowBarItem(symbolsForExchangeTickers[j] + " BidAskDelta", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, new double[] { 0 }, Color.Red);
+                        BidAskDeltaSeries[1] = new HiLowBarItem(exchangeTickersForSymbols[j] + " BidAskDelta", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, new double[] { 0 }, Color.Red);
                         BidAskDeltaSeries[1].Label.IsVisible = true;
                         BidAskDeltaSeries[1].IsY2Axis = true;
                         BidAskDeltaSeries[1].Bar.Fill = new Fill(Color.Red);
                         iqFeedCurrentTimeFrameBidAskDeltaPlot[i].Add(BidAskDeltaSeries);
 
-                        iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i].Add(new LineItem(symbolsForExchangeTickers[j] + " CumulativeBidAskDelta", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Black, SymbolType.None));
+                        iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i].Add(new LineItem(exchangeTickersForSymbols[j] + " CumulativeBidAskDelta", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Black, SymbolType.None));
                         iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i][iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i].Count - 1].IsY2Axis = true;
 
-                        iqFeedCurrentTimeFrameVolumePlot[i].Add(new LineItem(symbolsForExchangeTickers[j] + " Volume", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Black, SymbolType.None));
-                        iqFeedCurrentTimeFrameBidVolumePlot[i].Add(new LineItem(symbolsForExchangeTickers[j] + " Bid Volume", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Red, SymbolType.None));
+                        iqFeedCurrentTimeFrameVolumePlot[i].Add(new LineItem(exchangeTickersForSymbols[j] + " Volume", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Black, SymbolType.None));
+                        iqFeedCurrentTimeFrameBidVolumePlot[i].Add(new LineItem(exchangeTickersForSymbols[j] + " Bid Volume", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Red, SymbolType.None));
                         iqFeedCurrentTimeFrameVolumePlot[i][iqFeedCurrentTimeFrameVolumePlot[i].Count - 1].IsY2Axis = true;
                         iqFeedCurrentTimeFrameBidVolumePlot[i][iqFeedCurrentTimeFrameBidVolumePlot[i].Count - 1].IsY2Axis = true;
 
@@ -328,8 +328,8 @@ namespace DorvoTec
                         // with the per-instrument state above.
                         if (i == 0)
                         {
-                            iqFeedSmallestTimeFrameBidSizePlot.Add(new LineItem(symbolsForExchangeTickers[j] + " BidSize", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Green, SymbolType.None));
-                            iqFeedSmallestTimeFrameAskSizePlot.Add(new LineItem(symbolsForExchangeTickers[j] + " AskSize", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Red, SymbolType.None));
+                            iqFeedSmallestTimeFrameBidSizePlot.Add(new LineItem(exchangeTickersForSymbols[j] + " BidSize", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Green, SymbolType.None));
+                            iqFeedSmallestTimeFrameAskSizePlot.Add(new LineItem(exchangeTickersForSymbols[j] + " AskSize", new double[] { iqFeedTimeFrameEnd[i].ToOADate() }, new double[] { 0 }, Color.Red, SymbolType.None));
                             iqFeedSmallestTimeFrameBidSizePlot[iqFeedSmallestTimeFrameBidSizePlot.Count - 1].IsY2Axis = true;
                             iqFeedSmallestTimeFrameAskSizePlot[iqFeedSmallestTimeFrameAskSizePlot.Count - 1].IsY2Axis = true;
                         }
@@ -345,7 +345,7 @@ namespace DorvoTec
                         }
                         System.Windows.Forms.Form[] addForm = new System.Windows.Forms.Form[addLength];
                         ZedGraphControl[] addformZedGraphControl = new ZedGraphControl[addLength];
-                        string formTitle = symbolsForExchangeTickers[j] + " " + iqFeedTimeFramesInSeconds[i].ToString() + "sec";
+                        string formTitle = exchangeTickersForSymbols[j] + " " + iqFeedTimeFramesInSeconds[i].ToString() + "sec";
 
                         addForm[0] = new System.Windows.Forms.Form();
                         addformZedGraphControl[0] = new ZedGraphControl();
@@ -620,7 +620,7 @@ namespace DorvoTec
                             addForm[3].Icon = this.Icon;
                             addForm[3].Name = "frmAttempt1";
                             // This title uses a fixed text instead of formTitle.
-                            addForm[3].Text = symbolsForExchangeTickers[j] + " 1min: Bid/Ask Footprint";
+                            addForm[3].Text = exchangeTickersForSymbols[j] + " 1min: Bid/Ask Footprint";
                             addformZedGraphControl[3].ResumeLayout(false);
                             addformZedGraphControl[3].PerformLayout();
                             addForm[3].ResumeLayout(false);
