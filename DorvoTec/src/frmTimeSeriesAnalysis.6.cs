@@ -29,14 +29,13 @@ namespace DorvoTec
 
         List<String> iqFeedFileLines = DataAccess.csIO.ReadFile(TradingRelated.csUtilities.iqFeedSymbolRootsToWatchFilePath);
 
-        char[] delimiter1 = { ';' };
         for (int i = 0; i < iqFeedFileLines.Count; i++)
         {
           if (iqFeedFileLines[i].Length > 0)
           {
             if (iqFeedFileLines[i].Contains(";"))
             {
-              String[] tempArray = iqFeedFileLines[i].Split(delimiter1);
+              String[] tempArray = iqFeedFileLines[i].Split(semicolonDelimiter);
               // Expected format is root;level1flag;level2flag. A flag counts only when it is
               // exactly "1" after trimming. Shorter lines are ignored.
               if (tempArray.Length >= 3)
@@ -55,14 +54,13 @@ namespace DorvoTec
 
         iqFeedFileLines = DataAccess.csIO.ReadFile(TradingRelated.csUtilities.iqFeedSymbolsToExchangeTickersFilePath);
 
-        char[] delimiter2 = { ',' };
         for (int i = 0; i < iqFeedFileLines.Count; i++)
         {
           if (iqFeedFileLines[i].Length > 0)
           {
             if (iqFeedFileLines[i].Contains(","))
             {
-              String[] tempArray = iqFeedFileLines[i].Split(delimiter2);
+              String[] tempArray = iqFeedFileLines[i].Split(commaDelimiter);
               if (tempArray.Length == 2)
               {
                 // Add throws on a duplicate symbol root. Lines that do not have exactly two
@@ -85,7 +83,7 @@ namespace DorvoTec
         {
           if (iqFeedFileLines[i].Contains(";"))
           {
-            String[] tempArray = iqFeedFileLines[i].Split(delimiter1);
+            String[] tempArray = iqFeedFileLines[i].Split(semicolonDelimiter);
             // Dictionary.Add throws on a duplicate root. That ends the whole method with partially
             // built lists.
             exchangeTickerRootsToIndexes.Add(tempArray[exchangeTickerRootIndex].Trim(), i);
@@ -99,11 +97,11 @@ namespace DorvoTec
           // 7 of that file must match the root names in the watch file exactly, after trimming.
           int fileIndex = exchangeTickerRootsToIndexes[symbolRootsToWatch[i]];
 
-          String[] fileLine = iqFeedFileLines[fileIndex].Split(delimiter1);
+          String[] fileLine = iqFeedFileLines[fileIndex].Split(semicolonDelimiter);
           int frontMonthsCount = Convert.ToInt32(fileLine[frontMonthsCountIndex].Trim());
           int backMonthsCount = Convert.ToInt32(fileLine[backMonthsCountIndex].Trim());
 
-          String[] suffixMonths = fileLine[suffixMonthsIndex].Split(delimiter2);
+          String[] suffixMonths = fileLine[suffixMonthsIndex].Split(commaDelimiter);
 
           List<int> monthValues = new List<int>();
           for (int j = 0; j < suffixMonths.Length; j++)
@@ -231,14 +229,13 @@ namespace DorvoTec
         //create allIQFeedSymbols
         List<String> iqFeedFileLines = DataAccess.csIO.ReadFile(TradingRelated.csUtilities.iqFeedSymbolRootsToWatchFilePath);
 
-        char[] delimiter1 = { ';' };
         for (int i = 0; i < iqFeedFileLines.Count; i++)
         {
           if (iqFeedFileLines[i].Length > 0)
           {
             if (iqFeedFileLines[i].Contains(";"))
             {
-              String[] tempArray = iqFeedFileLines[i].Split(delimiter1);
+              String[] tempArray = iqFeedFileLines[i].Split(semicolonDelimiter);
               if (tempArray.Length >= 3)
               {
                 String tempSymbolRoot = tempArray[0].Trim();
@@ -249,8 +246,6 @@ namespace DorvoTec
             }
           }
         }
-
-        char[] delimiter2 = { ',' };
 
         iqFeedFileLines = DataAccess.csIO.ReadFile(TradingRelated.csUtilities.iqFeedExchangeTickerDetailsFilePath);
         int suffixMonthsIndex = 4;
@@ -264,7 +259,7 @@ namespace DorvoTec
         {
           if (iqFeedFileLines[i].Contains(";"))
           {
-            String[] tempArray = iqFeedFileLines[i].Split(delimiter1);
+            String[] tempArray = iqFeedFileLines[i].Split(semicolonDelimiter);
             exchangeTickerRootsToIndexes.Add(tempArray[exchangeTickerRootIndex].Trim(), i);
           }
         }
@@ -274,11 +269,11 @@ namespace DorvoTec
         {
           int fileIndex = exchangeTickerRootsToIndexes[symbolRootsToWatch[i]];
 
-          String[] fileLine = iqFeedFileLines[fileIndex].Split(delimiter1);
+          String[] fileLine = iqFeedFileLines[fileIndex].Split(semicolonDelimiter);
           int frontMonthsCount = Convert.ToInt32(fileLine[frontMonthsCountIndex].Trim());
           int backMonthsCount = Convert.ToInt32(fileLine[backMonthsCountIndex].Trim());
 
-          String[] suffixMonths = fileLine[suffixMonthsIndex].Split(delimiter2);
+          String[] suffixMonths = fileLine[suffixMonthsIndex].Split(commaDelimiter);
 
           List<int> monthValues = new List<int>();
           for (int j = 0; j < suffixMonths.Length; j++)
@@ -361,15 +356,15 @@ namespace DorvoTec
       return allIQFeedSymbols;
     }
     /// <summary>
-    /// i selects the feed: 1 for level 1, 2 for level 2. Any other value does nothing. The sequence
+    /// level selects the feed: 1 for level 1, 2 for level 2. Any other value does nothing. The sequence
     /// number is advanced before the name is built, so each call produces a new FileN.bin in the
     /// date folder.
     /// </summary>
-    private void SetIQFeedLevelXFilePaths(int i)
+    private void SetIQFeedLevelXFilePaths(int level)
     {
       try
       {
-        if (i == 1)
+        if (level == 1)
         {
           iqFeedLevel1FileSequence = iqFeedLevel1FileSequence + 1;
 
@@ -402,7 +397,7 @@ namespace DorvoTec
           iqFeedLevel1FileNameToWriteTo += ".bin";
 
         }
-        else if (i == 2)
+        else if (level == 2)
         {
           iqFeedLevel2FileSequence = iqFeedLevel2FileSequence + 1;
 
