@@ -224,7 +224,7 @@ namespace DorvoTec
         Color[] m_available_colors = new Color[] { Color.Black, Color.Red, Color.Brown, Color.Blue };
         public ArrayList m_colors_used = new ArrayList();
 
-        GraphPane multipleGrapshPane = new GraphPane();
+        GraphPane multipleGraphsPane = new GraphPane();
 
         int m_moving_average_points = 12;
         double m_exp_decay = 0.982;
@@ -359,7 +359,7 @@ namespace DorvoTec
         string iqFeedOrderFlowPressureActiveResistanceBeforeDetection = "ARB";
         string iqFeedOrderFlowPressureBrokenSupport = "BS";
         string iqFeedOrderFlowPressureBrokenResistance = "BR";
-        string iqFeedOrderFlowPressurStartingPoint = "StartASR";
+        string iqFeedOrderFlowPressureStartingPoint = "StartASR";
 
         int iqFeedOrderFlowPressureMinutesToGoBack = 100;
 
@@ -805,8 +805,8 @@ namespace DorvoTec
                 DataAccess.csGlobalDataAccess.LoadDatabaseSettings();
                 csUtilities.LoadTickDataFilePaths(string.Empty);
 
-                csTimeSeriesManipulators priceDeltaDivergenceObj = new csTimeSeriesManipulators();
-                priceDeltaDivergenceObj.TestFunction();
+                csTimeSeriesManipulators timeSeriesManipulators = new csTimeSeriesManipulators();
+                timeSeriesManipulators.TestFunction();
 
                 #endregion
             }
@@ -814,14 +814,10 @@ namespace DorvoTec
 
         public void TestFunction()
         {
-            DateTime dtStartT = DateTime.Now;
-
             System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
             stopwatch.Start();
 
             stopwatch.Stop();
-
-            double stopwatchElapsedMs = stopwatch.Elapsed.TotalMilliseconds;
         }
 
         #endregion
