@@ -412,12 +412,12 @@ namespace TradingRelated
         // interval begins at the tick's whole minute and lasts timeIntervalInMinutes.
         if (timeFromFile > intervalEnd)
         {
-          DateTime upperLimitTimeActual = new DateTime(timeFromFile.Year, timeFromFile.Month, timeFromFile.Day, timeFromFile.Hour, timeFromFile.Minute, 0);//this removes the seconds, milli-seconds, etc. 
+          DateTime intervalStartActual = new DateTime(timeFromFile.Year, timeFromFile.Month, timeFromFile.Day, timeFromFile.Hour, timeFromFile.Minute, 0);//this removes the seconds, milli-seconds, etc. 
 
           closeDepthTotalVolume = 0.0;
           openDepthTotalVolume = 0.0;
 
-          intervalStart = upperLimitTimeActual;//we do this because in repeated calls the upper time is changed to the next start time and is not what the user entered
+          intervalStart = intervalStartActual;//we do this because in repeated calls the upper time is changed to the next start time and is not what the user entered
           intervalEnd = intervalStart.AddMinutes(intervalMinutes);
         }
 
