@@ -49,12 +49,10 @@ namespace DorvoTec
 
         private void trackBarReplaySpeedup_MouseUp(object sender, MouseEventArgs e)
         {
-            TrackBar trackBar1 = (TrackBar)sender;
-
             // Scales the slider position into 0..m_replay_max_speedup_factor, rounded to one
             // decimal; with a maximum factor of 10, a slider maximum of 100 and value 35, this
             // gives 3.5.
-            double dSpeedupFactor = Math.Round(((double)m_replay_max_speedup_factor * (double)trackBarReplaySpeedup.Value) / (double)trackBarReplaySpeedup.Maximum, 1);
+            double dSpeedupFactor = Math.Round((m_replay_max_speedup_factor * (double)trackBarReplaySpeedup.Value) / (double)trackBarReplaySpeedup.Maximum, 1);
 
             tBoxReplaySpeedUpValue.Text = Convert.ToString(dSpeedupFactor);
 
@@ -67,7 +65,7 @@ namespace DorvoTec
 
                 // Interval is the milliseconds per replay tick, 1000 divided by the speedup: a
                 // factor of 2.0 gives 500 ms, and the floor of 0.1 caps it at 10000 ms.
-                replayDataTimer.Interval = (int)Math.Round(((double)1000 / dSpeedupFactor), 0);
+                replayDataTimer.Interval = (int)Math.Round((1000.0 / dSpeedupFactor), 0);
             }
         }
 
@@ -77,8 +75,7 @@ namespace DorvoTec
         /// </summary>
         private void trackBarReplaySpeedup_Scroll(object sender, EventArgs e)
         {
-            TrackBar trackBar1 = (TrackBar)sender;
-            double dSpeedupFactor = Math.Round(((double)m_replay_max_speedup_factor * (double)trackBarReplaySpeedup.Value) / (double)trackBarReplaySpeedup.Maximum, 1);
+            double dSpeedupFactor = Math.Round((m_replay_max_speedup_factor * (double)trackBarReplaySpeedup.Value) / (double)trackBarReplaySpeedup.Maximum, 1);
             tBoxReplaySpeedUpValue.Text = Convert.ToString(dSpeedupFactor);
 
         }
@@ -91,7 +88,7 @@ namespace DorvoTec
 
                 // The slider value counts minutes from midnight of the selected date, so 570 gives
                 // 09:30:00.000.
-                m_replay_start_time = ((DateTime)m_date_selected).Date.AddMinutes((double)trackBarReplayTime.Value);
+                m_replay_start_time = m_date_selected.Date.AddMinutes(trackBarReplayTime.Value);
 
                 tBoxReplayStartTime.Text = m_replay_start_time.ToString("HH:mm:ss.fff");
             }
@@ -105,7 +102,7 @@ namespace DorvoTec
             try
             {
 
-                m_replay_start_time = ((DateTime)m_date_selected).Date.AddMinutes((double)trackBarReplayTime.Value);
+                m_replay_start_time = m_date_selected.Date.AddMinutes(trackBarReplayTime.Value);
                 tBoxReplayStartTime.Text = m_replay_start_time.ToString("HH:mm:ss.fff");
             }
             catch
