@@ -15,7 +15,7 @@ namespace DorvoTec
                 DateTime dt = DateTime.Now;
                 // Start of the current minute, so every time frame is counted from a whole minute.
                 // For example, at 10:07:43.6 this is 10:07:00.
-                DateTime current_second = new DateTime(dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, 0);
+                DateTime current_minute_start = new DateTime(dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, 0);
                 // Now with the milliseconds dropped. For example, 10:07:43.6 becomes 10:07:43. It
                 // is the upper bound when stepping toward the current frame end below.
                 DateTime final_second = new DateTime(dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second);
@@ -47,7 +47,6 @@ namespace DorvoTec
                 List<string> orderBookFXLivePlotVisibilityFileContents = DataAccess.csIO.ReadFile(
                     TradingRelated.csUtilities.orderBookFXTimeFrameToCurrencyToLivePlotVisibilityFilePath);
 
-                char[] splitter = { ',' };
                 for(int row_index=0; row_index<orderBookFXLivePlotVisibilityFileContents.Count; row_index++)
                 {
                     // Sections are found by substring match, and the inner loops move the shared
@@ -67,14 +66,14 @@ namespace DorvoTec
 
                         // One integer per time frame, in seconds, comma separated. The order set
                         // here is the time_frame_index used by every list built later.
-                        string[] tokens = orderBookFXLivePlotVisibilityFileContents[row_index].Split(splitter);
+                        string[] tokens = orderBookFXLivePlotVisibilityFileContents[row_index].Split(commaDelimiter);
                         for (int token_index = 0; token_index < tokens.Length; token_index++)
                             obfxTimeFramesInSeconds.Add(Convert.ToInt32(tokens[token_index].Trim()));
                         row_index++;
 
                         // Expected to hold one count per time frame, in the same order as the row
                         // above. The count is not checked against it.
-                        tokens = orderBookFXLivePlotVisibilityFileContents[row_index].Split(splitter);
+                        tokens = orderBookFXLivePlotVisibilityFileContents[row_index].Split(commaDelimiter);
                         for (int token_index = 0; token_index < tokens.Length; token_index++)
                             obfxShowNTimeFramePoints.Add(Convert.ToInt32(tokens[token_index].Trim()));
                         row_index++;
@@ -85,18 +84,18 @@ namespace DorvoTec
 
                         // Expected to hold one rounding value per time frame, like the rows above.
                         // The count is not checked.
-                        tokens = orderBookFXLivePlotVisibilityFileContents[row_index].Split(splitter);
+                        tokens = orderBookFXLivePlotVisibilityFileContents[row_index].Split(commaDelimiter);
                         for (int token_index = 0; token_index < tokens.Length; token_index++)
                             obfxDisplayPriceDecimalsToRound.Add(Convert.ToInt32(tokens[token_index].Trim()));
                         row_index++;
 
-                        int plot_redraw_step_length_in_seconds =
+                        int plot_redraw_step_length_in_milliseconds =
                             Convert.ToInt32(orderBookFXLivePlotVisibilityFileContents[row_index].Trim());
                         // The result is floored and then clamped to at least 1, so redrawing never
                         // waits zero ticks. For example, 3000 / 1000 gives 3, and 500 / 1000 gives
                         // 0, which becomes 1.
                         obfxLivePlotTimerTicksToRedraw =
-                            Math.Max(1, (int)Math.Floor((double)plot_redraw_step_length_in_seconds / (double)m_download_frequency_Timer.Interval));
+                            Math.Max(1, (int)Math.Floor((double)plot_redraw_step_length_in_milliseconds / (double)m_download_frequency_Timer.Interval));
                     }
                     if (orderBookFXLivePlotVisibilityFileContents[row_index].Contains("instrument"))
                     {
@@ -112,7 +111,7 @@ namespace DorvoTec
                                 (orderBookFXLivePlotVisibilityFileContents[row_index].Length > 0
                                 && !orderBookFXLivePlotVisibilityFileContents[row_index].Contains("//")))
                         {
-                            string[] tokens = orderBookFXLivePlotVisibilityFileContents[row_index].Split(splitter);
+                            string[] tokens = orderBookFXLivePlotVisibilityFileContents[row_index].Split(commaDelimiter);
                             // A row counts only with exactly one token per time frame plus the
                             // instrument name. Other rows are skipped silently and add nothing to
                             // the NextCheck lists.
@@ -162,7 +161,7 @@ namespace DorvoTec
                             (orderBookFXLivePlotVisibilityFileContents[row_index].Length > 0 && 
                             !orderBookFXLivePlotVisibilityFileContents[row_index].Contains("//")))
                         {
-                            string[] tokens = orderBookFXLivePlotVisibilityFileContents[row_index].Split(splitter);
+                            string[] tokens = orderBookFXLivePlotVisibilityFileContents[row_index].Split(commaDelimiter);
                             // Rows need exactly five tokens, or they are skipped. Token 0 is never
                             // read, so the lists match rows only by position in the file.
                             if(tokens.Length==5)
@@ -217,7 +216,7 @@ namespace DorvoTec
                             (orderBookFXLivePlotVisibilityFileContents[row_index].Length > 0
                             && !orderBookFXLivePlotVisibilityFileContents[row_index].Contains("//")))
                         {
-                            string[] tokens = orderBookFXLivePlotVisibilityFileContents[row_index].Split(splitter);
+                            string[] tokens = orderBookFXLivePlotVisibilityFileContents[row_index].Split(commaDelimiter);
                             // Five tokens are required, and token 0 is not read. Values are kept
                             // in file row order.
                             if (tokens.Length == 5)
@@ -289,13 +288,13 @@ namespace DorvoTec
                 {
                     // A placeholder so the index exists. It is overwritten once the end of the
                     // current frame is known.
-                    obfxTimeFrameEnd.Add(current_second);
+                    obfxTimeFrameEnd.Add(current_minute_start);
 
                     // Steps from the start of the minute in whole frames up to the last boundary
                     // not after now. The end is the next boundary after that. For example, at
                     // 10:07:43 with 15 s frames, the steps go 10:07:00, :15 and :30, because :45
                     // is past now, and the end is 10:07:45. With 60 s frames the end is 10:08:00.
-                    DateTime temp = current_second;
+                    DateTime temp = current_minute_start;
                     while (temp.AddSeconds(obfxTimeFramesInSeconds[time_frame_index]) <= final_second)
                         temp = temp.AddSeconds(obfxTimeFramesInSeconds[time_frame_index]);
                     obfxTimeFrameEnd[time_frame_index] = temp.AddSeconds(obfxTimeFramesInSeconds[time_frame_index]);
