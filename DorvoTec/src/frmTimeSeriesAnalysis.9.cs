@@ -77,12 +77,6 @@ namespace DorvoTec
 
 			hffTempNinjaTraderBytesToAddToBuffer = new List<byte>();
 			
-			byte newLineASCIIByte = ascii.GetBytes("\n")[0];
-
-			byte[] newLineASCIIByteArray = ascii.GetBytes("\n");
-			
-			byte[] newLineCarriageReturnASCIIByteArray = ascii.GetBytes("\r\n");
-			
 			// Timestamp messages are 11 bytes: the first two bytes and the last byte of this
 			// three-byte pattern frame eight bytes in positions 2 to 9.
 			hffPipeTimeStampHelpArray = ascii.GetBytes("2~;");
@@ -182,9 +176,7 @@ namespace DorvoTec
 					// update field list differs between protocol versions.
 					string setProtocolMessage = "S,SET PROTOCOL," + iqFeedProtocolVersion + "\r\n";
 					
-					byte[] setProtocolMessageBinary = new byte[setProtocolMessage.Length];
-					
-					setProtocolMessageBinary = ascii.GetBytes(setProtocolMessage);
+					byte[] setProtocolMessageBinary = ascii.GetBytes(setProtocolMessage);
 
 					try
 					{
@@ -210,13 +202,9 @@ namespace DorvoTec
 					{
 						string logMessage = "S,SET LOG LEVELS,L1Request,L1Error,L2Request,L2Error,LookupRequest,LookupError\r\n";
 						
-						byte[] logMessageBinary = new byte[logMessage.Length];
+						byte[] logMessageBinary = ascii.GetBytes(logMessage);
 						
-						logMessageBinary = ascii.GetBytes(logMessage);
-						
-						int logMessageLength = logMessageBinary.Length;
-						
-						iqFeedLevel1Socket.Send(logMessageBinary, logMessageLength, SocketFlags.None);
+						iqFeedLevel1Socket.Send(logMessageBinary, logMessageBinary.Length, SocketFlags.None);
 					}
 					catch (Exception exc)
 					{
@@ -240,13 +228,9 @@ namespace DorvoTec
 							updateFieldsMessage = "S,SELECT UPDATE FIELDS,Symbol,Most Recent Trade,Total Volume,Most Recent Trade Size,Bid,Ask,Bid Size,Ask Size,Tick,Most Recent Trade TimeMS,TickID,Bid TimeMS,Ask TimeMS,Message Contents\r\n";
 						}
 
-						byte[] updateFieldsMessageBinary = new byte[updateFieldsMessage.Length];
+						byte[] updateFieldsMessageBinary = ascii.GetBytes(updateFieldsMessage);
 
-						updateFieldsMessageBinary = ascii.GetBytes(updateFieldsMessage);
-
-						int updateFieldsMessageLength = updateFieldsMessageBinary.Length;
-
-						iqFeedLevel1Socket.Send(updateFieldsMessageBinary, updateFieldsMessageLength, SocketFlags.None);
+						iqFeedLevel1Socket.Send(updateFieldsMessageBinary, updateFieldsMessageBinary.Length, SocketFlags.None);
 					}
 					catch (Exception exc)
 					{
@@ -261,13 +245,9 @@ namespace DorvoTec
 						{
 							string watchMessage = "w" + iqFeedInstrumentsSubscribed[i] + "\r\n";
 							
-							byte[] watchMessageBinary = new byte[watchMessage.Length];
+							byte[] watchMessageBinary = ascii.GetBytes(watchMessage);
 							
-							watchMessageBinary = ascii.GetBytes(watchMessage);
-							
-							int watchMessageLength = watchMessageBinary.Length;
-							
-							iqFeedLevel1Socket.Send(watchMessageBinary, watchMessageLength, SocketFlags.None);
+							iqFeedLevel1Socket.Send(watchMessageBinary, watchMessageBinary.Length, SocketFlags.None);
 						}
 						catch (Exception exc)
 						{
@@ -298,13 +278,9 @@ namespace DorvoTec
 						{
 							string watchMessage = "w" + iqFeedInstrumentsSubscribed[i] + "\r\n";
 							
-							byte[] watchMessageBinary = new byte[watchMessage.Length];
+							byte[] watchMessageBinary = ascii.GetBytes(watchMessage);
 							
-							watchMessageBinary = ascii.GetBytes(watchMessage);
-							
-							int watchMessageLength = watchMessageBinary.Length;
-							
-							iqFeedLevel2Socket.Send(watchMessageBinary, watchMessageLength, SocketFlags.None);
+							iqFeedLevel2Socket.Send(watchMessageBinary, watchMessageBinary.Length, SocketFlags.None);
 						}
 						catch (Exception exc)
 						{
@@ -633,9 +609,8 @@ namespace DorvoTec
 								// them; an empty folder gives -1.
 								iqFeedLevel1FileSequence = maxSequenceQuareviaLevel1;
 							}
-							catch (Exception exc)
+							catch (Exception)
 							{
-								string message = exc.Message;
 							}
 						}
 
@@ -665,9 +640,8 @@ namespace DorvoTec
 
 								iqFeedLevel2FileSequence = maxSequenceQuareviaLevel2;
 							}
-							catch (Exception exc)
+							catch (Exception)
 							{
-								string message = exc.Message;
 							}
 						}
 					}
@@ -702,9 +676,8 @@ namespace DorvoTec
 
 								iqFeedLevel1FileSequence = maxSequenceIQFeedLevel1;
 							}
-							catch (Exception exc)
+							catch (Exception)
 							{
-								string message = exc.Message;
 							}
 						}
 
@@ -734,9 +707,8 @@ namespace DorvoTec
 
 								iqFeedLevel2FileSequence = maxSequenceIQFeedLevel2;
 							}
-							catch (Exception exc)
+							catch (Exception)
 							{
-								string message = exc.Message;
 							}
 						}
 					}
