@@ -513,10 +513,8 @@ namespace DorvoTec
                                             registerApplicationString += iqFeedProductVersion;
                                             // Admin commands are terminated with "\r\n".
                                             registerApplicationString += "\r\n";
-                                            byte[] bytesToSend = new byte[registerApplicationString.Length];
-                                            bytesToSend = ascii.GetBytes(registerApplicationString);
-                                            int iSize = bytesToSend.Length;
-                                            iqFeedAdminSocket.Send(bytesToSend, iSize, SocketFlags.None);
+                                            byte[] bytesToSend = ascii.GetBytes(registerApplicationString);
+                                            iqFeedAdminSocket.Send(bytesToSend, bytesToSend.Length, SocketFlags.None);
 
                                             iqFeedLaunched = true;
                                         }
@@ -524,10 +522,8 @@ namespace DorvoTec
                                     else if (oneMessageToProcess.StartsWith("S,REGISTER CLIENT APP COMPLETED"))
                                     {
                                         string connectString = @"S,CONNECT" + "\r\n";
-                                        byte[] bytesToSend = new byte[connectString.Length];
-                                        bytesToSend = ascii.GetBytes(connectString);
-                                        int iSize = bytesToSend.Length;
-                                        iqFeedAdminSocket.Send(bytesToSend, iSize, SocketFlags.None);
+                                        byte[] bytesToSend = ascii.GetBytes(connectString);
+                                        iqFeedAdminSocket.Send(bytesToSend, bytesToSend.Length, SocketFlags.None);
 
                                         iqFeedLaunched = true;
                                     }
@@ -633,10 +629,8 @@ namespace DorvoTec
                                     // The next request is sent only after the previous response
                                     // ended. The feed is asked one request at a time.
                                     string stringToSend = iqFeedLevel1DownloadRequests[iqFeedLevel1DownloadIndexBeingServiced];
-                                    byte[] bytesToSend = new byte[stringToSend.Length];
-                                    bytesToSend = ascii.GetBytes(stringToSend);
-                                    int iSize = bytesToSend.Length;
-                                    iqFeedLookupSocket.Send(bytesToSend, iSize, SocketFlags.None);
+                                    byte[] bytesToSend = ascii.GetBytes(stringToSend);
+                                    iqFeedLookupSocket.Send(bytesToSend, bytesToSend.Length, SocketFlags.None);
                                 }
                                 else
                                 {
