@@ -104,7 +104,7 @@ namespace DorvoTec
         }
 
         /// <summary>
-        /// Recording: adds a batch's quotes to level i's raw buffer as the records that
+        /// Recording: adds a batch's quotes to the raw buffer of the given level as the records that
         /// csDatabaseRelated.CreateLevel1/Level2SingleInstrumentFilesFromQUAREVIARawData split by
         /// instrument: ticks, symbol length, symbol, an 8-byte value, a 4-byte value, then level 1
         /// the kind (0 ask, 1 bid, 2 trade) with price and size; level 2 gives each quote a price
@@ -112,22 +112,22 @@ namespace DorvoTec
         /// the two kinds csStatisticsMath reads back. Prices are the gateway's integers. A buffer
         /// over its limit, or of an earlier day, is written out first.
         /// </summary>
-        private void RecordQUAREVIABatch(int i, DateTime time, List<EvriFen.csQuote> quotes)
+        private void RecordQUAREVIABatch(int level, DateTime time, List<EvriFen.csQuote> quotes)
         {
             try
             {
-                List<byte> bytesRead = i == 1 ? iqFeedLevel1BytesRead : iqFeedLevel2BytesRead;
-                bool newDay = (i == 1 ? iqFeedLevel1CurrentFolderDate : iqFeedLevel2CurrentFolderDate).Date < time.Date;
-                if (newDay || bytesRead.Count > (i == 1 ? iqFeedLevel1BufferByteLimit : iqFeedLevel2BufferByteLimit))
+                List<byte> bytesRead = level == 1 ? iqFeedLevel1BytesRead : iqFeedLevel2BytesRead;
+                bool newDay = (level == 1 ? iqFeedLevel1CurrentFolderDate : iqFeedLevel2CurrentFolderDate).Date < time.Date;
+                if (newDay || bytesRead.Count > (level == 1 ? iqFeedLevel1BufferByteLimit : iqFeedLevel2BufferByteLimit))
                 {
-                    WriteQUAREVIALevelXBuffer(i, false);
+                    WriteQUAREVIALevelXBuffer(level, false);
                 }
-                if (newDay && i == 1)
+                if (newDay && level == 1)
                 {
                     iqFeedLevel1FileSequence = -1;
                     iqFeedLevel1CurrentFolderDate = time;
                 }
-                if (newDay && i == 2)
+                if (newDay && level == 2)
                 {
                     iqFeedLevel2FileSequence = -1;
                     iqFeedLevel2CurrentFolderDate = time;
@@ -155,7 +155,7 @@ namespace DorvoTec
                         bytesRead.AddRange(BitConverter.GetBytes(itemCode));
                         bytesRead.AddRange(last);
                     };
-                    if (i == 1)
+                    if (level == 1)
                     {
                         addRecord(quote.Price, (int)quote.Size, new byte[] { (byte)(quote.IsTrade ? 2 : quote.IsBidUpdate ? 1 : 0) });
                     }
@@ -177,27 +177,27 @@ namespace DorvoTec
         }
 
         /// <summary>
-        /// Recording: hands level i's raw buffer to its QUAREVIA writer under the next File<n>.bin
+        /// Recording: hands the given level's raw buffer to its QUAREVIA writer under the next File<n>.bin
         /// name, on a new thread while the feed runs, or on this thread (wait) at shutdown so
         /// nothing is lost at exit. An empty buffer is left alone.
         /// </summary>
-        private void WriteQUAREVIALevelXBuffer(int i, bool wait)
+        private void WriteQUAREVIALevelXBuffer(int level, bool wait)
         {
-            List<byte> bytesRead = i == 1 ? iqFeedLevel1BytesRead : iqFeedLevel2BytesRead;
+            List<byte> bytesRead = level == 1 ? iqFeedLevel1BytesRead : iqFeedLevel2BytesRead;
             if (!iqFeedRecordData || bytesRead == null || bytesRead.Count == 0)
             {
                 return;
             }
-            SetQUAREVIALevelXFilePaths(i);
-            while (i == 1 ? iqFeedAccessingLevel1BytesToWrite : iqFeedAccessingLevel2BytesToWrite)
+            SetQUAREVIALevelXFilePaths(level);
+            while (level == 1 ? iqFeedAccessingLevel1BytesToWrite : iqFeedAccessingLevel2BytesToWrite)
             {
                 Thread.Sleep(5);
             }
-            List<byte> bytesToWrite = i == 1 ? iqFeedLevel1BytesToWrite : iqFeedLevel2BytesToWrite;
+            List<byte> bytesToWrite = level == 1 ? iqFeedLevel1BytesToWrite : iqFeedLevel2BytesToWrite;
             bytesToWrite.Clear();
             bytesToWrite.AddRange(bytesRead);
             bytesRead.Clear();
-            ThreadStart write = i == 1 ? new ThreadStart(WriteQUAREVIALevel1DataToFile) : new ThreadStart(WriteQUAREVIALevel2DataToFile);
+            ThreadStart write = level == 1 ? new ThreadStart(WriteQUAREVIALevel1DataToFile) : new ThreadStart(WriteQUAREVIALevel2DataToFile);
             if (wait)
             {
                 write();
