@@ -124,21 +124,21 @@ namespace DorvoTec
                 {
                     string newOneTimePassword = textBoxOneTimePassword.Text.Trim();
                     
-                    bool leave = false;
+                    bool proceedWithNewValue = false;
                     try
                     {
                         DialogResult dlgResult = MessageBox.Show(this, "Are you sure you want to set QUAREVIA OneTimePassword to the new value of '" + newOneTimePassword + "'?", "", MessageBoxButtons.YesNo);
 
                         if (dlgResult == DialogResult.Yes)
                         {
-                            leave = true;
+                            proceedWithNewValue = true;
                         }
                     }
                     catch (Exception)
                     {                    
                     }
 
-                    if (!leave)
+                    if (!proceedWithNewValue)
                     {
                         // This resets the designer field textBoxQUAREVIAOneTimePassword, not the
                         // sender.
@@ -158,16 +158,16 @@ namespace DorvoTec
         }
 
         /// <summary>
-        /// Builds the next raw binary file name for level 1 (i == 1) or level 2 (i == 2). Any other
+        /// Builds the next raw binary file name for the given level, 1 or 2. Any other
         /// value leaves both names unchanged. The name is the raw folder plus the date folder plus
         /// "File" and the sequence number plus ".bin". For example, a sequence of 4 becomes 5 and
         /// gives "...File5.bin".
         /// </summary>
-        private void SetQUAREVIALevelXFilePaths(int i)
+        private void SetQUAREVIALevelXFilePaths(int level)
         {
             try
             {
-                if (i == 1)
+                if (level == 1)
                 {
                     //now set up logic to write raw binary files
                     iqFeedLevel1FileSequence += 1;
@@ -202,7 +202,7 @@ namespace DorvoTec
                     iqFeedLevel1FileNameToWriteTo = iqFeedLevel1FileNameToWriteTo + "File" + iqFeedLevel1FileSequence.ToString();
                     iqFeedLevel1FileNameToWriteTo += ".bin";
                 }
-                else if (i == 2)
+                else if (level == 2)
                 {
                     //now set up logic to write raw binary files
                     iqFeedLevel2FileSequence += 1;
