@@ -102,75 +102,75 @@ namespace DorvoTec
                 {
                     // The decimal count becomes a .NET numeric format, so 2 decimals gives "N2".
                     iqFeedDisplayPriceFormat.Add("N" + iqFeedDisplayPriceDecimalsToRound[i].ToString());
-                    string item = string.Empty;
-                    DateTime todayDateForFutureContractExpiryCode = hffFrmInstruments.InstrumentsToSubscribeExpirations[i];
-                    string str3 = csExchangeRules.MonthToMonthCode(todayDateForFutureContractExpiryCode.Month);
+                    string platformTicker = string.Empty;
+                    DateTime expiration = hffFrmInstruments.InstrumentsToSubscribeExpirations[i];
+                    string monthCode = csExchangeRules.MonthToMonthCode(expiration.Month);
                     // Only the last digit of the year is used. For example, 2025 gives "5", so the
                     // exchange ticker is root, month code, "5".
-                    string str4 = todayDateForFutureContractExpiryCode.Year.ToString().Substring(3, 1);
-                    string str5 = iqFeedInstrumentsSubscribedExchangeTickerRoot[i];
+                    string oneDigitYear = expiration.Year.ToString().Substring(3, 1);
+                    string exchangeTickerRoot = iqFeedInstrumentsSubscribedExchangeTickerRoot[i];
                     // The old and current exchange ticker lists are kept index-for-index with the
                     // roots and tick sizes.
-                    iqFeedInstrumentsSubscribedExchangeTickerOld.Add(str5 + str3 + str4);
-                    iqFeedInstrumentsSubscribedExchangeTicker.Add(str5 + str3 + str4);
+                    iqFeedInstrumentsSubscribedExchangeTickerOld.Add(exchangeTickerRoot + monthCode + oneDigitYear);
+                    iqFeedInstrumentsSubscribedExchangeTicker.Add(exchangeTickerRoot + monthCode + oneDigitYear);
                     // For NinjaTrader, the platform ticker is derived from the exchange ticker and
                     // its expiry.
                     if (hffPlatformToConnectTo == HFFPlatformToConnectTo.NinjaTrader)
                     {
-                        item = csExchangeRules.GetNinjaTraderTickerFromExchangeTicker(iqFeedInstrumentsSubscribedExchangeTickerOld[i], hffFrmInstruments.InstrumentsToSubscribeExpirations[i]);
+                        platformTicker = csExchangeRules.GetNinjaTraderTickerFromExchangeTicker(iqFeedInstrumentsSubscribedExchangeTickerOld[i], hffFrmInstruments.InstrumentsToSubscribeExpirations[i]);
                     }
                     else if (hffPlatformToConnectTo == HFFPlatformToConnectTo.DTC || hffPlatformToConnectTo == HFFPlatformToConnectTo.IQFeed)
                     {
-                        item = hffFrmInstruments.InstrumentsToSubscribePlatformTickerRoots[i];
+                        platformTicker = hffFrmInstruments.InstrumentsToSubscribePlatformTickerRoots[i];
                         // An expiry on or before 1/1/1900 means no dated contract. The platform
                         // ticker stays as the bare root, and the exchange ticker becomes the root
                         // followed by "#".
-                        if (todayDateForFutureContractExpiryCode > DateTime.Parse("1/1/1900"))
+                        if (expiration > DateTime.Parse("1/1/1900"))
                         {
                             // These platforms use a two-digit year, so 2025 gives "25".
-                            string str6 = todayDateForFutureContractExpiryCode.Year.ToString().Substring(2, 2);
-                            item = item + str3 + str6;
+                            string twoDigitYear = expiration.Year.ToString().Substring(2, 2);
+                            platformTicker = platformTicker + monthCode + twoDigitYear;
                         }
                         else
                         {
-                            iqFeedInstrumentsSubscribedExchangeTickerOld[i] = str5 + "#";
-                            iqFeedInstrumentsSubscribedExchangeTicker[i] = str5 + "#";
+                            iqFeedInstrumentsSubscribedExchangeTickerOld[i] = exchangeTickerRoot + "#";
+                            iqFeedInstrumentsSubscribedExchangeTicker[i] = exchangeTickerRoot + "#";
                         }
                     }
                     else if (hffPlatformToConnectTo == HFFPlatformToConnectTo.SierraChart)
                     {
-                        item = hffFrmInstruments.InstrumentsToSubscribePlatformTickerRoots[i];
+                        platformTicker = hffFrmInstruments.InstrumentsToSubscribePlatformTickerRoots[i];
                         // Sierra Chart uses the platform root unchanged as the platform ticker and
                         // as both exchange tickers.
-                        iqFeedInstrumentsSubscribedExchangeTickerOld[i] = item;
-                        iqFeedInstrumentsSubscribedExchangeTicker[i] = item;
+                        iqFeedInstrumentsSubscribedExchangeTickerOld[i] = platformTicker;
+                        iqFeedInstrumentsSubscribedExchangeTicker[i] = platformTicker;
                     }
                     else if (hffPlatformToConnectTo == HFFPlatformToConnectTo.QUAREVIA)
                     {
-                        item = hffFrmInstruments.InstrumentsToSubscribePlatformTickerRoots[i];
-                        if (todayDateForFutureContractExpiryCode > DateTime.Parse("1/1/1900"))
+                        platformTicker = hffFrmInstruments.InstrumentsToSubscribePlatformTickerRoots[i];
+                        if (expiration > DateTime.Parse("1/1/1900"))
                         {
-                            string str7 = todayDateForFutureContractExpiryCode.Year.ToString().Substring(2, 2);
-                            item = item + str3 + str7;
+                            string twoDigitYear = expiration.Year.ToString().Substring(2, 2);
+                            platformTicker = platformTicker + monthCode + twoDigitYear;
                         }
                         else
                         {
                             // For QUAREVIA, an undated contract gets the root followed by "?0" as its
                             // exchange ticker.
-                            iqFeedInstrumentsSubscribedExchangeTickerOld[i] = str5 + "?0";
-                            iqFeedInstrumentsSubscribedExchangeTicker[i] = str5 + "?0";
+                            iqFeedInstrumentsSubscribedExchangeTickerOld[i] = exchangeTickerRoot + "?0";
+                            iqFeedInstrumentsSubscribedExchangeTicker[i] = exchangeTickerRoot + "?0";
                         }
                     }
-                    iqFeedInstrumentsSubscribed.Add(item);
+                    iqFeedInstrumentsSubscribed.Add(platformTicker);
                     // Dictionary.Add throws on a duplicate platform ticker, and the outer handler
-                    // then ends the whole setup. Under SierraChart, item is empty for any platform
-                    // not listed, so two such instruments would collide.
+                    // then ends the whole setup. Under SierraChart, platformTicker is empty for any
+                    // platform not listed, so two such instruments would collide.
                     iqFeedInstrumentToIndex.Add(iqFeedInstrumentsSubscribed[iqFeedInstrumentsSubscribed.Count - 1], i);
                 }
                 List<string> settingsFromSettingsDataGrid = hffFrmInstruments.GetSettingsFromSettingsDataGrid();
                 for (int j = 0; j < iqFeedInstrumentsSubscribedExchangeTicker.Count; j++)
                 {
-                    string str8 = string.Empty;
+                    string settingsRow = string.Empty;
                     for (int k = 0; k < settingsFromSettingsDataGrid.Count; k++)
                     {
                         // The first settings row that starts with the root text wins. A row for a
@@ -178,11 +178,11 @@ namespace DorvoTec
                         // therefore match instead.
                         if (settingsFromSettingsDataGrid[k].StartsWith(iqFeedInstrumentsSubscribedExchangeTickerRoot[j]))
                         {
-                            str8 = settingsFromSettingsDataGrid[k];
+                            settingsRow = settingsFromSettingsDataGrid[k];
                             break;
                         }
                     }
-                    if (str8.Length == 0)
+                    if (settingsRow.Length == 0)
                     {
                         MessageBox.Show("Instrument " + iqFeedInstrumentsSubscribedExchangeTickerRoot[j] + " is missing its settings-please add them in the settings table and try to connect again.");
                         flag = true;
@@ -190,25 +190,25 @@ namespace DorvoTec
                     }
                     try
                     {
-                        string[] strArray2 = str8.Split(separator);
+                        string[] settingsFields = settingsRow.Split(separator);
                         // A row needs at least 31 comma-separated fields (indices 0 to 30). A
                         // shorter row adds nothing for this instrument, so every list filled below
                         // gets no entry for it.
-                        if (strArray2.Length >= 31)
+                        if (settingsFields.Length >= 31)
                         {
                             // Time frames are read only from the first instrument that has a valid
                             // row (fields 1, 4 and 7). Every instrument then shares these three
                             // frames, and the same values are ignored in later rows.
                             if (iqFeedTimeFramesInSeconds.Count == 0)
                             {
-                                iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(strArray2[1].Trim()));
-                                iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(strArray2[4].Trim()));
-                                iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(strArray2[7].Trim()));
-                                int num3 = 0x7d0;
+                                iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(settingsFields[1].Trim()));
+                                iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(settingsFields[4].Trim()));
+                                iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(settingsFields[7].Trim()));
+                                int redrawIntervalMilliseconds = 0x7d0;
                                 // The redraw count is 2000 ms divided by the download timer
                                 // interval, floored and never below 1. For example, a 250 ms
                                 // interval gives 8 ticks, and a 3000 ms interval gives 1.
-                                obfxLivePlotTimerTicksToRedraw = (int)Math.Max(1.0, Math.Floor((double)(((double)num3) / ((double)m_download_frequency_Timer.Interval))));
+                                obfxLivePlotTimerTicksToRedraw = (int)Math.Max(1.0, Math.Floor((double)(((double)redrawIntervalMilliseconds) / ((double)m_download_frequency_Timer.Interval))));
                                 iqFeedShowNMinutesFootprint = 10;
                                 // These footprint defaults are constants. The per-instrument
                                 // values from the settings are stored separately below.
@@ -217,27 +217,27 @@ namespace DorvoTec
                             }
                             // Hours of data to store are rounded and never fall below 2 (fields 2,
                             // 5 and 8).
-                            iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[2].Trim()), 0))));
-                            iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[5].Trim()), 0))));
-                            iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[8].Trim()), 0))));
+                            iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[2].Trim()), 0))));
+                            iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[5].Trim()), 0))));
+                            iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[8].Trim()), 0))));
                             // The number of points shown is minutes to show times 60, divided by
                             // the time-frame seconds, with a floor of 2. For example, 30 minutes
                             // on a 15 s frame gives 120 points. The minutes come from this
                             // instrument's row, but the time frames are the shared ones taken from
                             // the first row.
-                            iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(strArray2[3].Trim()), 0))) / iqFeedTimeFramesInSeconds[0])), 0.0))));
-                            iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(strArray2[6].Trim()), 0))) / iqFeedTimeFramesInSeconds[1])), 0.0))));
-                            iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(strArray2[9].Trim()), 0))) / iqFeedTimeFramesInSeconds[2])), 0.0))));
+                            iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[3].Trim()), 0))) / iqFeedTimeFramesInSeconds[0])), 0.0))));
+                            iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[6].Trim()), 0))) / iqFeedTimeFramesInSeconds[1])), 0.0))));
+                            iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[9].Trim()), 0))) / iqFeedTimeFramesInSeconds[2])), 0.0))));
                             // Minutes to show are kept as rounded values with a floor of 2. This
                             // is separate from the point counts above, which round the minutes
                             // before dividing.
-                            iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[3].Trim()), 0))));
-                            iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[6].Trim()), 0))));
-                            iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[9].Trim()), 0))));
-                            iqFeedStoreNHoursOfFootprintsHFF.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[10].Trim()), 0))));
-                            iqFeedShowNMinutesFootprintHFF.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[11].Trim()), 0))));
+                            iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[3].Trim()), 0))));
+                            iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[6].Trim()), 0))));
+                            iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[9].Trim()), 0))));
+                            iqFeedStoreNHoursOfFootprintsHFF.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[10].Trim()), 0))));
+                            iqFeedShowNMinutesFootprintHFF.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[11].Trim()), 0))));
                             // The footprint tick limit is rounded, with a floor of 5.
-                            iqFeedShowMaxFootprintTicksHFF.Add(Math.Max(5.0, Math.Round(Convert.ToDouble(strArray2[12].Trim()), 0)));
+                            iqFeedShowMaxFootprintTicksHFF.Add(Math.Max(5.0, Math.Round(Convert.ToDouble(settingsFields[12].Trim()), 0)));
                             iqFeedDeltaDivergenceNextCheck.Add(now);
                             iqFeedVolumeAtPriceNextCheck.Add(now);
                             // By default, only the first and last time frames get visible windows.
@@ -245,12 +245,12 @@ namespace DorvoTec
                             dictionary.Add(iqFeedInstrumentsSubscribed[j], new bool[iqFeedTimeFramesInSeconds.Count]);
                             dictionary[iqFeedInstrumentsSubscribed[j]][0] = true;
                             dictionary[iqFeedInstrumentsSubscribed[j]][iqFeedTimeFramesInSeconds.Count - 1] = true;
-                            iqFeedDeltaDivergenceTickCushion.Add(Convert.ToDouble(strArray2[13].Trim()));
-                            iqFeedDeltaDivergenceContractThreshold.Add(Convert.ToDouble(strArray2[14].Trim()));
+                            iqFeedDeltaDivergenceTickCushion.Add(Convert.ToDouble(settingsFields[13].Trim()));
+                            iqFeedDeltaDivergenceContractThreshold.Add(Convert.ToDouble(settingsFields[14].Trim()));
                             // Convert.ToBoolean accepts only "True" or "False", in any case. Any
                             // other text throws, the message box shows, and the lists stay filled
                             // only up to the failing field for this instrument.
-                            if (Convert.ToBoolean(strArray2[15].Trim()))
+                            if (Convert.ToBoolean(settingsFields[15].Trim()))
                             {
                                 iqFeedDeltaDivergenceSoundAlertOn.Add(true);
                             }
@@ -260,8 +260,8 @@ namespace DorvoTec
                             }
                             // Field 16 is not read. The make-visible flag always starts false.
                             iqFeedOnDeltaDivergenceMakeFormVisible.Add(false);
-                            iqFeedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray2[17].Trim()));
-                            if (Convert.ToBoolean(strArray2[18].Trim()))
+                            iqFeedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(settingsFields[17].Trim()));
+                            if (Convert.ToBoolean(settingsFields[18].Trim()))
                             {
                                 iqFeedVolumeAtPriceSoundAlertOn.Add(true);
                             }
@@ -269,9 +269,9 @@ namespace DorvoTec
                             {
                                 iqFeedVolumeAtPriceSoundAlertOn.Add(false);
                             }
-                            iqFeedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray2[19].Trim()));
-                            iqFeedSweptReplenishedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray2[20].Trim()));
-                            if (Convert.ToBoolean(strArray2[21].Trim()))
+                            iqFeedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(settingsFields[19].Trim()));
+                            iqFeedSweptReplenishedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(settingsFields[20].Trim()));
+                            if (Convert.ToBoolean(settingsFields[21].Trim()))
                             {
                                 iqFeedSweptReplenishedVolumeAtPriceSoundAlertOn.Add(true);
                             }
@@ -279,9 +279,9 @@ namespace DorvoTec
                             {
                                 iqFeedSweptReplenishedVolumeAtPriceSoundAlertOn.Add(false);
                             }
-                            iqFeedSweptReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray2[22].Trim()));
-                            iqFeedReplenishedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray2[23].Trim()));
-                            if (Convert.ToBoolean(strArray2[24].Trim()))
+                            iqFeedSweptReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(settingsFields[22].Trim()));
+                            iqFeedReplenishedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(settingsFields[23].Trim()));
+                            if (Convert.ToBoolean(settingsFields[24].Trim()))
                             {
                                 iqFeedReplenishedVolumeAtPriceSoundAlertOn.Add(true);
                             }
@@ -289,9 +289,9 @@ namespace DorvoTec
                             {
                                 iqFeedReplenishedVolumeAtPriceSoundAlertOn.Add(false);
                             }
-                            iqFeedReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray2[25].Trim()));
-                            iqFeedSweptVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray2[26].Trim()));
-                            if (Convert.ToBoolean(strArray2[27].Trim()))
+                            iqFeedReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(settingsFields[25].Trim()));
+                            iqFeedSweptVolumeAtPriceContractThreshold.Add(Convert.ToDouble(settingsFields[26].Trim()));
+                            if (Convert.ToBoolean(settingsFields[27].Trim()))
                             {
                                 iqFeedSweptVolumeAtPriceSoundAlertOn.Add(true);
                             }
@@ -299,9 +299,9 @@ namespace DorvoTec
                             {
                                 iqFeedSweptVolumeAtPriceSoundAlertOn.Add(false);
                             }
-                            iqFeedSweptVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray2[28].Trim()));
-                            iqFeedOrderFlowPressureAtPriceContractThreshold.Add(Convert.ToDouble(strArray2[29].Trim()));
-                            if (Convert.ToBoolean(strArray2[30].Trim()))
+                            iqFeedSweptVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(settingsFields[28].Trim()));
+                            iqFeedOrderFlowPressureAtPriceContractThreshold.Add(Convert.ToDouble(settingsFields[29].Trim()));
+                            if (Convert.ToBoolean(settingsFields[30].Trim()))
                             {
                                 iqFeedOrderFlowPressureSoundAlertOn.Add(true);
                             }
@@ -443,16 +443,16 @@ namespace DorvoTec
                     }
                     for (int i = 0; i < iqFeedInstrumentsSubscribedExchangeTicker.Count; i++)
                     {
-                        string str8 = string.Empty;
+                        string settingsRow = string.Empty;
                         for (int j = 0; j < settingsFromSettingsDataGrid.Count; j++)
                         {
                             if (settingsFromSettingsDataGrid[j].StartsWith(iqFeedInstrumentsSubscribedExchangeTickerRoot[i]))
                             {
-                                str8 = settingsFromSettingsDataGrid[j];
+                                settingsRow = settingsFromSettingsDataGrid[j];
                                 break;
                             }
                         }
-                        if (str8.Length == 0)
+                        if (settingsRow.Length == 0)
                         {
                             MessageBox.Show("Instrument " + iqFeedInstrumentsSubscribedExchangeTickerRoot[i] + " is missing its settings-please add them in the settings table and try to connect again.");
                             flag = true;
@@ -460,42 +460,42 @@ namespace DorvoTec
                         }
                         try
                         {
-                            string[] strArray4 = str8.Split(separator);
+                            string[] settingsFields = settingsRow.Split(separator);
                             // This file format carries 32 fields. Field 31 set to "0" hides every
                             // time-frame window for the instrument.
-                            if (strArray4.Length >= 0x20)
+                            if (settingsFields.Length >= 0x20)
                             {
                                 if (iqFeedTimeFramesInSeconds.Count == 0)
                                 {
-                                    iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(strArray4[1].Trim()));
-                                    iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(strArray4[4].Trim()));
-                                    iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(strArray4[7].Trim()));
-                                    int num13 = 0x7d0;
-                                    obfxLivePlotTimerTicksToRedraw = (int)Math.Max(1.0, Math.Floor((double)(((double)num13) / ((double)m_download_frequency_Timer.Interval))));
+                                    iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(settingsFields[1].Trim()));
+                                    iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(settingsFields[4].Trim()));
+                                    iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(settingsFields[7].Trim()));
+                                    int redrawIntervalMilliseconds = 0x7d0;
+                                    obfxLivePlotTimerTicksToRedraw = (int)Math.Max(1.0, Math.Floor((double)(((double)redrawIntervalMilliseconds) / ((double)m_download_frequency_Timer.Interval))));
                                     iqFeedShowNMinutesFootprint = 10;
                                     iqFeedStoreNHoursOfFootprints = 12;
                                     iqFeedDeltaDivergenceMinutesToAddToNextCheck = 2;
                                 }
-                                iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[2].Trim()), 0))));
-                                iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[5].Trim()), 0))));
-                                iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[8].Trim()), 0))));
-                                iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(strArray4[3].Trim()), 0))) / iqFeedTimeFramesInSeconds[0])), 0.0))));
-                                iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(strArray4[6].Trim()), 0))) / iqFeedTimeFramesInSeconds[1])), 0.0))));
-                                iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(strArray4[9].Trim()), 0))) / iqFeedTimeFramesInSeconds[2])), 0.0))));
-                                iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[3].Trim()), 0))));
-                                iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[6].Trim()), 0))));
-                                iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[9].Trim()), 0))));
-                                iqFeedStoreNHoursOfFootprintsHFF.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[10].Trim()), 0))));
-                                iqFeedShowNMinutesFootprintHFF.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[11].Trim()), 0))));
-                                iqFeedShowMaxFootprintTicksHFF.Add(Math.Max(5.0, Math.Round(Convert.ToDouble(strArray4[12].Trim()), 0)));
+                                iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[2].Trim()), 0))));
+                                iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[5].Trim()), 0))));
+                                iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[8].Trim()), 0))));
+                                iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[3].Trim()), 0))) / iqFeedTimeFramesInSeconds[0])), 0.0))));
+                                iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[6].Trim()), 0))) / iqFeedTimeFramesInSeconds[1])), 0.0))));
+                                iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[9].Trim()), 0))) / iqFeedTimeFramesInSeconds[2])), 0.0))));
+                                iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[3].Trim()), 0))));
+                                iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[6].Trim()), 0))));
+                                iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[9].Trim()), 0))));
+                                iqFeedStoreNHoursOfFootprintsHFF.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[10].Trim()), 0))));
+                                iqFeedShowNMinutesFootprintHFF.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[11].Trim()), 0))));
+                                iqFeedShowMaxFootprintTicksHFF.Add(Math.Max(5.0, Math.Round(Convert.ToDouble(settingsFields[12].Trim()), 0)));
                                 iqFeedDeltaDivergenceNextCheck.Add(now);
                                 iqFeedVolumeAtPriceNextCheck.Add(now);
                                 dictionary.Add(iqFeedInstrumentsSubscribed[i], new bool[iqFeedTimeFramesInSeconds.Count]);
                                 dictionary[iqFeedInstrumentsSubscribed[i]][0] = true;
                                 dictionary[iqFeedInstrumentsSubscribed[i]][iqFeedTimeFramesInSeconds.Count - 1] = true;
-                                iqFeedDeltaDivergenceTickCushion.Add(Convert.ToDouble(strArray4[13].Trim()));
-                                iqFeedDeltaDivergenceContractThreshold.Add(Convert.ToDouble(strArray4[14].Trim()));
-                                if (Convert.ToBoolean(strArray4[15].Trim()))
+                                iqFeedDeltaDivergenceTickCushion.Add(Convert.ToDouble(settingsFields[13].Trim()));
+                                iqFeedDeltaDivergenceContractThreshold.Add(Convert.ToDouble(settingsFields[14].Trim()));
+                                if (Convert.ToBoolean(settingsFields[15].Trim()))
                                 {
                                     iqFeedDeltaDivergenceSoundAlertOn.Add(true);
                                 }
@@ -504,8 +504,8 @@ namespace DorvoTec
                                     iqFeedDeltaDivergenceSoundAlertOn.Add(false);
                                 }
                                 iqFeedOnDeltaDivergenceMakeFormVisible.Add(false);
-                                iqFeedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray4[17].Trim()));
-                                if (Convert.ToBoolean(strArray4[18].Trim()))
+                                iqFeedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(settingsFields[17].Trim()));
+                                if (Convert.ToBoolean(settingsFields[18].Trim()))
                                 {
                                     iqFeedVolumeAtPriceSoundAlertOn.Add(true);
                                 }
@@ -513,9 +513,9 @@ namespace DorvoTec
                                 {
                                     iqFeedVolumeAtPriceSoundAlertOn.Add(false);
                                 }
-                                iqFeedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray4[19].Trim()));
-                                iqFeedSweptReplenishedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray4[20].Trim()));
-                                if (Convert.ToBoolean(strArray4[21].Trim()))
+                                iqFeedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(settingsFields[19].Trim()));
+                                iqFeedSweptReplenishedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(settingsFields[20].Trim()));
+                                if (Convert.ToBoolean(settingsFields[21].Trim()))
                                 {
                                     iqFeedSweptReplenishedVolumeAtPriceSoundAlertOn.Add(true);
                                 }
@@ -523,9 +523,9 @@ namespace DorvoTec
                                 {
                                     iqFeedSweptReplenishedVolumeAtPriceSoundAlertOn.Add(false);
                                 }
-                                iqFeedSweptReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray4[22].Trim()));
-                                iqFeedReplenishedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray4[23].Trim()));
-                                if (Convert.ToBoolean(strArray4[24].Trim()))
+                                iqFeedSweptReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(settingsFields[22].Trim()));
+                                iqFeedReplenishedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(settingsFields[23].Trim()));
+                                if (Convert.ToBoolean(settingsFields[24].Trim()))
                                 {
                                     iqFeedReplenishedVolumeAtPriceSoundAlertOn.Add(true);
                                 }
@@ -533,9 +533,9 @@ namespace DorvoTec
                                 {
                                     iqFeedReplenishedVolumeAtPriceSoundAlertOn.Add(false);
                                 }
-                                iqFeedReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray4[25].Trim()));
-                                iqFeedSweptVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray4[26].Trim()));
-                                if (Convert.ToBoolean(strArray4[27].Trim()))
+                                iqFeedReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(settingsFields[25].Trim()));
+                                iqFeedSweptVolumeAtPriceContractThreshold.Add(Convert.ToDouble(settingsFields[26].Trim()));
+                                if (Convert.ToBoolean(settingsFields[27].Trim()))
                                 {
                                     iqFeedSweptVolumeAtPriceSoundAlertOn.Add(true);
                                 }
@@ -543,9 +543,9 @@ namespace DorvoTec
                                 {
                                     iqFeedSweptVolumeAtPriceSoundAlertOn.Add(false);
                                 }
-                                iqFeedSweptVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray4[28].Trim()));
-                                iqFeedOrderFlowPressureAtPriceContractThreshold.Add(Convert.ToDouble(strArray4[29].Trim()));
-                                if (Convert.ToBoolean(strArray4[30].Trim()))
+                                iqFeedSweptVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(settingsFields[28].Trim()));
+                                iqFeedOrderFlowPressureAtPriceContractThreshold.Add(Convert.ToDouble(settingsFields[29].Trim()));
+                                if (Convert.ToBoolean(settingsFields[30].Trim()))
                                 {
                                     iqFeedOrderFlowPressureSoundAlertOn.Add(true);
                                 }
@@ -553,7 +553,7 @@ namespace DorvoTec
                                 {
                                     iqFeedOrderFlowPressureSoundAlertOn.Add(false);
                                 }
-                                if (strArray4[0x1f].Trim() == "0")
+                                if (settingsFields[0x1f].Trim() == "0")
                                 {
                                     for (int k = 0; k < iqFeedTimeFramesInSeconds.Count; k++)
                                     {
