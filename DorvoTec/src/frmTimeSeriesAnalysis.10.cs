@@ -334,8 +334,8 @@ namespace DorvoTec
                 // platform ticker in both passes is added once.
                 if (iqFeedRecordData && (hffPlatformToConnectTo == HFFPlatformToConnectTo.QUAREVIA))
                 {
-                    string path = @"C:\ApplicationSettingsIniFiles\ElectronicTrading\QUAREVIA\Subscriptions.txt";
-                    string str10 = @"C:\ApplicationSettingsIniFiles\ElectronicTrading\QUAREVIA\Settings.txt";
+                    string subscriptionsFilePath = @"C:\ApplicationSettingsIniFiles\ElectronicTrading\QUAREVIA\Subscriptions.txt";
+                    string settingsFilePath = @"C:\ApplicationSettingsIniFiles\ElectronicTrading\QUAREVIA\Settings.txt";
                     iqFeedInstrumentsTickSize = new List<double>();
                     iqFeedDisplayPriceDecimalsToRound = new List<int>();
                     iqFeedInstrumentsSubscribedExchangeTickerRoot = new List<string>();
@@ -344,8 +344,8 @@ namespace DorvoTec
                     iqFeedInstrumentsSubscribedExchangeTicker = new List<string>();
                     iqFeedInstrumentsSubscribed = new List<string>();
                     iqFeedInstrumentToIndex = new Dictionary<string, int>();
-                    path = path.Replace(@"C:\ApplicationSettingsIniFiles\", csUtilities.applicationSettingsIniFilesFolderPath);
-                    str10 = str10.Replace(@"C:\ApplicationSettingsIniFiles\", csUtilities.applicationSettingsIniFilesFolderPath);
+                    subscriptionsFilePath = subscriptionsFilePath.Replace(@"C:\ApplicationSettingsIniFiles\", csUtilities.applicationSettingsIniFilesFolderPath);
+                    settingsFilePath = settingsFilePath.Replace(@"C:\ApplicationSettingsIniFiles\", csUtilities.applicationSettingsIniFilesFolderPath);
                     dictionary.Clear();
                     iqFeedStoreNTimeFrameHoursOfDataPoints.Clear(); iqFeedShowNTimeFramePoints.Clear(); iqFeedShowNTimeFrameMins.Clear();
                     iqFeedStoreNHoursOfFootprintsHFF.Clear(); iqFeedShowNMinutesFootprintHFF.Clear(); iqFeedShowMaxFootprintTicksHFF.Clear();
@@ -356,48 +356,48 @@ namespace DorvoTec
                     iqFeedReplenishedVolumeAtPriceContractThreshold.Clear(); iqFeedReplenishedVolumeAtPriceSoundAlertOn.Clear(); iqFeedReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Clear();
                     iqFeedSweptVolumeAtPriceContractThreshold.Clear(); iqFeedSweptVolumeAtPriceSoundAlertOn.Clear(); iqFeedSweptVolumeAtPriceFootprintColorChangeContractThreshold.Clear();
                     iqFeedOrderFlowPressureAtPriceContractThreshold.Clear(); iqFeedOrderFlowPressureSoundAlertOn.Clear();
-                    List<string> list5 = csIO.ReadFile(path);
-                    List<string> list6 = new List<string>();
-                    for (int num6 = 0; num6 < list5.Count; num6++)
+                    List<string> fileLines = csIO.ReadFile(subscriptionsFilePath);
+                    List<string> subscriptionRows = new List<string>();
+                    for (int num6 = 0; num6 < fileLines.Count; num6++)
                     {
                         // Only non-empty lines that contain a comma are treated as subscription
                         // rows.
-                        if ((list5[num6] != null) && ((list5[num6].Length > 0) && list5[num6].Contains(",")))
+                        if ((fileLines[num6] != null) && ((fileLines[num6].Length > 0) && fileLines[num6].Contains(",")))
                         {
-                            list6.Add(list5[num6]);
+                            subscriptionRows.Add(fileLines[num6]);
                         }
                     }
-                    for (int num7 = 0; num7 < list6.Count; num7++)
+                    for (int num7 = 0; num7 < subscriptionRows.Count; num7++)
                     {
                         try
                         {
-                            string[] strArray3 = list6[num7].Split(separator);
+                            string[] subscriptionFields = subscriptionRows[num7].Split(separator);
                             // The fields used are: 0 exchange root, 1 platform root, 2 tick size
                             // text, 3 enabled flag. At least 6 fields are required.
-                            if (strArray3.Length >= 6)
+                            if (subscriptionFields.Length >= 6)
                             {
                                 // The enabled flag is compared case-insensitively with "TRUE", so
                                 // any other text skips the row.
-                                if ((strArray3[3].Trim().ToUpper() == true.ToString().ToUpper()))
+                                if ((subscriptionFields[3].Trim().ToUpper() == true.ToString().ToUpper()))
                                 {
-                                    string str11 = strArray3[0].Trim();
-                                    string str12 = strArray3[1].Trim();
-                                    double num8 = Convert.ToDouble(strArray3[2].Trim());
+                                    string exchangeTickerRoot = subscriptionFields[0].Trim();
+                                    string platformTickerRoot = subscriptionFields[1].Trim();
+                                    double tickSize = Convert.ToDouble(subscriptionFields[2].Trim());
                                     // The display decimals come from the tick size text as written
                                     // in the file, not from the parsed number.
-                                    int decimalLength = csStatisticsMath.GetDecimalLength(strArray3[2].Trim());
+                                    int decimalLength = csStatisticsMath.GetDecimalLength(subscriptionFields[2].Trim());
                                     // The contract month is the most liquid expiry as of today.
-                                    DateTime minValue = csExchangeRules.MostLiquidExpiryMonth(str11, DateTime.Today);
-                                    string str13 = csExchangeRules.MonthToMonthCode(minValue.Month);
-                                    string str14 = minValue.Year.ToString().Substring(3, 1);
-                                    iqFeedInstrumentsSubscribedExchangeTickerOld.Add(str11 + str13 + str14);
-                                    iqFeedInstrumentsSubscribedExchangeTickerRoot.Add(str11);
-                                    iqFeedInstrumentsSubscribedExchangeTicker.Add(str11 + str13 + str14);
-                                    string item = str12 + str13 + str14;
-                                    iqFeedInstrumentsTickSize.Add(num8);
+                                    DateTime mostLiquidExpiry = csExchangeRules.MostLiquidExpiryMonth(exchangeTickerRoot, DateTime.Today);
+                                    string monthCode = csExchangeRules.MonthToMonthCode(mostLiquidExpiry.Month);
+                                    string yearCode = mostLiquidExpiry.Year.ToString().Substring(3, 1);
+                                    iqFeedInstrumentsSubscribedExchangeTickerOld.Add(exchangeTickerRoot + monthCode + yearCode);
+                                    iqFeedInstrumentsSubscribedExchangeTickerRoot.Add(exchangeTickerRoot);
+                                    iqFeedInstrumentsSubscribedExchangeTicker.Add(exchangeTickerRoot + monthCode + yearCode);
+                                    string platformTicker = platformTickerRoot + monthCode + yearCode;
+                                    iqFeedInstrumentsTickSize.Add(tickSize);
                                     iqFeedDisplayPriceDecimalsToRound.Add(decimalLength);
                                     iqFeedDisplayPriceFormat.Add("N" + decimalLength.ToString());
-                                    iqFeedInstrumentsSubscribed.Add(item);
+                                    iqFeedInstrumentsSubscribed.Add(platformTicker);
                                     // The index is the list position, not the loop counter,
                                     // because one file row can add two contracts.
                                     iqFeedInstrumentToIndex.Add(iqFeedInstrumentsSubscribed[iqFeedInstrumentsSubscribed.Count - 1], iqFeedInstrumentsSubscribed.Count - 1);
@@ -406,20 +406,20 @@ namespace DorvoTec
                                     // expiry two weeks from today is after a point five days
                                     // before one month past the current most liquid expiry. This
                                     // also subscribes the next contract during the roll period.
-                                    DateTime time4 = csExchangeRules.MostLiquidExpiryMonth(str11, today.AddDays(14.0));
-                                    today = minValue.AddMonths(1);
-                                    if (time4 > today.AddDays(-5.0))
+                                    DateTime expiryInTwoWeeks = csExchangeRules.MostLiquidExpiryMonth(exchangeTickerRoot, today.AddDays(14.0));
+                                    today = mostLiquidExpiry.AddMonths(1);
+                                    if (expiryInTwoWeeks > today.AddDays(-5.0))
                                     {
-                                        str13 = csExchangeRules.MonthToMonthCode(time4.Month);
-                                        str14 = time4.Year.ToString().Substring(3, 1);
-                                        iqFeedInstrumentsSubscribedExchangeTickerOld.Add(str11 + str13 + str14);
-                                        iqFeedInstrumentsSubscribedExchangeTickerRoot.Add(str11);
-                                        iqFeedInstrumentsSubscribedExchangeTicker.Add(str11 + str13 + str14);
-                                        item = str12 + str13 + str14;
-                                        iqFeedInstrumentsTickSize.Add(num8);
+                                        monthCode = csExchangeRules.MonthToMonthCode(expiryInTwoWeeks.Month);
+                                        yearCode = expiryInTwoWeeks.Year.ToString().Substring(3, 1);
+                                        iqFeedInstrumentsSubscribedExchangeTickerOld.Add(exchangeTickerRoot + monthCode + yearCode);
+                                        iqFeedInstrumentsSubscribedExchangeTickerRoot.Add(exchangeTickerRoot);
+                                        iqFeedInstrumentsSubscribedExchangeTicker.Add(exchangeTickerRoot + monthCode + yearCode);
+                                        platformTicker = platformTickerRoot + monthCode + yearCode;
+                                        iqFeedInstrumentsTickSize.Add(tickSize);
                                         iqFeedDisplayPriceDecimalsToRound.Add(decimalLength);
                                         iqFeedDisplayPriceFormat.Add("N" + decimalLength.ToString());
-                                        iqFeedInstrumentsSubscribed.Add(item);
+                                        iqFeedInstrumentsSubscribed.Add(platformTicker);
                                         iqFeedInstrumentToIndex.Add(iqFeedInstrumentsSubscribed[iqFeedInstrumentsSubscribed.Count - 1], iqFeedInstrumentsSubscribed.Count - 1);
                                     }
                                 }
@@ -430,15 +430,15 @@ namespace DorvoTec
                             MessageBox.Show(exception3.Message, "ERROR!");
                         }
                     }
-                    list5 = csIO.ReadFile(str10);
+                    fileLines = csIO.ReadFile(settingsFilePath);
                     // From here on, settings come only from the file, and the data grid rows are
                     // dropped.
                     settingsFromSettingsDataGrid.Clear();
-                    for (int num9 = 0; num9 < list5.Count; num9++)
+                    for (int num9 = 0; num9 < fileLines.Count; num9++)
                     {
-                        if ((list5[num9] != null) && ((list5[num9].Length > 0) && list5[num9].Contains(",")))
+                        if ((fileLines[num9] != null) && ((fileLines[num9].Length > 0) && fileLines[num9].Contains(",")))
                         {
-                            settingsFromSettingsDataGrid.Add(list5[num9]);
+                            settingsFromSettingsDataGrid.Add(fileLines[num9]);
                         }
                     }
                     for (int i = 0; i < iqFeedInstrumentsSubscribedExchangeTicker.Count; i++)
