@@ -18,7 +18,7 @@ namespace DorvoTec
         /// </summary>
         private bool HFFInitializeIQFeedLivePlot()
         {
-            bool flag = false;
+            bool instrumentSettingsMissing = false;
             try
             {
                 try
@@ -47,10 +47,10 @@ namespace DorvoTec
                 DateTime now = System.DateTime.Now;
                 // This is the current time truncated to the minute. Every frame-end search starts
                 // from here.
-                DateTime maximumPlotTime = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0);
+                DateTime currentMinuteStart = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0);
                 // This is the current time truncated to the second, and it is the bound the
                 // frame-end search must not pass.
-                DateTime time3 = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second);
+                DateTime currentSecond = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second);
                 iqFeedTimeFramesInSeconds = new List<double>();
                 iqFeedShowNTimeFramePoints = new List<int>();
                 iqFeedShowNTimeFrameMins = new List<int>();
@@ -85,7 +85,7 @@ namespace DorvoTec
                 iqFeedSweptReplenishedVolumeAtPriceFootprintColorChangeContractThreshold = new List<double>();
                 iqFeedReplenishedVolumeAtPriceFootprintColorChangeContractThreshold = new List<double>();
                 iqFeedSweptVolumeAtPriceFootprintColorChangeContractThreshold = new List<double>();
-                Dictionary<string, bool[]> dictionary = new Dictionary<string, bool[]>();
+                Dictionary<string, bool[]> formVisibilityByInstrument = new Dictionary<string, bool[]>();
                 iqFeedInstrumentsSubscribed = new List<string>();
                 iqFeedInstrumentsSubscribedExchangeTicker = new List<string>();
                 iqFeedInstrumentsSubscribedExchangeTickerRoot = new List<string>();
@@ -185,7 +185,7 @@ namespace DorvoTec
                     if (settingsRow.Length == 0)
                     {
                         MessageBox.Show("Instrument " + iqFeedInstrumentsSubscribedExchangeTickerRoot[j] + " is missing its settings-please add them in the settings table and try to connect again.");
-                        flag = true;
+                        instrumentSettingsMissing = true;
                         break;
                     }
                     try
@@ -242,9 +242,9 @@ namespace DorvoTec
                             iqFeedVolumeAtPriceNextCheck.Add(now);
                             // By default, only the first and last time frames get visible windows.
                             // With three frames, the middle one starts hidden.
-                            dictionary.Add(iqFeedInstrumentsSubscribed[j], new bool[iqFeedTimeFramesInSeconds.Count]);
-                            dictionary[iqFeedInstrumentsSubscribed[j]][0] = true;
-                            dictionary[iqFeedInstrumentsSubscribed[j]][iqFeedTimeFramesInSeconds.Count - 1] = true;
+                            formVisibilityByInstrument.Add(iqFeedInstrumentsSubscribed[j], new bool[iqFeedTimeFramesInSeconds.Count]);
+                            formVisibilityByInstrument[iqFeedInstrumentsSubscribed[j]][0] = true;
+                            formVisibilityByInstrument[iqFeedInstrumentsSubscribed[j]][iqFeedTimeFramesInSeconds.Count - 1] = true;
                             iqFeedDeltaDivergenceTickCushion.Add(Convert.ToDouble(settingsFields[13].Trim()));
                             iqFeedDeltaDivergenceContractThreshold.Add(Convert.ToDouble(settingsFields[14].Trim()));
                             // Convert.ToBoolean accepts only "True" or "False", in any case. Any
@@ -324,7 +324,7 @@ namespace DorvoTec
                     iqFeedCurrentTimeFrameFormVisible.Add(new List<bool>());
                     for (int n = 0; n < iqFeedInstrumentsSubscribed.Count; n++)
                     {
-                        iqFeedCurrentTimeFrameFormVisible[m].Add(dictionary[iqFeedInstrumentsSubscribed[n]][m]);
+                        iqFeedCurrentTimeFrameFormVisible[m].Add(formVisibilityByInstrument[iqFeedInstrumentsSubscribed[n]][m]);
                     }
                 }
                 // In record mode with QUAREVIA, the instrument list is rebuilt from the two fixed files
@@ -346,7 +346,7 @@ namespace DorvoTec
                     iqFeedInstrumentToIndex = new Dictionary<string, int>();
                     subscriptionsFilePath = subscriptionsFilePath.Replace(@"C:\ApplicationSettingsIniFiles\", csUtilities.applicationSettingsIniFilesFolderPath);
                     settingsFilePath = settingsFilePath.Replace(@"C:\ApplicationSettingsIniFiles\", csUtilities.applicationSettingsIniFilesFolderPath);
-                    dictionary.Clear();
+                    formVisibilityByInstrument.Clear();
                     iqFeedStoreNTimeFrameHoursOfDataPoints.Clear(); iqFeedShowNTimeFramePoints.Clear(); iqFeedShowNTimeFrameMins.Clear();
                     iqFeedStoreNHoursOfFootprintsHFF.Clear(); iqFeedShowNMinutesFootprintHFF.Clear(); iqFeedShowMaxFootprintTicksHFF.Clear();
                     iqFeedDeltaDivergenceNextCheck.Clear(); iqFeedVolumeAtPriceNextCheck.Clear(); iqFeedDeltaDivergenceTickCushion.Clear(); iqFeedDeltaDivergenceContractThreshold.Clear();
@@ -358,20 +358,20 @@ namespace DorvoTec
                     iqFeedOrderFlowPressureAtPriceContractThreshold.Clear(); iqFeedOrderFlowPressureSoundAlertOn.Clear();
                     List<string> fileLines = csIO.ReadFile(subscriptionsFilePath);
                     List<string> subscriptionRows = new List<string>();
-                    for (int num6 = 0; num6 < fileLines.Count; num6++)
+                    for (int lineIndex = 0; lineIndex < fileLines.Count; lineIndex++)
                     {
                         // Only non-empty lines that contain a comma are treated as subscription
                         // rows.
-                        if ((fileLines[num6] != null) && ((fileLines[num6].Length > 0) && fileLines[num6].Contains(",")))
+                        if ((fileLines[lineIndex] != null) && ((fileLines[lineIndex].Length > 0) && fileLines[lineIndex].Contains(",")))
                         {
-                            subscriptionRows.Add(fileLines[num6]);
+                            subscriptionRows.Add(fileLines[lineIndex]);
                         }
                     }
-                    for (int num7 = 0; num7 < subscriptionRows.Count; num7++)
+                    for (int rowIndex = 0; rowIndex < subscriptionRows.Count; rowIndex++)
                     {
                         try
                         {
-                            string[] subscriptionFields = subscriptionRows[num7].Split(separator);
+                            string[] subscriptionFields = subscriptionRows[rowIndex].Split(separator);
                             // The fields used are: 0 exchange root, 1 platform root, 2 tick size
                             // text, 3 enabled flag. At least 6 fields are required.
                             if (subscriptionFields.Length >= 6)
@@ -425,20 +425,20 @@ namespace DorvoTec
                                 }
                             }
                         }
-                        catch (Exception exception3)
+                        catch (Exception exception)
                         {
-                            MessageBox.Show(exception3.Message, "ERROR!");
+                            MessageBox.Show(exception.Message, "ERROR!");
                         }
                     }
                     fileLines = csIO.ReadFile(settingsFilePath);
                     // From here on, settings come only from the file, and the data grid rows are
                     // dropped.
                     settingsFromSettingsDataGrid.Clear();
-                    for (int num9 = 0; num9 < fileLines.Count; num9++)
+                    for (int lineIndex = 0; lineIndex < fileLines.Count; lineIndex++)
                     {
-                        if ((fileLines[num9] != null) && ((fileLines[num9].Length > 0) && fileLines[num9].Contains(",")))
+                        if ((fileLines[lineIndex] != null) && ((fileLines[lineIndex].Length > 0) && fileLines[lineIndex].Contains(",")))
                         {
-                            settingsFromSettingsDataGrid.Add(fileLines[num9]);
+                            settingsFromSettingsDataGrid.Add(fileLines[lineIndex]);
                         }
                     }
                     for (int i = 0; i < iqFeedInstrumentsSubscribedExchangeTicker.Count; i++)
@@ -455,7 +455,7 @@ namespace DorvoTec
                         if (settingsRow.Length == 0)
                         {
                             MessageBox.Show("Instrument " + iqFeedInstrumentsSubscribedExchangeTickerRoot[i] + " is missing its settings-please add them in the settings table and try to connect again.");
-                            flag = true;
+                            instrumentSettingsMissing = true;
                             break;
                         }
                         try
@@ -490,9 +490,9 @@ namespace DorvoTec
                                 iqFeedShowMaxFootprintTicksHFF.Add(Math.Max(5.0, Math.Round(Convert.ToDouble(settingsFields[12].Trim()), 0)));
                                 iqFeedDeltaDivergenceNextCheck.Add(now);
                                 iqFeedVolumeAtPriceNextCheck.Add(now);
-                                dictionary.Add(iqFeedInstrumentsSubscribed[i], new bool[iqFeedTimeFramesInSeconds.Count]);
-                                dictionary[iqFeedInstrumentsSubscribed[i]][0] = true;
-                                dictionary[iqFeedInstrumentsSubscribed[i]][iqFeedTimeFramesInSeconds.Count - 1] = true;
+                                formVisibilityByInstrument.Add(iqFeedInstrumentsSubscribed[i], new bool[iqFeedTimeFramesInSeconds.Count]);
+                                formVisibilityByInstrument[iqFeedInstrumentsSubscribed[i]][0] = true;
+                                formVisibilityByInstrument[iqFeedInstrumentsSubscribed[i]][iqFeedTimeFramesInSeconds.Count - 1] = true;
                                 iqFeedDeltaDivergenceTickCushion.Add(Convert.ToDouble(settingsFields[13].Trim()));
                                 iqFeedDeltaDivergenceContractThreshold.Add(Convert.ToDouble(settingsFields[14].Trim()));
                                 if (Convert.ToBoolean(settingsFields[15].Trim()))
@@ -557,29 +557,29 @@ namespace DorvoTec
                                 {
                                     for (int k = 0; k < iqFeedTimeFramesInSeconds.Count; k++)
                                     {
-                                        dictionary[iqFeedInstrumentsSubscribed[i]][k] = false;
+                                        formVisibilityByInstrument[iqFeedInstrumentsSubscribed[i]][k] = false;
                                     }
                                 }
                             }
                         }
-                        catch (Exception exception4)
+                        catch (Exception exception)
                         {
-                            MessageBox.Show(exception4.Message, "ERROR!");
+                            MessageBox.Show(exception.Message, "ERROR!");
                         }
                     }
                     iqFeedCurrentTimeFrameFormVisible = new List<List<bool>>();
-                    for (int num14 = 0; num14 < iqFeedTimeFramesInSeconds.Count; num14++)
+                    for (int timeFrameIndex = 0; timeFrameIndex < iqFeedTimeFramesInSeconds.Count; timeFrameIndex++)
                     {
                         iqFeedCurrentTimeFrameFormVisible.Add(new List<bool>());
-                        for (int num15 = 0; num15 < iqFeedInstrumentsSubscribed.Count; num15++)
+                        for (int instrumentIndex = 0; instrumentIndex < iqFeedInstrumentsSubscribed.Count; instrumentIndex++)
                         {
-                            iqFeedCurrentTimeFrameFormVisible[num14].Add(dictionary[iqFeedInstrumentsSubscribed[num15]][num14]);
+                            iqFeedCurrentTimeFrameFormVisible[timeFrameIndex].Add(formVisibilityByInstrument[iqFeedInstrumentsSubscribed[instrumentIndex]][timeFrameIndex]);
                         }
                     }
                 }
                 // This is checked only after both passes, so a missing settings row stops the
                 // setup before any window is created.
-                if (flag)
+                if (instrumentSettingsMissing)
                 {
                     return false;
                 }
@@ -640,19 +640,19 @@ namespace DorvoTec
                 iqFeedSmallestTimeFrameTradeOccurred = new List<bool>();
                 iqFeedBidAskVolumeFootprintPlot = new List<List<CurveItem>>();
                 iqFeedOrderFlowPressurePlot = new List<List<CurveItem>>();
-                for (int i1 = 0; i1 < iqFeedTimeFramesInSeconds.Count; i1++)
+                for (int timeFrameIndex = 0; timeFrameIndex < iqFeedTimeFramesInSeconds.Count; timeFrameIndex++)
                 {
-                    iqFeedTimeFrameEnd.Add(maximumPlotTime);
-                    DateTime time5 = maximumPlotTime;
+                    iqFeedTimeFrameEnd.Add(currentMinuteStart);
+                    DateTime frameBoundary = currentMinuteStart;
                     // This walks forward from the start of the current minute in whole time-frame
                     // steps, so the frame end falls on the first boundary after now. For example,
                     // at 10:15:37 with a 15 s frame the loop stops at 10:15:30, and the end is
                     // 10:15:45. Time frames must be positive for this loop to move forward.
-                    while (time5.AddSeconds(iqFeedTimeFramesInSeconds[i1]) <= time3)
+                    while (frameBoundary.AddSeconds(iqFeedTimeFramesInSeconds[timeFrameIndex]) <= currentSecond)
                     {
-                        time5 = time5.AddSeconds(iqFeedTimeFramesInSeconds[i1]);
+                        frameBoundary = frameBoundary.AddSeconds(iqFeedTimeFramesInSeconds[timeFrameIndex]);
                     }
-                    iqFeedTimeFrameEnd[i1] = time5.AddSeconds(iqFeedTimeFramesInSeconds[i1]);
+                    iqFeedTimeFrameEnd[timeFrameIndex] = frameBoundary.AddSeconds(iqFeedTimeFramesInSeconds[timeFrameIndex]);
                     iqFeedCurrentTimeFrameForm.Add(new List<Form[]>());
                     iqFeedCurrentTimeFrameZedGraphControl.Add(new List<ZedGraphControl[]>());
                     iqFeedCurrentTimeFramePlotTimeAndPriceRange.Add(new List<List<double[]>>());
@@ -673,20 +673,20 @@ namespace DorvoTec
                     iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot.Add(new List<CurveItem>());
                     iqFeedCurrentTimeFrameVolumePlot.Add(new List<CurveItem>());
                     iqFeedCurrentTimeFrameBidVolumePlot.Add(new List<CurveItem>());
-                    for (int i2 = 0; i2 < iqFeedInstrumentsSubscribed.Count; i2++)
+                    for (int instrumentIndex = 0; instrumentIndex < iqFeedInstrumentsSubscribed.Count; instrumentIndex++)
                     {
-                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i1].Add(new List<double[]>());
-                        iqFeedCurrentTimeFramePlotRectangleToUpdate[i1].Add(new List<Rectangle>());
-                        iqFeedCurrentTimeFrameBestBid[i1].Add(0.0);
-                        iqFeedCurrentTimeFrameBestAsk[i1].Add(0.0);
-                        iqFeedCurrentTimeFrameBidDelta[i1].Add(0.0);
-                        iqFeedCurrentTimeFrameAskDelta[i1].Add(0.0);
-                        iqFeedCurrentTimeFrameCumulativeBidAskDelta[i1].Add(0.0);
-                        iqFeedCurrentTimeFrameVolume[i1].Add(0.0);
-                        iqFeedCurrentTimeFrameBidVolume[i1].Add(0.0);
+                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[timeFrameIndex].Add(new List<double[]>());
+                        iqFeedCurrentTimeFramePlotRectangleToUpdate[timeFrameIndex].Add(new List<Rectangle>());
+                        iqFeedCurrentTimeFrameBestBid[timeFrameIndex].Add(0.0);
+                        iqFeedCurrentTimeFrameBestAsk[timeFrameIndex].Add(0.0);
+                        iqFeedCurrentTimeFrameBidDelta[timeFrameIndex].Add(0.0);
+                        iqFeedCurrentTimeFrameAskDelta[timeFrameIndex].Add(0.0);
+                        iqFeedCurrentTimeFrameCumulativeBidAskDelta[timeFrameIndex].Add(0.0);
+                        iqFeedCurrentTimeFrameVolume[timeFrameIndex].Add(0.0);
+                        iqFeedCurrentTimeFrameBidVolume[timeFrameIndex].Add(0.0);
                         // State that does not depend on the time frame is created once per
                         // instrument, during the first time frame's pass.
-                        if (i1 == 0)
+                        if (timeFrameIndex == 0)
                         {
                             iqFeedLevel2Updates.Add(new List<csLevel2Update>());
                             iqFeedLastCushionDepthForSweeping.Add(new csMarketDepth());
@@ -727,71 +727,71 @@ namespace DorvoTec
                         }
                         // These are placeholder bid and ask labels at the origin. The same pair is
                         // added to every window of this time frame and instrument.
-                        TextObj item = new TextObj("DummyBid", 0.0, 0.0, CoordType.AxisXYScale, AlignH.Left, AlignV.Bottom);
+                        TextObj bidPriceLabel = new TextObj("DummyBid", 0.0, 0.0, CoordType.AxisXYScale, AlignH.Left, AlignV.Bottom);
 
-                        item.FontSpec.Border.IsVisible = false;
-                        item.FontSpec.FontColor = this.hffChartBidQuoteColorUser;
-                        item.FontSpec.Fill.IsVisible = false;
-                        item.FontSpec.Size = TextObj.Default.FontSize * 1.0f;
-                        TextObj item3 = new TextObj("DummyAsk", 0.0, 0.0, CoordType.AxisXYScale, AlignH.Left, AlignV.Bottom);
+                        bidPriceLabel.FontSpec.Border.IsVisible = false;
+                        bidPriceLabel.FontSpec.FontColor = this.hffChartBidQuoteColorUser;
+                        bidPriceLabel.FontSpec.Fill.IsVisible = false;
+                        bidPriceLabel.FontSpec.Size = TextObj.Default.FontSize * 1.0f;
+                        TextObj askPriceLabel = new TextObj("DummyAsk", 0.0, 0.0, CoordType.AxisXYScale, AlignH.Left, AlignV.Bottom);
 
-                        item3.FontSpec.Border.IsVisible = false;
-                        item3.FontSpec.FontColor = this.hffChartAskQuoteColorUser;
-                        item3.FontSpec.Fill.IsVisible = false;
-                        item3.FontSpec.Size = TextObj.Default.FontSize * 1.0f;
+                        askPriceLabel.FontSpec.Border.IsVisible = false;
+                        askPriceLabel.FontSpec.FontColor = this.hffChartAskQuoteColorUser;
+                        askPriceLabel.FontSpec.Fill.IsVisible = false;
+                        askPriceLabel.FontSpec.Size = TextObj.Default.FontSize * 1.0f;
 
-                        iqFeedDisplayedBidPriceTextObject[i1].Add(item);
-                        iqFeedDisplayedAskPriceTextObject[i1].Add(item3);
+                        iqFeedDisplayedBidPriceTextObject[timeFrameIndex].Add(bidPriceLabel);
+                        iqFeedDisplayedAskPriceTextObject[timeFrameIndex].Add(askPriceLabel);
 
                         // Each series is seeded with one point at the frame end with value 0. Its
                         // x values are flagged increasing.
-                        iqFeedCurrentTimeFrameBestBidPlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " BestBid", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0}, this.hffChartPriceGraphColorUser, SymbolType.None));
-                        iqFeedCurrentTimeFrameBestBidPlot[i1][iqFeedCurrentTimeFrameBestBidPlot[i1].Count - 1].Label.IsVisible = false;
-                        iqFeedCurrentTimeFrameBidDeltaPlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " BidDelta", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, Color.Green, SymbolType.None));
-                        iqFeedCurrentTimeFrameAskDeltaPlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " AskDelta", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, Color.Red, SymbolType.None));
-                        iqFeedCurrentTimeFrameBidDeltaPlot[i1][iqFeedCurrentTimeFrameBidDeltaPlot[i1].Count - 1].IsY2Axis = true;
-                        iqFeedCurrentTimeFrameAskDeltaPlot[i1][iqFeedCurrentTimeFrameAskDeltaPlot[i1].Count - 1].IsY2Axis = true;
+                        iqFeedCurrentTimeFrameBestBidPlot[timeFrameIndex].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " BestBid", new[] { iqFeedTimeFrameEnd[timeFrameIndex].ToOADate() }, new double[] { 0}, this.hffChartPriceGraphColorUser, SymbolType.None));
+                        iqFeedCurrentTimeFrameBestBidPlot[timeFrameIndex][iqFeedCurrentTimeFrameBestBidPlot[timeFrameIndex].Count - 1].Label.IsVisible = false;
+                        iqFeedCurrentTimeFrameBidDeltaPlot[timeFrameIndex].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " BidDelta", new[] { iqFeedTimeFrameEnd[timeFrameIndex].ToOADate() }, new double[] { 0.0 }, Color.Green, SymbolType.None));
+                        iqFeedCurrentTimeFrameAskDeltaPlot[timeFrameIndex].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " AskDelta", new[] { iqFeedTimeFrameEnd[timeFrameIndex].ToOADate() }, new double[] { 0.0 }, Color.Red, SymbolType.None));
+                        iqFeedCurrentTimeFrameBidDeltaPlot[timeFrameIndex][iqFeedCurrentTimeFrameBidDeltaPlot[timeFrameIndex].Count - 1].IsY2Axis = true;
+                        iqFeedCurrentTimeFrameAskDeltaPlot[timeFrameIndex][iqFeedCurrentTimeFrameAskDeltaPlot[timeFrameIndex].Count - 1].IsY2Axis = true;
                         // This is a green and red bar pair for bid/ask delta on the Y2 axis, drawn
                         // stacked by the pane's bar setting.
-                        HiLowBarItem[] itemArray = new HiLowBarItem[2];
-                        itemArray[0] = new HiLowBarItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " BidAskDelta", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new[] { 0.0 }, new[] { 0.0 }, Color.Green);
-                        itemArray[0].Label.IsVisible = true;
-                        itemArray[0].IsY2Axis = true;
-                        itemArray[0].Bar.Fill = new Fill(Color.Green);
-                        itemArray[1] = new HiLowBarItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " BidAskDelta", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new[] { 0.0 }, new[] { 0.0 }, Color.Red);
-                        itemArray[1].Label.IsVisible = true;
-                        itemArray[1].IsY2Axis = true;
-                        itemArray[1].Bar.Fill = new Fill(Color.Red);
-                        iqFeedCurrentTimeFrameBidAskDeltaPlot[i1].Add(itemArray);
-                        iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " CumulativeBidAskDelta", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, this.hffChartDeltaGraphColorUser, SymbolType.None));
-                        iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i1][iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i1].Count - 1].IsY2Axis = true;
-                        iqFeedCurrentTimeFrameVolumePlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " Volume", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, this.hffChartVolumeGraphColorUser, SymbolType.None));
-                        iqFeedCurrentTimeFrameBidVolumePlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " Bid Volume", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, this.hffChartBidVolumeGraphColorUser, SymbolType.None));
-                        iqFeedCurrentTimeFrameVolumePlot[i1][iqFeedCurrentTimeFrameVolumePlot[i1].Count - 1].IsY2Axis = true;
-                        iqFeedCurrentTimeFrameBidVolumePlot[i1][iqFeedCurrentTimeFrameBidVolumePlot[i1].Count - 1].IsY2Axis = true;
-                        if (i1 == 0)
+                        HiLowBarItem[] bidAskDeltaBars = new HiLowBarItem[2];
+                        bidAskDeltaBars[0] = new HiLowBarItem(iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " BidAskDelta", new[] { iqFeedTimeFrameEnd[timeFrameIndex].ToOADate() }, new[] { 0.0 }, new[] { 0.0 }, Color.Green);
+                        bidAskDeltaBars[0].Label.IsVisible = true;
+                        bidAskDeltaBars[0].IsY2Axis = true;
+                        bidAskDeltaBars[0].Bar.Fill = new Fill(Color.Green);
+                        bidAskDeltaBars[1] = new HiLowBarItem(iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " BidAskDelta", new[] { iqFeedTimeFrameEnd[timeFrameIndex].ToOADate() }, new[] { 0.0 }, new[] { 0.0 }, Color.Red);
+                        bidAskDeltaBars[1].Label.IsVisible = true;
+                        bidAskDeltaBars[1].IsY2Axis = true;
+                        bidAskDeltaBars[1].Bar.Fill = new Fill(Color.Red);
+                        iqFeedCurrentTimeFrameBidAskDeltaPlot[timeFrameIndex].Add(bidAskDeltaBars);
+                        iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[timeFrameIndex].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " CumulativeBidAskDelta", new[] { iqFeedTimeFrameEnd[timeFrameIndex].ToOADate() }, new double[] { 0.0 }, this.hffChartDeltaGraphColorUser, SymbolType.None));
+                        iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[timeFrameIndex][iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[timeFrameIndex].Count - 1].IsY2Axis = true;
+                        iqFeedCurrentTimeFrameVolumePlot[timeFrameIndex].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " Volume", new[] { iqFeedTimeFrameEnd[timeFrameIndex].ToOADate() }, new double[] { 0.0 }, this.hffChartVolumeGraphColorUser, SymbolType.None));
+                        iqFeedCurrentTimeFrameBidVolumePlot[timeFrameIndex].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " Bid Volume", new[] { iqFeedTimeFrameEnd[timeFrameIndex].ToOADate() }, new double[] { 0.0 }, this.hffChartBidVolumeGraphColorUser, SymbolType.None));
+                        iqFeedCurrentTimeFrameVolumePlot[timeFrameIndex][iqFeedCurrentTimeFrameVolumePlot[timeFrameIndex].Count - 1].IsY2Axis = true;
+                        iqFeedCurrentTimeFrameBidVolumePlot[timeFrameIndex][iqFeedCurrentTimeFrameBidVolumePlot[timeFrameIndex].Count - 1].IsY2Axis = true;
+                        if (timeFrameIndex == 0)
                         {
-                            iqFeedSmallestTimeFrameBidSizePlot.Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " BidSize", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, Color.Green, SymbolType.None));
-                            iqFeedSmallestTimeFrameAskSizePlot.Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " AskSize", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, Color.Red, SymbolType.None));
+                            iqFeedSmallestTimeFrameBidSizePlot.Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " BidSize", new[] { iqFeedTimeFrameEnd[timeFrameIndex].ToOADate() }, new double[] { 0.0 }, Color.Green, SymbolType.None));
+                            iqFeedSmallestTimeFrameAskSizePlot.Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " AskSize", new[] { iqFeedTimeFrameEnd[timeFrameIndex].ToOADate() }, new double[] { 0.0 }, Color.Red, SymbolType.None));
                             iqFeedSmallestTimeFrameBidSizePlot[iqFeedSmallestTimeFrameBidSizePlot.Count - 1].IsY2Axis = true;
                             iqFeedSmallestTimeFrameAskSizePlot[iqFeedSmallestTimeFrameAskSizePlot.Count - 1].IsY2Axis = true;
                         }
                         // The smallest time frame gets four windows (delta, volume, bid/ask size,
                         // footprint). Every other frame gets two. Later arrays are indexed by this
                         // count.
-                        int num18 = 2;
-                        if (i1 == 0)
+                        int windowCount = 2;
+                        if (timeFrameIndex == 0)
                         {
-                            num18 = 4;
+                            windowCount = 4;
                         }
-                        Form[] formArray = new Form[num18];
-                        ZedGraphControl[] zedGraphControlArray = new ZedGraphControl[num18];
-                        string text = iqFeedInstrumentsSubscribedExchangeTicker[i2] + " " + iqFeedTimeFramesInSeconds[i1].ToString() + "sec";
+                        Form[] formArray = new Form[windowCount];
+                        ZedGraphControl[] zedGraphControlArray = new ZedGraphControl[windowCount];
+                        string formTitle = iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " " + iqFeedTimeFramesInSeconds[timeFrameIndex].ToString() + "sec";
                         // Window 0 is cumulative delta with best bid. Its starting visibility
                         // comes from the matrix.
                         Form form = formArray[0] = new Form();
                         ZedGraphControl control = zedGraphControlArray[0] = new ZedGraphControl();
-                        form.Visible = iqFeedCurrentTimeFrameFormVisible[i1][i2];
+                        form.Visible = iqFeedCurrentTimeFrameFormVisible[timeFrameIndex][instrumentIndex];
                         control.IsShowPointValues = true;
                         control.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top | AnchorStyles.Bottom;
                         control.Location = new System.Drawing.Point(4, 4);
@@ -812,7 +812,7 @@ namespace DorvoTec
                         form.Controls.Add(control);
                         form.Icon = base.Icon;
                         form.Name = "frmAttempt1";
-                        form.Text = text + ": Cumulative Delta";
+                        form.Text = formTitle + ": Cumulative Delta";
                         control.ResumeLayout(false);
                         control.PerformLayout();
                         form.ResumeLayout(false);
@@ -853,10 +853,10 @@ namespace DorvoTec
                         pane.Legend.Fill = new Fill(this.hffChartLegendFillColorUser);
                         pane.Legend.Border.Color = this.hffChartAxisLabelsColorUser;
                         pane.Legend.FontSpec.FontColor = this.hffChartLegendFontColorUser;
-                        pane.CurveList.Add(iqFeedCurrentTimeFrameBestBidPlot[i1][i2]);
-                        pane.CurveList.Add(iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i1][i2]);
-                        pane.GraphObjList.Add(iqFeedDisplayedBidPriceTextObject[i1][i2]);
-                        pane.GraphObjList.Add(iqFeedDisplayedAskPriceTextObject[i1][i2]);
+                        pane.CurveList.Add(iqFeedCurrentTimeFrameBestBidPlot[timeFrameIndex][instrumentIndex]);
+                        pane.CurveList.Add(iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[timeFrameIndex][instrumentIndex]);
+                        pane.GraphObjList.Add(iqFeedDisplayedBidPriceTextObject[timeFrameIndex][instrumentIndex]);
+                        pane.GraphObjList.Add(iqFeedDisplayedAskPriceTextObject[timeFrameIndex][instrumentIndex]);
                         control.MasterPane.AxisChange();
                         // A graphics context is needed for SetLayout and is disposed right after.
                         Graphics graphics = this.CreateGraphics();
@@ -877,7 +877,7 @@ namespace DorvoTec
                         // best bid curve object.
                         form = formArray[1] = new Form();
                         control = zedGraphControlArray[1] = new ZedGraphControl();
-                        form.Visible = iqFeedCurrentTimeFrameFormVisible[i1][i2];
+                        form.Visible = iqFeedCurrentTimeFrameFormVisible[timeFrameIndex][instrumentIndex];
                         control.IsShowPointValues = true;
                         control.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top | AnchorStyles.Bottom;
                         control.Location = new System.Drawing.Point(4, 4);
@@ -897,7 +897,7 @@ namespace DorvoTec
                         form.Controls.Add(control);
                         form.Icon = base.Icon;
                         form.Name = "frmAttempt1";
-                        form.Text = text + ": Volume Traded";
+                        form.Text = formTitle + ": Volume Traded";
                         control.ResumeLayout(false);
                         control.PerformLayout();
                         form.ResumeLayout(false);
@@ -938,11 +938,11 @@ namespace DorvoTec
                         pane.Legend.Fill = new Fill(this.hffChartLegendFillColorUser);
                         pane.Legend.Border.Color = this.hffChartAxisLabelsColorUser;
                         pane.Legend.FontSpec.FontColor = this.hffChartLegendFontColorUser;
-                        pane.CurveList.Add(iqFeedCurrentTimeFrameBestBidPlot[i1][i2]);
-                        pane.CurveList.Add(iqFeedCurrentTimeFrameVolumePlot[i1][i2]);
-                        pane.CurveList.Add(iqFeedCurrentTimeFrameBidVolumePlot[i1][i2]);
-                        pane.GraphObjList.Add(iqFeedDisplayedBidPriceTextObject[i1][i2]);
-                        pane.GraphObjList.Add(iqFeedDisplayedAskPriceTextObject[i1][i2]);
+                        pane.CurveList.Add(iqFeedCurrentTimeFrameBestBidPlot[timeFrameIndex][instrumentIndex]);
+                        pane.CurveList.Add(iqFeedCurrentTimeFrameVolumePlot[timeFrameIndex][instrumentIndex]);
+                        pane.CurveList.Add(iqFeedCurrentTimeFrameBidVolumePlot[timeFrameIndex][instrumentIndex]);
+                        pane.GraphObjList.Add(iqFeedDisplayedBidPriceTextObject[timeFrameIndex][instrumentIndex]);
+                        pane.GraphObjList.Add(iqFeedDisplayedAskPriceTextObject[timeFrameIndex][instrumentIndex]);
                         control.MasterPane.AxisChange();
                         graphics = this.CreateGraphics();
                         try
@@ -958,7 +958,7 @@ namespace DorvoTec
                             }
                         }
                         control.Refresh();
-                        if (i1 == 0)
+                        if (timeFrameIndex == 0)
                         {
                             form = formArray[2] = new Form();
                             control = zedGraphControlArray[2] = new ZedGraphControl();
@@ -984,7 +984,7 @@ namespace DorvoTec
                             form.Controls.Add(control);
                             form.Icon = base.Icon;
                             form.Name = "frmAttempt1";
-                            form.Text = text + ": Bid/Ask Sizes";
+                            form.Text = formTitle + ": Bid/Ask Sizes";
                             control.ResumeLayout(false);
                             control.PerformLayout();
                             form.ResumeLayout(false);
@@ -1025,11 +1025,11 @@ namespace DorvoTec
                             pane.Legend.Fill = new Fill(this.hffChartLegendFillColorUser);
                             pane.Legend.Border.Color = this.hffChartAxisLabelsColorUser;
                             pane.Legend.FontSpec.FontColor = this.hffChartLegendFontColorUser;
-                            pane.CurveList.Add(iqFeedCurrentTimeFrameBestBidPlot[i1][i2]);
-                            pane.CurveList.Add(iqFeedSmallestTimeFrameBidSizePlot[i2]);
-                            pane.CurveList.Add(iqFeedSmallestTimeFrameAskSizePlot[i2]);
-                            pane.GraphObjList.Add(iqFeedDisplayedBidPriceTextObject[i1][i2]);
-                            pane.GraphObjList.Add(iqFeedDisplayedAskPriceTextObject[i1][i2]);
+                            pane.CurveList.Add(iqFeedCurrentTimeFrameBestBidPlot[timeFrameIndex][instrumentIndex]);
+                            pane.CurveList.Add(iqFeedSmallestTimeFrameBidSizePlot[instrumentIndex]);
+                            pane.CurveList.Add(iqFeedSmallestTimeFrameAskSizePlot[instrumentIndex]);
+                            pane.GraphObjList.Add(iqFeedDisplayedBidPriceTextObject[timeFrameIndex][instrumentIndex]);
+                            pane.GraphObjList.Add(iqFeedDisplayedAskPriceTextObject[timeFrameIndex][instrumentIndex]);
                             control.MasterPane.AxisChange();
                             graphics = this.CreateGraphics();
                             try
@@ -1049,7 +1049,7 @@ namespace DorvoTec
                             // is hidden.
                             form = formArray[3] = new Form();
                             control = zedGraphControlArray[3] = new ZedGraphControl();
-                            form.Visible = iqFeedCurrentTimeFrameFormVisible[i1][i2];
+                            form.Visible = iqFeedCurrentTimeFrameFormVisible[timeFrameIndex][instrumentIndex];
                             control.IsShowPointValues = true;
                             control.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top | AnchorStyles.Bottom;
                             control.Location = new System.Drawing.Point(4, 4);
@@ -1070,7 +1070,7 @@ namespace DorvoTec
                             form.Icon = base.Icon;
                             form.Name = "frmAttempt1";
                             // The title always says 1min, whatever the time-frame seconds are.
-                            form.Text = iqFeedInstrumentsSubscribedExchangeTicker[i2] + " 1min: Bid/Ask Volume At Price";
+                            form.Text = iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " 1min: Bid/Ask Volume At Price";
                             control.ResumeLayout(false);
                             control.PerformLayout();
                             form.ResumeLayout(false);
@@ -1128,34 +1128,34 @@ namespace DorvoTec
                             }
                             control.Refresh();
                         }
-                        iqFeedCurrentTimeFrameForm[i1].Add(formArray);
-                        iqFeedCurrentTimeFrameZedGraphControl[i1].Add(zedGraphControlArray);
+                        iqFeedCurrentTimeFrameForm[timeFrameIndex].Add(formArray);
+                        iqFeedCurrentTimeFrameZedGraphControl[timeFrameIndex].Add(zedGraphControlArray);
                         // Every window starts minimized, and closing goes through
                         // OnUserFormClosingHideOnly.
-                        for (int i3 = 0; i3 < formArray.Length; i3++)
+                        for (int formIndex = 0; formIndex < formArray.Length; formIndex++)
                         {
-                            formArray[i3].FormClosing += new FormClosingEventHandler(this.OnUserFormClosingHideOnly);
-                            formArray[i3].WindowState = FormWindowState.Minimized;
+                            formArray[formIndex].FormClosing += new FormClosingEventHandler(this.OnUserFormClosingHideOnly);
+                            formArray[formIndex].WindowState = FormWindowState.Minimized;
                         }
-                        for (int i4 = 0; i4 < zedGraphControlArray.Length; i4++)
+                        for (int controlIndex = 0; controlIndex < zedGraphControlArray.Length; controlIndex++)
                         {
-                            zedGraphControlArray[i4].ContextMenuBuilder += new ZedGraphControl.ContextMenuBuilderEventHandler(this.zedGraphControl_HFF_ContextMenuBuilder);
+                            zedGraphControlArray[controlIndex].ContextMenuBuilder += new ZedGraphControl.ContextMenuBuilderEventHandler(this.zedGraphControl_HFF_ContextMenuBuilder);
                         }
                         // Each window gets one range entry and one rectangle at the same index as
                         // in formArray. The range starts with both times at the frame end and the
                         // other four values at 0.
-                        for (int i5 = 0; i5 < num18; i5++)
+                        for (int windowIndex = 0; windowIndex < windowCount; windowIndex++)
                         {
-                            double[] numArray2 = new double[6];
-                            numArray2[0] = iqFeedTimeFrameEnd[i1].ToOADate();
-                            numArray2[1] = iqFeedTimeFrameEnd[i1].ToOADate();
-                            numArray2[2] = 0.0;
-                            numArray2[3] = 0.0;
-                            numArray2[4] = 0.0;
-                            numArray2[5] = 0.0;
-                            iqFeedCurrentTimeFramePlotTimeAndPriceRange[i1][iqFeedCurrentTimeFramePlotTimeAndPriceRange[i1].Count - 1].Add(numArray2);
+                            double[] initialTimeAndPriceRange = new double[6];
+                            initialTimeAndPriceRange[0] = iqFeedTimeFrameEnd[timeFrameIndex].ToOADate();
+                            initialTimeAndPriceRange[1] = iqFeedTimeFrameEnd[timeFrameIndex].ToOADate();
+                            initialTimeAndPriceRange[2] = 0.0;
+                            initialTimeAndPriceRange[3] = 0.0;
+                            initialTimeAndPriceRange[4] = 0.0;
+                            initialTimeAndPriceRange[5] = 0.0;
+                            iqFeedCurrentTimeFramePlotTimeAndPriceRange[timeFrameIndex][iqFeedCurrentTimeFramePlotTimeAndPriceRange[timeFrameIndex].Count - 1].Add(initialTimeAndPriceRange);
                             Rectangle rectangle = new Rectangle(0, 0, 0, 0);
-                            iqFeedCurrentTimeFramePlotRectangleToUpdate[i1][iqFeedCurrentTimeFramePlotRectangleToUpdate[i1].Count - 1].Add(rectangle);
+                            iqFeedCurrentTimeFramePlotRectangleToUpdate[timeFrameIndex][iqFeedCurrentTimeFramePlotRectangleToUpdate[timeFrameIndex].Count - 1].Add(rectangle);
                         }
                     }
                 }
