@@ -92,7 +92,6 @@ namespace DorvoTec
                 iqFeedInstrumentsTickSize = new List<double>();
                 iqFeedInstrumentToIndex = new Dictionary<string, int>();
                 List<string> iqFeedInstrumentsSubscribedExchangeTickerOld = new List<string>();
-                char[] separator = new char[] { ',' };
                 // Tick sizes, decimals and roots must line up index-for-index with the expirations
                 // and platform roots used in the loop below.
                 iqFeedInstrumentsTickSize.AddRange(hffFrmInstruments.InstrumentsToSubscribeTickSizes.ToArray());
@@ -190,7 +189,7 @@ namespace DorvoTec
                     }
                     try
                     {
-                        string[] settingsFields = settingsRow.Split(separator);
+                        string[] settingsFields = settingsRow.Split(commaDelimiter);
                         // A row needs at least 31 comma-separated fields (indices 0 to 30). A
                         // shorter row adds nothing for this instrument, so every list filled below
                         // gets no entry for it.
@@ -371,7 +370,7 @@ namespace DorvoTec
                     {
                         try
                         {
-                            string[] subscriptionFields = subscriptionRows[rowIndex].Split(separator);
+                            string[] subscriptionFields = subscriptionRows[rowIndex].Split(commaDelimiter);
                             // The fields used are: 0 exchange root, 1 platform root, 2 tick size
                             // text, 3 enabled flag. At least 6 fields are required.
                             if (subscriptionFields.Length >= 6)
@@ -460,7 +459,7 @@ namespace DorvoTec
                         }
                         try
                         {
-                            string[] settingsFields = settingsRow.Split(separator);
+                            string[] settingsFields = settingsRow.Split(commaDelimiter);
                             // This file format carries 32 fields. Field 31 set to "0" hides every
                             // time-frame window for the instrument.
                             if (settingsFields.Length >= 0x20)
