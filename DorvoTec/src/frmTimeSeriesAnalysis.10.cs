@@ -858,18 +858,10 @@ namespace DorvoTec
                         pane.GraphObjList.Add(iqFeedDisplayedAskPriceTextObject[timeFrameIndex][instrumentIndex]);
                         control.MasterPane.AxisChange();
                         // A graphics context is needed for SetLayout and is disposed right after.
-                        Graphics graphics = this.CreateGraphics();
-                        try
+                        using (Graphics graphics = this.CreateGraphics())
                         {
                             masterPane.SetLayout(graphics, PaneLayout.SquareRowPreferred);
                             control.AxisChange();
-                        }
-                        finally
-                        {
-                            if (graphics != null)
-                            {
-                                ((IDisposable)graphics).Dispose();
-                            }
                         }
                         control.Refresh();
                         // Window 1 is volume and bid volume with best bid, and it shares the same
@@ -943,18 +935,10 @@ namespace DorvoTec
                         pane.GraphObjList.Add(iqFeedDisplayedBidPriceTextObject[timeFrameIndex][instrumentIndex]);
                         pane.GraphObjList.Add(iqFeedDisplayedAskPriceTextObject[timeFrameIndex][instrumentIndex]);
                         control.MasterPane.AxisChange();
-                        graphics = this.CreateGraphics();
-                        try
+                        using (Graphics graphics = this.CreateGraphics())
                         {
                             masterPane.SetLayout(graphics, PaneLayout.SquareRowPreferred);
                             control.AxisChange();
-                        }
-                        finally
-                        {
-                            if (graphics != null)
-                            {
-                                ((IDisposable)graphics).Dispose();
-                            }
                         }
                         control.Refresh();
                         if (timeFrameIndex == 0)
@@ -1030,18 +1014,10 @@ namespace DorvoTec
                             pane.GraphObjList.Add(iqFeedDisplayedBidPriceTextObject[timeFrameIndex][instrumentIndex]);
                             pane.GraphObjList.Add(iqFeedDisplayedAskPriceTextObject[timeFrameIndex][instrumentIndex]);
                             control.MasterPane.AxisChange();
-                            graphics = this.CreateGraphics();
-                            try
+                            using (Graphics graphics = this.CreateGraphics())
                             {
                                 masterPane.SetLayout(graphics, PaneLayout.SquareRowPreferred);
                                 control.AxisChange();
-                            }
-                            finally
-                            {
-                                if (graphics != null)
-                                {
-                                    ((IDisposable)graphics).Dispose();
-                                }
                             }
                             control.Refresh();
                             // Window 3 is the footprint. It gets no curves here, and its Y2 axis
@@ -1112,18 +1088,10 @@ namespace DorvoTec
                             pane.Legend.FontSpec.FontColor = this.hffChartLegendFontColorUser;
 
                             control.MasterPane.AxisChange();
-                            graphics = this.CreateGraphics();
-                            try
+                            using (Graphics graphics = this.CreateGraphics())
                             {
                                 masterPane.SetLayout(graphics, PaneLayout.SquareRowPreferred);
                                 control.AxisChange();
-                            }
-                            finally
-                            {
-                                if (graphics != null)
-                                {
-                                    ((IDisposable)graphics).Dispose();
-                                }
                             }
                             control.Refresh();
                         }
