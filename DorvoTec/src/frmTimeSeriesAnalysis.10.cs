@@ -200,14 +200,14 @@ namespace DorvoTec
                             // frames, and the same values are ignored in later rows.
                             if (iqFeedTimeFramesInSeconds.Count == 0)
                             {
-                                iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(settingsFields[1].Trim()));
-                                iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(settingsFields[4].Trim()));
-                                iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(settingsFields[7].Trim()));
+                                iqFeedTimeFramesInSeconds.Add(Convert.ToInt32(settingsFields[1].Trim()));
+                                iqFeedTimeFramesInSeconds.Add(Convert.ToInt32(settingsFields[4].Trim()));
+                                iqFeedTimeFramesInSeconds.Add(Convert.ToInt32(settingsFields[7].Trim()));
                                 int redrawIntervalMilliseconds = 0x7d0;
                                 // The redraw count is 2000 ms divided by the download timer
                                 // interval, floored and never below 1. For example, a 250 ms
                                 // interval gives 8 ticks, and a 3000 ms interval gives 1.
-                                obfxLivePlotTimerTicksToRedraw = (int)Math.Max(1.0, Math.Floor((double)(((double)redrawIntervalMilliseconds) / ((double)m_download_frequency_Timer.Interval))));
+                                obfxLivePlotTimerTicksToRedraw = (int)Math.Max(1.0, Math.Floor((double)redrawIntervalMilliseconds / m_download_frequency_Timer.Interval));
                                 iqFeedShowNMinutesFootprint = 10;
                                 // These footprint defaults are constants. The per-instrument
                                 // values from the settings are stored separately below.
@@ -224,9 +224,9 @@ namespace DorvoTec
                             // on a 15 s frame gives 120 points. The minutes come from this
                             // instrument's row, but the time frames are the shared ones taken from
                             // the first row.
-                            iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[3].Trim()), 0))) / iqFeedTimeFramesInSeconds[0])), 0.0))));
-                            iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[6].Trim()), 0))) / iqFeedTimeFramesInSeconds[1])), 0.0))));
-                            iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[9].Trim()), 0))) / iqFeedTimeFramesInSeconds[2])), 0.0))));
+                            iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round((60.0 * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[3].Trim()), 0))) / iqFeedTimeFramesInSeconds[0], 0.0))));
+                            iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round((60.0 * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[6].Trim()), 0))) / iqFeedTimeFramesInSeconds[1], 0.0))));
+                            iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round((60.0 * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[9].Trim()), 0))) / iqFeedTimeFramesInSeconds[2], 0.0))));
                             // Minutes to show are kept as rounded values with a floor of 2. This
                             // is separate from the point counts above, which round the minutes
                             // before dividing.
@@ -466,11 +466,11 @@ namespace DorvoTec
                             {
                                 if (iqFeedTimeFramesInSeconds.Count == 0)
                                 {
-                                    iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(settingsFields[1].Trim()));
-                                    iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(settingsFields[4].Trim()));
-                                    iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(settingsFields[7].Trim()));
+                                    iqFeedTimeFramesInSeconds.Add(Convert.ToInt32(settingsFields[1].Trim()));
+                                    iqFeedTimeFramesInSeconds.Add(Convert.ToInt32(settingsFields[4].Trim()));
+                                    iqFeedTimeFramesInSeconds.Add(Convert.ToInt32(settingsFields[7].Trim()));
                                     int redrawIntervalMilliseconds = 0x7d0;
-                                    obfxLivePlotTimerTicksToRedraw = (int)Math.Max(1.0, Math.Floor((double)(((double)redrawIntervalMilliseconds) / ((double)m_download_frequency_Timer.Interval))));
+                                    obfxLivePlotTimerTicksToRedraw = (int)Math.Max(1.0, Math.Floor((double)redrawIntervalMilliseconds / m_download_frequency_Timer.Interval));
                                     iqFeedShowNMinutesFootprint = 10;
                                     iqFeedStoreNHoursOfFootprints = 12;
                                     iqFeedDeltaDivergenceMinutesToAddToNextCheck = 2;
@@ -478,9 +478,9 @@ namespace DorvoTec
                                 iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[2].Trim()), 0))));
                                 iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[5].Trim()), 0))));
                                 iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[8].Trim()), 0))));
-                                iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[3].Trim()), 0))) / iqFeedTimeFramesInSeconds[0])), 0.0))));
-                                iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[6].Trim()), 0))) / iqFeedTimeFramesInSeconds[1])), 0.0))));
-                                iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[9].Trim()), 0))) / iqFeedTimeFramesInSeconds[2])), 0.0))));
+                                iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round((60.0 * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[3].Trim()), 0))) / iqFeedTimeFramesInSeconds[0], 0.0))));
+                                iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round((60.0 * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[6].Trim()), 0))) / iqFeedTimeFramesInSeconds[1], 0.0))));
+                                iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round((60.0 * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[9].Trim()), 0))) / iqFeedTimeFramesInSeconds[2], 0.0))));
                                 iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[3].Trim()), 0))));
                                 iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[6].Trim()), 0))));
                                 iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[9].Trim()), 0))));
