@@ -203,7 +203,7 @@ namespace DorvoTec
                                 iqFeedTimeFramesInSeconds.Add(Convert.ToInt32(settingsFields[1].Trim()));
                                 iqFeedTimeFramesInSeconds.Add(Convert.ToInt32(settingsFields[4].Trim()));
                                 iqFeedTimeFramesInSeconds.Add(Convert.ToInt32(settingsFields[7].Trim()));
-                                int redrawIntervalMilliseconds = 0x7d0;
+                                int redrawIntervalMilliseconds = 2000;
                                 // The redraw count is 2000 ms divided by the download timer
                                 // interval, floored and never below 1. For example, a 250 ms
                                 // interval gives 8 ticks, and a 3000 ms interval gives 1.
@@ -462,14 +462,14 @@ namespace DorvoTec
                             string[] settingsFields = settingsRow.Split(commaDelimiter);
                             // This file format carries 32 fields. Field 31 set to "0" hides every
                             // time-frame window for the instrument.
-                            if (settingsFields.Length >= 0x20)
+                            if (settingsFields.Length >= 32)
                             {
                                 if (iqFeedTimeFramesInSeconds.Count == 0)
                                 {
                                     iqFeedTimeFramesInSeconds.Add(Convert.ToInt32(settingsFields[1].Trim()));
                                     iqFeedTimeFramesInSeconds.Add(Convert.ToInt32(settingsFields[4].Trim()));
                                     iqFeedTimeFramesInSeconds.Add(Convert.ToInt32(settingsFields[7].Trim()));
-                                    int redrawIntervalMilliseconds = 0x7d0;
+                                    int redrawIntervalMilliseconds = 2000;
                                     obfxLivePlotTimerTicksToRedraw = (int)Math.Max(1.0, Math.Floor((double)redrawIntervalMilliseconds / m_download_frequency_Timer.Interval));
                                     iqFeedShowNMinutesFootprint = 10;
                                     iqFeedStoreNHoursOfFootprints = 12;
@@ -552,7 +552,7 @@ namespace DorvoTec
                                 {
                                     iqFeedOrderFlowPressureSoundAlertOn.Add(false);
                                 }
-                                if (settingsFields[0x1f].Trim() == "0")
+                                if (settingsFields[31].Trim() == "0")
                                 {
                                     for (int k = 0; k < iqFeedTimeFramesInSeconds.Count; k++)
                                     {
@@ -803,11 +803,11 @@ namespace DorvoTec
                         control.ScrollMinX = 0.0;
                         control.ScrollMinY = 0.0;
                         control.ScrollMinY2 = 0.0;
-                        control.Size = new System.Drawing.Size(0x4b2, 756);
+                        control.Size = new System.Drawing.Size(1202, 756);
                         control.TabIndex = 0;
                         
                         form.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
-                        form.ClientSize = new System.Drawing.Size(0x4ba, 0x2fc);
+                        form.ClientSize = new System.Drawing.Size(1210, 764);
                         form.Controls.Add(control);
                         form.Icon = base.Icon;
                         form.Name = "frmAttempt1";
@@ -881,10 +881,10 @@ namespace DorvoTec
                         control.ScrollMinX = 0.0;
                         control.ScrollMinY = 0.0;
                         control.ScrollMinY2 = 0.0;
-                        control.Size = new System.Drawing.Size(0x4b2, 756);
+                        control.Size = new System.Drawing.Size(1202, 756);
                         control.TabIndex = 0;
                         form.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
-                        form.ClientSize = new System.Drawing.Size(0x4ba, 0x2fc);
+                        form.ClientSize = new System.Drawing.Size(1210, 764);
                         form.Controls.Add(control);
                         form.Icon = base.Icon;
                         form.Name = "frmAttempt1";
@@ -960,10 +960,10 @@ namespace DorvoTec
                             control.ScrollMinX = 0.0;
                             control.ScrollMinY = 0.0;
                             control.ScrollMinY2 = 0.0;
-                            control.Size = new System.Drawing.Size(0x4b2, 756);
+                            control.Size = new System.Drawing.Size(1202, 756);
                             control.TabIndex = 0;
                             form.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
-                            form.ClientSize = new System.Drawing.Size(0x4ba, 0x2fc);
+                            form.ClientSize = new System.Drawing.Size(1210, 764);
                             form.Controls.Add(control);
                             form.Icon = base.Icon;
                             form.Name = "frmAttempt1";
@@ -1037,10 +1037,10 @@ namespace DorvoTec
                             control.ScrollMinX = 0.0;
                             control.ScrollMinY = 0.0;
                             control.ScrollMinY2 = 0.0;
-                            control.Size = new System.Drawing.Size(0x4b2, 756);
+                            control.Size = new System.Drawing.Size(1202, 756);
                             control.TabIndex = 0;
                             form.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
-                            form.ClientSize = new System.Drawing.Size(0x4ba, 0x2fc);
+                            form.ClientSize = new System.Drawing.Size(1210, 764);
                             form.Controls.Add(control);
                             form.Icon = base.Icon;
                             form.Name = "frmAttempt1";
