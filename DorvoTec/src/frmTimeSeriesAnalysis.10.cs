@@ -18,7 +18,7 @@ namespace DorvoTec
         /// </summary>
         private bool HFFInitializeIQFeedLivePlot()
         {
-            bool flag = false;
+            bool instrumentSettingsMissing = false;
             try
             {
                 try
@@ -47,10 +47,10 @@ namespace DorvoTec
                 DateTime now = System.DateTime.Now;
                 // This is the current time truncated to the minute. Every frame-end search starts
                 // from here.
-                DateTime maximumPlotTime = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0);
+                DateTime currentMinuteStart = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0);
                 // This is the current time truncated to the second, and it is the bound the
                 // frame-end search must not pass.
-                DateTime time3 = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second);
+                DateTime currentSecond = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second);
                 iqFeedTimeFramesInSeconds = new List<double>();
                 iqFeedShowNTimeFramePoints = new List<int>();
                 iqFeedShowNTimeFrameMins = new List<int>();
@@ -85,14 +85,13 @@ namespace DorvoTec
                 iqFeedSweptReplenishedVolumeAtPriceFootprintColorChangeContractThreshold = new List<double>();
                 iqFeedReplenishedVolumeAtPriceFootprintColorChangeContractThreshold = new List<double>();
                 iqFeedSweptVolumeAtPriceFootprintColorChangeContractThreshold = new List<double>();
-                Dictionary<string, bool[]> dictionary = new Dictionary<string, bool[]>();
+                Dictionary<string, bool[]> formVisibilityByInstrument = new Dictionary<string, bool[]>();
                 iqFeedInstrumentsSubscribed = new List<string>();
                 iqFeedInstrumentsSubscribedExchangeTicker = new List<string>();
                 iqFeedInstrumentsSubscribedExchangeTickerRoot = new List<string>();
                 iqFeedInstrumentsTickSize = new List<double>();
                 iqFeedInstrumentToIndex = new Dictionary<string, int>();
                 List<string> iqFeedInstrumentsSubscribedExchangeTickerOld = new List<string>();
-                char[] separator = new char[] { ',' };
                 // Tick sizes, decimals and roots must line up index-for-index with the expirations
                 // and platform roots used in the loop below.
                 iqFeedInstrumentsTickSize.AddRange(hffFrmInstruments.InstrumentsToSubscribeTickSizes.ToArray());
@@ -102,75 +101,75 @@ namespace DorvoTec
                 {
                     // The decimal count becomes a .NET numeric format, so 2 decimals gives "N2".
                     iqFeedDisplayPriceFormat.Add("N" + iqFeedDisplayPriceDecimalsToRound[i].ToString());
-                    string item = string.Empty;
-                    DateTime todayDateForFutureContractExpiryCode = hffFrmInstruments.InstrumentsToSubscribeExpirations[i];
-                    string str3 = csExchangeRules.MonthToMonthCode(todayDateForFutureContractExpiryCode.Month);
+                    string platformTicker = string.Empty;
+                    DateTime expiration = hffFrmInstruments.InstrumentsToSubscribeExpirations[i];
+                    string monthCode = csExchangeRules.MonthToMonthCode(expiration.Month);
                     // Only the last digit of the year is used. For example, 2025 gives "5", so the
                     // exchange ticker is root, month code, "5".
-                    string str4 = todayDateForFutureContractExpiryCode.Year.ToString().Substring(3, 1);
-                    string str5 = iqFeedInstrumentsSubscribedExchangeTickerRoot[i];
+                    string oneDigitYear = expiration.Year.ToString().Substring(3, 1);
+                    string exchangeTickerRoot = iqFeedInstrumentsSubscribedExchangeTickerRoot[i];
                     // The old and current exchange ticker lists are kept index-for-index with the
                     // roots and tick sizes.
-                    iqFeedInstrumentsSubscribedExchangeTickerOld.Add(str5 + str3 + str4);
-                    iqFeedInstrumentsSubscribedExchangeTicker.Add(str5 + str3 + str4);
+                    iqFeedInstrumentsSubscribedExchangeTickerOld.Add(exchangeTickerRoot + monthCode + oneDigitYear);
+                    iqFeedInstrumentsSubscribedExchangeTicker.Add(exchangeTickerRoot + monthCode + oneDigitYear);
                     // For NinjaTrader, the platform ticker is derived from the exchange ticker and
                     // its expiry.
                     if (hffPlatformToConnectTo == HFFPlatformToConnectTo.NinjaTrader)
                     {
-                        item = csExchangeRules.GetNinjaTraderTickerFromExchangeTicker(iqFeedInstrumentsSubscribedExchangeTickerOld[i], hffFrmInstruments.InstrumentsToSubscribeExpirations[i]);
+                        platformTicker = csExchangeRules.GetNinjaTraderTickerFromExchangeTicker(iqFeedInstrumentsSubscribedExchangeTickerOld[i], hffFrmInstruments.InstrumentsToSubscribeExpirations[i]);
                     }
                     else if (hffPlatformToConnectTo == HFFPlatformToConnectTo.DTC || hffPlatformToConnectTo == HFFPlatformToConnectTo.IQFeed)
                     {
-                        item = hffFrmInstruments.InstrumentsToSubscribePlatformTickerRoots[i];
+                        platformTicker = hffFrmInstruments.InstrumentsToSubscribePlatformTickerRoots[i];
                         // An expiry on or before 1/1/1900 means no dated contract. The platform
                         // ticker stays as the bare root, and the exchange ticker becomes the root
                         // followed by "#".
-                        if (todayDateForFutureContractExpiryCode > DateTime.Parse("1/1/1900"))
+                        if (expiration > DateTime.Parse("1/1/1900"))
                         {
                             // These platforms use a two-digit year, so 2025 gives "25".
-                            string str6 = todayDateForFutureContractExpiryCode.Year.ToString().Substring(2, 2);
-                            item = item + str3 + str6;
+                            string twoDigitYear = expiration.Year.ToString().Substring(2, 2);
+                            platformTicker = platformTicker + monthCode + twoDigitYear;
                         }
                         else
                         {
-                            iqFeedInstrumentsSubscribedExchangeTickerOld[i] = str5 + "#";
-                            iqFeedInstrumentsSubscribedExchangeTicker[i] = str5 + "#";
+                            iqFeedInstrumentsSubscribedExchangeTickerOld[i] = exchangeTickerRoot + "#";
+                            iqFeedInstrumentsSubscribedExchangeTicker[i] = exchangeTickerRoot + "#";
                         }
                     }
                     else if (hffPlatformToConnectTo == HFFPlatformToConnectTo.SierraChart)
                     {
-                        item = hffFrmInstruments.InstrumentsToSubscribePlatformTickerRoots[i];
+                        platformTicker = hffFrmInstruments.InstrumentsToSubscribePlatformTickerRoots[i];
                         // Sierra Chart uses the platform root unchanged as the platform ticker and
                         // as both exchange tickers.
-                        iqFeedInstrumentsSubscribedExchangeTickerOld[i] = item;
-                        iqFeedInstrumentsSubscribedExchangeTicker[i] = item;
+                        iqFeedInstrumentsSubscribedExchangeTickerOld[i] = platformTicker;
+                        iqFeedInstrumentsSubscribedExchangeTicker[i] = platformTicker;
                     }
                     else if (hffPlatformToConnectTo == HFFPlatformToConnectTo.QUAREVIA)
                     {
-                        item = hffFrmInstruments.InstrumentsToSubscribePlatformTickerRoots[i];
-                        if (todayDateForFutureContractExpiryCode > DateTime.Parse("1/1/1900"))
+                        platformTicker = hffFrmInstruments.InstrumentsToSubscribePlatformTickerRoots[i];
+                        if (expiration > DateTime.Parse("1/1/1900"))
                         {
-                            string str7 = todayDateForFutureContractExpiryCode.Year.ToString().Substring(2, 2);
-                            item = item + str3 + str7;
+                            string twoDigitYear = expiration.Year.ToString().Substring(2, 2);
+                            platformTicker = platformTicker + monthCode + twoDigitYear;
                         }
                         else
                         {
                             // For QUAREVIA, an undated contract gets the root followed by "?0" as its
                             // exchange ticker.
-                            iqFeedInstrumentsSubscribedExchangeTickerOld[i] = str5 + "?0";
-                            iqFeedInstrumentsSubscribedExchangeTicker[i] = str5 + "?0";
+                            iqFeedInstrumentsSubscribedExchangeTickerOld[i] = exchangeTickerRoot + "?0";
+                            iqFeedInstrumentsSubscribedExchangeTicker[i] = exchangeTickerRoot + "?0";
                         }
                     }
-                    iqFeedInstrumentsSubscribed.Add(item);
+                    iqFeedInstrumentsSubscribed.Add(platformTicker);
                     // Dictionary.Add throws on a duplicate platform ticker, and the outer handler
-                    // then ends the whole setup. Under SierraChart, item is empty for any platform
-                    // not listed, so two such instruments would collide.
+                    // then ends the whole setup. Under SierraChart, platformTicker is empty for any
+                    // platform not listed, so two such instruments would collide.
                     iqFeedInstrumentToIndex.Add(iqFeedInstrumentsSubscribed[iqFeedInstrumentsSubscribed.Count - 1], i);
                 }
                 List<string> settingsFromSettingsDataGrid = hffFrmInstruments.GetSettingsFromSettingsDataGrid();
                 for (int j = 0; j < iqFeedInstrumentsSubscribedExchangeTicker.Count; j++)
                 {
-                    string str8 = string.Empty;
+                    string settingsRow = string.Empty;
                     for (int k = 0; k < settingsFromSettingsDataGrid.Count; k++)
                     {
                         // The first settings row that starts with the root text wins. A row for a
@@ -178,37 +177,37 @@ namespace DorvoTec
                         // therefore match instead.
                         if (settingsFromSettingsDataGrid[k].StartsWith(iqFeedInstrumentsSubscribedExchangeTickerRoot[j]))
                         {
-                            str8 = settingsFromSettingsDataGrid[k];
+                            settingsRow = settingsFromSettingsDataGrid[k];
                             break;
                         }
                     }
-                    if (str8.Length == 0)
+                    if (settingsRow.Length == 0)
                     {
                         MessageBox.Show("Instrument " + iqFeedInstrumentsSubscribedExchangeTickerRoot[j] + " is missing its settings-please add them in the settings table and try to connect again.");
-                        flag = true;
+                        instrumentSettingsMissing = true;
                         break;
                     }
                     try
                     {
-                        string[] strArray2 = str8.Split(separator);
+                        string[] settingsFields = settingsRow.Split(commaDelimiter);
                         // A row needs at least 31 comma-separated fields (indices 0 to 30). A
                         // shorter row adds nothing for this instrument, so every list filled below
                         // gets no entry for it.
-                        if (strArray2.Length >= 31)
+                        if (settingsFields.Length >= 31)
                         {
                             // Time frames are read only from the first instrument that has a valid
                             // row (fields 1, 4 and 7). Every instrument then shares these three
                             // frames, and the same values are ignored in later rows.
                             if (iqFeedTimeFramesInSeconds.Count == 0)
                             {
-                                iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(strArray2[1].Trim()));
-                                iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(strArray2[4].Trim()));
-                                iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(strArray2[7].Trim()));
-                                int num3 = 0x7d0;
+                                iqFeedTimeFramesInSeconds.Add(Convert.ToInt32(settingsFields[1].Trim()));
+                                iqFeedTimeFramesInSeconds.Add(Convert.ToInt32(settingsFields[4].Trim()));
+                                iqFeedTimeFramesInSeconds.Add(Convert.ToInt32(settingsFields[7].Trim()));
+                                int redrawIntervalMilliseconds = 2000;
                                 // The redraw count is 2000 ms divided by the download timer
                                 // interval, floored and never below 1. For example, a 250 ms
                                 // interval gives 8 ticks, and a 3000 ms interval gives 1.
-                                obfxLivePlotTimerTicksToRedraw = (int)Math.Max(1.0, Math.Floor((double)(((double)num3) / ((double)m_download_frequency_Timer.Interval))));
+                                obfxLivePlotTimerTicksToRedraw = (int)Math.Max(1.0, Math.Floor((double)redrawIntervalMilliseconds / m_download_frequency_Timer.Interval));
                                 iqFeedShowNMinutesFootprint = 10;
                                 // These footprint defaults are constants. The per-instrument
                                 // values from the settings are stored separately below.
@@ -217,40 +216,40 @@ namespace DorvoTec
                             }
                             // Hours of data to store are rounded and never fall below 2 (fields 2,
                             // 5 and 8).
-                            iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[2].Trim()), 0))));
-                            iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[5].Trim()), 0))));
-                            iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[8].Trim()), 0))));
+                            iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[2].Trim()), 0))));
+                            iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[5].Trim()), 0))));
+                            iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[8].Trim()), 0))));
                             // The number of points shown is minutes to show times 60, divided by
                             // the time-frame seconds, with a floor of 2. For example, 30 minutes
                             // on a 15 s frame gives 120 points. The minutes come from this
                             // instrument's row, but the time frames are the shared ones taken from
                             // the first row.
-                            iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(strArray2[3].Trim()), 0))) / iqFeedTimeFramesInSeconds[0])), 0.0))));
-                            iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(strArray2[6].Trim()), 0))) / iqFeedTimeFramesInSeconds[1])), 0.0))));
-                            iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(strArray2[9].Trim()), 0))) / iqFeedTimeFramesInSeconds[2])), 0.0))));
+                            iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round((60.0 * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[3].Trim()), 0))) / iqFeedTimeFramesInSeconds[0], 0.0))));
+                            iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round((60.0 * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[6].Trim()), 0))) / iqFeedTimeFramesInSeconds[1], 0.0))));
+                            iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round((60.0 * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[9].Trim()), 0))) / iqFeedTimeFramesInSeconds[2], 0.0))));
                             // Minutes to show are kept as rounded values with a floor of 2. This
                             // is separate from the point counts above, which round the minutes
                             // before dividing.
-                            iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[3].Trim()), 0))));
-                            iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[6].Trim()), 0))));
-                            iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[9].Trim()), 0))));
-                            iqFeedStoreNHoursOfFootprintsHFF.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[10].Trim()), 0))));
-                            iqFeedShowNMinutesFootprintHFF.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray2[11].Trim()), 0))));
+                            iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[3].Trim()), 0))));
+                            iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[6].Trim()), 0))));
+                            iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[9].Trim()), 0))));
+                            iqFeedStoreNHoursOfFootprintsHFF.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[10].Trim()), 0))));
+                            iqFeedShowNMinutesFootprintHFF.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[11].Trim()), 0))));
                             // The footprint tick limit is rounded, with a floor of 5.
-                            iqFeedShowMaxFootprintTicksHFF.Add(Math.Max(5.0, Math.Round(Convert.ToDouble(strArray2[12].Trim()), 0)));
+                            iqFeedShowMaxFootprintTicksHFF.Add(Math.Max(5.0, Math.Round(Convert.ToDouble(settingsFields[12].Trim()), 0)));
                             iqFeedDeltaDivergenceNextCheck.Add(now);
                             iqFeedVolumeAtPriceNextCheck.Add(now);
                             // By default, only the first and last time frames get visible windows.
                             // With three frames, the middle one starts hidden.
-                            dictionary.Add(iqFeedInstrumentsSubscribed[j], new bool[iqFeedTimeFramesInSeconds.Count]);
-                            dictionary[iqFeedInstrumentsSubscribed[j]][0] = true;
-                            dictionary[iqFeedInstrumentsSubscribed[j]][iqFeedTimeFramesInSeconds.Count - 1] = true;
-                            iqFeedDeltaDivergenceTickCushion.Add(Convert.ToDouble(strArray2[13].Trim()));
-                            iqFeedDeltaDivergenceContractThreshold.Add(Convert.ToDouble(strArray2[14].Trim()));
+                            formVisibilityByInstrument.Add(iqFeedInstrumentsSubscribed[j], new bool[iqFeedTimeFramesInSeconds.Count]);
+                            formVisibilityByInstrument[iqFeedInstrumentsSubscribed[j]][0] = true;
+                            formVisibilityByInstrument[iqFeedInstrumentsSubscribed[j]][iqFeedTimeFramesInSeconds.Count - 1] = true;
+                            iqFeedDeltaDivergenceTickCushion.Add(Convert.ToDouble(settingsFields[13].Trim()));
+                            iqFeedDeltaDivergenceContractThreshold.Add(Convert.ToDouble(settingsFields[14].Trim()));
                             // Convert.ToBoolean accepts only "True" or "False", in any case. Any
                             // other text throws, the message box shows, and the lists stay filled
                             // only up to the failing field for this instrument.
-                            if (Convert.ToBoolean(strArray2[15].Trim()))
+                            if (Convert.ToBoolean(settingsFields[15].Trim()))
                             {
                                 iqFeedDeltaDivergenceSoundAlertOn.Add(true);
                             }
@@ -260,8 +259,8 @@ namespace DorvoTec
                             }
                             // Field 16 is not read. The make-visible flag always starts false.
                             iqFeedOnDeltaDivergenceMakeFormVisible.Add(false);
-                            iqFeedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray2[17].Trim()));
-                            if (Convert.ToBoolean(strArray2[18].Trim()))
+                            iqFeedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(settingsFields[17].Trim()));
+                            if (Convert.ToBoolean(settingsFields[18].Trim()))
                             {
                                 iqFeedVolumeAtPriceSoundAlertOn.Add(true);
                             }
@@ -269,9 +268,9 @@ namespace DorvoTec
                             {
                                 iqFeedVolumeAtPriceSoundAlertOn.Add(false);
                             }
-                            iqFeedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray2[19].Trim()));
-                            iqFeedSweptReplenishedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray2[20].Trim()));
-                            if (Convert.ToBoolean(strArray2[21].Trim()))
+                            iqFeedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(settingsFields[19].Trim()));
+                            iqFeedSweptReplenishedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(settingsFields[20].Trim()));
+                            if (Convert.ToBoolean(settingsFields[21].Trim()))
                             {
                                 iqFeedSweptReplenishedVolumeAtPriceSoundAlertOn.Add(true);
                             }
@@ -279,9 +278,9 @@ namespace DorvoTec
                             {
                                 iqFeedSweptReplenishedVolumeAtPriceSoundAlertOn.Add(false);
                             }
-                            iqFeedSweptReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray2[22].Trim()));
-                            iqFeedReplenishedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray2[23].Trim()));
-                            if (Convert.ToBoolean(strArray2[24].Trim()))
+                            iqFeedSweptReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(settingsFields[22].Trim()));
+                            iqFeedReplenishedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(settingsFields[23].Trim()));
+                            if (Convert.ToBoolean(settingsFields[24].Trim()))
                             {
                                 iqFeedReplenishedVolumeAtPriceSoundAlertOn.Add(true);
                             }
@@ -289,9 +288,9 @@ namespace DorvoTec
                             {
                                 iqFeedReplenishedVolumeAtPriceSoundAlertOn.Add(false);
                             }
-                            iqFeedReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray2[25].Trim()));
-                            iqFeedSweptVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray2[26].Trim()));
-                            if (Convert.ToBoolean(strArray2[27].Trim()))
+                            iqFeedReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(settingsFields[25].Trim()));
+                            iqFeedSweptVolumeAtPriceContractThreshold.Add(Convert.ToDouble(settingsFields[26].Trim()));
+                            if (Convert.ToBoolean(settingsFields[27].Trim()))
                             {
                                 iqFeedSweptVolumeAtPriceSoundAlertOn.Add(true);
                             }
@@ -299,9 +298,9 @@ namespace DorvoTec
                             {
                                 iqFeedSweptVolumeAtPriceSoundAlertOn.Add(false);
                             }
-                            iqFeedSweptVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray2[28].Trim()));
-                            iqFeedOrderFlowPressureAtPriceContractThreshold.Add(Convert.ToDouble(strArray2[29].Trim()));
-                            if (Convert.ToBoolean(strArray2[30].Trim()))
+                            iqFeedSweptVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(settingsFields[28].Trim()));
+                            iqFeedOrderFlowPressureAtPriceContractThreshold.Add(Convert.ToDouble(settingsFields[29].Trim()));
+                            if (Convert.ToBoolean(settingsFields[30].Trim()))
                             {
                                 iqFeedOrderFlowPressureSoundAlertOn.Add(true);
                             }
@@ -324,7 +323,7 @@ namespace DorvoTec
                     iqFeedCurrentTimeFrameFormVisible.Add(new List<bool>());
                     for (int n = 0; n < iqFeedInstrumentsSubscribed.Count; n++)
                     {
-                        iqFeedCurrentTimeFrameFormVisible[m].Add(dictionary[iqFeedInstrumentsSubscribed[n]][m]);
+                        iqFeedCurrentTimeFrameFormVisible[m].Add(formVisibilityByInstrument[iqFeedInstrumentsSubscribed[n]][m]);
                     }
                 }
                 // In record mode with QUAREVIA, the instrument list is rebuilt from the two fixed files
@@ -334,8 +333,8 @@ namespace DorvoTec
                 // platform ticker in both passes is added once.
                 if (iqFeedRecordData && (hffPlatformToConnectTo == HFFPlatformToConnectTo.QUAREVIA))
                 {
-                    string path = @"C:\ApplicationSettingsIniFiles\ElectronicTrading\QUAREVIA\Subscriptions.txt";
-                    string str10 = @"C:\ApplicationSettingsIniFiles\ElectronicTrading\QUAREVIA\Settings.txt";
+                    string subscriptionsFilePath = @"C:\ApplicationSettingsIniFiles\ElectronicTrading\QUAREVIA\Subscriptions.txt";
+                    string settingsFilePath = @"C:\ApplicationSettingsIniFiles\ElectronicTrading\QUAREVIA\Settings.txt";
                     iqFeedInstrumentsTickSize = new List<double>();
                     iqFeedDisplayPriceDecimalsToRound = new List<int>();
                     iqFeedInstrumentsSubscribedExchangeTickerRoot = new List<string>();
@@ -344,9 +343,9 @@ namespace DorvoTec
                     iqFeedInstrumentsSubscribedExchangeTicker = new List<string>();
                     iqFeedInstrumentsSubscribed = new List<string>();
                     iqFeedInstrumentToIndex = new Dictionary<string, int>();
-                    path = path.Replace(@"C:\ApplicationSettingsIniFiles\", csUtilities.applicationSettingsIniFilesFolderPath);
-                    str10 = str10.Replace(@"C:\ApplicationSettingsIniFiles\", csUtilities.applicationSettingsIniFilesFolderPath);
-                    dictionary.Clear();
+                    subscriptionsFilePath = subscriptionsFilePath.Replace(@"C:\ApplicationSettingsIniFiles\", csUtilities.applicationSettingsIniFilesFolderPath);
+                    settingsFilePath = settingsFilePath.Replace(@"C:\ApplicationSettingsIniFiles\", csUtilities.applicationSettingsIniFilesFolderPath);
+                    formVisibilityByInstrument.Clear();
                     iqFeedStoreNTimeFrameHoursOfDataPoints.Clear(); iqFeedShowNTimeFramePoints.Clear(); iqFeedShowNTimeFrameMins.Clear();
                     iqFeedStoreNHoursOfFootprintsHFF.Clear(); iqFeedShowNMinutesFootprintHFF.Clear(); iqFeedShowMaxFootprintTicksHFF.Clear();
                     iqFeedDeltaDivergenceNextCheck.Clear(); iqFeedVolumeAtPriceNextCheck.Clear(); iqFeedDeltaDivergenceTickCushion.Clear(); iqFeedDeltaDivergenceContractThreshold.Clear();
@@ -356,48 +355,48 @@ namespace DorvoTec
                     iqFeedReplenishedVolumeAtPriceContractThreshold.Clear(); iqFeedReplenishedVolumeAtPriceSoundAlertOn.Clear(); iqFeedReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Clear();
                     iqFeedSweptVolumeAtPriceContractThreshold.Clear(); iqFeedSweptVolumeAtPriceSoundAlertOn.Clear(); iqFeedSweptVolumeAtPriceFootprintColorChangeContractThreshold.Clear();
                     iqFeedOrderFlowPressureAtPriceContractThreshold.Clear(); iqFeedOrderFlowPressureSoundAlertOn.Clear();
-                    List<string> list5 = csIO.ReadFile(path);
-                    List<string> list6 = new List<string>();
-                    for (int num6 = 0; num6 < list5.Count; num6++)
+                    List<string> fileLines = csIO.ReadFile(subscriptionsFilePath);
+                    List<string> subscriptionRows = new List<string>();
+                    for (int lineIndex = 0; lineIndex < fileLines.Count; lineIndex++)
                     {
                         // Only non-empty lines that contain a comma are treated as subscription
                         // rows.
-                        if ((list5[num6] != null) && ((list5[num6].Length > 0) && list5[num6].Contains(",")))
+                        if ((fileLines[lineIndex] != null) && ((fileLines[lineIndex].Length > 0) && fileLines[lineIndex].Contains(",")))
                         {
-                            list6.Add(list5[num6]);
+                            subscriptionRows.Add(fileLines[lineIndex]);
                         }
                     }
-                    for (int num7 = 0; num7 < list6.Count; num7++)
+                    for (int rowIndex = 0; rowIndex < subscriptionRows.Count; rowIndex++)
                     {
                         try
                         {
-                            string[] strArray3 = list6[num7].Split(separator);
+                            string[] subscriptionFields = subscriptionRows[rowIndex].Split(commaDelimiter);
                             // The fields used are: 0 exchange root, 1 platform root, 2 tick size
                             // text, 3 enabled flag. At least 6 fields are required.
-                            if (strArray3.Length >= 6)
+                            if (subscriptionFields.Length >= 6)
                             {
                                 // The enabled flag is compared case-insensitively with "TRUE", so
                                 // any other text skips the row.
-                                if ((strArray3[3].Trim().ToUpper() == true.ToString().ToUpper()))
+                                if ((subscriptionFields[3].Trim().ToUpper() == true.ToString().ToUpper()))
                                 {
-                                    string str11 = strArray3[0].Trim();
-                                    string str12 = strArray3[1].Trim();
-                                    double num8 = Convert.ToDouble(strArray3[2].Trim());
+                                    string exchangeTickerRoot = subscriptionFields[0].Trim();
+                                    string platformTickerRoot = subscriptionFields[1].Trim();
+                                    double tickSize = Convert.ToDouble(subscriptionFields[2].Trim());
                                     // The display decimals come from the tick size text as written
                                     // in the file, not from the parsed number.
-                                    int decimalLength = csStatisticsMath.GetDecimalLength(strArray3[2].Trim());
+                                    int decimalLength = csStatisticsMath.GetDecimalLength(subscriptionFields[2].Trim());
                                     // The contract month is the most liquid expiry as of today.
-                                    DateTime minValue = csExchangeRules.MostLiquidExpiryMonth(str11, DateTime.Today);
-                                    string str13 = csExchangeRules.MonthToMonthCode(minValue.Month);
-                                    string str14 = minValue.Year.ToString().Substring(3, 1);
-                                    iqFeedInstrumentsSubscribedExchangeTickerOld.Add(str11 + str13 + str14);
-                                    iqFeedInstrumentsSubscribedExchangeTickerRoot.Add(str11);
-                                    iqFeedInstrumentsSubscribedExchangeTicker.Add(str11 + str13 + str14);
-                                    string item = str12 + str13 + str14;
-                                    iqFeedInstrumentsTickSize.Add(num8);
+                                    DateTime mostLiquidExpiry = csExchangeRules.MostLiquidExpiryMonth(exchangeTickerRoot, DateTime.Today);
+                                    string monthCode = csExchangeRules.MonthToMonthCode(mostLiquidExpiry.Month);
+                                    string yearCode = mostLiquidExpiry.Year.ToString().Substring(3, 1);
+                                    iqFeedInstrumentsSubscribedExchangeTickerOld.Add(exchangeTickerRoot + monthCode + yearCode);
+                                    iqFeedInstrumentsSubscribedExchangeTickerRoot.Add(exchangeTickerRoot);
+                                    iqFeedInstrumentsSubscribedExchangeTicker.Add(exchangeTickerRoot + monthCode + yearCode);
+                                    string platformTicker = platformTickerRoot + monthCode + yearCode;
+                                    iqFeedInstrumentsTickSize.Add(tickSize);
                                     iqFeedDisplayPriceDecimalsToRound.Add(decimalLength);
                                     iqFeedDisplayPriceFormat.Add("N" + decimalLength.ToString());
-                                    iqFeedInstrumentsSubscribed.Add(item);
+                                    iqFeedInstrumentsSubscribed.Add(platformTicker);
                                     // The index is the list position, not the loop counter,
                                     // because one file row can add two contracts.
                                     iqFeedInstrumentToIndex.Add(iqFeedInstrumentsSubscribed[iqFeedInstrumentsSubscribed.Count - 1], iqFeedInstrumentsSubscribed.Count - 1);
@@ -406,96 +405,96 @@ namespace DorvoTec
                                     // expiry two weeks from today is after a point five days
                                     // before one month past the current most liquid expiry. This
                                     // also subscribes the next contract during the roll period.
-                                    DateTime time4 = csExchangeRules.MostLiquidExpiryMonth(str11, today.AddDays(14.0));
-                                    today = minValue.AddMonths(1);
-                                    if (time4 > today.AddDays(-5.0))
+                                    DateTime expiryInTwoWeeks = csExchangeRules.MostLiquidExpiryMonth(exchangeTickerRoot, today.AddDays(14.0));
+                                    today = mostLiquidExpiry.AddMonths(1);
+                                    if (expiryInTwoWeeks > today.AddDays(-5.0))
                                     {
-                                        str13 = csExchangeRules.MonthToMonthCode(time4.Month);
-                                        str14 = time4.Year.ToString().Substring(3, 1);
-                                        iqFeedInstrumentsSubscribedExchangeTickerOld.Add(str11 + str13 + str14);
-                                        iqFeedInstrumentsSubscribedExchangeTickerRoot.Add(str11);
-                                        iqFeedInstrumentsSubscribedExchangeTicker.Add(str11 + str13 + str14);
-                                        item = str12 + str13 + str14;
-                                        iqFeedInstrumentsTickSize.Add(num8);
+                                        monthCode = csExchangeRules.MonthToMonthCode(expiryInTwoWeeks.Month);
+                                        yearCode = expiryInTwoWeeks.Year.ToString().Substring(3, 1);
+                                        iqFeedInstrumentsSubscribedExchangeTickerOld.Add(exchangeTickerRoot + monthCode + yearCode);
+                                        iqFeedInstrumentsSubscribedExchangeTickerRoot.Add(exchangeTickerRoot);
+                                        iqFeedInstrumentsSubscribedExchangeTicker.Add(exchangeTickerRoot + monthCode + yearCode);
+                                        platformTicker = platformTickerRoot + monthCode + yearCode;
+                                        iqFeedInstrumentsTickSize.Add(tickSize);
                                         iqFeedDisplayPriceDecimalsToRound.Add(decimalLength);
                                         iqFeedDisplayPriceFormat.Add("N" + decimalLength.ToString());
-                                        iqFeedInstrumentsSubscribed.Add(item);
+                                        iqFeedInstrumentsSubscribed.Add(platformTicker);
                                         iqFeedInstrumentToIndex.Add(iqFeedInstrumentsSubscribed[iqFeedInstrumentsSubscribed.Count - 1], iqFeedInstrumentsSubscribed.Count - 1);
                                     }
                                 }
                             }
                         }
-                        catch (Exception exception3)
+                        catch (Exception exception)
                         {
-                            MessageBox.Show(exception3.Message, "ERROR!");
+                            MessageBox.Show(exception.Message, "ERROR!");
                         }
                     }
-                    list5 = csIO.ReadFile(str10);
+                    fileLines = csIO.ReadFile(settingsFilePath);
                     // From here on, settings come only from the file, and the data grid rows are
                     // dropped.
                     settingsFromSettingsDataGrid.Clear();
-                    for (int num9 = 0; num9 < list5.Count; num9++)
+                    for (int lineIndex = 0; lineIndex < fileLines.Count; lineIndex++)
                     {
-                        if ((list5[num9] != null) && ((list5[num9].Length > 0) && list5[num9].Contains(",")))
+                        if ((fileLines[lineIndex] != null) && ((fileLines[lineIndex].Length > 0) && fileLines[lineIndex].Contains(",")))
                         {
-                            settingsFromSettingsDataGrid.Add(list5[num9]);
+                            settingsFromSettingsDataGrid.Add(fileLines[lineIndex]);
                         }
                     }
                     for (int i = 0; i < iqFeedInstrumentsSubscribedExchangeTicker.Count; i++)
                     {
-                        string str8 = string.Empty;
+                        string settingsRow = string.Empty;
                         for (int j = 0; j < settingsFromSettingsDataGrid.Count; j++)
                         {
                             if (settingsFromSettingsDataGrid[j].StartsWith(iqFeedInstrumentsSubscribedExchangeTickerRoot[i]))
                             {
-                                str8 = settingsFromSettingsDataGrid[j];
+                                settingsRow = settingsFromSettingsDataGrid[j];
                                 break;
                             }
                         }
-                        if (str8.Length == 0)
+                        if (settingsRow.Length == 0)
                         {
                             MessageBox.Show("Instrument " + iqFeedInstrumentsSubscribedExchangeTickerRoot[i] + " is missing its settings-please add them in the settings table and try to connect again.");
-                            flag = true;
+                            instrumentSettingsMissing = true;
                             break;
                         }
                         try
                         {
-                            string[] strArray4 = str8.Split(separator);
+                            string[] settingsFields = settingsRow.Split(commaDelimiter);
                             // This file format carries 32 fields. Field 31 set to "0" hides every
                             // time-frame window for the instrument.
-                            if (strArray4.Length >= 0x20)
+                            if (settingsFields.Length >= 32)
                             {
                                 if (iqFeedTimeFramesInSeconds.Count == 0)
                                 {
-                                    iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(strArray4[1].Trim()));
-                                    iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(strArray4[4].Trim()));
-                                    iqFeedTimeFramesInSeconds.Add((double)Convert.ToInt32(strArray4[7].Trim()));
-                                    int num13 = 0x7d0;
-                                    obfxLivePlotTimerTicksToRedraw = (int)Math.Max(1.0, Math.Floor((double)(((double)num13) / ((double)m_download_frequency_Timer.Interval))));
+                                    iqFeedTimeFramesInSeconds.Add(Convert.ToInt32(settingsFields[1].Trim()));
+                                    iqFeedTimeFramesInSeconds.Add(Convert.ToInt32(settingsFields[4].Trim()));
+                                    iqFeedTimeFramesInSeconds.Add(Convert.ToInt32(settingsFields[7].Trim()));
+                                    int redrawIntervalMilliseconds = 2000;
+                                    obfxLivePlotTimerTicksToRedraw = (int)Math.Max(1.0, Math.Floor((double)redrawIntervalMilliseconds / m_download_frequency_Timer.Interval));
                                     iqFeedShowNMinutesFootprint = 10;
                                     iqFeedStoreNHoursOfFootprints = 12;
                                     iqFeedDeltaDivergenceMinutesToAddToNextCheck = 2;
                                 }
-                                iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[2].Trim()), 0))));
-                                iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[5].Trim()), 0))));
-                                iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[8].Trim()), 0))));
-                                iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(strArray4[3].Trim()), 0))) / iqFeedTimeFramesInSeconds[0])), 0.0))));
-                                iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(strArray4[6].Trim()), 0))) / iqFeedTimeFramesInSeconds[1])), 0.0))));
-                                iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(((double)((((double)60.0) * Convert.ToInt32(Math.Round(Convert.ToDouble(strArray4[9].Trim()), 0))) / iqFeedTimeFramesInSeconds[2])), 0.0))));
-                                iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[3].Trim()), 0))));
-                                iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[6].Trim()), 0))));
-                                iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[9].Trim()), 0))));
-                                iqFeedStoreNHoursOfFootprintsHFF.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[10].Trim()), 0))));
-                                iqFeedShowNMinutesFootprintHFF.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(strArray4[11].Trim()), 0))));
-                                iqFeedShowMaxFootprintTicksHFF.Add(Math.Max(5.0, Math.Round(Convert.ToDouble(strArray4[12].Trim()), 0)));
+                                iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[2].Trim()), 0))));
+                                iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[5].Trim()), 0))));
+                                iqFeedStoreNTimeFrameHoursOfDataPoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[8].Trim()), 0))));
+                                iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round((60.0 * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[3].Trim()), 0))) / iqFeedTimeFramesInSeconds[0], 0.0))));
+                                iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round((60.0 * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[6].Trim()), 0))) / iqFeedTimeFramesInSeconds[1], 0.0))));
+                                iqFeedShowNTimeFramePoints.Add(Convert.ToInt32(Math.Max(2.0, Math.Round((60.0 * Convert.ToInt32(Math.Round(Convert.ToDouble(settingsFields[9].Trim()), 0))) / iqFeedTimeFramesInSeconds[2], 0.0))));
+                                iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[3].Trim()), 0))));
+                                iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[6].Trim()), 0))));
+                                iqFeedShowNTimeFrameMins.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[9].Trim()), 0))));
+                                iqFeedStoreNHoursOfFootprintsHFF.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[10].Trim()), 0))));
+                                iqFeedShowNMinutesFootprintHFF.Add(Convert.ToInt32(Math.Max(2.0, Math.Round(Convert.ToDouble(settingsFields[11].Trim()), 0))));
+                                iqFeedShowMaxFootprintTicksHFF.Add(Math.Max(5.0, Math.Round(Convert.ToDouble(settingsFields[12].Trim()), 0)));
                                 iqFeedDeltaDivergenceNextCheck.Add(now);
                                 iqFeedVolumeAtPriceNextCheck.Add(now);
-                                dictionary.Add(iqFeedInstrumentsSubscribed[i], new bool[iqFeedTimeFramesInSeconds.Count]);
-                                dictionary[iqFeedInstrumentsSubscribed[i]][0] = true;
-                                dictionary[iqFeedInstrumentsSubscribed[i]][iqFeedTimeFramesInSeconds.Count - 1] = true;
-                                iqFeedDeltaDivergenceTickCushion.Add(Convert.ToDouble(strArray4[13].Trim()));
-                                iqFeedDeltaDivergenceContractThreshold.Add(Convert.ToDouble(strArray4[14].Trim()));
-                                if (Convert.ToBoolean(strArray4[15].Trim()))
+                                formVisibilityByInstrument.Add(iqFeedInstrumentsSubscribed[i], new bool[iqFeedTimeFramesInSeconds.Count]);
+                                formVisibilityByInstrument[iqFeedInstrumentsSubscribed[i]][0] = true;
+                                formVisibilityByInstrument[iqFeedInstrumentsSubscribed[i]][iqFeedTimeFramesInSeconds.Count - 1] = true;
+                                iqFeedDeltaDivergenceTickCushion.Add(Convert.ToDouble(settingsFields[13].Trim()));
+                                iqFeedDeltaDivergenceContractThreshold.Add(Convert.ToDouble(settingsFields[14].Trim()));
+                                if (Convert.ToBoolean(settingsFields[15].Trim()))
                                 {
                                     iqFeedDeltaDivergenceSoundAlertOn.Add(true);
                                 }
@@ -504,8 +503,8 @@ namespace DorvoTec
                                     iqFeedDeltaDivergenceSoundAlertOn.Add(false);
                                 }
                                 iqFeedOnDeltaDivergenceMakeFormVisible.Add(false);
-                                iqFeedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray4[17].Trim()));
-                                if (Convert.ToBoolean(strArray4[18].Trim()))
+                                iqFeedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(settingsFields[17].Trim()));
+                                if (Convert.ToBoolean(settingsFields[18].Trim()))
                                 {
                                     iqFeedVolumeAtPriceSoundAlertOn.Add(true);
                                 }
@@ -513,9 +512,9 @@ namespace DorvoTec
                                 {
                                     iqFeedVolumeAtPriceSoundAlertOn.Add(false);
                                 }
-                                iqFeedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray4[19].Trim()));
-                                iqFeedSweptReplenishedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray4[20].Trim()));
-                                if (Convert.ToBoolean(strArray4[21].Trim()))
+                                iqFeedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(settingsFields[19].Trim()));
+                                iqFeedSweptReplenishedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(settingsFields[20].Trim()));
+                                if (Convert.ToBoolean(settingsFields[21].Trim()))
                                 {
                                     iqFeedSweptReplenishedVolumeAtPriceSoundAlertOn.Add(true);
                                 }
@@ -523,9 +522,9 @@ namespace DorvoTec
                                 {
                                     iqFeedSweptReplenishedVolumeAtPriceSoundAlertOn.Add(false);
                                 }
-                                iqFeedSweptReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray4[22].Trim()));
-                                iqFeedReplenishedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray4[23].Trim()));
-                                if (Convert.ToBoolean(strArray4[24].Trim()))
+                                iqFeedSweptReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(settingsFields[22].Trim()));
+                                iqFeedReplenishedVolumeAtPriceContractThreshold.Add(Convert.ToDouble(settingsFields[23].Trim()));
+                                if (Convert.ToBoolean(settingsFields[24].Trim()))
                                 {
                                     iqFeedReplenishedVolumeAtPriceSoundAlertOn.Add(true);
                                 }
@@ -533,9 +532,9 @@ namespace DorvoTec
                                 {
                                     iqFeedReplenishedVolumeAtPriceSoundAlertOn.Add(false);
                                 }
-                                iqFeedReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray4[25].Trim()));
-                                iqFeedSweptVolumeAtPriceContractThreshold.Add(Convert.ToDouble(strArray4[26].Trim()));
-                                if (Convert.ToBoolean(strArray4[27].Trim()))
+                                iqFeedReplenishedVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(settingsFields[25].Trim()));
+                                iqFeedSweptVolumeAtPriceContractThreshold.Add(Convert.ToDouble(settingsFields[26].Trim()));
+                                if (Convert.ToBoolean(settingsFields[27].Trim()))
                                 {
                                     iqFeedSweptVolumeAtPriceSoundAlertOn.Add(true);
                                 }
@@ -543,9 +542,9 @@ namespace DorvoTec
                                 {
                                     iqFeedSweptVolumeAtPriceSoundAlertOn.Add(false);
                                 }
-                                iqFeedSweptVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(strArray4[28].Trim()));
-                                iqFeedOrderFlowPressureAtPriceContractThreshold.Add(Convert.ToDouble(strArray4[29].Trim()));
-                                if (Convert.ToBoolean(strArray4[30].Trim()))
+                                iqFeedSweptVolumeAtPriceFootprintColorChangeContractThreshold.Add(Convert.ToDouble(settingsFields[28].Trim()));
+                                iqFeedOrderFlowPressureAtPriceContractThreshold.Add(Convert.ToDouble(settingsFields[29].Trim()));
+                                if (Convert.ToBoolean(settingsFields[30].Trim()))
                                 {
                                     iqFeedOrderFlowPressureSoundAlertOn.Add(true);
                                 }
@@ -553,33 +552,33 @@ namespace DorvoTec
                                 {
                                     iqFeedOrderFlowPressureSoundAlertOn.Add(false);
                                 }
-                                if (strArray4[0x1f].Trim() == "0")
+                                if (settingsFields[31].Trim() == "0")
                                 {
                                     for (int k = 0; k < iqFeedTimeFramesInSeconds.Count; k++)
                                     {
-                                        dictionary[iqFeedInstrumentsSubscribed[i]][k] = false;
+                                        formVisibilityByInstrument[iqFeedInstrumentsSubscribed[i]][k] = false;
                                     }
                                 }
                             }
                         }
-                        catch (Exception exception4)
+                        catch (Exception exception)
                         {
-                            MessageBox.Show(exception4.Message, "ERROR!");
+                            MessageBox.Show(exception.Message, "ERROR!");
                         }
                     }
                     iqFeedCurrentTimeFrameFormVisible = new List<List<bool>>();
-                    for (int num14 = 0; num14 < iqFeedTimeFramesInSeconds.Count; num14++)
+                    for (int timeFrameIndex = 0; timeFrameIndex < iqFeedTimeFramesInSeconds.Count; timeFrameIndex++)
                     {
                         iqFeedCurrentTimeFrameFormVisible.Add(new List<bool>());
-                        for (int num15 = 0; num15 < iqFeedInstrumentsSubscribed.Count; num15++)
+                        for (int instrumentIndex = 0; instrumentIndex < iqFeedInstrumentsSubscribed.Count; instrumentIndex++)
                         {
-                            iqFeedCurrentTimeFrameFormVisible[num14].Add(dictionary[iqFeedInstrumentsSubscribed[num15]][num14]);
+                            iqFeedCurrentTimeFrameFormVisible[timeFrameIndex].Add(formVisibilityByInstrument[iqFeedInstrumentsSubscribed[instrumentIndex]][timeFrameIndex]);
                         }
                     }
                 }
                 // This is checked only after both passes, so a missing settings row stops the
                 // setup before any window is created.
-                if (flag)
+                if (instrumentSettingsMissing)
                 {
                     return false;
                 }
@@ -640,19 +639,19 @@ namespace DorvoTec
                 iqFeedSmallestTimeFrameTradeOccurred = new List<bool>();
                 iqFeedBidAskVolumeFootprintPlot = new List<List<CurveItem>>();
                 iqFeedOrderFlowPressurePlot = new List<List<CurveItem>>();
-                for (int i1 = 0; i1 < iqFeedTimeFramesInSeconds.Count; i1++)
+                for (int timeFrameIndex = 0; timeFrameIndex < iqFeedTimeFramesInSeconds.Count; timeFrameIndex++)
                 {
-                    iqFeedTimeFrameEnd.Add(maximumPlotTime);
-                    DateTime time5 = maximumPlotTime;
+                    iqFeedTimeFrameEnd.Add(currentMinuteStart);
+                    DateTime frameBoundary = currentMinuteStart;
                     // This walks forward from the start of the current minute in whole time-frame
                     // steps, so the frame end falls on the first boundary after now. For example,
                     // at 10:15:37 with a 15 s frame the loop stops at 10:15:30, and the end is
                     // 10:15:45. Time frames must be positive for this loop to move forward.
-                    while (time5.AddSeconds(iqFeedTimeFramesInSeconds[i1]) <= time3)
+                    while (frameBoundary.AddSeconds(iqFeedTimeFramesInSeconds[timeFrameIndex]) <= currentSecond)
                     {
-                        time5 = time5.AddSeconds(iqFeedTimeFramesInSeconds[i1]);
+                        frameBoundary = frameBoundary.AddSeconds(iqFeedTimeFramesInSeconds[timeFrameIndex]);
                     }
-                    iqFeedTimeFrameEnd[i1] = time5.AddSeconds(iqFeedTimeFramesInSeconds[i1]);
+                    iqFeedTimeFrameEnd[timeFrameIndex] = frameBoundary.AddSeconds(iqFeedTimeFramesInSeconds[timeFrameIndex]);
                     iqFeedCurrentTimeFrameForm.Add(new List<Form[]>());
                     iqFeedCurrentTimeFrameZedGraphControl.Add(new List<ZedGraphControl[]>());
                     iqFeedCurrentTimeFramePlotTimeAndPriceRange.Add(new List<List<double[]>>());
@@ -673,20 +672,20 @@ namespace DorvoTec
                     iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot.Add(new List<CurveItem>());
                     iqFeedCurrentTimeFrameVolumePlot.Add(new List<CurveItem>());
                     iqFeedCurrentTimeFrameBidVolumePlot.Add(new List<CurveItem>());
-                    for (int i2 = 0; i2 < iqFeedInstrumentsSubscribed.Count; i2++)
+                    for (int instrumentIndex = 0; instrumentIndex < iqFeedInstrumentsSubscribed.Count; instrumentIndex++)
                     {
-                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[i1].Add(new List<double[]>());
-                        iqFeedCurrentTimeFramePlotRectangleToUpdate[i1].Add(new List<Rectangle>());
-                        iqFeedCurrentTimeFrameBestBid[i1].Add(0.0);
-                        iqFeedCurrentTimeFrameBestAsk[i1].Add(0.0);
-                        iqFeedCurrentTimeFrameBidDelta[i1].Add(0.0);
-                        iqFeedCurrentTimeFrameAskDelta[i1].Add(0.0);
-                        iqFeedCurrentTimeFrameCumulativeBidAskDelta[i1].Add(0.0);
-                        iqFeedCurrentTimeFrameVolume[i1].Add(0.0);
-                        iqFeedCurrentTimeFrameBidVolume[i1].Add(0.0);
+                        iqFeedCurrentTimeFramePlotTimeAndPriceRange[timeFrameIndex].Add(new List<double[]>());
+                        iqFeedCurrentTimeFramePlotRectangleToUpdate[timeFrameIndex].Add(new List<Rectangle>());
+                        iqFeedCurrentTimeFrameBestBid[timeFrameIndex].Add(0.0);
+                        iqFeedCurrentTimeFrameBestAsk[timeFrameIndex].Add(0.0);
+                        iqFeedCurrentTimeFrameBidDelta[timeFrameIndex].Add(0.0);
+                        iqFeedCurrentTimeFrameAskDelta[timeFrameIndex].Add(0.0);
+                        iqFeedCurrentTimeFrameCumulativeBidAskDelta[timeFrameIndex].Add(0.0);
+                        iqFeedCurrentTimeFrameVolume[timeFrameIndex].Add(0.0);
+                        iqFeedCurrentTimeFrameBidVolume[timeFrameIndex].Add(0.0);
                         // State that does not depend on the time frame is created once per
                         // instrument, during the first time frame's pass.
-                        if (i1 == 0)
+                        if (timeFrameIndex == 0)
                         {
                             iqFeedLevel2Updates.Add(new List<csLevel2Update>());
                             iqFeedLastCushionDepthForSweeping.Add(new csMarketDepth());
@@ -727,71 +726,71 @@ namespace DorvoTec
                         }
                         // These are placeholder bid and ask labels at the origin. The same pair is
                         // added to every window of this time frame and instrument.
-                        TextObj item = new TextObj("DummyBid", 0.0, 0.0, CoordType.AxisXYScale, AlignH.Left, AlignV.Bottom);
+                        TextObj bidPriceLabel = new TextObj("DummyBid", 0.0, 0.0, CoordType.AxisXYScale, AlignH.Left, AlignV.Bottom);
 
-                        item.FontSpec.Border.IsVisible = false;
-                        item.FontSpec.FontColor = this.hffChartBidQuoteColorUser;
-                        item.FontSpec.Fill.IsVisible = false;
-                        item.FontSpec.Size = TextObj.Default.FontSize * 1.0f;
-                        TextObj item3 = new TextObj("DummyAsk", 0.0, 0.0, CoordType.AxisXYScale, AlignH.Left, AlignV.Bottom);
+                        bidPriceLabel.FontSpec.Border.IsVisible = false;
+                        bidPriceLabel.FontSpec.FontColor = this.hffChartBidQuoteColorUser;
+                        bidPriceLabel.FontSpec.Fill.IsVisible = false;
+                        bidPriceLabel.FontSpec.Size = TextObj.Default.FontSize * 1.0f;
+                        TextObj askPriceLabel = new TextObj("DummyAsk", 0.0, 0.0, CoordType.AxisXYScale, AlignH.Left, AlignV.Bottom);
 
-                        item3.FontSpec.Border.IsVisible = false;
-                        item3.FontSpec.FontColor = this.hffChartAskQuoteColorUser;
-                        item3.FontSpec.Fill.IsVisible = false;
-                        item3.FontSpec.Size = TextObj.Default.FontSize * 1.0f;
+                        askPriceLabel.FontSpec.Border.IsVisible = false;
+                        askPriceLabel.FontSpec.FontColor = this.hffChartAskQuoteColorUser;
+                        askPriceLabel.FontSpec.Fill.IsVisible = false;
+                        askPriceLabel.FontSpec.Size = TextObj.Default.FontSize * 1.0f;
 
-                        iqFeedDisplayedBidPriceTextObject[i1].Add(item);
-                        iqFeedDisplayedAskPriceTextObject[i1].Add(item3);
+                        iqFeedDisplayedBidPriceTextObject[timeFrameIndex].Add(bidPriceLabel);
+                        iqFeedDisplayedAskPriceTextObject[timeFrameIndex].Add(askPriceLabel);
 
                         // Each series is seeded with one point at the frame end with value 0. Its
                         // x values are flagged increasing.
-                        iqFeedCurrentTimeFrameBestBidPlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " BestBid", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0}, this.hffChartPriceGraphColorUser, SymbolType.None));
-                        iqFeedCurrentTimeFrameBestBidPlot[i1][iqFeedCurrentTimeFrameBestBidPlot[i1].Count - 1].Label.IsVisible = false;
-                        iqFeedCurrentTimeFrameBidDeltaPlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " BidDelta", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, Color.Green, SymbolType.None));
-                        iqFeedCurrentTimeFrameAskDeltaPlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " AskDelta", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, Color.Red, SymbolType.None));
-                        iqFeedCurrentTimeFrameBidDeltaPlot[i1][iqFeedCurrentTimeFrameBidDeltaPlot[i1].Count - 1].IsY2Axis = true;
-                        iqFeedCurrentTimeFrameAskDeltaPlot[i1][iqFeedCurrentTimeFrameAskDeltaPlot[i1].Count - 1].IsY2Axis = true;
+                        iqFeedCurrentTimeFrameBestBidPlot[timeFrameIndex].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " BestBid", new[] { iqFeedTimeFrameEnd[timeFrameIndex].ToOADate() }, new double[] { 0}, this.hffChartPriceGraphColorUser, SymbolType.None));
+                        iqFeedCurrentTimeFrameBestBidPlot[timeFrameIndex][iqFeedCurrentTimeFrameBestBidPlot[timeFrameIndex].Count - 1].Label.IsVisible = false;
+                        iqFeedCurrentTimeFrameBidDeltaPlot[timeFrameIndex].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " BidDelta", new[] { iqFeedTimeFrameEnd[timeFrameIndex].ToOADate() }, new double[] { 0.0 }, Color.Green, SymbolType.None));
+                        iqFeedCurrentTimeFrameAskDeltaPlot[timeFrameIndex].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " AskDelta", new[] { iqFeedTimeFrameEnd[timeFrameIndex].ToOADate() }, new double[] { 0.0 }, Color.Red, SymbolType.None));
+                        iqFeedCurrentTimeFrameBidDeltaPlot[timeFrameIndex][iqFeedCurrentTimeFrameBidDeltaPlot[timeFrameIndex].Count - 1].IsY2Axis = true;
+                        iqFeedCurrentTimeFrameAskDeltaPlot[timeFrameIndex][iqFeedCurrentTimeFrameAskDeltaPlot[timeFrameIndex].Count - 1].IsY2Axis = true;
                         // This is a green and red bar pair for bid/ask delta on the Y2 axis, drawn
                         // stacked by the pane's bar setting.
-                        HiLowBarItem[] itemArray = new HiLowBarItem[2];
-                        itemArray[0] = new HiLowBarItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " BidAskDelta", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new[] { 0.0 }, new[] { 0.0 }, Color.Green);
-                        itemArray[0].Label.IsVisible = true;
-                        itemArray[0].IsY2Axis = true;
-                        itemArray[0].Bar.Fill = new Fill(Color.Green);
-                        itemArray[1] = new HiLowBarItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " BidAskDelta", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new[] { 0.0 }, new[] { 0.0 }, Color.Red);
-                        itemArray[1].Label.IsVisible = true;
-                        itemArray[1].IsY2Axis = true;
-                        itemArray[1].Bar.Fill = new Fill(Color.Red);
-                        iqFeedCurrentTimeFrameBidAskDeltaPlot[i1].Add(itemArray);
-                        iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " CumulativeBidAskDelta", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, this.hffChartDeltaGraphColorUser, SymbolType.None));
-                        iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i1][iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i1].Count - 1].IsY2Axis = true;
-                        iqFeedCurrentTimeFrameVolumePlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " Volume", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, this.hffChartVolumeGraphColorUser, SymbolType.None));
-                        iqFeedCurrentTimeFrameBidVolumePlot[i1].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " Bid Volume", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, this.hffChartBidVolumeGraphColorUser, SymbolType.None));
-                        iqFeedCurrentTimeFrameVolumePlot[i1][iqFeedCurrentTimeFrameVolumePlot[i1].Count - 1].IsY2Axis = true;
-                        iqFeedCurrentTimeFrameBidVolumePlot[i1][iqFeedCurrentTimeFrameBidVolumePlot[i1].Count - 1].IsY2Axis = true;
-                        if (i1 == 0)
+                        HiLowBarItem[] bidAskDeltaBars = new HiLowBarItem[2];
+                        bidAskDeltaBars[0] = new HiLowBarItem(iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " BidAskDelta", new[] { iqFeedTimeFrameEnd[timeFrameIndex].ToOADate() }, new[] { 0.0 }, new[] { 0.0 }, Color.Green);
+                        bidAskDeltaBars[0].Label.IsVisible = true;
+                        bidAskDeltaBars[0].IsY2Axis = true;
+                        bidAskDeltaBars[0].Bar.Fill = new Fill(Color.Green);
+                        bidAskDeltaBars[1] = new HiLowBarItem(iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " BidAskDelta", new[] { iqFeedTimeFrameEnd[timeFrameIndex].ToOADate() }, new[] { 0.0 }, new[] { 0.0 }, Color.Red);
+                        bidAskDeltaBars[1].Label.IsVisible = true;
+                        bidAskDeltaBars[1].IsY2Axis = true;
+                        bidAskDeltaBars[1].Bar.Fill = new Fill(Color.Red);
+                        iqFeedCurrentTimeFrameBidAskDeltaPlot[timeFrameIndex].Add(bidAskDeltaBars);
+                        iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[timeFrameIndex].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " CumulativeBidAskDelta", new[] { iqFeedTimeFrameEnd[timeFrameIndex].ToOADate() }, new double[] { 0.0 }, this.hffChartDeltaGraphColorUser, SymbolType.None));
+                        iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[timeFrameIndex][iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[timeFrameIndex].Count - 1].IsY2Axis = true;
+                        iqFeedCurrentTimeFrameVolumePlot[timeFrameIndex].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " Volume", new[] { iqFeedTimeFrameEnd[timeFrameIndex].ToOADate() }, new double[] { 0.0 }, this.hffChartVolumeGraphColorUser, SymbolType.None));
+                        iqFeedCurrentTimeFrameBidVolumePlot[timeFrameIndex].Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " Bid Volume", new[] { iqFeedTimeFrameEnd[timeFrameIndex].ToOADate() }, new double[] { 0.0 }, this.hffChartBidVolumeGraphColorUser, SymbolType.None));
+                        iqFeedCurrentTimeFrameVolumePlot[timeFrameIndex][iqFeedCurrentTimeFrameVolumePlot[timeFrameIndex].Count - 1].IsY2Axis = true;
+                        iqFeedCurrentTimeFrameBidVolumePlot[timeFrameIndex][iqFeedCurrentTimeFrameBidVolumePlot[timeFrameIndex].Count - 1].IsY2Axis = true;
+                        if (timeFrameIndex == 0)
                         {
-                            iqFeedSmallestTimeFrameBidSizePlot.Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " BidSize", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, Color.Green, SymbolType.None));
-                            iqFeedSmallestTimeFrameAskSizePlot.Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[i2] + " AskSize", new[] { iqFeedTimeFrameEnd[i1].ToOADate() }, new double[] { 0.0 }, Color.Red, SymbolType.None));
+                            iqFeedSmallestTimeFrameBidSizePlot.Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " BidSize", new[] { iqFeedTimeFrameEnd[timeFrameIndex].ToOADate() }, new double[] { 0.0 }, Color.Green, SymbolType.None));
+                            iqFeedSmallestTimeFrameAskSizePlot.Add(new LineItem(iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " AskSize", new[] { iqFeedTimeFrameEnd[timeFrameIndex].ToOADate() }, new double[] { 0.0 }, Color.Red, SymbolType.None));
                             iqFeedSmallestTimeFrameBidSizePlot[iqFeedSmallestTimeFrameBidSizePlot.Count - 1].IsY2Axis = true;
                             iqFeedSmallestTimeFrameAskSizePlot[iqFeedSmallestTimeFrameAskSizePlot.Count - 1].IsY2Axis = true;
                         }
                         // The smallest time frame gets four windows (delta, volume, bid/ask size,
                         // footprint). Every other frame gets two. Later arrays are indexed by this
                         // count.
-                        int num18 = 2;
-                        if (i1 == 0)
+                        int windowCount = 2;
+                        if (timeFrameIndex == 0)
                         {
-                            num18 = 4;
+                            windowCount = 4;
                         }
-                        Form[] formArray = new Form[num18];
-                        ZedGraphControl[] zedGraphControlArray = new ZedGraphControl[num18];
-                        string text = iqFeedInstrumentsSubscribedExchangeTicker[i2] + " " + iqFeedTimeFramesInSeconds[i1].ToString() + "sec";
+                        Form[] formArray = new Form[windowCount];
+                        ZedGraphControl[] zedGraphControlArray = new ZedGraphControl[windowCount];
+                        string formTitle = iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " " + iqFeedTimeFramesInSeconds[timeFrameIndex].ToString() + "sec";
                         // Window 0 is cumulative delta with best bid. Its starting visibility
                         // comes from the matrix.
                         Form form = formArray[0] = new Form();
                         ZedGraphControl control = zedGraphControlArray[0] = new ZedGraphControl();
-                        form.Visible = iqFeedCurrentTimeFrameFormVisible[i1][i2];
+                        form.Visible = iqFeedCurrentTimeFrameFormVisible[timeFrameIndex][instrumentIndex];
                         control.IsShowPointValues = true;
                         control.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top | AnchorStyles.Bottom;
                         control.Location = new System.Drawing.Point(4, 4);
@@ -804,15 +803,15 @@ namespace DorvoTec
                         control.ScrollMinX = 0.0;
                         control.ScrollMinY = 0.0;
                         control.ScrollMinY2 = 0.0;
-                        control.Size = new System.Drawing.Size(0x4b2, 756);
+                        control.Size = new System.Drawing.Size(1202, 756);
                         control.TabIndex = 0;
                         
                         form.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
-                        form.ClientSize = new System.Drawing.Size(0x4ba, 0x2fc);
+                        form.ClientSize = new System.Drawing.Size(1210, 764);
                         form.Controls.Add(control);
                         form.Icon = base.Icon;
                         form.Name = "frmAttempt1";
-                        form.Text = text + ": Cumulative Delta";
+                        form.Text = formTitle + ": Cumulative Delta";
                         control.ResumeLayout(false);
                         control.PerformLayout();
                         form.ResumeLayout(false);
@@ -853,31 +852,23 @@ namespace DorvoTec
                         pane.Legend.Fill = new Fill(this.hffChartLegendFillColorUser);
                         pane.Legend.Border.Color = this.hffChartAxisLabelsColorUser;
                         pane.Legend.FontSpec.FontColor = this.hffChartLegendFontColorUser;
-                        pane.CurveList.Add(iqFeedCurrentTimeFrameBestBidPlot[i1][i2]);
-                        pane.CurveList.Add(iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[i1][i2]);
-                        pane.GraphObjList.Add(iqFeedDisplayedBidPriceTextObject[i1][i2]);
-                        pane.GraphObjList.Add(iqFeedDisplayedAskPriceTextObject[i1][i2]);
+                        pane.CurveList.Add(iqFeedCurrentTimeFrameBestBidPlot[timeFrameIndex][instrumentIndex]);
+                        pane.CurveList.Add(iqFeedCurrentTimeFrameCumulativeBidAskDeltaPlot[timeFrameIndex][instrumentIndex]);
+                        pane.GraphObjList.Add(iqFeedDisplayedBidPriceTextObject[timeFrameIndex][instrumentIndex]);
+                        pane.GraphObjList.Add(iqFeedDisplayedAskPriceTextObject[timeFrameIndex][instrumentIndex]);
                         control.MasterPane.AxisChange();
                         // A graphics context is needed for SetLayout and is disposed right after.
-                        Graphics graphics = this.CreateGraphics();
-                        try
+                        using (Graphics graphics = this.CreateGraphics())
                         {
                             masterPane.SetLayout(graphics, PaneLayout.SquareRowPreferred);
                             control.AxisChange();
-                        }
-                        finally
-                        {
-                            if (graphics != null)
-                            {
-                                ((IDisposable)graphics).Dispose();
-                            }
                         }
                         control.Refresh();
                         // Window 1 is volume and bid volume with best bid, and it shares the same
                         // best bid curve object.
                         form = formArray[1] = new Form();
                         control = zedGraphControlArray[1] = new ZedGraphControl();
-                        form.Visible = iqFeedCurrentTimeFrameFormVisible[i1][i2];
+                        form.Visible = iqFeedCurrentTimeFrameFormVisible[timeFrameIndex][instrumentIndex];
                         control.IsShowPointValues = true;
                         control.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top | AnchorStyles.Bottom;
                         control.Location = new System.Drawing.Point(4, 4);
@@ -890,14 +881,14 @@ namespace DorvoTec
                         control.ScrollMinX = 0.0;
                         control.ScrollMinY = 0.0;
                         control.ScrollMinY2 = 0.0;
-                        control.Size = new System.Drawing.Size(0x4b2, 756);
+                        control.Size = new System.Drawing.Size(1202, 756);
                         control.TabIndex = 0;
                         form.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
-                        form.ClientSize = new System.Drawing.Size(0x4ba, 0x2fc);
+                        form.ClientSize = new System.Drawing.Size(1210, 764);
                         form.Controls.Add(control);
                         form.Icon = base.Icon;
                         form.Name = "frmAttempt1";
-                        form.Text = text + ": Volume Traded";
+                        form.Text = formTitle + ": Volume Traded";
                         control.ResumeLayout(false);
                         control.PerformLayout();
                         form.ResumeLayout(false);
@@ -938,27 +929,19 @@ namespace DorvoTec
                         pane.Legend.Fill = new Fill(this.hffChartLegendFillColorUser);
                         pane.Legend.Border.Color = this.hffChartAxisLabelsColorUser;
                         pane.Legend.FontSpec.FontColor = this.hffChartLegendFontColorUser;
-                        pane.CurveList.Add(iqFeedCurrentTimeFrameBestBidPlot[i1][i2]);
-                        pane.CurveList.Add(iqFeedCurrentTimeFrameVolumePlot[i1][i2]);
-                        pane.CurveList.Add(iqFeedCurrentTimeFrameBidVolumePlot[i1][i2]);
-                        pane.GraphObjList.Add(iqFeedDisplayedBidPriceTextObject[i1][i2]);
-                        pane.GraphObjList.Add(iqFeedDisplayedAskPriceTextObject[i1][i2]);
+                        pane.CurveList.Add(iqFeedCurrentTimeFrameBestBidPlot[timeFrameIndex][instrumentIndex]);
+                        pane.CurveList.Add(iqFeedCurrentTimeFrameVolumePlot[timeFrameIndex][instrumentIndex]);
+                        pane.CurveList.Add(iqFeedCurrentTimeFrameBidVolumePlot[timeFrameIndex][instrumentIndex]);
+                        pane.GraphObjList.Add(iqFeedDisplayedBidPriceTextObject[timeFrameIndex][instrumentIndex]);
+                        pane.GraphObjList.Add(iqFeedDisplayedAskPriceTextObject[timeFrameIndex][instrumentIndex]);
                         control.MasterPane.AxisChange();
-                        graphics = this.CreateGraphics();
-                        try
+                        using (Graphics graphics = this.CreateGraphics())
                         {
                             masterPane.SetLayout(graphics, PaneLayout.SquareRowPreferred);
                             control.AxisChange();
                         }
-                        finally
-                        {
-                            if (graphics != null)
-                            {
-                                ((IDisposable)graphics).Dispose();
-                            }
-                        }
                         control.Refresh();
-                        if (i1 == 0)
+                        if (timeFrameIndex == 0)
                         {
                             form = formArray[2] = new Form();
                             control = zedGraphControlArray[2] = new ZedGraphControl();
@@ -977,14 +960,14 @@ namespace DorvoTec
                             control.ScrollMinX = 0.0;
                             control.ScrollMinY = 0.0;
                             control.ScrollMinY2 = 0.0;
-                            control.Size = new System.Drawing.Size(0x4b2, 756);
+                            control.Size = new System.Drawing.Size(1202, 756);
                             control.TabIndex = 0;
                             form.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
-                            form.ClientSize = new System.Drawing.Size(0x4ba, 0x2fc);
+                            form.ClientSize = new System.Drawing.Size(1210, 764);
                             form.Controls.Add(control);
                             form.Icon = base.Icon;
                             form.Name = "frmAttempt1";
-                            form.Text = text + ": Bid/Ask Sizes";
+                            form.Text = formTitle + ": Bid/Ask Sizes";
                             control.ResumeLayout(false);
                             control.PerformLayout();
                             form.ResumeLayout(false);
@@ -1025,31 +1008,23 @@ namespace DorvoTec
                             pane.Legend.Fill = new Fill(this.hffChartLegendFillColorUser);
                             pane.Legend.Border.Color = this.hffChartAxisLabelsColorUser;
                             pane.Legend.FontSpec.FontColor = this.hffChartLegendFontColorUser;
-                            pane.CurveList.Add(iqFeedCurrentTimeFrameBestBidPlot[i1][i2]);
-                            pane.CurveList.Add(iqFeedSmallestTimeFrameBidSizePlot[i2]);
-                            pane.CurveList.Add(iqFeedSmallestTimeFrameAskSizePlot[i2]);
-                            pane.GraphObjList.Add(iqFeedDisplayedBidPriceTextObject[i1][i2]);
-                            pane.GraphObjList.Add(iqFeedDisplayedAskPriceTextObject[i1][i2]);
+                            pane.CurveList.Add(iqFeedCurrentTimeFrameBestBidPlot[timeFrameIndex][instrumentIndex]);
+                            pane.CurveList.Add(iqFeedSmallestTimeFrameBidSizePlot[instrumentIndex]);
+                            pane.CurveList.Add(iqFeedSmallestTimeFrameAskSizePlot[instrumentIndex]);
+                            pane.GraphObjList.Add(iqFeedDisplayedBidPriceTextObject[timeFrameIndex][instrumentIndex]);
+                            pane.GraphObjList.Add(iqFeedDisplayedAskPriceTextObject[timeFrameIndex][instrumentIndex]);
                             control.MasterPane.AxisChange();
-                            graphics = this.CreateGraphics();
-                            try
+                            using (Graphics graphics = this.CreateGraphics())
                             {
                                 masterPane.SetLayout(graphics, PaneLayout.SquareRowPreferred);
                                 control.AxisChange();
-                            }
-                            finally
-                            {
-                                if (graphics != null)
-                                {
-                                    ((IDisposable)graphics).Dispose();
-                                }
                             }
                             control.Refresh();
                             // Window 3 is the footprint. It gets no curves here, and its Y2 axis
                             // is hidden.
                             form = formArray[3] = new Form();
                             control = zedGraphControlArray[3] = new ZedGraphControl();
-                            form.Visible = iqFeedCurrentTimeFrameFormVisible[i1][i2];
+                            form.Visible = iqFeedCurrentTimeFrameFormVisible[timeFrameIndex][instrumentIndex];
                             control.IsShowPointValues = true;
                             control.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top | AnchorStyles.Bottom;
                             control.Location = new System.Drawing.Point(4, 4);
@@ -1062,15 +1037,15 @@ namespace DorvoTec
                             control.ScrollMinX = 0.0;
                             control.ScrollMinY = 0.0;
                             control.ScrollMinY2 = 0.0;
-                            control.Size = new System.Drawing.Size(0x4b2, 756);
+                            control.Size = new System.Drawing.Size(1202, 756);
                             control.TabIndex = 0;
                             form.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
-                            form.ClientSize = new System.Drawing.Size(0x4ba, 0x2fc);
+                            form.ClientSize = new System.Drawing.Size(1210, 764);
                             form.Controls.Add(control);
                             form.Icon = base.Icon;
                             form.Name = "frmAttempt1";
                             // The title always says 1min, whatever the time-frame seconds are.
-                            form.Text = iqFeedInstrumentsSubscribedExchangeTicker[i2] + " 1min: Bid/Ask Volume At Price";
+                            form.Text = iqFeedInstrumentsSubscribedExchangeTicker[instrumentIndex] + " 1min: Bid/Ask Volume At Price";
                             control.ResumeLayout(false);
                             control.PerformLayout();
                             form.ResumeLayout(false);
@@ -1113,49 +1088,41 @@ namespace DorvoTec
                             pane.Legend.FontSpec.FontColor = this.hffChartLegendFontColorUser;
 
                             control.MasterPane.AxisChange();
-                            graphics = this.CreateGraphics();
-                            try
+                            using (Graphics graphics = this.CreateGraphics())
                             {
                                 masterPane.SetLayout(graphics, PaneLayout.SquareRowPreferred);
                                 control.AxisChange();
                             }
-                            finally
-                            {
-                                if (graphics != null)
-                                {
-                                    ((IDisposable)graphics).Dispose();
-                                }
-                            }
                             control.Refresh();
                         }
-                        iqFeedCurrentTimeFrameForm[i1].Add(formArray);
-                        iqFeedCurrentTimeFrameZedGraphControl[i1].Add(zedGraphControlArray);
+                        iqFeedCurrentTimeFrameForm[timeFrameIndex].Add(formArray);
+                        iqFeedCurrentTimeFrameZedGraphControl[timeFrameIndex].Add(zedGraphControlArray);
                         // Every window starts minimized, and closing goes through
                         // OnUserFormClosingHideOnly.
-                        for (int i3 = 0; i3 < formArray.Length; i3++)
+                        for (int formIndex = 0; formIndex < formArray.Length; formIndex++)
                         {
-                            formArray[i3].FormClosing += new FormClosingEventHandler(this.OnUserFormClosingHideOnly);
-                            formArray[i3].WindowState = FormWindowState.Minimized;
+                            formArray[formIndex].FormClosing += new FormClosingEventHandler(this.OnUserFormClosingHideOnly);
+                            formArray[formIndex].WindowState = FormWindowState.Minimized;
                         }
-                        for (int i4 = 0; i4 < zedGraphControlArray.Length; i4++)
+                        for (int controlIndex = 0; controlIndex < zedGraphControlArray.Length; controlIndex++)
                         {
-                            zedGraphControlArray[i4].ContextMenuBuilder += new ZedGraphControl.ContextMenuBuilderEventHandler(this.zedGraphControl_HFF_ContextMenuBuilder);
+                            zedGraphControlArray[controlIndex].ContextMenuBuilder += new ZedGraphControl.ContextMenuBuilderEventHandler(this.zedGraphControl_HFF_ContextMenuBuilder);
                         }
                         // Each window gets one range entry and one rectangle at the same index as
                         // in formArray. The range starts with both times at the frame end and the
                         // other four values at 0.
-                        for (int i5 = 0; i5 < num18; i5++)
+                        for (int windowIndex = 0; windowIndex < windowCount; windowIndex++)
                         {
-                            double[] numArray2 = new double[6];
-                            numArray2[0] = iqFeedTimeFrameEnd[i1].ToOADate();
-                            numArray2[1] = iqFeedTimeFrameEnd[i1].ToOADate();
-                            numArray2[2] = 0.0;
-                            numArray2[3] = 0.0;
-                            numArray2[4] = 0.0;
-                            numArray2[5] = 0.0;
-                            iqFeedCurrentTimeFramePlotTimeAndPriceRange[i1][iqFeedCurrentTimeFramePlotTimeAndPriceRange[i1].Count - 1].Add(numArray2);
+                            double[] initialTimeAndPriceRange = new double[6];
+                            initialTimeAndPriceRange[0] = iqFeedTimeFrameEnd[timeFrameIndex].ToOADate();
+                            initialTimeAndPriceRange[1] = iqFeedTimeFrameEnd[timeFrameIndex].ToOADate();
+                            initialTimeAndPriceRange[2] = 0.0;
+                            initialTimeAndPriceRange[3] = 0.0;
+                            initialTimeAndPriceRange[4] = 0.0;
+                            initialTimeAndPriceRange[5] = 0.0;
+                            iqFeedCurrentTimeFramePlotTimeAndPriceRange[timeFrameIndex][iqFeedCurrentTimeFramePlotTimeAndPriceRange[timeFrameIndex].Count - 1].Add(initialTimeAndPriceRange);
                             Rectangle rectangle = new Rectangle(0, 0, 0, 0);
-                            iqFeedCurrentTimeFramePlotRectangleToUpdate[i1][iqFeedCurrentTimeFramePlotRectangleToUpdate[i1].Count - 1].Add(rectangle);
+                            iqFeedCurrentTimeFramePlotRectangleToUpdate[timeFrameIndex][iqFeedCurrentTimeFramePlotRectangleToUpdate[timeFrameIndex].Count - 1].Add(rectangle);
                         }
                     }
                 }
