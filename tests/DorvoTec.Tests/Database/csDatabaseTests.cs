@@ -181,7 +181,7 @@ namespace DorvoTec.Tests.Database
             string runCode1 = "CT2A" + key;
             CleanUpBeforeAndAfter("DELETE FROM tblspreadextremevalues WHERE run_code1 = @p0", runCode1);
             csQuery q = new csQuery();
-            // The call form of csDatabaseRelated.2.cs: short date, unpadded time, run codes, threshold, value.
+            // The call form of csDatabaseRelated.OHLCAndSpreadTables.cs: short date, unpadded time, run codes, threshold, value.
             foreach (string arguments in new[] { "'3/4/2003 9:5:3', 0.5, 35.25", "'3/4/2003 15:0:0', 0.5, 36", "'3/5/2003 10:0:0', 0.5, 34.5", "'3/4/2003 10:0:0', 1, 40" })
             {
                 string[] parts = arguments.Split(new[] { ", " }, 2, StringSplitOptions.None);

@@ -164,7 +164,7 @@ namespace DorvoTec.Tests.TradingRelated
             databaseRelated.CreateLevel2SingleInstrumentFilesFromIQFeedRawData_5_0(date);
 
             string filePath = csUtilities.iqFeedLevel2BinaryFolderPath + csUtilities.GetDateDirectoryExtension(date) + csExchangeRules.GetExchangeTickerFromIQFeedSymbol("@ESZ14") + ".bin";
-            // Each stored update holds both sides of one level, as csDatabaseRelated.10.cs writes it:
+            // Each stored update holds both sides of one level, as csDatabaseRelated.IQFeedLevel2Files.cs writes it:
             // level, bid, ask, bid size and ask size.
             List<csLevel2Update> updates = databaseRelated.GetLevel2UpdatesFromBinaryData(filePath, date);
             Assert.Equal(2, updates.Count);

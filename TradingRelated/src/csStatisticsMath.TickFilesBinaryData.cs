@@ -1081,7 +1081,7 @@ namespace TradingRelated
             {
                 // Blocks are framed like the Level-1 files: one skipped byte, 8-byte ticks, then
                 // 26-byte entries starting with 'E'. After 'E' come the level byte, the 8-byte bid
-                // and ask and the 4-byte bid and ask sizes, as csDatabaseRelated.10.cs writes
+                // and ask and the 4-byte bid and ask sizes, as csDatabaseRelated.IQFeedLevel2Files.cs writes
                 // them; the side, price, quantity, level and update type names below stand for
                 // those five fields in that order.
                 while (tempIndexOfByteToRead < tempByteArray.LongLength)
