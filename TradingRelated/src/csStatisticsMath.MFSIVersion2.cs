@@ -351,14 +351,6 @@ namespace TradingRelated
                 // non-zero size. An empty placeholder slot does not count.
                 if (bidPriceList.Count > 1 && askPriceList.Count > 1)
                 {
-                    int askCount1 = 0;
-                    for (int i = 0; i < askSizeList.Count; i++)
-                    {
-                        if (askSizeList[i] > 0)
-                        {
-                            askCount1++;
-                        }
-                    }
                     int bidCount1 = 0;
                     for (int i = 0; i < bidSizeList.Count; i++)
                     {
@@ -367,8 +359,16 @@ namespace TradingRelated
                             bidCount1++;
                         }
                     }
+                    int askCount1 = 0;
+                    for (int i = 0; i < askSizeList.Count; i++)
+                    {
+                        if (askSizeList[i] > 0)
+                        {
+                            askCount1++;
+                        }
+                    }
 
-                    if (askCount1 > 1 && bidCount1 > 1)
+                    if (bidCount1 > 1 && askCount1 > 1)
                     {
                         priceReference = bidPriceList[0];
                         break;
