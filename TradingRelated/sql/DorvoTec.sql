@@ -1,6 +1,7 @@
 -- Schema of the DorvoTec database on PostgreSQL: the tables, columns and procedure the SQL in
--- TradingRelated names (csDatabaseRelated*.cs, csStatisticsMath.DatesAndSpreadPairs.cs/.TimeSeriesLists.cs). That SQL was
--- written for Microsoft SQL Server; the settings below make it run here unchanged.
+-- TradingRelated names (csDatabaseRelated*.cs, csStatisticsMath.DatesAndSpreadPairs.cs and
+-- .TimeSeriesLists.cs). That SQL was written for Microsoft SQL Server; the settings below make
+-- it run here unchanged.
 -- Load it as a superuser into the database named in DatabaseSettings.txt, e.g.
 --   psql -v ON_ERROR_STOP=1 -d dorvotec -f DorvoTec.sql
 -- It can be loaded again: nothing is dropped.
@@ -102,8 +103,8 @@ CREATE TABLE IF NOT EXISTS tblDirectionalExtremes
     DirectionalThreshold double precision
 );
 
--- workday is compared with "= 1" (csStatisticsMath.DatesAndSpreadPairs.cs GetBusinessDays) and never read back,
--- so it is a number: PostgreSQL has no boolean = integer operator.
+-- workday is compared with "= 1" (csStatisticsMath.DatesAndSpreadPairs.cs GetBusinessDays) and
+-- never read back, so it is a number: PostgreSQL has no boolean = integer operator.
 CREATE TABLE IF NOT EXISTS tblCalendarDays
 (
     RateDate timestamp,
