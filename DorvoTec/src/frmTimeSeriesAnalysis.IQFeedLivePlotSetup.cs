@@ -315,6 +315,12 @@ namespace DorvoTec
                         MessageBox.Show(exception.Message, "ERROR!");
                     }
                 }
+                // A missing settings row stops the setup here, before the visibility matrix looks
+                // the instrument up and before any window is created.
+                if (instrumentSettingsMissing)
+                {
+                    return false;
+                }
                 // The visibility matrix is indexed [time frame][instrument]. Every subscribed
                 // ticker must have a dictionary entry here, or the lookup throws.
                 iqFeedCurrentTimeFrameFormVisible = new List<List<bool>>();
@@ -566,6 +572,11 @@ namespace DorvoTec
                             MessageBox.Show(exception.Message, "ERROR!");
                         }
                     }
+                    // The record-mode pass stops the same way before its own visibility matrix.
+                    if (instrumentSettingsMissing)
+                    {
+                        return false;
+                    }
                     iqFeedCurrentTimeFrameFormVisible = new List<List<bool>>();
                     for (int timeFrameIndex = 0; timeFrameIndex < iqFeedTimeFramesInSeconds.Count; timeFrameIndex++)
                     {
@@ -575,12 +586,6 @@ namespace DorvoTec
                             iqFeedCurrentTimeFrameFormVisible[timeFrameIndex].Add(formVisibilityByInstrument[iqFeedInstrumentsSubscribed[instrumentIndex]][timeFrameIndex]);
                         }
                     }
-                }
-                // This is checked only after both passes, so a missing settings row stops the
-                // setup before any window is created.
-                if (instrumentSettingsMissing)
-                {
-                    return false;
                 }
                 iqFeedTimeFrameEnd = new List<DateTime>();
                 iqFeedCurrentTimeFrameForm = new List<List<Form[]>>();

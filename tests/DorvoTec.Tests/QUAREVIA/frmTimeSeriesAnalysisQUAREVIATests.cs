@@ -231,6 +231,24 @@ namespace DorvoTec.Tests.QUAREVIA
         }
 
         [Fact]
+        public void SubscribedInstrumentWithoutASettingsRowStopsTheSetupSoConnectCanBeTriedAgain()
+        {
+            // CL is subscribed but Settings.txt has no row for it. The gateway runs, so only the
+            // setup's stop keeps Connect from going ahead.
+            File.AppendAllLines(Path.Combine(settingsFolder, "ApplicationSettingsIniFiles", "ElectronicTrading", "QUAREVIA", "Subscriptions.txt"), new[] { "CL,CL,0.01,TRUE,2027-03-01,2" });
+            StartGateway(Day("EPH27", "ENQH27"));
+            // The Connect button sets the attempt flag before it starts the connection.
+            WithQUAREVIAConnected(window => Set(window, "hffConnectionToPlatformDataAttempted", true), (window, dialogs) =>
+            {
+                // The box that names the missing settings has no title.
+                Assert.Contains(string.Empty, dialogs);
+                Assert.Null(Get(window, "iqFeedCurrentTimeFrameForm"));
+                Assert.False(window.HFFConnectionToPlatformDataAttempted);
+                Assert.Equal("Not Launched", Status(window));
+            });
+        }
+
+        [Fact]
         public void GatewayLoggingTheSessionOffShowsDisconnected()
         {
             StartGateway(Day("EPH27", "ENQH27").Concat(new[] { "LOGGEDOFF FORCED session ended by the gateway" }).ToArray());
