@@ -482,8 +482,8 @@ namespace DorvoTec
             m_x_values = new double[maxNumberOfInputValuesToReturn];
             m_y_values = new double[maxNumberOfInputValuesToReturn];
 
-            // The x axis uses the common dates of the first variable, unshifted, truncated to the
-            // shortened length.
+            // The x axis uses the common dates of the first variable from index i - lowest shift, the
+            // index of each point's unshifted value, so each time stays paired with its y value.
             foreach (string[] aRow in m_string_runcode_shift_yieldtype_table)
             {
                 ret = false;
@@ -501,7 +501,7 @@ namespace DorvoTec
                             double[] time_array_decimal = (double[])dateTimeAndYields[0];
                             for (int i = 0; i < maxNumberOfInputValuesToReturn; i++)
                             {
-                                m_x_values[i] = time_array_decimal[i];
+                                m_x_values[i] = time_array_decimal[i - indexOfTheLowestShift];
                             }
 
                             break;
@@ -516,7 +516,7 @@ namespace DorvoTec
             }
 
             // When the tick-data flag is set, y is the first variable's raw yield and the formula
-            // is not evaluated. Its prefix is also unshifted.
+            // is not evaluated. It is read from the same index as x.
             if (m_original_tick_data.LoadedUsingTickFiles)
             {
                 foreach (string[] aRow in m_string_runcode_shift_yieldtype_table)
@@ -537,7 +537,7 @@ namespace DorvoTec
                                 double[] yield_array_propogated = (double[])dateTimeAndYields[1];
                                 for (int i = 0; i < maxNumberOfInputValuesToReturn; i++)
                                 {
-                                    m_y_values[i] = yield_array_propogated[i];
+                                    m_y_values[i] = yield_array_propogated[i - indexOfTheLowestShift];
                                 }
                                 break;
                             }
