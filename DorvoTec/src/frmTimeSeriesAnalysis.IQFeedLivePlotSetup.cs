@@ -13,7 +13,8 @@ namespace DorvoTec
         /// <summary>
         /// Builds all per-instrument and per-time-frame state for the live plots, creates the chart
         /// windows and opens the market depth window. It returns false only when a subscribed root
-        /// has no settings row, and then no windows are built. Any exception reaching the outer
+        /// has no settings row, a short one or one that fails to parse, and then no windows are
+        /// built. Any exception reaching the outer
         /// handler is written to iqFeedErrorMessages, and the method still returns true.
         /// </summary>
         private bool HFFInitializeIQFeedLivePlot()
@@ -181,7 +182,8 @@ namespace DorvoTec
                             break;
                         }
                     }
-                    if (settingsRow.Length == 0)
+                    // A row with fewer than the 31 fields read below counts as missing.
+                    if (settingsRow.Split(commaDelimiter).Length < 31)
                     {
                         MessageBox.Show("Instrument " + iqFeedInstrumentsSubscribedExchangeTickerRoot[j] + " is missing its settings-please add them in the settings table and try to connect again.");
                         instrumentSettingsMissing = true;
@@ -190,9 +192,8 @@ namespace DorvoTec
                     try
                     {
                         string[] settingsFields = settingsRow.Split(commaDelimiter);
-                        // A row needs at least 31 comma-separated fields (indices 0 to 30). A
-                        // shorter row adds nothing for this instrument, so every list filled below
-                        // gets no entry for it.
+                        // A row needs at least 31 comma-separated fields (indices 0 to 30); a
+                        // shorter one has already stopped the setup above.
                         if (settingsFields.Length >= 31)
                         {
                             // Time frames are read only from the first instrument that has a valid
@@ -247,8 +248,7 @@ namespace DorvoTec
                             iqFeedDeltaDivergenceTickCushion.Add(Convert.ToDouble(settingsFields[13].Trim()));
                             iqFeedDeltaDivergenceContractThreshold.Add(Convert.ToDouble(settingsFields[14].Trim()));
                             // Convert.ToBoolean accepts only "True" or "False", in any case. Any
-                            // other text throws, the message box shows, and the lists stay filled
-                            // only up to the failing field for this instrument.
+                            // other text throws, the message box shows, and the setup stops.
                             if (Convert.ToBoolean(settingsFields[15].Trim()))
                             {
                                 iqFeedDeltaDivergenceSoundAlertOn.Add(true);
@@ -313,9 +313,13 @@ namespace DorvoTec
                     catch (Exception exception)
                     {
                         MessageBox.Show(exception.Message, "ERROR!");
+                        // A row that fails to parse stops the setup like a missing one, so no
+                        // list is left with entries for only some instruments.
+                        instrumentSettingsMissing = true;
+                        break;
                     }
                 }
-                // A missing settings row stops the setup here, before the visibility matrix looks
+                // A missing or unusable settings row stops the setup here, before the visibility matrix looks
                 // the instrument up and before any window is created.
                 if (instrumentSettingsMissing)
                 {
@@ -398,7 +402,8 @@ namespace DorvoTec
                                     iqFeedInstrumentsSubscribedExchangeTickerOld.Add(exchangeTickerRoot + monthCode + yearCode);
                                     iqFeedInstrumentsSubscribedExchangeTickerRoot.Add(exchangeTickerRoot);
                                     iqFeedInstrumentsSubscribedExchangeTicker.Add(exchangeTickerRoot + monthCode + yearCode);
-                                    string platformTicker = platformTickerRoot + monthCode + yearCode;
+                                    // QUAREVIA contracts take a two-digit year, as in the first pass.
+                                    string platformTicker = platformTickerRoot + monthCode + mostLiquidExpiry.Year.ToString().Substring(2, 2);
                                     iqFeedInstrumentsTickSize.Add(tickSize);
                                     iqFeedDisplayPriceDecimalsToRound.Add(decimalLength);
                                     iqFeedDisplayPriceFormat.Add("N" + decimalLength.ToString());
@@ -420,7 +425,7 @@ namespace DorvoTec
                                         iqFeedInstrumentsSubscribedExchangeTickerOld.Add(exchangeTickerRoot + monthCode + yearCode);
                                         iqFeedInstrumentsSubscribedExchangeTickerRoot.Add(exchangeTickerRoot);
                                         iqFeedInstrumentsSubscribedExchangeTicker.Add(exchangeTickerRoot + monthCode + yearCode);
-                                        platformTicker = platformTickerRoot + monthCode + yearCode;
+                                        platformTicker = platformTickerRoot + monthCode + expiryInTwoWeeks.Year.ToString().Substring(2, 2);
                                         iqFeedInstrumentsTickSize.Add(tickSize);
                                         iqFeedDisplayPriceDecimalsToRound.Add(decimalLength);
                                         iqFeedDisplayPriceFormat.Add("N" + decimalLength.ToString());
@@ -457,7 +462,8 @@ namespace DorvoTec
                                 break;
                             }
                         }
-                        if (settingsRow.Length == 0)
+                        // A row with fewer than the 32 fields of this file counts as missing.
+                        if (settingsRow.Split(commaDelimiter).Length < 32)
                         {
                             MessageBox.Show("Instrument " + iqFeedInstrumentsSubscribedExchangeTickerRoot[i] + " is missing its settings-please add them in the settings table and try to connect again.");
                             instrumentSettingsMissing = true;
@@ -570,6 +576,8 @@ namespace DorvoTec
                         catch (Exception exception)
                         {
                             MessageBox.Show(exception.Message, "ERROR!");
+                            instrumentSettingsMissing = true;
+                            break;
                         }
                     }
                     // The record-mode pass stops the same way before its own visibility matrix.

@@ -489,8 +489,8 @@ namespace TradingRelated
         }
 
         /// <summary>
-        /// Dated feed symbols end in month code plus two-digit year (@ESZ24) or, as QUAREVIA
-        /// records them, one-digit year (EPH7); the exchange ticker is the mapped root, the month
+        /// Dated feed symbols end in month code plus two-digit year (@ESZ24, EPH27) or one-digit
+        /// year (EPH7); the exchange ticker is the mapped root, the month
         /// code and the last year digit (ESZ4, ESH7). An unmapped root is kept; a symbol without
         /// that ending is returned unchanged.
         /// </summary>

@@ -245,6 +245,13 @@ namespace DorvoTec.Tests.QUAREVIA
                 Assert.Null(Get(window, "iqFeedCurrentTimeFrameForm"));
                 Assert.False(window.HFFConnectionToPlatformDataAttempted);
                 Assert.Equal("Not Launched", Status(window));
+
+                // A CL row whose fields fail to parse (here left empty) stops the next try the same way.
+                Find<DataGridView>((Form)Get(window, "hffFrmInstruments"), "dataGridViewSettings").Rows.Add("CL", "15");
+                Set(window, "hffConnectionToPlatformDataAttempted", true);
+                Assert.Contains("ERROR!", CloseDialogsDuring(window, () => window.HFFPipeServerStart()));
+                Assert.Null(Get(window, "iqFeedCurrentTimeFrameForm"));
+                Assert.False(window.HFFConnectionToPlatformDataAttempted);
             });
         }
 
@@ -262,11 +269,11 @@ namespace DorvoTec.Tests.QUAREVIA
         [Fact]
         public void RecordsTheQuotesAndTurnsTheDayIntoInstrumentFiles()
         {
-            // Record mode subscribes the most liquid contracts of Subscriptions.txt (one-digit year).
+            // Record mode subscribes the most liquid contracts of Subscriptions.txt (two-digit year).
             Func<string, string> contract = root =>
             {
                 DateTime expiry = csExchangeRules.MostLiquidExpiryMonth(root == "EP" ? "ES" : "NQ", DateTime.Today);
-                return root + csExchangeRules.MonthToMonthCode(expiry.Month) + expiry.Year.ToString().Substring(3, 1);
+                return root + csExchangeRules.MonthToMonthCode(expiry.Month) + expiry.Year.ToString().Substring(2, 2);
             };
             string es = contract("EP"), nq = contract("ENQ");
             string[] input = Day(es, nq);
@@ -295,8 +302,8 @@ namespace DorvoTec.Tests.QUAREVIA
                 // 22-byte price record (1, side, price, 0) and a size record (0, side, size, 0).
                 Func<string, string> backup = folder => csUtilities.backupDriveLetter + (folder + day).Substring(1);
                 Assert.False(Directory.Exists(csUtilities.quareviaRawBinaryLevel1FolderPath + day));
-                // Files are named by exchange ticker: the shipped map turns QUAREVIA's EP into ES.
-                Assert.Equal("ES" + es.Substring(2), csExchangeRules.GetExchangeTickerFromQUAREVIASymbol(es));
+                // Files are named by exchange ticker: the shipped map turns QUAREVIA's EP into ES, with a one-digit year.
+                Assert.Equal("ES" + es[2] + es[4], csExchangeRules.GetExchangeTickerFromQUAREVIASymbol(es));
                 foreach (string symbol in new[] { es, nq })
                 {
                     string file = csExchangeRules.GetExchangeTickerFromQUAREVIASymbol(symbol) + ".bin";
