@@ -174,10 +174,10 @@ namespace TradingRelated
                         if (dateTime[i] > startTime)
                         {
                             // The first tick after 7:20 marks the window, and the index kept is
-                            // the one before it, the last price at or before 7:20. When the file's
-                            // first tick is already after 7:20, this check skips i = 0. At i = 1
-                            // the index is then set to 0, which the later "> 0" test rejects.
-                            if (i > 0 && startTimeStampIndex == 0)
+                            // the one before it, the last price at or before 7:20 (index 0 when
+                            // only the file's first tick comes before). When the file's first tick
+                            // is already after 7:20, the index is never set.
+                            if (i > 0 && dateTime[i - 1] <= startTime)
                                 startTimeStampIndex = endTimeStampIndex = i - 1;
                         }
                         if (dateTime[i] > endTime)
@@ -201,11 +201,11 @@ namespace TradingRelated
                         // slice plus the slice's start index.
                         timeStampIndexOfMin = startTimeStampIndex + IndexOfMin(GetSubArray(tempLast, startTimeStampIndex, endTimeStampIndex));
 
-                        // A day is reported only if some tick falls before the 7:20 start (index
-                        // above zero) and some tick falls after 14:00 (end index moved past
-                        // start). If a file has no tick after 14:00, the end index stays equal to
+                        // A day is reported only if some tick falls at or before the 7:20 start
+                        // (the start index's tick) and some tick falls after 14:00 (end index
+                        // moved past start). If a file has no tick after 14:00, the end index stays equal to
                         // the start index and the day is dropped.
-                        if ((startTimeStampIndex > 0) && startTimeStampIndex < endTimeStampIndex)
+                        if ((dateTime[startTimeStampIndex] <= startTime) && startTimeStampIndex < endTimeStampIndex)
                         {
                             // Each day adds nine values in this order: first price of the file,
                             // price at 7:20, price at 14:00, last price, window low, window high,
@@ -412,7 +412,9 @@ namespace TradingRelated
 
                             if (timeStampArray[i] > localStart)
                             { 
-                                if (i > 0 && startIndex == 0)
+                                // Only the tick that follows the last one at or before 7:20
+                                // sets it, so index 0 is a start like any other.
+                                if (i > 0 && timeStampArray[i - 1] <= localStart)
                                 {
                                     // startIndex, openRangeEndIndex and endIndex are set together
                                     // here, so openRangeEndIndex == startIndex and endIndex ==
@@ -463,10 +465,10 @@ namespace TradingRelated
                                     timeLowVal = tempLast[i];
                             }
                         }
-                       // A day is emitted only if there are ticks before 7:20, and boundaries
+                       // A day is emitted only if there are ticks at or before 7:20, and boundaries
                        // exist in strict order for 8:20 and 14:00. Otherwise it adds nothing, and
                        // the caller skips the empty list.
-                       if (startIndex > 0 && startIndex < openRangeEndIndex && openRangeEndIndex < endIndex)
+                       if (timeStampArray[startIndex] <= localStart && startIndex < openRangeEndIndex && openRangeEndIndex < endIndex)
                         {
                             // Each day adds ten values: the price at 7:20, the high and low from
                             // 7:20 to 8:20, the price at 8:20, the high and low from 8:20 to

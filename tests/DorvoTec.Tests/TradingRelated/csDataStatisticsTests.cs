@@ -22,6 +22,7 @@ namespace DorvoTec.Tests.TradingRelated
             string ticker = "ZN" + csExchangeRules.DateToTickerExtension(csExchangeRules.MostLiquidExpiryMonth("ZN", date));
             Directory.CreateDirectory(Path.GetDirectoryName(ini));
             Directory.CreateDirectory(Path.Combine(scratch, "Ticks", "2015", "1", "5"));
+            Directory.CreateDirectory(Path.Combine(scratch, "Ticks", "2015", "1", "6"));
             try
             {
                 File.WriteAllText(ini, Path.Combine(scratch, "Ticks").Replace('/', '\\') + "\\");
@@ -33,12 +34,17 @@ namespace DorvoTec.Tests.TradingRelated
                     ticks.Add(tick.Split(',')[0] + ",Trade,,," + tick.Split(',')[1] + ",1,hit");
                 }
                 File.WriteAllLines(Path.Combine(scratch, "Ticks", "2015", "1", "5", ticker + ".txt"), ticks);
+                // The next day's only tick before 7:20 is its first one, at index 0.
+                File.WriteAllLines(Path.Combine(scratch, "Ticks", "2015", "1", "6", ticker + ".txt"), ticks.GetRange(1, ticks.Count - 1));
                 Directory.SetCurrentDirectory(scratch);
 
                 List<double> values = new csDataStatistics().OpenRangeStatistics(date, date, "LASTYIELD");
 
                 // 7:20 price, 7:20 to 8:20 high and low, 8:20 price, 8:20 to 14:00 high and low, 14:00 price.
                 Assert.Equal(new[] { 125, 126.5, 126, 126.5, 127.6, 127, 127.2 }, values.GetRange(0, 7));
+                Assert.Equal(new[] { 125, 126.5, 126, 126.5, 127.6, 127, 127.2 }, new csDataStatistics().OpenRangeStatistics(date.AddDays(1), date.AddDays(1), "LASTYIELD").GetRange(0, 7));
+                // The open-close statistics of that day: first price, 7:20 price and 14:00 price.
+                Assert.Equal(new[] { 125, 125, 127.2 }, new csDataStatistics().OpenCloseDeltaStatistics(date.AddDays(1), date.AddDays(1), "lastYield").GetRange(0, 3));
             }
             finally
             {
