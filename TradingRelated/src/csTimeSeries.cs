@@ -216,6 +216,18 @@ namespace TradingRelated
       return loaded;
     }
 
+    // A load starts the volume maps afresh, so a second load of the same series does not add to
+    // the first one's totals; a series made from an earlier load keeps the maps it was handed.
+    private void NewVolumeMaps()
+    {
+      priceToVolume = new Dictionary<double, double>();
+      priceToBidVolume = new Dictionary<double, double>();
+      priceToAskVolume = new Dictionary<double, double>();
+      timeToPriceToVolume = new Dictionary<DateTime, Dictionary<double, double>>();
+      timeToPriceToBidVolume = new Dictionary<DateTime, Dictionary<double, double>>();
+      timeToPriceToAskVolume = new Dictionary<DateTime, Dictionary<double, double>>();
+    }
+
     //2017.12.14
     public bool LoadUsingTickFiles(string initialFilePath)
     {
@@ -226,6 +238,7 @@ namespace TradingRelated
       m_time_series.Clear();
       m_filtered_time_series.Clear();
       m_previous_filtered_time_series.Clear();
+      NewVolumeMaps();
 
       if (m_value_date != Convert.ToDateTime(null) && m_run_code != "")
       {
@@ -376,6 +389,7 @@ namespace TradingRelated
       m_time_series.Clear();
       m_filtered_time_series.Clear();
       m_previous_filtered_time_series.Clear();
+      NewVolumeMaps();
 
       if (m_value_date != Convert.ToDateTime(null) && m_run_code != "")
       {
@@ -532,6 +546,7 @@ namespace TradingRelated
       m_time_series.Clear();
       m_filtered_time_series.Clear();
       m_previous_filtered_time_series.Clear();
+      NewVolumeMaps();
 
       if (m_value_date != Convert.ToDateTime(null) && m_run_code != "")
       {
@@ -693,6 +708,7 @@ namespace TradingRelated
       m_time_series.Clear();
       m_filtered_time_series.Clear();
       m_previous_filtered_time_series.Clear();
+      NewVolumeMaps();
 
       if (m_value_date != Convert.ToDateTime(null) && m_run_code != "")
       {
@@ -851,6 +867,7 @@ namespace TradingRelated
       m_time_series.Clear();
       m_filtered_time_series.Clear();
       m_previous_filtered_time_series.Clear();
+      NewVolumeMaps();
 
 
       csStatisticsMath myHelper = new csStatisticsMath();
@@ -1344,12 +1361,15 @@ namespace TradingRelated
         //assuming the frequency is in seconds, round up to the future, so from 9:00:00.0509 to 9:00:01
         //from 9:00:00.351 to 9:00:01
         DateTime currentTime = new DateTime(propYieldDataCurrentRow.prop_value_time.Year, propYieldDataCurrentRow.prop_value_time.Month, propYieldDataCurrentRow.prop_value_time.Day, propYieldDataCurrentRow.prop_value_time.Hour, propYieldDataCurrentRow.prop_value_time.Minute, propYieldDataCurrentRow.prop_value_time.Second);
-        // The step is cast to int, so here it must be at least 1 second: a value below 1 becomes 0
-        // and the modulus throws DivideByZeroException.
-        int frequencyInSecondsConverted = (int)tickFrequencyInSeconds;
+        // The step is cast to int for the alignment; a sub-second step aligns on whole seconds
+        // and then steps on to the first grid time at or after the first tick.
+        int frequencyInSecondsConverted = Math.Max(1, (int)tickFrequencyInSeconds);
         if (currentTime.Second % frequencyInSecondsConverted == 0)
         {
-          currentTime = currentTime.AddSeconds(tickFrequencyInSeconds);
+          do
+          {
+            currentTime = currentTime.AddSeconds(tickFrequencyInSeconds);
+          } while (currentTime < propYieldDataCurrentRow.prop_value_time);
         }
         else
         {

@@ -37,6 +37,8 @@ namespace DorvoTec.Tests.TradingRelated
         public void ResamplesTheDaysTradesToIntervals()
         {
             csTimeSeries series = new csTimeSeries();
+            // A second load of the same series replaces the first one's volume totals.
+            series.LoadUsingSuppliedData(trades);
             series.LoadUsingSuppliedData(trades);
             series.LoadedUsingTickFiles = true;
 
@@ -49,6 +51,12 @@ namespace DorvoTec.Tests.TradingRelated
             Assert.Equal(new double[] { 0, 2, 0, 0 }, resampled.GetYieldDataColumn("ASKVOLUME", false));
             Assert.Equal(new Dictionary<double, double> { { 100, 3 }, { 101, 2 }, { 102, 1 } }, resampled.PriceToVolume);
             Assert.Equal(new Dictionary<double, double> { { 101, 2 } }, resampled.TimeToPriceToAskVolume[open.AddMinutes(1)]);
+
+            // A sub-second step, as the method's header recommends: each trade at its own grid time.
+            csTimeSeries fine = series.TransformFrequency(0.05);
+            double[] fineVolumes = fine.GetYieldDataColumn("VOLUME", false);
+            Assert.Equal(open.AddSeconds(0.2), fine.GetDateTimeColumn(false)[0]);
+            Assert.Equal(new[] { open.AddSeconds(0.2), open.AddSeconds(1.5), open.AddSeconds(3.5) }, fine.GetDateTimeColumn(false).Where((time, i) => fineVolumes[i] > 0));
         }
 
         // csDataStatistics: a range cut keeps both end times, and the callers' column names
