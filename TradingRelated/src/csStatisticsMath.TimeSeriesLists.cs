@@ -587,7 +587,7 @@ namespace TradingRelated
 															
 		{
 			// Only series with more than 100 points after 5-second resampling are kept. Column j
-			// is run j+1 minus run j, in yield, for the common window.
+			// is kept series j+1 minus kept series j, in yield, for the common window.
 			double[,] spreadSeries = new double[0,0];
 			ArrayList timeSeriesList = new ArrayList();
 			int numDataPoints = 0;
@@ -644,8 +644,8 @@ namespace TradingRelated
 			csYieldData csYieldData;
 			if (timeSeriesList.Count > 0)
 			{
-				// get the yield values into a numDataPoints - by - runCodes.Length array
-				double[,] temp = new double[numDataPoints, runCodes.Length];
+				// get the yield values into a numDataPoints - by - kept series array
+				double[,] temp = new double[numDataPoints, timeSeriesList.Count];
 				for (int i = 0; i < numDataPoints; i++)
 				{
 					int j = 0;
@@ -658,7 +658,7 @@ namespace TradingRelated
 				}
 				// get the differences between each of the columns of the previous
 				// arrat and place in a new matrix
-				double[,] temp1 = new double[numDataPoints, runCodes.Length - 1];
+				double[,] temp1 = new double[numDataPoints, timeSeriesList.Count - 1];
 				for (int i = 0; i < temp1.GetLength(0); i++)
 				{
 					for (int j = 0; j < temp1.GetLength(1); j++)
