@@ -745,6 +745,9 @@ namespace TradingRelated
             trades = ExcludeTradesInTimeRange(8, 0, 11, 0, trades);
             trades = ExcludeTradesInTimeRange(12, 0, 13, 0, trades);
             trades = ExcludeTradesInTimeRange(15, 0, 23, 59, trades);
+            // A trade without a positive initial risk has no result in R, so it is left out and
+            // every series below pairs with the same trades.
+            trades = ExcludeTradesByInitialRiskSize(trades, double.MaxValue);
 
             List<DateTime> tradeStartDateTimes = SeriesOfStartTimesOfTrades(trades);
             List<DateTime> tradeEndDateTimes = SeriesOfEndTimesOfTrades(trades);
@@ -882,8 +885,8 @@ namespace TradingRelated
             csIO.WriteToExcelCSVFile(filename2, dataTable, true);
 
             string filename3 = @"C:\Documents and Settings\branevia\Desktop\TempData3.csv";
-            // Rows pair trade times with cumulative series by index; this holds only when every
-            // trade has orders and a positive initial risk.
+            // Rows pair trade times with cumulative series by index, which holds because every
+            // trade kept above has orders and a positive initial risk.
             dataTable = new double[tradeStartDateTimes.Count, 4];
             for (int i = 0; i < tradeStartDateTimes.Count; i++)
             {

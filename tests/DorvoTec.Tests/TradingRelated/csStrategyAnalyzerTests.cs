@@ -82,6 +82,9 @@ namespace DorvoTec.Tests.TradingRelated
                     db.PopulateDummyTradeData(entry, "GBPUSD", trades[i, 0], false, trades[i, 2] == 1, i + 1, 0, 0.0010, 0.0001, 0, 0);
                     db.PopulateDummyTradeData(entry.AddHours(3), "GBPUSD", trades[i, 1], true, trades[i, 2] == 1, i + 1, 0, 0.0010, 0.0001, 0, 0);
                 }
+                // A fifth trade with no initial risk has no result in R and stays out of the report.
+                db.PopulateDummyTradeData(new DateTime(2006, 5, 10, 2, 0, 0), "GBPUSD", 1.9000, false, true, 5, 0, 0, 0.0001, 0, 0);
+                db.PopulateDummyTradeData(new DateTime(2006, 5, 10, 5, 0, 0), "GBPUSD", 1.9010, true, true, 5, 0, 0, 0.0001, 0, 0);
                 // The report goes to C:\Documents and Settings\..., a folder "C:" under the current one.
                 Directory.CreateDirectory(scratch);
                 Directory.SetCurrentDirectory(scratch);
@@ -91,6 +94,8 @@ namespace DorvoTec.Tests.TradingRelated
                 string[] row = File.ReadAllLines(Path.Combine(scratch, "C:", "Documents and Settings", "branevia", "Desktop", "TempData.csv"))[5].Split(',');
                 Assert.Equal(5, double.Parse(row[0]), 6);
                 Assert.Equal(0.5, double.Parse(row[1]), 6);
+                // The trade list: one row for each of the four trades.
+                Assert.Equal(4, File.ReadAllLines(Path.Combine(scratch, "C:", "Documents and Settings", "branevia", "Desktop", "TempData3.csv")).Length);
             }
             finally
             {
