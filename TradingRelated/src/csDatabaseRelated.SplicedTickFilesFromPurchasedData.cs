@@ -304,15 +304,21 @@ namespace TradingRelated
             {
                 for (int i = 0; i < vPath.Count; i++)
                 {
-                    FileStream inFile = new FileStream(vPath[i],FileMode.Open);
-                    GZipStream Decompress = new GZipStream(inFile,CompressionMode.Decompress,false);
-
-                    StreamReader reader = new StreamReader(Decompress);
-                    FileInfo fileInfo = new FileInfo(@"C:\TickDataStorage\dummy.txt");
-                    StreamWriter sw = fileInfo.AppendText();
+                    FileStream inFile = null;
+                    GZipStream Decompress = null;
+                    StreamReader reader = null;
+                    StreamWriter sw = null;
                     
                     try
                     {
+                        // An archive that fails to open is skipped, and the next one is still
+                        // read.
+                        inFile = new FileStream(vPath[i],FileMode.Open);
+                        Decompress = new GZipStream(inFile,CompressionMode.Decompress,false);
+
+                        reader = new StreamReader(Decompress);
+                        FileInfo fileInfo = new FileInfo(@"C:\TickDataStorage\dummy.txt");
+                        sw = fileInfo.AppendText();
                         DateTime prevDate = DateTime.Parse("1/1/1900");
                         dir2 = prevDate.Month.ToString() + "-" + prevDate.Day.ToString() + "-" + prevDate.Year.ToString();
                         dir2 = dirPath + dir2 + "\\";
