@@ -527,7 +527,9 @@ namespace TradingRelated
                     {
                         if (!System.IO.File.Exists(oldInstrumentPath))
                         {
-                            // A file that already exists locally is never overwritten.
+                            // A file that already exists locally is never overwritten. The local
+                            // day folder is made first, as the method below does.
+                            System.IO.Directory.CreateDirectory(initialWritePath + directoryExtension);
                             System.IO.File.Copy(newInstrumentPath, oldInstrumentPath, false);
                         }
                     }
@@ -690,10 +692,9 @@ namespace TradingRelated
                 var readPath = initialReadPath + directoryExtension + ticker + ".txt";
                 try
                 {
-                    if (System.IO.File.Exists(readPath))
+                    // Only an empty file of these tickers is deleted; a file with data is kept.
+                    if (System.IO.File.Exists(readPath) && new FileInfo(readPath).Length == 0)
                     {
-                        // Files with these tickers are deleted for the date whatever their
-                        // content. Emptiness is not checked.
                         System.IO.File.Delete(readPath);
                     }
                 }

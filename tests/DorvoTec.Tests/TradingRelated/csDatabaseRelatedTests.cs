@@ -47,7 +47,14 @@ namespace DorvoTec.Tests.TradingRelated
                 }
                 // The archive is looked up by its literal name, which only a move makes, and then
                 // opened under it once the file also exists under the mapped folders.
-                string gzPath = string.Format(archive, 1) + @"2015\1\T\US10YEARTN_TRADE_QUOTE-2015-1-TY" + extension + ".csv.gz";
+                // Part 1's archive is a link to nothing, found but not opened; part 2's is read all the same.
+                string brokenPath = string.Format(archive, 1) + @"2015\1\T\US10YEARTN_TRADE_QUOTE-2015-1-TY" + extension + ".csv.gz";
+                Directory.CreateDirectory(Path.GetDirectoryName(brokenPath.Replace('\\', '/')));
+                using (Process link = Process.Start("ln", "-s nowhere \"" + brokenPath + "\""))
+                {
+                    link.WaitForExit();
+                }
+                string gzPath = string.Format(archive, 2) + @"2015\1\T\US10YEARTN_TRADE_QUOTE-2015-1-TY" + extension + ".csv.gz";
                 Directory.CreateDirectory(Path.GetDirectoryName(gzPath.Replace('\\', '/')));
                 Directory.CreateDirectory("C:/TickDataStorage");
                 // The day folder is made both ways, so that the code finds it and can open its file.
@@ -69,6 +76,21 @@ namespace DorvoTec.Tests.TradingRelated
 
                 Assert.Equal(new[] { "2", "3", "4" },
                              File.ReadAllLines("F:/TickDataStorage/PurchasedTickDataUnzipped/1-4-2015/ZN" + extension + ".txt").Select(line => line.Split(',')[6]));
+            });
+        }
+
+        [Fact]
+        public void DeletingEmptyTreasuriesKeepsTheFilesWithData()
+        {
+            RunInScratchFolder(() =>
+            {
+                Directory.CreateDirectory("2009/12/1");
+                File.WriteAllText("2009/12/1/CT2A.txt", string.Empty);
+                File.WriteAllLines("2009/12/1/CT5A.txt", new[] { "101,09:00:01.000,Trade,99.5,0,hit,2,99.5," });
+
+                new csDatabaseRelated().DeleteEmptyTreasuries(new DateTime(2009, 12, 1), Directory.GetCurrentDirectory() + "/");
+
+                Assert.Equal(new[] { "CT5A.txt" }, Directory.GetFiles("2009/12/1").Select(Path.GetFileName));
             });
         }
 
