@@ -15,8 +15,8 @@ namespace TradingRelated
     {
         /// <summary>
         /// Reads the day's raw Level 1 capture in batches and, for each watched or newly seen
-        /// symbol, builds time-stamped quote records. The per-symbol time-differential logs are
-        /// written out after each batch. Returns without doing anything when the date folder does
+        /// symbol, builds time-stamped quote records. The quote records and the per-symbol
+        /// time-differential logs are written out after each batch. Returns without doing anything when the date folder does
         /// not exist.
         /// </summary>
         public void CreateLevel1SingleInstrumentFilesFromIQFeedRawData_5_0_ExchangeTimeStamped(DateTime date)
@@ -414,6 +414,12 @@ namespace TradingRelated
 
                 foreach (string symbol in binDataDictionary.Keys)
                 {
+                    // The batch's stamped quotes go to the symbol's day file in the exchange
+                    // timestamped storage; the first batch starts the file and later ones append.
+                    if (binDataDictionary[symbol].Count > 0)
+                    {
+                        csIO.WriteToBinaryFile(csUtilities.iqFeedLevel1BinaryStoragePathExchangeTimeStamped + csUtilities.GetDateDirectoryExtension(date) + symbolsToWatch[symbol] + ".bin", binDataDictionary[symbol], batchIndex == 0);
+                    }
                     // A log file is written only for symbols that have both stamped quotes and at
                     // least one differential in this batch.
                     if (binDataDictionary[symbol].Count > 0 && timeDifferentialsDictionary[symbol].Count > 0)

@@ -290,8 +290,8 @@ namespace TradingRelated
 
                         }
 
-                        // Per-block data moves into newCache, which serves only as the "has data"
-                        // test for writing the lag file.
+                        // Per-block data moves into newCache, which is written out after the batch
+                        // and is also the "has data" test for writing the lag file.
                         foreach (string instrument in marketDataCache.Keys)
                         {
                             if (marketDataCache[instrument].Count > 0)
@@ -306,6 +306,12 @@ namespace TradingRelated
                 //Write time differential data
                 foreach (string instrument in newCache.Keys)
                 {
+                    // The batch's stamped quotes go to the instrument's day file in the exchange
+                    // timestamped storage; the first batch starts the file and later ones append.
+                    if (newCache[instrument].Count > 0)
+                    {
+                        csIO.WriteToBinaryFile(csUtilities.iqFeedLevel2BinaryStoragePathExchangeTimeStamped + csUtilities.GetDateDirectoryExtension(date) + symbolToTicker[instrument] + ".bin", newCache[instrument], j == 0);
+                    }
                     // A lag file is written only for instruments that had both a stored quote and
                     // at least one clock advance in this batch.
                     if (newCache[instrument].Count > 0 && timeDifferentialCache[instrument].Count > 0)

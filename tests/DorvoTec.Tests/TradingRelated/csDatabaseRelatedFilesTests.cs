@@ -148,6 +148,28 @@ namespace DorvoTec.Tests.TradingRelated
         }
 
         [Fact]
+        public void ExchangeTimeStampedCapturesGiveQuoteFilesPerInstrument()
+        {
+            csUtilities.iqFeedRawBinaryLevel1FolderPath = root + "\\IQRaw1\\";
+            csUtilities.iqFeedRawBinaryLevel2FolderPath = root + "\\IQRaw2\\";
+            csUtilities.iqFeedLevel1BinaryStoragePathExchangeTimeStamped = root + "\\Stamped1\\";
+            csUtilities.iqFeedLevel2BinaryStoragePathExchangeTimeStamped = root + "\\Stamped2\\";
+            // A level 1 quote (Open, High, Low, Close, Bid, sizes, tick, time, market centre, two
+            // times, condition) and a level 2 quote, both with the exchange time 11:00.
+            WriteCapture(csUtilities.iqFeedRawBinaryLevel1FolderPath, Stamp(date.AddHours(10), "Q,@ESZ14,2000.25,1,2,2000.25,2000.00,30,40,173,11:00:00.000,77,11:00:00.000,11:00:00.000,ba,\r\n"));
+            WriteCapture(csUtilities.iqFeedRawBinaryLevel2FolderPath, Stamp(date.AddHours(10), "2,@ESZ14,MD01,2000.25,2000.50,30,40,11:00:00.000,2014-11-05,52,11:00:00.000,T,T,T,\r\n"));
+
+            databaseRelated.CreateLevel1SingleInstrumentFilesFromIQFeedRawData_5_0_ExchangeTimeStamped(date);
+            databaseRelated.CreateLevel2SingleInstrumentFilesFromIQFeedRawData_5_0_ExchangeTimeStamped(date);
+
+            // Each quote: 'T', the exchange time an hour back, then the 47- or 26-byte record.
+            string file = csUtilities.GetDateDirectoryExtension(date) + csExchangeRules.GetExchangeTickerFromIQFeedSymbol("@ESZ14") + ".bin";
+            byte[][] quotes = { File.ReadAllBytes(csUtilities.iqFeedLevel1BinaryStoragePathExchangeTimeStamped + file), File.ReadAllBytes(csUtilities.iqFeedLevel2BinaryStoragePathExchangeTimeStamped + file) };
+            Assert.Equal(new[] { 56, 35 }, quotes.Select(quote => quote.Length));
+            Assert.All(quotes, quote => Assert.Equal(date.AddHours(10), new DateTime(BitConverter.ToInt64(quote, 1))));
+        }
+
+        [Fact]
         public void IQFeedLevel2CaptureGivesValidDepthUpdatesPerInstrument()
         {
             csUtilities.iqFeedRawBinaryLevel2FolderPath = root + "\\IQRaw2\\";
