@@ -14,8 +14,8 @@ namespace DorvoTec
         /// Builds all per-instrument and per-time-frame state for the live plots, creates the chart
         /// windows and opens the market depth window. It returns false only when a subscribed root
         /// has no settings row, a short one or one that fails to parse, and then no windows are
-        /// built. Any exception reaching the outer
-        /// handler is written to iqFeedErrorMessages, and the method still returns true.
+        /// built. Any exception reaching the outer handler is written to iqFeedErrorMessages, and
+        /// the method still returns true.
         /// </summary>
         private bool HFFInitializeIQFeedLivePlot()
         {
@@ -319,8 +319,8 @@ namespace DorvoTec
                         break;
                     }
                 }
-                // A missing or unusable settings row stops the setup here, before the visibility matrix looks
-                // the instrument up and before any window is created.
+                // A missing or unusable settings row stops the setup here, before the visibility
+                // matrix looks the instrument up and before any window is created.
                 if (instrumentSettingsMissing)
                 {
                     return false;

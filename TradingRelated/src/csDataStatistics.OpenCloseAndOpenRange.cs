@@ -203,8 +203,8 @@ namespace TradingRelated
 
                         // A day is reported only if some tick falls at or before the 7:20 start
                         // (the start index's tick) and some tick falls after 14:00 (end index
-                        // moved past start). If a file has no tick after 14:00, the end index stays equal to
-                        // the start index and the day is dropped.
+                        // moved past start). If a file has no tick after 14:00, the end index
+                        // stays equal to the start index and the day is dropped.
                         if ((dateTime[startTimeStampIndex] <= startTime) && startTimeStampIndex < endTimeStampIndex)
                         {
                             // Each day adds nine values in this order: first price of the file,

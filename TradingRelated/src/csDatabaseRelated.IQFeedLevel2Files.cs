@@ -16,8 +16,8 @@ namespace TradingRelated
         /// <summary>
         /// Reads the day's raw Level 1 capture in batches and, for each watched or newly seen
         /// symbol, builds time-stamped quote records. The quote records and the per-symbol
-        /// time-differential logs are written out after each batch. Returns without doing anything when the date folder does
-        /// not exist.
+        /// time-differential logs are written out after each batch. Returns without doing
+        /// anything when the date folder does not exist.
         /// </summary>
         public void CreateLevel1SingleInstrumentFilesFromIQFeedRawData_5_0_ExchangeTimeStamped(DateTime date)
         {

@@ -490,9 +490,9 @@ namespace TradingRelated
 
         /// <summary>
         /// Dated feed symbols end in month code plus two-digit year (@ESZ24, EPH27) or one-digit
-        /// year (EPH7); the exchange ticker is the mapped root, the month
-        /// code and the last year digit (ESZ4, ESH7). An unmapped root is kept; a symbol without
-        /// that ending is returned unchanged.
+        /// year (EPH7); the exchange ticker is the mapped root, the month code and the last year
+        /// digit (ESZ4, ESH7). An unmapped root is kept; a symbol without that ending is returned
+        /// unchanged.
         /// </summary>
         private static string FeedSymbolToExchangeTicker( string feedSymbol, Dictionary<string, string> feedRootsToExchangeRoots )
         {
